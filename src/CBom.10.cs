@@ -1,0 +1,619 @@
+using System;
+using System.Data;
+using System.Windows.Forms;
+
+using WMsg;
+using CAccessGator = WBizLogics.CAccessGateway;
+using CEnum = WBizLogics.CEnum;
+
+
+using Shared = Dorbevel.SharedFunctions;
+using DorbeVelGateWay = Dorbevel.DataAccess.Gateway.Constants;
+
+namespace WBizLogics
+{
+    public partial class CBom
+    {
+        #region Get BOM Header Details
+        /// <summary>
+        /// Get BOM header details
+        /// </summary>
+        public CEnum.ReturnCodes GetBOMHdrDetails(string sFilter, string sDocPersonalFolder, int iPersonalFolderId, string sWhere, string sSummaryFilter, string sMaxRecords, ref   System.Data.DataSet oDsBOMHdr, bool IsFromCR, ref string rsErr)
+        {
+            CEnum.ReturnCodes ReturnCode = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes retCode = CEnum.ReturnCodes.Error;
+            string[] sqlQuery = new string[2];
+
+            try
+            {
+                if (sFilter != "")
+                {
+                    sqlQuery[0] = "*,SELECT DISTINCT " + sMaxRecords + " BH.*,BUM.BOM_USAGE,BGM.BOM_GROUP,RSHM.DESCR as REV_SERIES_DESCR, CASE BOM_STATUS WHEN 0 THEN 'Work-In-Progress' WHEN 1 THEN 'Completed' ELSE 'Released' END BOM_STATUS_DESC, CASE BOM_ERP_STATUS WHEN 0 THEN 'No' WHEN 1 THEN 'Yes' END BOM_ERP_STATUS_DESC, "
+                        + "PM.PART_ID,PM.PART_NO,PM.PART_DESC,RSDM.EXTERNAL_REV_NO,UM.UOM ,  PM.PART_STATUS,PLANT_MASTER.PLANT_DESC,PART_RSDM.EXTERNAL_REV_NO PART_REV_NO,"
+                        + " PM.GENO_KEY,GENEALOGY.GENEALOGY_STRING,GENEALOGY.PARENT_GENO_KEY, " //Machine Genealogy
+                        + "CASE PM.PART_STATUS when 0  then 'Work-In-Progress' when 1 then 'Approved' when 2 then 'Released' ELSE 'Obsoleted' END PART_STATUS_DESC, CASE BH.IS_VARIANT WHEN 0 THEN 'ALTERNATE' ELSE 'VARIANT' END BOM_TYPE,"
+                        //Product logistics
+                        + "PM.UOM_CODE , OM.ORDER_NO,"
+                        + "CASE BH.BOM_ERP_STATUS WHEN 0 then 'Created in Wrench' when 1 then 'Available in Wrench and ERP' when 2 then 'Available in Interface Tables' else 'Data Error' END AS BOM_ERP_STATUS_DESCRIPTION "
+                        + "  FROM PART_MASTER PM  INNER JOIN "
+                        + "BOM_HDR BH ON  PM.PART_ID= BH.PARENT_PART_ID  LEFT OUTER JOIN "
+                        + "UOM_MSTR UM ON UM.UOM_CODE=PM.UOM_CODE  LEFT OUTER JOIN "
+                        + "BOM_USAGE_MASTER BUM ON BH.BOM_USAGE_ID = BUM.BOM_USAGE_ID LEFT OUTER JOIN "
+                        + "BOM_GROUP_MASTER BGM ON BH.BOM_GROUP_ID = BGM.BOM_GROUP_ID LEFT OUTER JOIN "
+                        + "PLANT_MASTER ON BH.PLANT_ID = PLANT_MASTER.PLANT_ID  LEFT OUTER JOIN "
+                        + "REV_SERIES_HDR_MST RSHM ON  RSHM.REV_SERIES_ID=BH.REV_SERIES_ID   LEFT OUTER JOIN "
+                        + "REV_SERIES_DTL_MSTR RSDM ON    RSDM.REV_SERIES_ID=RSHM.REV_SERIES_ID  AND BH.INT_REV_NO_INDEX= RSDM.INTERNAL_REV_NO  LEFT OUTER JOIN "
+                        + "REV_SERIES_HDR_MST PART_RSHM ON  PART_RSHM.REV_SERIES_ID=PM.REV_SERIES_ID   LEFT OUTER JOIN "
+                        + "REV_SERIES_DTL_MSTR PART_RSDM ON    PART_RSDM.REV_SERIES_ID=PART_RSHM.REV_SERIES_ID  AND PM.INT_REV_NO_INDEX= PART_RSDM.INTERNAL_REV_NO  "
+                        + "LEFT OUTER JOIN GENEALOGY ON PM.GENO_KEY = GENEALOGY.GENO_KEY "
+                        //Product logistics
+                        + " LEFT OUTER JOIN ORDER_MASTER OM ON BH.ORDER_ID=OM.ORDER_ID ";
+
+                    if (sDocPersonalFolder.Length > 0)
+                        sqlQuery[0] += "INNER JOIN (SELECT DISTINCT BOM_ID AS OBJECT_ID " +
+                                        " FROM BOM_HDR BH " +
+                                        "INNER JOIN PART_MASTER PM ON BH.PARENT_PART_ID = PM.PART_ID " +
+                                          " LEFT JOIN BOM_USAGE_MASTER BUM ON BH.BOM_USAGE_ID= BUM.BOM_USAGE_ID  " +
+                                          "  LEFT JOIN BOM_GROUP_MASTER BGM ON BH.BOM_GROUP_ID= BGM.BOM_GROUP_ID " +
+                                        " LEFT JOIN REV_SERIES_DTL_MSTR RM ON BH.REV_SERIES_ID= RM.REV_SERIES_ID AND BH.INT_REV_NO=RM.INTERNAL_REV_NO "
+                                        + " LEFT " +
+                                         "JOIN EXPLORER_PF_SEND_TO EPS ON EPS.FOLDER_ID= " + iPersonalFolderId + " AND " +
+                                        "EPS.FOLDER_TYPE= 8 AND EPS.OBJECT_ID=  BOM_ID  " + sWhere + " )PF " +
+                                        " ON PF.OBJECT_ID=BH.BOM_ID ";
+
+                    sqlQuery[0] += " WHERE " + sFilter;
+
+                    sqlQuery[1] = "*,SELECT  COUNT(*) AS ICOUNT FROM (SELECT DISTINCT BH.BOM_ID "
+                        + " FROM PART_MASTER PM  INNER JOIN "
+                    + "BOM_HDR BH ON  PM.PART_ID= BH.PARENT_PART_ID  LEFT OUTER JOIN "
+                    + "UOM_MSTR UM ON UM.UOM_CODE=PM.UOM_CODE  LEFT OUTER JOIN "
+                    + "BOM_USAGE_MASTER BUM ON BH.BOM_USAGE_ID = BUM.BOM_USAGE_ID LEFT OUTER JOIN "
+                    + "BOM_GROUP_MASTER BGM ON BH.BOM_GROUP_ID = BGM.BOM_GROUP_ID LEFT OUTER JOIN "
+                    + "REV_SERIES_HDR_MST RSHM ON  RSHM.REV_SERIES_ID=BH.REV_SERIES_ID   LEFT OUTER JOIN "
+                    + "REV_SERIES_DTL_MSTR RSDM ON    RSDM.REV_SERIES_ID=RSHM.REV_SERIES_ID  AND BH.INT_REV_NO_INDEX= RSDM.INTERNAL_REV_NO  LEFT OUTER JOIN "
+                    + "REV_SERIES_HDR_MST PART_RSHM ON  PART_RSHM.REV_SERIES_ID=PM.REV_SERIES_ID   LEFT OUTER JOIN "
+                    + "GENEALOGY ON PM.GENO_KEY = GENEALOGY.GENO_KEY  LEFT OUTER JOIN "
+                    + "REV_SERIES_DTL_MSTR PART_RSDM ON    PART_RSDM.REV_SERIES_ID=PART_RSHM.REV_SERIES_ID  AND PM.INT_REV_NO_INDEX= PART_RSDM.INTERNAL_REV_NO "
+                    //Product logistics
+                        + "LEFT OUTER JOIN ORDER_MASTER OM ON BH.ORDER_ID=OM.ORDER_ID ";
+
+                    sqlQuery[1] = sqlQuery[1] + " WHERE " + sSummaryFilter + " )A";
+
+                }
+                else
+                {
+                    sqlQuery[0] = "*,SELECT DISTINCT " + sMaxRecords + " BH.*,BUM.BOM_USAGE,BGM.BOM_GROUP,RSHM.DESCR as REV_SERIES_DESCR, CASE BOM_STATUS WHEN 0 THEN 'Work-In-Progress' WHEN 1 THEN 'Completed' ELSE 'Released' END BOM_STATUS_DESC, CASE BOM_ERP_STATUS WHEN 0 THEN 'No' WHEN 1 THEN 'Yes' END BOM_ERP_STATUS_DESC, "
+                      + "PM.PART_ID,PM.PART_NO,PM.PART_DESC,RSDM.EXTERNAL_REV_NO,UM.UOM ,  PM.PART_STATUS,PLANT_MASTER.PLANT_DESC, PART_RSDM.EXTERNAL_REV_NO PART_REV_NO,"
+                      + " PM.GENO_KEY,GENEALOGY.GENEALOGY_STRING,GENEALOGY.PARENT_GENO_KEY, " //Machine Genealogy
+                      + "CASE PM.PART_STATUS when 0  then 'Work-In-Progress' when 1 then 'Approved' when 2 then 'Released' ELSE 'Obsoleted' END PART_STATUS_DESC, CASE BH.IS_VARIANT WHEN 0 THEN 'ALTERNATE' ELSE 'VARIANT' END BOM_TYPE ," +
+                      "OM.ORDER_NO," + //Product logistics
+                      "CASE BH.BOM_ERP_STATUS WHEN 0 then 'Created in Wrench' when 1 then 'Available in Wrench and ERP' when 2 then 'Available in Interface Tables' else 'Data Error' END AS BOM_ERP_STATUS_DESCRIPTION "
+                      + " FROM PART_MASTER PM  INNER JOIN "
+                      + "BOM_HDR BH ON  PM.PART_ID= BH.PARENT_PART_ID  LEFT OUTER JOIN "
+                      + "UOM_MSTR UM ON UM.UOM_CODE=PM.UOM_CODE  LEFT OUTER JOIN "
+                      + "PLANT_MASTER ON BH.PLANT_ID = PLANT_MASTER.PLANT_ID  LEFT OUTER JOIN "
+                      + "BOM_USAGE_MASTER BUM ON BH.BOM_USAGE_ID = BUM.BOM_USAGE_ID LEFT OUTER JOIN "
+                      + "BOM_GROUP_MASTER BGM ON BH.BOM_GROUP_ID = BGM.BOM_GROUP_ID LEFT OUTER JOIN "
+                      + "REV_SERIES_HDR_MST RSHM ON  RSHM.REV_SERIES_ID=BH.REV_SERIES_ID   LEFT OUTER JOIN "
+                      + "REV_SERIES_DTL_MSTR RSDM ON    RSDM.REV_SERIES_ID=RSHM.REV_SERIES_ID  AND BH.INT_REV_NO_INDEX= RSDM.INTERNAL_REV_NO  LEFT OUTER JOIN "
+                      + "REV_SERIES_HDR_MST PART_RSHM ON  PART_RSHM.REV_SERIES_ID=PM.REV_SERIES_ID   LEFT OUTER JOIN "
+                      + "REV_SERIES_DTL_MSTR PART_RSDM ON    PART_RSDM.REV_SERIES_ID=PART_RSHM.REV_SERIES_ID  AND PM.INT_REV_NO_INDEX= PART_RSDM.INTERNAL_REV_NO  " +
+                      " LEFT OUTER JOIN GENEALOGY ON PM.GENO_KEY = GENEALOGY.GENO_KEY  " +
+                       " LEFT OUTER JOIN ORDER_MASTER OM ON BH.ORDER_ID=OM.ORDER_ID ";//Product logistics
+
+                    if (sDocPersonalFolder.Length > 0)
+                        sqlQuery[0] += "INNER JOIN (SELECT TOP 1500  BOM_ID AS OBJECT_ID " +
+                                        " FROM BOM_HDR BH " +
+                                        "INNER JOIN PART_MASTER PM ON BH.PARENT_PART_ID = PM.PART_ID " +
+                                          " LEFT JOIN BOM_USAGE_MASTER BUM ON BH.BOM_USAGE_ID= BUM.BOM_USAGE_ID  "
+                                          + "  LEFT JOIN BOM_GROUP_MASTER BGM ON BH.BOM_GROUP_ID= BGM.BOM_GROUP_ID " +
+                                        " LEFT JOIN REV_SERIES_DTL_MSTR RM ON BH.REV_SERIES_ID= RM.REV_SERIES_ID AND BH.INT_REV_NO=RM.INTERNAL_REV_NO "
+                                        + " LEFT " +
+                                         "JOIN EXPLORER_PF_SEND_TO EPS ON EPS.FOLDER_ID= " + iPersonalFolderId + " AND " +
+                                        "EPS.FOLDER_TYPE= 8 AND EPS.OBJECT_ID=  BOM_ID  " + sWhere + " )PF " +
+                                        " ON PF.OBJECT_ID=BH.BOM_ID ";
+
+                    sqlQuery[1] = "*,SELECT  COUNT(*) AS ICOUNT FROM (SELECT DISTINCT BH.BOM_ID FROM PART_MASTER PM  INNER JOIN "
+                    + "BOM_HDR BH ON  PM.PART_ID= BH.PARENT_PART_ID  LEFT OUTER JOIN "
+                    + "UOM_MSTR UM ON UM.UOM_CODE=PM.UOM_CODE  LEFT OUTER JOIN "
+                    + "BOM_USAGE_MASTER BUM ON BH.BOM_USAGE_ID = BUM.BOM_USAGE_ID LEFT OUTER JOIN "
+                    + "BOM_GROUP_MASTER BGM ON BH.BOM_GROUP_ID = BGM.BOM_GROUP_ID LEFT OUTER JOIN "
+                    + "REV_SERIES_HDR_MST RSHM ON  RSHM.REV_SERIES_ID=BH.REV_SERIES_ID   LEFT OUTER JOIN "
+                    + "REV_SERIES_DTL_MSTR RSDM ON    RSDM.REV_SERIES_ID=RSHM.REV_SERIES_ID  AND BH.INT_REV_NO_INDEX= RSDM.INTERNAL_REV_NO  LEFT OUTER JOIN "
+                    + "REV_SERIES_HDR_MST PART_RSHM ON  PART_RSHM.REV_SERIES_ID=PM.REV_SERIES_ID   LEFT OUTER JOIN "
+                    + "REV_SERIES_DTL_MSTR PART_RSDM ON    PART_RSDM.REV_SERIES_ID=PART_RSHM.REV_SERIES_ID  AND PM.INT_REV_NO_INDEX= PART_RSDM.INTERNAL_REV_NO LEFT OUTER JOIN "
+                    + "GENEALOGY ON PM.GENO_KEY = GENEALOGY.GENO_KEY )A";
+                }
+
+                iRet = oTools.GetData(oTools.Native, sqlQuery, ref oDsBOMHdr, ref sErr);
+                if (iRet != 1)
+                            throw new Exception("Unable to fetch BOM details.");
+
+                if (iRet == 1)
+                {
+                    oDsBOMHdr.Tables[0].PrimaryKey = new DataColumn[] { oDsBOMHdr.Tables[0].Columns["BOM_ID"] };
+                    oDsBOMHdr.Tables[0].AcceptChanges();
+                    ReturnCode = CEnum.ReturnCodes.Success;
+                }
+            }
+            catch (Exception ex)
+            {
+                rsErr = ex.Message;
+            }
+            finally
+            {
+                sqlQuery = null;
+            }
+
+            return ReturnCode;
+
+        }
+
+
+        //Overload that accepts a custom join and where clause to fetch fields from other tables.
+        public CEnum.ReturnCodes GetBOMHdrDetails(string sFilter, string sCustomJoinQuery, string sCustomWhereQuery, string sMaxRecords, ref   System.Data.DataSet oDsBOMHdr, bool IsFromCR, ref string rsErr)
+        {
+            CEnum.ReturnCodes ReturnCode = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes retCode = CEnum.ReturnCodes.Error;
+            string[] sqlQuery = new string[1];
+
+            try
+            {
+                if (sCustomJoinQuery.Length > 0)
+                {
+                    sCustomJoinQuery = sCustomJoinQuery.Replace("BOM_HDR.BOM_ID", "BH.BOM_ID");
+                }
+
+                if (sFilter != "")
+                {
+                    sqlQuery[0] = "*,SELECT DISTINCT " + sMaxRecords + " BH.*,BUM.BOM_USAGE,BGM.BOM_GROUP,RSHM.DESCR as REV_SERIES_DESCR, CASE BOM_STATUS WHEN 0 THEN 'Work-In-Progress' WHEN 1 THEN 'Completed' ELSE 'Released' END BOM_STATUS_DESC, CASE BOM_ERP_STATUS WHEN 0 THEN 'No' WHEN 1 THEN 'Yes' END BOM_ERP_STATUS_DESC, "
+                        + "PM.PART_ID,PM.PART_NO,PM.PART_DESC,RSDM.EXTERNAL_REV_NO,UM.UOM ,  PM.PART_STATUS, PART_RSDM.EXTERNAL_REV_NO PART_REV_NO, "
+                        + "CASE PM.PART_STATUS when 0  then 'Work-In-Progress' when 1 then 'Approved' WHEN 2 then 'Released' ELSE 'Obsoleted' END PART_STATUS_DESC, CASE BH.IS_VARIANT WHEN 0 THEN 'ALTERNATE' ELSE 'VARIANT' END BOM_TYPE,PM.UOM_CODE  "
+                        + "  FROM PART_MASTER PM  INNER JOIN "
+                        + "BOM_HDR BH ON  PM.PART_ID= BH.PARENT_PART_ID  LEFT OUTER JOIN "
+                        + "UOM_MSTR UM ON UM.UOM_CODE=PM.UOM_CODE  LEFT OUTER JOIN "
+                        + "BOM_USAGE_MASTER BUM ON BH.BOM_USAGE_ID = BUM.BOM_USAGE_ID LEFT OUTER JOIN "
+                        + "BOM_GROUP_MASTER BGM ON BH.BOM_GROUP_ID = BGM.BOM_GROUP_ID LEFT OUTER JOIN "
+                        + "REV_SERIES_HDR_MST RSHM ON  RSHM.REV_SERIES_ID=BH.REV_SERIES_ID   LEFT OUTER JOIN "
+                        + "REV_SERIES_DTL_MSTR RSDM ON    RSDM.REV_SERIES_ID=RSHM.REV_SERIES_ID  AND BH.INT_REV_NO= RSDM.INTERNAL_REV_NO  LEFT OUTER JOIN "
+                        + "REV_SERIES_HDR_MST PART_RSHM ON  PART_RSHM.REV_SERIES_ID=PM.REV_SERIES_ID   LEFT OUTER JOIN "
+                        + "REV_SERIES_DTL_MSTR PART_RSDM ON    PART_RSDM.REV_SERIES_ID=PART_RSHM.REV_SERIES_ID  AND PM.INT_REV_NO= PART_RSDM.INTERNAL_REV_NO  "
+                        + sCustomJoinQuery
+                        + " WHERE " + sFilter + " " + sCustomWhereQuery;
+                }
+                else
+                {
+                    sqlQuery[0] = "*,SELECT DISTINCT " + sMaxRecords + " BH.*,BUM.BOM_USAGE,BGM.BOM_GROUP,RSHM.DESCR as REV_SERIES_DESCR, CASE BOM_STATUS WHEN 0 THEN 'Work-In-Progress' WHEN 1 THEN 'Completed' ELSE 'Released' END BOM_STATUS_DESC, CASE BOM_ERP_STATUS WHEN 0 THEN 'No' WHEN 1 THEN 'Yes' END BOM_ERP_STATUS_DESC, "
+                      + "PM.PART_ID,PM.PART_NO,PM.PART_DESC,RSDM.EXTERNAL_REV_NO,UM.UOM ,  PM.PART_STATUS, PART_RSDM.EXTERNAL_REV_NO PART_REV_NO, "
+                      + "CASE PM.PART_STATUS when 0  then 'Work-In-Progress' when 1 then 'APPROVED' when 2 then 'Released' ELSE 'Obsoleted' END PART_STATUS_DESC, CASE BH.IS_VARIANT WHEN 0 THEN 'ALTERNATE' ELSE 'VARIANT' END BOM_TYPE "
+                      + " FROM PART_MASTER PM  INNER JOIN "
+                      + "BOM_HDR BH ON  PM.PART_ID= BH.PARENT_PART_ID  LEFT OUTER JOIN "
+                      + "UOM_MSTR UM ON UM.UOM_CODE=PM.UOM_CODE  LEFT OUTER JOIN "
+                      + "BOM_USAGE_MASTER BUM ON BH.BOM_USAGE_ID = BUM.BOM_USAGE_ID LEFT OUTER JOIN "
+                      + "BOM_GROUP_MASTER BGM ON BH.BOM_GROUP_ID = BGM.BOM_GROUP_ID LEFT OUTER JOIN "
+                      + "REV_SERIES_HDR_MST RSHM ON  RSHM.REV_SERIES_ID=BH.REV_SERIES_ID   LEFT OUTER JOIN "
+                      + "REV_SERIES_DTL_MSTR RSDM ON    RSDM.REV_SERIES_ID=RSHM.REV_SERIES_ID  AND BH.INT_REV_NO= RSDM.INTERNAL_REV_NO  LEFT OUTER JOIN "
+                      + "REV_SERIES_HDR_MST PART_RSHM ON  PART_RSHM.REV_SERIES_ID=PM.REV_SERIES_ID   LEFT OUTER JOIN "
+                      + "REV_SERIES_DTL_MSTR PART_RSDM ON    PART_RSDM.REV_SERIES_ID=PART_RSHM.REV_SERIES_ID  AND PM.INT_REV_NO= PART_RSDM.INTERNAL_REV_NO " + sCustomJoinQuery;
+
+                    if (sCustomWhereQuery != string.Empty)
+                    {
+                        sqlQuery[0] += " WHERE " + sCustomWhereQuery;
+                    }
+                }
+
+                iRet = oTools.GetData(oTools.Native, sqlQuery, ref oDsBOMHdr, ref sErr);
+
+                if (iRet != 1)
+                            throw new Exception("Unable to fetch BOM details.");
+
+                if (iRet == 1)
+                {
+                    oDsBOMHdr.Tables[0].PrimaryKey = new DataColumn[] { oDsBOMHdr.Tables[0].Columns["BOM_ID"] };
+                    oDsBOMHdr.Tables[0].AcceptChanges();
+                    ReturnCode = CEnum.ReturnCodes.Success;
+                }
+            }
+            catch (Exception ex)
+            {
+                rsErr = ex.Message;
+            }
+            finally
+            {
+                sqlQuery = null;
+            }
+
+            return ReturnCode;
+        }
+
+        #endregion
+
+
+
+        public CEnum.ReturnCodes GetControlSetting(ref System.Data.DataSet oDsControlSetting, ref string rsErr)
+        {
+            string[] asSql = new string[1];
+            CEnum.ReturnCodes retCode = CEnum.ReturnCodes.Error;
+            try
+            {
+
+                asSql[0] = "*,SELECT REV_SERIES_ID,COMP_BOM_CHILD_BOM_REL,COMP_BOM_CHILD_PART_REL, COMP_BOM_PARENT_PART_NOT_REL," +
+                            "ALLOW_PART_NO_DUPLICATE_BOM,  RESTRICT_DELETED_ITEM_IN_BOM," +
+                            "BOM_ROUTING FROM CONFIG_BOM";
+
+                if (this.oTools != null)
+                {
+
+                    if (oTools.GetData(oTools.Native, asSql, ref oDsControlSetting, ref rsErr) == 1)
+                    {
+                        if (oDsControlSetting != null && oDsControlSetting.Tables.Count > 0 && oDsControlSetting.Tables[0].Rows.Count > 0)
+                        {
+                            retCode = CEnum.ReturnCodes.Success;
+                        }
+                    }
+                }
+                else
+                {
+                    if (CAccessGateway.GetData(asSql, ref oDsControlSetting, ref rsErr) == CEnum.ReturnCodes.Success)
+                    {
+                        if (oDsControlSetting != null && oDsControlSetting.Tables.Count > 0 && oDsControlSetting.Tables[0].Rows.Count > 0)
+                        {
+                            retCode = CEnum.ReturnCodes.Success;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                rsErr = ex.Message;
+            }
+            return retCode;
+        }
+
+        #region Circuit Reference
+        public CEnum.ReturnCodes  CreateCircuitRefList(int viBomId,int viITem_id, string sCircuitRef, ref DataSet roDsOriginalCircuitRef, ref string rsErr)
+        {
+            CEnum.ReturnCodes retCode = CEnum.ReturnCodes.Error;
+            String str1 = string.Empty;
+            String str2 = string.Empty;
+            int iStartLen = 0;
+            int iEndLen=0;
+            int iStartIndex = 0;
+            int iEndIndex=0;
+
+            string sStrInital = string.Empty;
+            string sStrEnd = string.Empty;
+            string sStringFinal = string.Empty;
+            bool isBasicPartNo = true;
+            DataRow dr = null;
+            DataSet roDsAllCircuitRef = new DataSet();
+            roDsOriginalCircuitRef = new DataSet();
+            string sCriteria = string.Empty;
+
+            try
+            {
+                sCriteria = viBomId.ToString() + " AND BCR.ITEM_ID <>"+ viITem_id.ToString();
+                if (this.GetCircuitReference(sCriteria, ref roDsAllCircuitRef, ref rsErr) == CEnum.ReturnCodes.Error)
+                {
+                    throw new Exception(rsErr);
+                }
+
+                if (roDsAllCircuitRef != null && roDsAllCircuitRef.Tables.Count > 0)
+                {
+                    //This is used to count occurance of string using find
+                    roDsAllCircuitRef.Tables[0].PrimaryKey = new DataColumn[] { roDsAllCircuitRef.Tables[0].Columns["CIRCUIT_REF"] };
+                    roDsAllCircuitRef.AcceptChanges();
+
+
+                    //Initialize Final Circut reference dataset
+                    if (roDsOriginalCircuitRef == null || roDsOriginalCircuitRef.Tables.Count == 0)
+                    {
+                        roDsOriginalCircuitRef = roDsAllCircuitRef.Clone() ;
+                        roDsOriginalCircuitRef.AcceptChanges() ;
+                    }
+
+
+                    if (roDsOriginalCircuitRef == null || roDsOriginalCircuitRef.Tables.Count == 0)
+                    {
+                        rsErr = MsgManager.GetMessage("M_5585");
+                        return retCode;
+                    }
+
+
+                    if (sCircuitRef.Substring(0, 1) == "-")
+                    {
+                        rsErr = MsgManager.GetMessage("M_6720");//Invalid Circuit Reference    
+                        roDsOriginalCircuitRef .Tables[0].Rows.Clear();
+                        return retCode;
+                    }
+
+                    if (sCircuitRef.Substring(sCircuitRef.Length-1, 1) == "-")
+                    {
+                        rsErr = MsgManager.GetMessage("M_6720");//Invalid Circuit Reference    
+                        roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                        return retCode;
+                    }
+
+                    string[] strCRList = sCircuitRef.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+
+                    roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                    //Variable to hold circut referance value, seperated by ','
+                    foreach (string srt in strCRList)
+                    {
+                        //Split cirict reference by '-' that is like 23 - 35 in this case
+                        string[] strCR = srt.Trim().Split('-');
+                        //validations for Circuit Ref by user
+                        if (strCR.Length > 2) //Only two , we need set min max
+                        {
+
+                            rsErr = MsgManager.GetMessage("M_6720"); //"Invalid Circuit Reference number."                                            
+                            roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                            return retCode;                            
+                        }
+                        else
+                        {
+                            str1 = string.Empty;                   
+                            str2 = string.Empty;                   
+                            sStrInital = string.Empty;                   
+                            sStrEnd = string.Empty;                      
+                            iEndLen = 0;
+                            iStartLen = 0;
+                            iStartIndex = 0;
+                            iEndIndex=0 ;
+                            isBasicPartNo = true;
+
+                            foreach (string s in strCR)
+                            {
+                                if (isBasicPartNo && CAccessGateway.IsNumeric(s.Trim()) == true)
+                                {
+                                    rsErr = MsgManager.GetMessage("M_6720");//Invalid Circuit Reference number                    
+                                    roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                                    return retCode;
+                                };
+
+                                if (isBasicPartNo)
+                                {
+                                    str1 = s.Trim().Substring(0, 1);
+                                    if (IsAlphabet(str1.Trim()) == -1)//Check Basic Part No must start from alphabet
+                                    {
+                                        rsErr = MsgManager.GetMessage("M_6720");                                                          
+                                        roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                                        return retCode;
+                                    };
+                                }
+                                
+                                if (s.Trim().Length > 14)
+                                {
+                                    rsErr = MsgManager.GetMessage("M_6585");//Circuit reference length
+                                    roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                                    return retCode;
+                                }
+
+                                if (isBasicPartNo)
+                                {
+                                    //For validation Purpose
+                                    iEndLen = GetCharPos(s.Trim());
+                                    iStartLen = GetNumPos(s.Trim());
+                                    if (iStartLen < 0)
+                                    {
+                                        rsErr = MsgManager.GetMessage("M_6720");//Invalid Circuit Reference number                    
+                                        roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                                        return retCode;
+                                    }
+                                    sStrInital = s.Trim().Substring(0, iStartLen);                   
+                                    str1 = s.Trim().Substring(iStartLen);                                        
+                       
+                                }
+                                else
+                                {
+                                    //For validation Purpose
+                                    iStartIndex = GetCharPos(s.Trim());
+                                    iEndIndex = GetNumPos(s.Trim());
+                                    if (iStartIndex > -1)
+                                        str2 = s.Trim().Substring(0, iEndIndex);
+                                    if (iEndIndex < 0)
+                                    {
+                                        rsErr = MsgManager.GetMessage("M_6720");                                        
+                                        roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                                        return retCode;
+                                    }
+
+                                    sStrEnd = s.Trim().Substring(iEndIndex);
+
+                                }
+                           
+                                isBasicPartNo = false;
+
+                            }
+                      
+
+                            if (str2 != "")
+                            {
+                                if (sStrInital.CompareTo(str2) != 0)
+                                {
+                                    rsErr = MsgManager.GetMessage("M_6720");//Invalid Circuit Reference number                    
+                                    roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                                    return retCode;
+                                }
+                            }
+
+                            if (sStrEnd != "")
+                            {
+                                int num = 0;
+                                int num1 = 0;
+                                int.TryParse(str1, out num);
+                                int.TryParse(sStrEnd, out num1);
+
+                                if (num == 0 && str1 != "0" || num1 == 0 && sStrEnd != "0")
+                                {
+                                    rsErr = MsgManager.GetMessage("M_6720");//Invalid Circuit Reference number  
+                                    roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                                    return retCode;
+                                }
+
+                                if (num > num1)
+                                {
+                                    rsErr = MsgManager.GetMessage("M_6720");//Invalid Circuit Reference number                    
+                                    roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                                    return retCode;
+                                }
+                           
+                                //Expand the range into individual references
+                                for (int i = System.Convert.ToInt32(str1); i <= System.Convert.ToInt32(sStrEnd); i++)
+                                {
+                                    sStringFinal = sStrInital + i.ToString();                           
+                                       
+                                    //Found Matching from ALL Circuit Reference Dataset
+                                    if (roDsAllCircuitRef.Tables[0].Rows.Find(sStringFinal) == null)
+                                    {
+                                        dr = roDsAllCircuitRef.Tables[0].NewRow();
+                                        dr["CIRCUIT_REF"] = sStringFinal;
+                                        dr["BOM_ID"] = viBomId;
+                                        dr["ITEM_ID"] = viITem_id;
+
+                                        //Added Values In All Circuit ref
+                                        roDsAllCircuitRef.Tables[0].Rows.Add(dr);
+                                        roDsAllCircuitRef.AcceptChanges();
+                                     
+                                        roDsOriginalCircuitRef.Tables[0].ImportRow(dr);
+                                        roDsOriginalCircuitRef.AcceptChanges();
+                                    }
+                                    //Same circuit ref already used for another item
+                                    else
+                                    {
+                                        rsErr = MsgManager.GetMessage("M_6938");//Duplicate circuit reference
+                                        roDsOriginalCircuitRef.Tables[0].Rows.Clear();                                      
+                                        return retCode;                                  
+                                    }
+                                }
+
+                            }
+                            else
+                            {
+                                sStringFinal = sStrInital + str1;
+
+                                //Found Matching from ALL Circuit Reference Dataset
+                                if (roDsAllCircuitRef.Tables[0].Rows.Find(sStringFinal) == null)
+                                {
+
+                                    dr = roDsAllCircuitRef.Tables[0].NewRow();
+                                    dr["CIRCUIT_REF"] = sStringFinal;
+                                    dr["BOM_ID"] = viBomId;
+                                    dr["ITEM_ID"] = viITem_id;
+
+                                    roDsAllCircuitRef.Tables[0].Rows.Add(dr);
+                                    roDsAllCircuitRef.AcceptChanges();
+
+
+                                    //Only added current values
+                                    roDsOriginalCircuitRef.Tables[0].ImportRow(dr);
+                                    roDsOriginalCircuitRef.AcceptChanges();
+                                }
+                                else
+                                {    
+                                    rsErr = MsgManager.GetMessage("M_6938");//Duplicate circuit reference
+                                    roDsOriginalCircuitRef.Tables[0].Rows.Clear();
+                                    return retCode;
+                                }
+                            }
+                        }
+                    }
+                    retCode = CEnum.ReturnCodes.Success;
+                }
+            }
+            catch (Exception ex)
+            {
+                rsErr = ex.Message;
+            }
+            return retCode;
+        }
+
+        private int IsAlphabet(string sString)
+        {
+            try
+            {
+                int iLen = sString.Length;
+                string sStr = string.Empty;
+                string sConstAlphaBet = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
+
+                for (int i = 0; i < iLen; i++)
+                {
+                    sStr = string.Empty;
+                    sStr = sString.Substring(i, 1);
+                    if (sConstAlphaBet.IndexOf(sStr) == -1)
+                    {
+                        return -1;
+                    }
+                }
+                return 1;
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show(ex.Message, oTools.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                try
+                {
+                    oTools.ErrorLog(ex.ToString(), ex.Message, "IsAlphaNumeric", "CBom.cs", "Document");
+                }
+                catch (Exception exError)
+                { }
+                return -1;
+            }
+
+        }
+        private int GetCharPos(string sValue)
+        {
+            int result = 0;
+            foreach (char myChar in sValue)
+            {
+                if (char.IsLetter(myChar))
+                {
+                    result = sValue.IndexOf(myChar);
+                    return result;
+                }
+            }
+            return -1;
+        }
+        private int GetNumPos(string sValue)
+        {
+            int result = 0;
+            foreach (char myChar in sValue)
+            {
+                if (char.IsDigit(myChar))
+                {
+                    result = sValue.IndexOf(myChar);
+                    return result;
+                }
+            }
+            return -1;
+        }
+        public CEnum.ReturnCodes GetCircuitReference(string sCriteria, ref System.Data.DataSet oDsCircuitRef, ref string rsErr)
+        {
+            string[] asSql = new string[1];
+            CEnum.ReturnCodes retCode = CEnum.ReturnCodes.Error;
+            try
+            {
+                asSql[0] = "*,SELECT BCR.BOM_ID,BCR.ITEM_ID,BCR.CIRCUIT_REF FROM BOM_CIRCUIT_REF BCR " +
+                        " INNER JOIN BOM_DTL BD ON BD.BOM_ID=BCR.BOM_ID AND BD.ITEM_ID=BCR.ITEM_ID AND IS_DELETED=0 " +
+                        " WHERE BD.BOM_ID=" + sCriteria;
+
+                if (CAccessGateway.GetData(asSql, ref oDsCircuitRef, ref rsErr) == CEnum.ReturnCodes.Success)
+                {
+                    if (oDsCircuitRef != null && oDsCircuitRef.Tables.Count > 0)
+                    {
+                        retCode = CEnum.ReturnCodes.Success;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                rsErr = ex.Message;
+            }
+            return retCode;
+        }
+
+
+        #endregion
+
+
+    }
+}
