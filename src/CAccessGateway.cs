@@ -147,7 +147,7 @@ namespace WBizLogics
                 { iRetVal = moTools.ExecSQLOutOfTrans(vsSQL, ref roDS, ref rsErr); }
                 else
                 //local
-                { iRetVal = 1; }
+                { iRetVal = CManagement.ExecSQLOutOfTrans(vsSQL, ref roDS, ref rsErr); }
 
                 if (iRetVal == 1) { eRetCode = CEnum.ReturnCodes.Success; }
 
@@ -170,8 +170,11 @@ namespace WBizLogics
                     if (iRetVal == 1) eRetCode = CEnum.ReturnCodes.Success;
                 }
                 else
-                    //local
-                    eRetCode = CEnum.ReturnCodes.Error;
+                {//local: "B" begins, "C" commits, "R" rolls back
+                    if (vsTransactionCode == "B") eRetCode = CManagement.DBTransaction(CEnum.DBTransaction.Begin, ref rsErr);
+                    else if (vsTransactionCode == "C") eRetCode = CManagement.DBTransaction(CEnum.DBTransaction.Commit, ref rsErr);
+                    else if (vsTransactionCode == "R") eRetCode = CManagement.DBTransaction(CEnum.DBTransaction.Rollback, ref rsErr);
+                }
             }
             catch (Exception oExp)
             {

@@ -7,8 +7,6 @@ using CAccessGator = WBizLogics.CAccessGateway;
 using CEnum = WBizLogics.CEnum;
 
 
-using Shared = Dorbevel.SharedFunctions;
-using DorbeVelGateWay = Dorbevel.DataAccess.Gateway.Constants;
 
 namespace WBizLogics
 {

@@ -8,7 +8,7 @@ using WMsg;
 
 namespace WBizLogics
 {
-  public class CBom
+  public partial class CBom
   {
     #region Data Members
 

@@ -793,16 +793,5 @@ namespace WBizLogics
             }
             return tOperationResult;
         }
-
-        /// <summary>
-        /// Turns a cell value into the numeric text written into SQL. NumberStyles.Float allows
-        /// leading and trailing white space, a sign, a decimal point and an exponent, for example
-        /// "1E2" becomes "100". Group separators are not allowed, so "1,000" throws
-        /// FormatException. DBNull and empty values also throw, so callers test for empty first.
-        /// </summary>
-        private static string ToSqlNumber(object value)
-        {
-            return decimal.Parse(value.ToString(), NumberStyles.Float).ToString();
-        }
     }
 }

@@ -12,7 +12,7 @@ namespace WBizLogics
         /// and sets rIsValid only when every check passes. Any failure returns Error with the
         /// reason in ValidateMsg, and rIsValid is left as the caller passed it.
         /// </summary>
-        public Shared.CEnum.ReturnCodes ValidateDtl(bool bImportedItem, int iParentPartID, CEnum.Action eAction, CEnum.BOMCategory eBOMCategory, DataSet oDsPartDetails, int iIsBOMUnderRevision, CEnum.BOM_Status eBOMstatus, ref DataSet oDsItemInfo, ref DataSet oDsCircuitRef, ref bool rIsValid, ref String ValidateMsg)
+        public CEnum.ReturnCodes ValidateDtl(bool bImportedItem, int iParentPartID, CEnum.Action eAction, CEnum.BOMCategory eBOMCategory, DataSet oDsPartDetails, int iIsBOMUnderRevision, CEnum.BOM_Status eBOMstatus, ref DataSet oDsItemInfo, ref DataSet oDsCircuitRef, ref bool rIsValid, ref String ValidateMsg)
         {
             int iItemId = 0;
             int iBomId = 0;
@@ -450,7 +450,7 @@ namespace WBizLogics
         /// <summary>
         /// Function to validate BOM items
         /// </summary>
-        public Shared.CEnum.ReturnCodes RedlineValidateDtl(bool bImportedItem, int iParentPartID, CEnum.Action eAction, CEnum.BOMCategory eBOMCategory, DataSet oDsPartDetails, int iIsBOMUnderRevision, CEnum.BOM_Status eBOMstatus, ref DataSet oDsItemInfo, ref DataSet oDsCircuitRef, ref bool rIsValid, int iCRid, ref String ValidateMsg)
+        public CEnum.ReturnCodes RedlineValidateDtl(bool bImportedItem, int iParentPartID, CEnum.Action eAction, CEnum.BOMCategory eBOMCategory, DataSet oDsPartDetails, int iIsBOMUnderRevision, CEnum.BOM_Status eBOMstatus, ref DataSet oDsItemInfo, ref DataSet oDsCircuitRef, ref bool rIsValid, int iCRid, ref String ValidateMsg)
         {
             int iItemId = 0;
             int iBomId = 0;

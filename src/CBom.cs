@@ -8,15 +8,13 @@ namespace WBizLogics
     using System.Xml.Schema;
     using System.Linq;
 
-    public class CBom
+    public partial class CBom
     {
         #region Local Variables
-        string sErr;
         string sComment = null;
         string sFilterQuery = string.Empty;
         int iCount = 0;
         int iRet;
-        string[] ssql;
         string sFieldNames = string.Empty;
         string sJoinQuery = string.Empty;
         Shared.Tools oTools;

@@ -6,7 +6,6 @@ using System.Globalization;
 
 using WMsg;
 using Shared;
-using WBizLogics.WFile;
 
 namespace WBizLogics
 {

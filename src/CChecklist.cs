@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using Nucleus_GateWay;
-using CEnum = Nucleus_GateWay.Enumerations;
+using CEnum = WBizLogics.CEnum;
 using System.Linq;
 using System.Globalization;
 

@@ -178,7 +178,7 @@ namespace WBizLogics
                 
 				//You will want to encode it back into your string data type
 				String sEncOut = System.Text.UnicodeEncoding.Unicode.GetString(bOut, 0, iRead);
-				rsOut = sEncOut;
+				rsOut = sEncOut.TrimEnd('\0');
 			}
 			catch(Exception err)
 			{
@@ -223,7 +223,7 @@ namespace WBizLogics
                 
 				//You will want to encode it back into your string data type
 				String sEncOut = System.Text.UnicodeEncoding.Unicode.GetString(bOut, 0, iRead);
-				rsOut = sEncOut;
+				rsOut = sEncOut.TrimEnd('\0');
 			}
 			catch(Exception err)
 			{

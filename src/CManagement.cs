@@ -20,6 +20,7 @@ namespace WBizLogics
         private static SqlCommand moCmd = null;
         private static int miConnectionCount = 0;
         private static int miDBTransactionCounter = 0;
+        private static string msConnectString = string.Empty;
 
         private static CEnum.ReturnCodes OpenDatabase(ref string rsErr)
         {
@@ -65,6 +66,7 @@ namespace WBizLogics
                             CManagement.moCmd = null;
                             oConn = new SqlConnection();
                             oConn.ConnectionString = soData;
+                            msConnectString = soData;
                             oConn.Open();
                             CManagement.moCmd = oConn.CreateCommand();
                             CManagement.moCmd.Connection = oConn;
@@ -436,8 +438,7 @@ namespace WBizLogics
             string lsRet = "";
             try
             {
-                lsRet = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-                lsRet = lsRet.Substring(6);
+                lsRet = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             }
             catch (Exception)
             {
@@ -505,7 +506,20 @@ namespace WBizLogics
 
             try
             {
-                returnCode = ExecSQLOutOfTrans(vsSQL, ref roDS, ref rsErr);
+                // The statement runs on a connection of its own, outside any transaction that is
+                // open on the shared command.
+                if (OpenDatabase(ref rsErr) == CEnum.ReturnCodes.Error)
+                    throw new Exception(rsErr);
+                try
+                {
+                    roDS = new DataSet();
+                    using (SqlConnection oConn = new SqlConnection(msConnectString))
+                        new SqlDataAdapter(vsSQL, oConn).Fill(roDS);
+                }
+                finally
+                {
+                    CloseDatabase();
+                }
             }
             catch (Exception e)
             {

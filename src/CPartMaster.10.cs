@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using ControlTemplates;
 namespace WBizLogics
 {
 	public partial class CPartMaster

@@ -474,16 +474,5 @@ namespace WBizLogics
             return iRetval;
         }
 
-        /// <summary>
-        /// This normalises a numeric value to invariant-culture text for use in SQL. With
-        /// NumberStyles.Float, "1e3" becomes "1000" and "1.50" stays "1.50". Empty or non-numeric
-        /// text throws FormatException, so callers that allow blanks test for "" first.
-        /// </summary>
-        private static string NumericLiteral(object value)
-        {
-            string sValue = Convert.ToString(value, CultureInfo.InvariantCulture);
-            return decimal.Parse(sValue, NumberStyles.Float, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
-        }
-
     }
 }

@@ -1,10 +1,6 @@
 using System;
 using System.Data;
 using System.Globalization;
-using Nucleus_Gateway;
-using GETS_CommN;
-using GETS_CommN.WGModelFramework;
-using GETS_CommN.Notification.FrameWork;
 
 namespace WBizLogics
 {

@@ -1,4 +1,4 @@
-using CEnum = Shared.CEnum;
+using CEnum = WBizLogics.CEnum;
 using System;
 using System.Data;
 using System.Text;

@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using Shared;
-using static CConstants;
-using static CEnum;
+using static WBizLogics.CConstants;
+using static WBizLogics.CEnum;
 
 namespace WBizLogics
 {

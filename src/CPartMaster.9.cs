@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using Shared;
-using WorkBizOne.CGlobal;
 
 
 //Class Name    :   CPartMaster

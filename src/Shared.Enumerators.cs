@@ -36,7 +36,7 @@ namespace WBizLogics
         BomUsage = 502
     }
 
-    public static class CEnum
+    public static partial class CEnum
     {
         /// Information pertaining document publish status
         /// </summary>

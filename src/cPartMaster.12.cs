@@ -17,14 +17,14 @@ namespace WBizLogics
         private Shared.Enumerators.Part_Status PartStatus;
         #endregion
         #region SaveMasters
-        public Nucleus_GateWay.CEnum.ReturnCodes BulckImport(ref DataSet oDsPart, ref string CreateMsg )
+        public CEnum.ReturnCodes BulckImport(ref DataSet oDsPart, ref string CreateMsg )
         {
             string[] iPARI = new string[1];
             bool vldropflag = false;
             int id = 0;
             iRet = 0;
-            Nucleus_GateWay.CEnum.ReturnCodes eimpassprt = Nucleus_GateWay.CEnum.ReturnCodes.Error;
-            Nucleus_GateWay.CEnum.ReturnCodes setvalue = Nucleus_GateWay.CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes eimpassprt = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes setvalue = CEnum.ReturnCodes.Error;
             try
             {
 
@@ -34,8 +34,8 @@ namespace WBizLogics
 
                 string sFieldName = "Select ISNULL(max(PART_ID),0)+1 from PART_MASTER ";
                 // Reads the next free PART_ID as MAX+1. An empty table yields 1.
-                setvalue = Nucleus_GateWay.CAccessGateway.GetFieldValue(sFieldName, ref maxpartid, ref sErr);
-                if (setvalue == Nucleus_GateWay.CEnum.ReturnCodes.Error)
+                setvalue = CAccessGateway.GetFieldValue(sFieldName, ref maxpartid, ref sErr);
+                if (setvalue == CEnum.ReturnCodes.Error)
                 {
                     throw new Exception(sErr);
                 }
@@ -74,7 +74,7 @@ namespace WBizLogics
                             id++;
                             ssql[i] ="Insert into PART_MASTER (PART_ID,PART_NO,PART_LONG_DESC,GENO_KEY,REV_SERIES_ID,INT_REV_NO,INT_VER_NO,UOM_CODE,SOURCE_ID,PART_STATUS,IS_UNDER_REV,IS_DESIGN_DRIVEN,IS_CONFIGURABLE,IS_APPROVAL_REQD,IS_CIR_REF_REQD, IS_ASSEMBLY,IS_WF_REQD,WORK_FLOW_TEAM_ID,OLD_PART_NO,END_OF_LIFE, CREATED_BY.CREATED_ON,SRV_ID,PART_ORIGIN,CLBTR_PART_NO,MANUFACTURER_PART_NO,COST,SHAPE_IDDIM_VALUE_1,DIM_VALUE_2,DIM_VALUE_3,DIM_VALUE_4,DIM_VALUE_5,DIM_VALUE_6,DIM_VALUE_7,DIM_VALUE_8,DIM_VALUE_9,UNIT_WEIGHT  " +
                                      ") VALUES ("
-                                     + id + ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr["PART_NO"].ToString()) + "',N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr["PART_LONG_DESC"].ToString());
+                                     + id + ",N'" + CAccessGateway.CompileSQL(dr["PART_NO"].ToString()) + "',N'" + CAccessGateway.CompileSQL(dr["PART_LONG_DESC"].ToString());
                             if (dr["GENO_KEY"] == System.DBNull.Value || dr["GENO_KEY"] == "")
                                 ssql[i] += "',NULL";
                             else
@@ -91,7 +91,7 @@ namespace WBizLogics
                             // INT_VER_NO for a newly imported part is always 0.
                             ssql[i] = ssql[i] + ",0";
 
-                            ssql[i] = ssql[i] + ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr["UOM_CODE"].ToString());
+                            ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["UOM_CODE"].ToString());
 
                             if (dr["SOURCE_ID"] == System.DBNull.Value || dr["SOURCE_ID"] == "")
                                 ssql[i] += ",NULL";
@@ -142,13 +142,13 @@ namespace WBizLogics
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["WORK_FLOW_TEAM_ID"]);
 
-                            ssql[i] += ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr["OLD_PART_NO"].ToString()) + "'";
+                            ssql[i] += ",N'" + CAccessGateway.CompileSQL(dr["OLD_PART_NO"].ToString()) + "'";
 
-                            ssql[i] = ssql[i] + ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr["END_OF_LIFE"].ToString()) + "'";
+                            ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["END_OF_LIFE"].ToString()) + "'";
 
-                            ssql[i] = ssql[i] + ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr["CREATED_BY"].ToString()) + "'";
+                            ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["CREATED_BY"].ToString()) + "'";
 
-                            ssql[i] = ssql[i] + ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr["CREATED_ON"].ToString()) + "'";   
+                            ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["CREATED_ON"].ToString()) + "'";   
 
                             if (dr["SRV_ID"] == System.DBNull.Value || dr["SRV_ID"] == "")
                                 ssql[i] += "',NULL";
@@ -160,12 +160,12 @@ namespace WBizLogics
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["PART_ORIGIN"]);
 
-                            ssql[i] = ssql[i] + ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr["CLBTR_PART_NO"].ToString()) + "'";
+                            ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["CLBTR_PART_NO"].ToString()) + "'";
 
                             if (dr["MANUFACTURER_PART_NO"] == System.DBNull.Value || dr["MANUFACTURER_PART_NO"] == "")
                                 ssql[i] += ",NULL";
                             else
-                                ssql[i] += ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr["MANUFACTURER_PART_NO"].ToString()) + "'";
+                                ssql[i] += ",N'" + CAccessGateway.CompileSQL(dr["MANUFACTURER_PART_NO"].ToString()) + "'";
 
                             if (dr["COST"] == System.DBNull.Value || dr["COST"] == "")
                                 ssql[i] += ",NULL";
@@ -235,16 +235,16 @@ namespace WBizLogics
                     }
                     // All inserts go in one call. An Error result is turned into an exception so
                     // the catch below reports sErr.
-                    setvalue = Nucleus_GateWay.CAccessGateway.ExecuteSQL(ssql, ref iPARI, ref sErr);
-                    if (setvalue == Nucleus_GateWay.CEnum.ReturnCodes.Error)
+                    setvalue = CAccessGateway.ExecuteSQL(ssql, ref iPARI, ref sErr);
+                    if (setvalue == CEnum.ReturnCodes.Error)
                     {
                         throw (new Exception(sErr));
                     }
 
                 }
-                eimpassprt = Nucleus_GateWay.CEnum.ReturnCodes.Success;
+                eimpassprt = CEnum.ReturnCodes.Success;
 
-                if (eimpassprt == Nucleus_GateWay.CEnum.ReturnCodes.Success)
+                if (eimpassprt == CEnum.ReturnCodes.Success)
                 {
                     // Set only after the batch has run, or when there were no rows to import.
                     CreateMsg = "Part Imported successfully. ";
@@ -280,8 +280,8 @@ namespace WBizLogics
 
             string[] ssql;
             DataSet iDs = null;
-            Nucleus_GateWay.CEnum.ReturnCodes eRetStatus = Nucleus_GateWay.CEnum.ReturnCodes.Error;
-            Nucleus_GateWay.CEnum.ReturnCodes eRetMail = Nucleus_GateWay.CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes eRetStatus = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes eRetMail = CEnum.ReturnCodes.Error;
 
             riImportID = 0;
             riFileID = 0;
@@ -289,14 +289,14 @@ namespace WBizLogics
             // Looks for an import that is still open (STATUS = 0) for this WBS and was started by
             // the current login.
             ssql = new string[1] { "*, SELECT IMPORT_ID,FILE_ID FROM WBS_IMPORT_HDR " +
-                    "WHERE WBS_ID = " + viWBSid + " AND STATUS = 0 AND CREATED_BY =N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(Nucleus_GateWay.CAccessGateway.msLoginName) + "'" };
+                    "WHERE WBS_ID = " + viWBSid + " AND STATUS = 0 AND CREATED_BY =N'" + CAccessGateway.CompileSQL(CAccessGateway.msLoginName) + "'" };
             try
             {
-                eRetMail = Nucleus_GateWay.CAccessGateway.GetData(ssql, ref iDs, ref sErrMsg);
+                eRetMail = CAccessGateway.GetData(ssql, ref iDs, ref sErrMsg);
 
                 // A failed query, a missing table or more than one open import all go the same way
                 // and come back as -1 with a message.
-                if (!(eRetMail == Nucleus_GateWay.CEnum.ReturnCodes.Success && iDs != null && iDs.Tables.Count > 0) ||
+                if (!(eRetMail == CEnum.ReturnCodes.Success && iDs != null && iDs.Tables.Count > 0) ||
                          iDs.Tables[0].Rows.Count > 1)
                 {
                     throw (new System.Exception("Inconsistent Import Data found."));
@@ -323,11 +323,11 @@ namespace WBizLogics
             return iRetVal;
         }
 
-        public Nucleus_GateWay.CEnum.ReturnCodes GetDefaultProperties(int iPartGenKey, ref DataSet oDsDefaultProperties, ref string rsErr)
+        public CEnum.ReturnCodes GetDefaultProperties(int iPartGenKey, ref DataSet oDsDefaultProperties, ref string rsErr)
         {
            
             // it fetches the default properties of the level part
-            Nucleus_GateWay.CEnum.ReturnCodes rRetCOde = Nucleus_GateWay.CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes rRetCOde = CEnum.ReturnCodes.Error;
            
             string[] ssql = new string[1];
 
@@ -346,11 +346,11 @@ namespace WBizLogics
                 "LEFT OUTER JOIN REV_SERIES_HDR_MST ON DP_LEVEL_PART.REVISION_SERIES_ID = REV_SERIES_HDR_MST.REV_SERIES_ID " +
                 "LEFT OUTER JOIN UOM_MSTR ON DP_LEVEL_PART.UOM_CODE=UOM_MSTR.UOM_CODE " +
                 "LEFT OUTER JOIN PART_TYPE_MASTER ON DP_LEVEL_PART.PART_TYPE_ID=PART_TYPE_MASTER.PART_TYPE_ID WHERE DP_LEVEL_PART.GENO_KEY = " + iPartGenKey;                       
-            rRetCOde = Nucleus_GateWay.CAccessGateway.GetData(ssql, ref oDsDefaultProperties, ref sErr);
+            rRetCOde = CAccessGateway.GetData(ssql, ref oDsDefaultProperties, ref sErr);
             // Any code other than Error is passed back as Success, and so is an empty result.
-            if (rRetCOde == Nucleus_GateWay.CEnum.ReturnCodes.Error)
-                return Nucleus_GateWay.CEnum.ReturnCodes.Error;
-            return Nucleus_GateWay.CEnum.ReturnCodes.Success;
+            if (rRetCOde == CEnum.ReturnCodes.Error)
+                return CEnum.ReturnCodes.Error;
+            return CEnum.ReturnCodes.Success;
         }
         
 
@@ -366,18 +366,18 @@ namespace WBizLogics
             {
                 string rsErr = null;
                 DataSet rDs = new System.Data.DataSet();
-                Nucleus_GateWay.CEnum.ReturnCodes retval = Nucleus_GateWay.CEnum.ReturnCodes.Error;
+                CEnum.ReturnCodes retval = CEnum.ReturnCodes.Error;
                 string[] MSSQL = new string[1];
                 string[] sql = new string[1];
 
-                Nucleus_GateWay.CEnum.ReturnCodes eRetStatus = Nucleus_GateWay.CEnum.ReturnCodes.Error;
+                CEnum.ReturnCodes eRetStatus = CEnum.ReturnCodes.Error;
 
 
                 // fetching the item_id of bom structure
 
                 MSSQL[0] = "*,SELECT * FROM BOM_DTL WHERE CHILD_PART_ID= " + FormatSqlNumber(oDsPart.Tables[0].Rows[0]["PART_ID"]);
-                retval = Nucleus_GateWay.CAccessGateway.GetData(MSSQL, ref rDs, ref rsErr);
-                if (retval == Nucleus_GateWay.CEnum.ReturnCodes.Error)
+                retval = CAccessGateway.GetData(MSSQL, ref rDs, ref rsErr);
+                if (retval == CEnum.ReturnCodes.Error)
                 {
                     throw new Exception(rsErr);
                 }
@@ -426,24 +426,24 @@ namespace WBizLogics
                                 if (MSSQL[2] == null)
                                     MSSQL[2] = "Insert into BOM_SOURCE_VENDOR_DETAILS (ITEM_ID,PRIORITY,VENDOR_CODE,VENDOR_REMARKS " +
                                                     ") VALUES ("
-                                                    + Convert.ToInt32(dr["ITEM_ID"]) + "," + Convert.ToInt32(dr1["PRIORITY"]) + ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr1["VENDOR_CODE"].ToString()) + "',N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr1["VENDOR_REMARKS"].ToString()) + "')";
+                                                    + Convert.ToInt32(dr["ITEM_ID"]) + "," + Convert.ToInt32(dr1["PRIORITY"]) + ",N'" + CAccessGateway.CompileSQL(dr1["VENDOR_CODE"].ToString()) + "',N'" + CAccessGateway.CompileSQL(dr1["VENDOR_REMARKS"].ToString()) + "')";
                                 else
                                     MSSQL[2] = MSSQL[2] + ";Insert into BOM_SOURCE_VENDOR_DETAILS (ITEM_ID,PRIORITY,VENDOR_CODE,VENDOR_REMARKS " +
                                         ") VALUES ("
-                                        + Convert.ToInt32(dr["ITEM_ID"]) + "," + Convert.ToInt32(dr1["PRIORITY"]) + ",N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr1["VENDOR_CODE"].ToString()) + "',N'" + Nucleus_GateWay.CAccessGateway.CompileSQL(dr1["VENDOR_REMARKS"].ToString()) + "')";
+                                        + Convert.ToInt32(dr["ITEM_ID"]) + "," + Convert.ToInt32(dr1["PRIORITY"]) + ",N'" + CAccessGateway.CompileSQL(dr1["VENDOR_CODE"].ToString()) + "',N'" + CAccessGateway.CompileSQL(dr1["VENDOR_REMARKS"].ToString()) + "')";
                             }
 
                         }
                     }
-                    retval = Nucleus_GateWay.CAccessGateway.ExecuteSQL(MSSQL, ref sql, ref rsErr);
+                    retval = CAccessGateway.ExecuteSQL(MSSQL, ref sql, ref rsErr);
 
-                    if (retval == Nucleus_GateWay.CEnum.ReturnCodes.Error)
+                    if (retval == CEnum.ReturnCodes.Error)
                     {
                         throw new Exception(rsErr);
                     }
-                    if (retval == Nucleus_GateWay.CEnum.ReturnCodes.Success)
+                    if (retval == CEnum.ReturnCodes.Success)
                     {
-                        eRetStatus = Nucleus_GateWay.CEnum.ReturnCodes.Success;
+                        eRetStatus = CEnum.ReturnCodes.Success;
                     }
                 }
             }

@@ -1,0 +1,29 @@
+-- Counters, projects, user groups and workflow routing.
+SET search_path = dbo, public;
+
+CREATE TABLE SYS_COUNTERS (
+    NEXT_PART_ID int, NEXT_BOM_ID int, NEXT_ITEM_ID int, NEXT_PLANT_ID int, NEXT_BOM_REDLINE_ID int
+);
+INSERT INTO SYS_COUNTERS VALUES (1, 1, 1, 1, 1);
+
+CREATE TABLE ORDER_MASTER (
+    ORDER_ID int PRIMARY KEY, ORDER_NO varchar(50) NOT NULL, ORDER_DESCRIPTION varchar(255),
+    ORDER_SHORT_DESCRIPTION varchar(100), STATUS int DEFAULT 0, INT_REV_NO int DEFAULT 0, REV_SERIES_ID int
+);
+
+CREATE TABLE USERS_IN_GROUP (LOGIN_NAME varchar(50) NOT NULL, GROUP_CODE int NOT NULL);
+
+CREATE TABLE WF_RUN (
+    RUN_ID int PRIMARY KEY, OBJECT_ID int, OBJECT_TYPE varchar(10), WF_TEAM_ID int, STATUS int DEFAULT 0,
+    LAST_EDITED_BY varchar(50), LAST_EDITED_ON datetime
+);
+CREATE TABLE WF_RUN_ROUTING_HISTORY (
+    ROUTING_ID int PRIMARY KEY, RUN_ID int, STAGE_ID int, SENT_TO_STAGE_ID int, SENT_TO varchar(50),
+    STATUS int DEFAULT 0, HELD_BY varchar(50), ROUTING_COMMENTS varchar(1000),
+    LAST_EDITED_BY varchar(50), LAST_EDITED_ON datetime
+);
+
+-- The login that holds a routing step, or '' when nobody holds it.
+CREATE FUNCTION WF_ISHELD(iRoutingId int) RETURNS varchar AS
+    'SELECT COALESCE((SELECT HELD_BY FROM WF_RUN_ROUTING_HISTORY WHERE ROUTING_ID = iRoutingId), '''')'
+    LANGUAGE sql;

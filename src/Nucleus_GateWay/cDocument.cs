@@ -1,0 +1,3 @@
+namespace Nucleus_GateWay
+{
+}
