@@ -65,6 +65,25 @@ namespace Shared
             return ToInt(CManagement.GetNextID(Field, Table, ref NextID, ref ErrorOnFailure));
         }
 
+        public string CompileSQL(string vsInput)
+        {
+            return CAccessGateway.CompileSQL(vsInput);
+        }
+
+        /// <summary>The progress text the caller shows in its status bar; Msg() clears it.</summary>
+        public string StatusText = string.Empty;
+
+        public void Msg(string vsText = "")
+        {
+            StatusText = vsText;
+        }
+
+        /// <summary>The table that holds the custom characteristic values of an object type.</summary>
+        public string GetCustomObjectTableName(int viObjectType, bool vbWithOwner)
+        {
+            return (vbWithOwner ? "dbo." : "") + "CUSTOM_OBJECT_CHAR_DETAILS";
+        }
+
         public string GetMessage(string DefaultMessage, int MessageID, bool ShowMessageID)
         {
             return CAccessGateway.GetMessage(DefaultMessage, MessageID, ShowMessageID);
