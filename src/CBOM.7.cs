@@ -85,13 +85,13 @@ namespace WBizLogics
             int iRet = 0;
             try
             {
-                if (oDsPartExtendAssign.Tables.Count != 0 || oDsPartExtendAssign.Tables[1].Rows.Count != 0)            
+                if (oDsPartExtendAssign.Tables.Count > 1 && oDsPartExtendAssign.Tables[1].Rows.Count != 0)            
                 {
                     foreach (DataRow row in oDsPartExtendAssign.Tables[1].Rows)
                     {
                         if (Convert.ToInt32(row["SELECTED"].ToString()) == 1)
                         {
-                            strIns = "INSERT INTO PLANT_OBJECTS(OBJECT_TYPE, OBJECT_ID, PLANT_ID, OPERATION_TYPE) VALUES(" + 8 + "," + riBOMId + "," + oTools.PlantID + ",0)";
+                            strIns = "INSERT INTO PLANT_OBJECTS(OBJECT_TYPE, OBJECT_ID, PLANT_ID, OPERATION_TYPE) VALUES(" + 8 + "," + riBOMId + "," + Convert.ToInt32(row["PLANT_ID"]) + ",0)";
 
                             if (sDtResult[0] != null)
                             {

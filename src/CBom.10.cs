@@ -224,6 +224,68 @@ namespace WBizLogics
             return ReturnCode;
         }
 
+        /// <summary>Headers that match the filter, as the overload with a custom join and where clause gives them.</summary>
+        public CEnum.ReturnCodes GetBOMHdrDetails(string sFilter, string sMaxRecords, ref System.Data.DataSet oDsBOMHdr, ref string rsErr)
+        {
+            return GetBOMHdrDetails(sFilter, "", "", sMaxRecords, ref oDsBOMHdr, false, ref rsErr);
+        }
+
+        /// <summary>
+        /// The lines of a BOM with their parts and the status of their child BOMs. With
+        /// bFullStructure the lines of each child BOM follow the line that holds it. LEVEL counts
+        /// from 1, SL_NO numbers the rows in order and P_SL_NO is the SL_NO of the parent line.
+        /// </summary>
+        public CEnum.ReturnCodes GetBOMDetails(int iBOMId, ref System.Data.DataSet oDsBOMDtl, bool bFullStructure, ref string rsErr)
+        {
+            try
+            {
+                oDsBOMDtl = null;
+                AddBOMLines(iBOMId, 1, 0, bFullStructure, ref oDsBOMDtl);
+                return CEnum.ReturnCodes.Success;
+            }
+            catch (Exception ex)
+            {
+                rsErr = ex.Message;
+                return CEnum.ReturnCodes.Error;
+            }
+        }
+
+        private void AddBOMLines(int iBOMId, int iLevel, int iParentSlNo, bool bFullStructure, ref System.Data.DataSet oDsBOMDtl)
+        {
+            System.Data.DataSet oDsLines = null;
+            string sError = string.Empty;
+            string[] asSql = { "*,SELECT BD.*, PM.PART_NO, PM.PART_DESC, PM.PART_STATUS, PM.IS_ASSEMBLY_DRIVEN, PM.IS_DESIGN_DRIVEN, PM.IS_APPROVAL_REQD,"
+                + " PM.HAS_DOCUMENTS AS HAS_DOC, CBH.BOM_STATUS, " + iLevel + " AS LEVEL, 0 AS SL_NO, " + iParentSlNo + " AS P_SL_NO"
+                + " FROM BOM_DTL BD INNER JOIN PART_MASTER PM ON PM.PART_ID = BD.CHILD_PART_ID LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BD.CHILD_BOM_ID"
+                + " WHERE BD.BOM_ID = " + iBOMId + " ORDER BY BD.ITEM_NO, BD.SUB_ITEM_NO" };
+            if (CAccessGateway.GetData(asSql, ref oDsLines, ref sError) != CEnum.ReturnCodes.Success)
+                throw new Exception(sError);
+            if (oDsBOMDtl == null)
+            {
+                oDsBOMDtl = new System.Data.DataSet();
+                oDsBOMDtl.Tables.Add(oDsLines.Tables[0].Clone());
+            }
+            DataTable oDtAll = oDsBOMDtl.Tables[0];
+            foreach (DataRow oLine in oDsLines.Tables[0].Rows)
+            {
+                oLine["SL_NO"] = oDtAll.Rows.Count + 1;
+                oDtAll.ImportRow(oLine);
+                if (bFullStructure && oLine["CHILD_BOM_ID"] != DBNull.Value)
+                    AddBOMLines(Convert.ToInt32(oLine["CHILD_BOM_ID"]), iLevel + 1, Convert.ToInt32(oLine["SL_NO"]), true, ref oDsBOMDtl);
+            }
+            oDsBOMDtl.AcceptChanges();
+        }
+
+        /// <summary>BOM_HDR.BOM_STATUS of a BOM; 1 on success, -1 when it can't be read.</summary>
+        public int GetBOMStatus(int iBOMId, ref Shared.Enumerators.BOM_Status eBOMStatus, ref string rsErr)
+        {
+            string sStatus = string.Empty;
+            if (CAccessGateway.GetFieldValue("BOM_STATUS", "BOM_HDR", "BOM_ID = " + iBOMId, ref sStatus, ref rsErr) != CEnum.ReturnCodes.Success)
+                return -1;
+            eBOMStatus = (Shared.Enumerators.BOM_Status)Convert.ToInt32(sStatus);
+            return 1;
+        }
+
         #endregion
 
 

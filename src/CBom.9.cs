@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
 using Shared;
+using static Shared.Enumerators;
 using System.Reflection;
 #endregion
 
@@ -38,7 +39,7 @@ namespace WBizLogics
                 }
                 // Only rows added in this CR count here. The same item number under a different
                 // item indicator is a clash even when the sub-item numbers differ.
-                sFilter = "BOM_ID =" + iBOMid + " AND CR_ID=" + iCRid + " AND ITEM_MODE=" + (int)(BOM_ItemMode.AddItem) + " AND ITEM_NO =" + iItemNo + " AND ITEM_INDICATOR <> " + iItemIndicatr + " AND BOM_REDLINE_ID <>" + iBOMRedlineItemID + " AND IS_DELETED=0 ";
+                sFilter = "BOM_ID =" + iBOMid + " AND CR_ID=" + iCRid + " AND ITEM_MODE=" + (int)(CRedlineBOMDtl.ModeOfCall.Add) + " AND ITEM_NO =" + iItemNo + " AND ITEM_INDICATOR <> " + iItemIndicatr + " AND BOM_REDLINE_ID <>" + iBOMRedlineItemID + " AND IS_DELETED=0 ";
                 if (CAccessGateway.GetCount(CConstants.REDLINE_BOM_DTL, sFilter, ref iCount, ref sErr) == CEnum.ReturnCodes.Error)
                 {
                     throw new Exception(sErr);

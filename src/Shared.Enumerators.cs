@@ -101,14 +101,17 @@ namespace WBizLogics
             Stock_Item = 0,
             Variable_Item = 1,
             Text_Item = 2,
-            Z_Item = 3
+            Z_Item = 3,
+            ITEM_BOM = 1,
+            ITEM_TEXT = 2
         }
 
         public enum ItemIndicator
         {
             Standard = 0,
             Alternate = 1,
-            Optional = 2
+            Optional = 2,
+            MAIN_ITEM = 0
         }
 
         public enum BOMGenoKey
@@ -129,6 +132,15 @@ namespace WBizLogics
             /// not say which enum it came from.
             /// </summary>
             AllCategory = 10,
+            /// <summary>Material BOMs generated from a standard BOM.</summary>
+            Generated = 1,
+            // BOM_HDR.BOM_STATUS values and the object type of a BOM, as the status changes use them.
+            BOM_ModifiedStatus = 0,
+            BOM_RevisedStatus = 0,
+            BOM_CompletedStatus = 1,
+            BOM_ReleasedStatus = 2,
+            BOM_VariantStatus = 3,
+            BOM_NCTaskStatus = 8
         }
 
         public enum DocumentStatus
@@ -204,7 +216,12 @@ namespace WBizLogics
         {
             WIP = 0,
             Completed = 1,
-            Released = 2
+            Released = 2,
+            WORK_IN_PROGRESS = 0,
+            Inwork = 0,
+            Created = 0,
+            Approved = 1,
+            Rejected = 6
         }
 
         public enum ShowUserListCallFrom

@@ -25,7 +25,7 @@ namespace Shared
             WIP = 0, WORK_IN_PROGRESS = WIP, Modified = WIP, Rejected = WIP, Active = WIP, Updated = WIP,
             Approved = 1, APPROVED = Approved, Completed = Approved,
             Released = 2, RELEASED = Released, Release = Released,
-            Obsoleted = 3, OBSOLETED = Obsoleted, Obsolete = Obsoleted, Inactive = Obsoleted
+            Obsoleted = 3, OBSOLETED = Obsoleted, Obsolete = Obsoleted, Inactive = Obsoleted, Outdated_Prod = Obsoleted
         }
         public enum Part_Actions
         {
@@ -52,6 +52,12 @@ namespace Shared
 
         /// <summary>BOM_HDR.BOM_STATUS: 0 work in progress, 1 completed, 2 released.</summary>
         public enum BOM_Status { WorkInProgress = 0, WIP = WorkInProgress, Complete = 1, Completed = Complete, Released = 2 }
+        /// <summary>BOM_HDR.BOM_STATUS of a child BOM as the status checks read it; configured BOMs are released.</summary>
+        public enum Prod_BOM_Status { WIP = 0, Complete = 1, Release = 2, Config = Release }
+        /// <summary>BOM_DTL.ITEM_CAT_ID.</summary>
+        public enum ItemCategories { Fasteners = 4 }
+        public enum DocLink_Ref { Part = DocumentLinkType.Design }
+        public enum DocumentStatus { WorkInProgress = 0, Released = 1 }
         public enum BOM_Actions
         {
             approve = 0, Complete = approve, reject = 1, release = 2, Release = release, revise = 3, Revoke = 4,
