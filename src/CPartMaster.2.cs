@@ -242,21 +242,21 @@ namespace WBizLogics
                         this.ssql[1] = "Insert into PART_PLANT (PART_ID,PLANT_ID,ATT1,ATT2,ATT3,ATT4,ATT5,ATT6,ATT7,ATT8,ATT9,ATT10, ATT11,ATT12,ATT13,ATT14,ATT15 ) VALUES (N'"
                                           + iNewPartID + "',N'"
                                           + CAccessGateway.miServerId + "',N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT1"].ToString()) + "' ,N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT2"].ToString()) + "',N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT3"].ToString()) + "' ,N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT4"].ToString()) + "',N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT5"].ToString()) + "' ,N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT6"].ToString()) + "',N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT7"].ToString()) + "' ,N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT8"].ToString()) + "',N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT9"].ToString()) + "' ,N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT10"].ToString()) + "',N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT11"].ToString()) + "' ,N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT12"].ToString()) + "',N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT13"].ToString()) + "' ,N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT14"].ToString()) + "',N'"
-                                          + CAccessGateway.CompileSQL(oDsPart.Tables[1].Rows[0]["ATT15"].ToString()) + "' )";
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT1"].ToString()) + "' ,N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT2"].ToString()) + "',N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT3"].ToString()) + "' ,N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT4"].ToString()) + "',N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT5"].ToString()) + "' ,N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT6"].ToString()) + "',N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT7"].ToString()) + "' ,N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT8"].ToString()) + "',N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT9"].ToString()) + "' ,N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT10"].ToString()) + "',N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT11"].ToString()) + "' ,N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT12"].ToString()) + "',N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT13"].ToString()) + "' ,N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT14"].ToString()) + "',N'"
+                                          + CAccessGateway.CompileSQL(oDsPart.Tables["PartPlantDetails"].Rows[0]["ATT15"].ToString()) + "' )";
                     }
 
                     // TryParse overwrites the -1 default even when it fails, so an empty or
@@ -351,6 +351,8 @@ namespace WBizLogics
                     // The part, plant, conversion, geno link and vendor statements go in one call.
                     // Slots that were never filled, including ssql[4], stay null.
                     iValRet = CAccessGateway.ExecuteSQL(this.ssql, ref sResult, ref sErr);
+                    if (iValRet != CEnum.ReturnCodes.Success)
+                        throw (new System.Exception(sErr));
 
                     //****************Save Document Details**********
                     if (oDsPart != null && oDsPart.Tables.Contains("Doc_Details") && oDsPart.Tables["Doc_Details"].Rows.Count > 0)

@@ -131,7 +131,7 @@ namespace WBizLogics
 			{
 				// Counts only reference links (LINK_TYPE = 1) whose document is not in Released
 				// status.
-				asSql[0] = "Select count(*) from PART_DOCUMENTS PD INNER JOIN DOC_INFO DI ON PD.IDOC_ID=DI.IDOC_ID " +
+				asSql[0] = "*,Select count(*) from PART_DOCUMENTS PD INNER JOIN DOC_INFO DI ON PD.IDOC_ID=DI.IDOC_ID " +
 							" where PD.PART_ID= " + riPartId + " and LINK_TYPE = 1 AND DOC_STATUS <> " + (int)Enumerators.Status.Released;
 
 				eRetCode2 = CAccessGateway.GetData(asSql, ref dsDocs, ref sErr);
@@ -145,16 +145,14 @@ namespace WBizLogics
 				// passed in.
 				if (dsDocs != null && dsDocs.Tables[0].Rows.Count > 0)
 				{
-					// Both branches set false, so AllDocsReleased is never set true here. The
-					// count of unreleased reference documents is read but does not change the
-					// result.
+					// Any unreleased reference document means not all documents are released.
 					if (Convert.ToInt32(dsDocs.Tables[0].Rows[0][0].ToString()) > 0)
 					{
 						AllDocsReleased = false;
 					}
 					else
 					{
-						AllDocsReleased = false;
+						AllDocsReleased = true;
 					}
 				}
 				eRetCode = CEnum.ReturnCodes.Success;
@@ -202,24 +200,8 @@ namespace WBizLogics
 
 
 				// Only the first row is read. If no part row comes back, the indexer throws and
-				// the catch returns Error. A status value outside the four listed leaves
-				// oPartStatus unchanged while still returning Success.
-				if (Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]) == Convert.ToInt32(Enumerators.Part_Status.Active))
-				{
-					oPartStatus = Enumerators.Part_Status.Active;
-				}
-				else if (Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]) == Convert.ToInt32(Enumerators.Part_Status.Obsoleted))
-				{
-					oPartStatus = Enumerators.Part_Status.Obsoleted;
-				}
-				else if (Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]) == Convert.ToInt32(Enumerators.Part_Status.Inactive))
-				{
-					oPartStatus = Enumerators.Part_Status.Inactive;
-				}
-				else if (Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]) == Convert.ToInt32(Enumerators.Part_Status.Updated))
-				{
-					oPartStatus = Enumerators.Part_Status.Updated;
-				}
+				// the catch returns Error.
+				oPartStatus = (Enumerators.Part_Status)Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]);
 
 				eRetCodes = CEnum.ReturnCodes.Success;
 			}

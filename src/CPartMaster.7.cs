@@ -159,7 +159,7 @@ namespace WBizLogics
                 sArSql[(int)(GeneralInfoDs.USEDLISTNEW)] = "SELECT FH.FO_ID, FH.FO_NO AS ID, OM.ORDER_NO AS DESCRIPTION, N'" + Enumerators.Part_Used_In.FO.ToString() + "'  AS USEDAS"
                                                         + " FROM FO_HDR FH INNER JOIN FO_DTL FD ON FD.FO_ID=FH.FO_ID "
                                                         + " INNER JOIN ORDER_MASTER OM ON OM.ORDER_ID = FH.ORDER_ID WHERE FD.PART_ID = " + iPartId;
-                sArSql[(int)(GeneralInfoDs.USEDLIST_WBSTEMPLATE)] = "SELECT WD.TASK_ID AS ID, WD.TASK_NAME AS NO,WH.OM.ORDER_NO AS DESCRIPTION, "
+                sArSql[(int)(GeneralInfoDs.USEDLIST_WBSTEMPLATE)] = "SELECT WD.TASK_ID AS ID, WD.TASK_NAME AS NO,OM.ORDER_NO AS DESCRIPTION, "
                                                                   + " N'" + Enumerators.Part_Used_In.WBS.ToString() + "'  AS USEDAS"
                                                                   + " FROM WBS_DETAILS WD INNER JOIN WBS_OBJECTS WO "
                                                                   + "  ON WD.TASK_ID = WO.TASK_ID AND WD.TASK_REVNO = WO.TASK_REV_NO INNER JOIN WBS_HEADER WH ON WH.WBS_ID = WD.WBS_ID "
@@ -194,13 +194,14 @@ namespace WBizLogics
             catch (Exception reg)
             {
                 PartDetailErr = reg.Message;
+                RetVal = ReturnCodes.Error;
             }
             finally
             {
                 sArSql = null;
                 sArCon = null;
             }
-            return eRetVal;
+            return RetVal;
         }
 
 
@@ -228,7 +229,7 @@ namespace WBizLogics
                  + " LEFT OUTER JOIN REV_SERIES_DTL_MSTR RSDM  on  RSDM.REV_SERIES_ID=PM.REV_SERIES_ID and RSDM.INTERNAL_REV_NO=PM.INT_REV_NO_INDEX "
                  + " LEFT OUTER JOIN PART_TYPE_MASTER PTM ON PM.PART_TYPE_ID=PTM.PART_TYPE_ID "
                  + " LEFT OUTER JOIN PART_PLANT PP ON PM.PART_ID=PP.PART_ID "
-                 + " where   UM.UOM_CODE=PM.UOM_CODE AND WUM.UOM_CODE = PM.UOM_CODE "
+                 + " where   UM.UOM_CODE=PM.UOM_CODE AND WUM.UOM_CODE = PM.WEIGHT_UOM "
                  + " and RSHM.REV_SERIES_ID=PM.REV_SERIES_ID ";
                 }
                 else if (PartFilter == "Recent")
@@ -246,7 +247,7 @@ namespace WBizLogics
                           + " LEFT OUTER JOIN SOURCE_MASTER SM1 ON SM1.SOURCE_ID=PM.SOURCE_ID "
                           + " LEFT OUTER JOIN REV_SERIES_DTL_MSTR RSDM  "
                           + " on  RSDM.REV_SERIES_ID=PM.REV_SERIES_ID and RSDM.INTERNAL_REV_NO=PM.INT_REV_NO_INDEX "
-                          + " where   UM.UOM_CODE=PM.UOM_CODE  AND WUM.UOM_CODE = PM.UOM_CODE "
+                          + " where   UM.UOM_CODE=PM.UOM_CODE  AND WUM.UOM_CODE = PM.WEIGHT_UOM "
                           + " and RSHM.REV_SERIES_ID=PM.REV_SERIES_ID "
                           + " and PP.PART_ID=PM.PART_ID and PP.PLANT_ID= " + CAccessGateway.miServerId;
 
@@ -261,7 +262,7 @@ namespace WBizLogics
               + " LEFT OUTER JOIN REV_SERIES_DTL_MSTR RSDM  on  RSDM.REV_SERIES_ID=PM.REV_SERIES_ID and RSDM.INTERNAL_REV_NO=PM.INT_REV_NO_INDEX "
               + " LEFT OUTER JOIN PART_TYPE_MASTER PTM ON PM.PART_TYPE_ID=PTM.PART_TYPE_ID "
               + " LEFT OUTER JOIN PART_PLANT PP ON PM.PART_ID=PP.PART_ID "
-              + " where  UM.UOM_CODE=PM.UOM_CODE  AND WUM.UOM_CODE = PM.UOM_CODE "
+              + " where  UM.UOM_CODE=PM.UOM_CODE  AND WUM.UOM_CODE = PM.WEIGHT_UOM "
               + " and RSHM.REV_SERIES_ID=PM.REV_SERIES_ID "
               + " and " + PartFilter;
 

@@ -316,7 +316,7 @@ namespace WBizLogics
                 if( errCode1 == CEnum.ReturnCodes.Error )
                 {
 
-                    throw new Exception( sErr );
+                    throw new Exception( sCnd );
                 }
 
 
@@ -415,7 +415,7 @@ namespace WBizLogics
 
                 if( errCode1 == CEnum.ReturnCodes.Error )
                 {
-                    throw new Exception( sErr );
+                    throw new Exception( sErrBom );
                 }
 
                 if( errCode1 == CEnum.ReturnCodes.Success )
