@@ -173,7 +173,8 @@ namespace WBizLogics
             Success = 1,
             Error = -1,
             AlreadyExisting = 2,
-            Removed = 3
+            Removed = 3,
+            RESULT_DUPLICATE = 4
         }
 
         public enum CNAttachmentFile
