@@ -551,7 +551,8 @@ namespace WBizLogics
                     iRetVal = CEnum.ReturnCodes.Error;
                     throw new Exception(sMess);
                 }
-                oDsLcs.Tables[0].Columns.Add("STATUS", typeof(String));
+                if (!oDsLcs.Tables[0].Columns.Contains("STATUS"))
+                    oDsLcs.Tables[0].Columns.Add("STATUS", typeof(String));
                 oDsLcs.Tables[0].Rows[0]["ORD_LCS_ID"] = oDsOrderUpdate.Tables["ADD_LCS"].Rows[0]["ORD_LCS_ID"];
                 if (Convert.ToInt32(oDsLcs.Tables[0].Rows[0]["STATUS_TYPE"].ToString()) == 0)
                 {
@@ -628,7 +629,7 @@ namespace WBizLogics
                 }
                 else
                 {
-                    oDr["REV_SERIES_ID"] = string.Empty;
+                    oDr["REV_SERIES_ID"] = DBNull.Value;
                 }
                 oDr["ESTIMATED_EFFORT"] = iEffort;
 
@@ -1016,7 +1017,7 @@ namespace WBizLogics
                         enRetVal = CAccessGateway.ExecuteSQL(sSqlInput, ref sSqlOutput, ref sErr);
                         if (enRetVal == CEnum.ReturnCodes.Success)
                         {
-                            oDsProjectArea.Tables[0].Rows[0]["AREACODE_ID"] = iProj_Area_Id;
+                            oDsProjectArea.Tables[0].Rows[0]["ORD_AREA_ID"] = iProj_Area_Id;
                             oDsProjectArea.Tables[0].AcceptChanges();
                             enRetSucVal = CEnum.ReturnCodes.Success;
                         }
@@ -1067,7 +1068,7 @@ namespace WBizLogics
                     sSqlInput[0] = " *,SELECT COUNT(*) CNT FROM ORDER_AREA WHERE"
                                    + " ORDER_ID=" + iProjectID + " AND AREA_CODE=N'"
                                    + CAccessGateway.CompileSQL(oDsProjectArea.Tables[0].Rows[0]["AREA_CODE"].ToString()) 
-                                   + "' AND ORD_AREA_ID <>" + Convert.ToInt32(oDsProjectArea.Tables[0].Rows[0]["AREACODE_ID"].ToString());
+                                   + "' AND ORD_AREA_ID <>" + Convert.ToInt32(oDsProjectArea.Tables[0].Rows[0]["ORD_AREA_ID"].ToString());
                     enRetVal = CAccessGateway.GetData(sSqlInput, ref DsUnique, ref sErr);
                     if (enRetVal == CEnum.ReturnCodes.Success)
                     {
@@ -1087,7 +1088,7 @@ namespace WBizLogics
                                    + "',AREA_DESCRIPTION =N'"
                                    + CAccessGateway.CompileSQL(oDsProjectArea.Tables[0].Rows[0]["AREA_DESCRIPTION"].ToString()) 
                                    + "' WHERE ORD_AREA_ID ="
-                                   + Convert.ToInt32(oDsProjectArea.Tables[0].Rows[0]["AREACODE_ID"].ToString()) 
+                                   + Convert.ToInt32(oDsProjectArea.Tables[0].Rows[0]["ORD_AREA_ID"].ToString()) 
                                    + " AND ORDER_ID=" + iProjectID;
                     enRetVal = CAccessGateway.ExecuteSQL(sSqlInput, ref sSqlOutput, ref sErr);
                     if (enRetVal == CEnum.ReturnCodes.Success)
