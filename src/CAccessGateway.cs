@@ -535,7 +535,7 @@ namespace WBizLogics
                 if (odsStatus == null || odsStatus.Tables.Count == 0 || odsStatus.Tables[0].Rows.Count == 0) 
                 {
                     rsErr = MsgManager.GetMessage("M_6063");
-                    return oRetVal;
+                    return CEnum.ReturnCodes.Error;
                 }
                 riOrderStatus = System.Convert.ToInt32(odsStatus.Tables[0].Rows[0]["STATUS"].ToString());
                 oRetVal = CEnum.ReturnCodes.Success;
