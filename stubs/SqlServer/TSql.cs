@@ -105,11 +105,7 @@ namespace SqlServerStandIn
                 }
                 string space = s.Substring(spaceStart, i - spaceStart);
                 if (i >= s.Length)
-                {
-                    if (space.Length > 0)
-                        tokens.Add(new Token(TokenKind.Symbol, "", space));
                     break;
-                }
 
                 int start = i;
                 char c = s[i];
@@ -184,7 +180,7 @@ namespace SqlServerStandIn
             List<Statement> list = new List<Statement>();
             while (i < t.Count)
             {
-                if (t[i].Is(";") || (t[i].Kind == TokenKind.Symbol && t[i].Text == ""))
+                if (t[i].Is(";"))
                 {
                     i++;
                     continue;
@@ -195,7 +191,9 @@ namespace SqlServerStandIn
                         break;
                     throw new Exception("Incorrect syntax near the keyword 'END'.");
                 }
-                list.Add(ParseStatement(t, ref i, list.TrueForAll(s => s is SetStatement)));
+                // A bare procedure call is recognised only first in the batch (after SqlClient's SETs).
+                bool first = !inBlock && list.TrueForAll(s => s is SetStatement);
+                list.Add(ParseStatement(t, ref i, first));
             }
             return list;
         }
@@ -220,7 +218,7 @@ namespace SqlServerStandIn
                     i++;
                 i = SkipParens(t, i);
                 IfStatement stmt = new IfStatement();
-                stmt.Condition = Render(ApplyTokenRules(t.GetRange(start, i - start)));
+                stmt.Condition = Rewrite(t.GetRange(start, i - start), false);
                 stmt.Then = ParseBranch(t, ref i);
                 stmt.Else = new List<Statement>();
                 if (i < t.Count && t[i].Is("ELSE"))
@@ -294,6 +292,11 @@ namespace SqlServerStandIn
                 string option = t.Count > 1 ? t[1].Text.ToUpperInvariant() : "";
                 return new SetStatement(option, t[t.Count - 1].Is("ON"));
             }
+            return new SqlStatement(Rewrite(t, first));
+        }
+
+        static string Rewrite(List<Token> t, bool first)
+        {
             t = ApplyTokenRules(t);
             SelectInto(t);
             TempNames(t);
@@ -302,7 +305,7 @@ namespace SqlServerStandIn
             Apply(t);
             t = ProcedureCall(t, first);
             RecursiveWith(t);
-            return new SqlStatement(Render(t).Trim());
+            return Render(t).Trim();
         }
 
         // Rules that look at one token at a time.
@@ -361,11 +364,13 @@ namespace SqlServerStandIn
                 else if (depth == 0 && t[i].Is("INTO"))
                 {
                     Token name = t[i + 1];
-                    bool temp = name.Text.StartsWith("#");
                     t.RemoveRange(i, 2);
-                    string create = temp ? "CREATE TEMP TABLE " : "CREATE TABLE ";
-                    t.Insert(0, new Token(TokenKind.Word, create + name.Text + " AS", t[0].Space));
-                    t[1].Space = " ";
+                    string create = name.Text.StartsWith("#") ? "CREATE TEMP TABLE" : "CREATE TABLE";
+                    List<Token> head = Words(create, t[0].Space);
+                    head.Add(new Token(name.Kind, name.Text, " "));
+                    head.AddRange(Words("AS", " "));
+                    t[0].Space = " ";
+                    t.InsertRange(0, head);
                     return;
                 }
             }
@@ -408,7 +413,10 @@ namespace SqlServerStandIn
                 }
                 else
                     continue;
+                string space = t[j].Space;
                 t.RemoveRange(j, length);
+                if (j < t.Count && t[j].Space == "")
+                    t[j].Space = space;
                 int depth = 0;
                 int k = j;
                 for (; k < t.Count; k++)
@@ -418,9 +426,7 @@ namespace SqlServerStandIn
                     else if (t[k].Is(")") && depth-- == 0)
                         break;
                 }
-                if (k == t.Count && t[k - 1].Kind == TokenKind.Symbol && t[k - 1].Text == "")
-                    k--;
-                t.Insert(k, new Token(TokenKind.Word, "LIMIT " + count, " "));
+                t.InsertRange(k, Words("LIMIT " + count, " "));
             }
         }
 
@@ -452,9 +458,9 @@ namespace SqlServerStandIn
                     {
                         Token alias = t[itemStart];
                         t[itemStart + 2].Space = alias.Space;
-                        t.Insert(k, new Token(TokenKind.Word, "AS " + alias.Text, " "));
+                        t.Insert(k, new Token(alias.Kind, alias.Text, " "));
+                        t.Insert(k, new Token(TokenKind.Word, "AS", " "));
                         t.RemoveRange(itemStart, 2);
-                        k--;
                     }
                     if (end)
                         break;
@@ -472,13 +478,14 @@ namespace SqlServerStandIn
                     continue;
                 if (t[i].Is("CROSS"))
                 {
-                    t[i + 1].Text = "JOIN LATERAL";
+                    t.InsertRange(i + 1, Words("JOIN LATERAL", t[i + 1].Space));
+                    t.RemoveAt(i + 3);
                 }
                 else if (t[i].Is("OUTER"))
                 {
-                    t[i].Text = "LEFT";
-                    t[i + 1].Text = "JOIN LATERAL";
-                    int k = i + 2;
+                    t.InsertRange(i, Words("LEFT JOIN LATERAL", t[i].Space));
+                    t.RemoveRange(i + 3, 2);
+                    int k = i + 3;
                     while (k < t.Count && !t[k].Is("("))
                         k++;
                     k = SkipParens(t, k);
@@ -486,7 +493,7 @@ namespace SqlServerStandIn
                         k++;
                     if (k < t.Count && (t[k].Kind == TokenKind.Word || t[k].Kind == TokenKind.Name))
                         k++;
-                    t.Insert(k, new Token(TokenKind.Word, "ON TRUE", " "));
+                    t.InsertRange(k, Words("ON TRUE", " "));
                 }
             }
         }
@@ -507,7 +514,9 @@ namespace SqlServerStandIn
                 k += 2;
             string name = Render(t.GetRange(start, k - start)).Trim();
             string args = Render(t.GetRange(k, t.Count - k)).Trim();
-            return new List<Token> { new Token(TokenKind.Word, "SELECT * FROM " + name + "(" + args + ")", t[0].Space) };
+            List<Token> call = Words("SELECT * FROM " + name, t[0].Space);
+            call.Add(new Token(TokenKind.Symbol, "(" + args + ")", ""));
+            return call;
         }
 
         // WITH name(cols) AS (... name ...) -> WITH RECURSIVE ...
@@ -530,7 +539,7 @@ namespace SqlServerStandIn
                 {
                     if (string.Equals(t[k].Text, name, StringComparison.OrdinalIgnoreCase))
                     {
-                        t[0].Text = t[0].Text + " RECURSIVE";
+                        t.Insert(1, new Token(TokenKind.Word, "RECURSIVE", " "));
                         return;
                     }
                 }
@@ -539,6 +548,18 @@ namespace SqlServerStandIn
                     return;
                 i++;
             }
+        }
+
+        // Keyword tokens for text that a rule puts in.
+        static List<Token> Words(string text, string space)
+        {
+            List<Token> words = new List<Token>();
+            foreach (string word in text.Split(' '))
+            {
+                words.Add(new Token(TokenKind.Word, word, space));
+                space = " ";
+            }
+            return words;
         }
 
         static bool IsAny(Token tok, string[] words)
