@@ -292,7 +292,7 @@ namespace WBizLogics
             catch (Exception ex)
             {
                 rsErr = ex.Message;
-                return iRet;
+                return iReturnval;
             }
 
             iRet = 1;
@@ -310,10 +310,9 @@ namespace WBizLogics
             {
                 sBKey[0] = "IDOC_ID";
                 sBKey[1] = "REVISION_NO";
-                CUtilities_DataSet oDS = new CUtilities_DataSet();
                 // Removes duplicate attachments by IDOC_ID and REVISION_NO. The primary key on
                 // IDOC_ID then allows only one revision per document.
-                oDt = oDS.SelectDistinct(oDsAttach.Tables[0], sBKey);
+                oDt = CCustomProperties.SelectDistinct(oDsAttach.Tables[0], sBKey);
                 oDt.PrimaryKey = new DataColumn[] { oDt.Columns["IDOC_ID"] };
                 oDsAttach.Tables.Remove(oDsAttach.Tables[0].TableName.ToString().Trim());
                 oDsAttach.Tables.Add(oDt);
@@ -433,8 +432,7 @@ namespace WBizLogics
             {
                 sBKey[0] = "IDOC_ID";
                 sBKey[1] = "REVISION_NO";
-                CUtilities_DataSet oDS = new CUtilities_DataSet();
-                oDt = oDS.SelectDistinct(oDsAttach.Tables[0], sBKey);
+                oDt = CCustomProperties.SelectDistinct(oDsAttach.Tables[0], sBKey);
                 oDt.PrimaryKey = new DataColumn[] { oDt.Columns["IDOC_ID"] };
                 oDsAttach.Tables.Remove(oDsAttach.Tables[0].TableName.ToString().Trim());
                 oDsAttach.Tables.Add(oDt);
