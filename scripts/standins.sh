@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # Starts what the tests and the example run against, or stops it again:
 #   scripts/standins.sh start DIR...   PostgreSQL in a temporary folder with the schema of db/,
-#                                      the SQL Server stand-in (stubs/SqlServer), and
-#                                      EPCSysConfig.XML written beside the built library in each DIR
+#                                      the SQL Server stand-in (stubs/SqlServer), and, beside the
+#                                      built library in each DIR, EPCSysConfig.XML and the shell32
+#                                      stand-in (stubs/shell32, libshell32.so)
 #   scripts/standins.sh stop
 # Ports: WBIZ_PG_PORT (55433), WBIZ_SQL_PORT (14330).
 set -euo pipefail
@@ -38,6 +39,7 @@ start() {
     wait_for "$STATE/sqlserver.log" "listening"
 
     for dir in "$@"; do
+        gcc -shared -fPIC -O2 -o "$dir/libshell32.so" "$ROOT/stubs/shell32/shell32.c"
         mcs -nologo -out:"$STATE/WriteConfig.exe" -r:"$dir/WBizLogics.dll" "$ROOT/scripts/WriteConfig.cs"
         MONO_PATH="$dir" mono "$STATE/WriteConfig.exe" "$dir/EPCSysConfig.XML" \
             "Data Source=127.0.0.1,$SQL_PORT;Initial Catalog=wbiz;User ID=wbiz;Password=wbiz"

@@ -47,6 +47,7 @@ namespace WBizLogics
             }
             catch (Exception ex)
             {
+                rvCode = CEnum.ReturnCodes.Error;
                 rsErr = ex.Message;
             }
             finally
