@@ -1,0 +1,8 @@
+namespace Nucleus_GateWay.Masters
+{
+    public class GetMasterDataRequest
+    {
+        public int MasterId;
+        public string Token;
+    }
+}
