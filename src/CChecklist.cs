@@ -49,7 +49,7 @@ namespace WBizLogics
           oFilterCriteria.PROPERTY_VALUE = "1";
           oRequest.filterCriteria.Add(oFilterCriteria);
         }
-        oResponse = oWebAPI.Post<Nucleus_GateWay.Utilities.DataRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/GetChecklists ", oRequest);
+        oResponse = oWebAPI.Post<Nucleus_GateWay.Utilities.DataRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/GetChecklists", oRequest);
 
         // An empty Token on a response is how the service signals an expired session. The request
         // is re-sent once, with the refreshed token, only if Relogin returns 1. Otherwise the
@@ -1067,9 +1067,9 @@ namespace WBizLogics
             if (!(oDsChecklist.Tables[0].Rows[i]["CHECKLIST_TYPE"] is System.DBNull))
             {
               if (oDsChecklist.Tables[0].Rows[i]["CHECKLIST_TYPE"].ToString() == "RecurringwithEditedCopy")
-                oChecklist.checklistHeader.RECURRING_TYPE = (int)Nucleus_GateWay.Utilities.Enumerations.RECURRING_TYPE.Recurringwithoutedit;
-              if (oDsChecklist.Tables[0].Rows[i]["CHECKLIST_TYPE"].ToString() == "RecurringwithUnEditedCopy")
                 oChecklist.checklistHeader.RECURRING_TYPE = (int)Nucleus_GateWay.Utilities.Enumerations.RECURRING_TYPE.Recurringwithedit;
+              if (oDsChecklist.Tables[0].Rows[i]["CHECKLIST_TYPE"].ToString() == "RecurringwithUnEditedCopy")
+                oChecklist.checklistHeader.RECURRING_TYPE = (int)Nucleus_GateWay.Utilities.Enumerations.RECURRING_TYPE.Recurringwithoutedit;
               if (oDsChecklist.Tables[0].Rows[i]["CHECKLIST_TYPE"].ToString() == "NonRecurring")
                 oChecklist.checklistHeader.RECURRING_TYPE = (int)Nucleus_GateWay.Utilities.Enumerations.RECURRING_TYPE.NonRecurring;
             }
@@ -1241,7 +1241,7 @@ namespace WBizLogics
         oChecklist.checklistItemDetails.Add(oChecklistItemDetail);
         oRequest.checklist.Add(oChecklist);
 
-        oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/UpdateChecklist ", oRequest);
+        oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/UpdateChecklist", oRequest);
 
         if (oResponse != null && oResponse.Token.ToString().Length == 0)
         {
@@ -1322,7 +1322,7 @@ namespace WBizLogics
         oChecklist.checklistItemDetails.Add(oChecklistItemDetail);
         oRequest.checklist.Add(oChecklist);
 
-        oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/UpdateChecklist ", oRequest);
+        oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/UpdateChecklist", oRequest);
 
         if (oResponse != null && oResponse.Token.ToString().Length == 0)
         {
@@ -1330,7 +1330,7 @@ namespace WBizLogics
           if (oTools.Relogin(ref session) == 1)
           {
             oRequest.Token = oTools.sToken;
-            oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/UpdateChecklist ", oRequest);
+            oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/UpdateChecklist", oRequest);
           }
         }
 
@@ -1413,7 +1413,7 @@ namespace WBizLogics
         }
         oRequest.checklist.Add(oChecklist);
 
-        oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/UpdateChecklist ", oRequest);
+        oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/UpdateChecklist", oRequest);
 
         if (oResponse != null && oResponse.Token.ToString().Length == 0)
         {
@@ -1499,7 +1499,7 @@ namespace WBizLogics
         }
         oRequest.checklistUserGroups.Add(oChecklistUserGroup);
 
-        oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistUserGroupRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/ManageChecklistUserGroupLink ", oRequest);
+        oResponse = oWebAPI.Post<Nucleus_GateWay.CheckList.ChecklistUserGroupRequest, Nucleus_GateWay.Utilities.DataResponse>("checklist/ManageChecklistUserGroupLink", oRequest);
 
         if (oResponse != null && oResponse.Token.ToString().Length == 0)
         {
@@ -2442,7 +2442,7 @@ namespace WBizLogics
       System.Data.DataSet oDsCheckGenoKey = new System.Data.DataSet();
       string lsSQl = string.Empty;
       string strlogin = string.Empty;
-      string[] rasCode = null;
+      string[] rasCode = new string[1];
       string strCreatedDate = string.Empty;
       string[] sSql = new string[1];
       int iStatus = -1;
@@ -2481,15 +2481,15 @@ namespace WBizLogics
         {
           // Only CH_VALUE against NotAnswered decides between Completed and PARTIALLY_COMPLETED.
           // The chosen value is passed back through riStatus before the write.
-          lodrs = oDsCheckGenoKey.Tables[0].Select("CH_VALUE <> " + (int)Nucleus_GateWay.Utilities.Enumerations.CHECKPOINT_STATUS.NotAnswered);
+          lodrs = oDsCheckGenoKey.Tables[0].Select("CH_VALUE = " + (int)Nucleus_GateWay.Utilities.Enumerations.CHECKPOINT_STATUS.NotAnswered);
           if (lodrs.Length == 0)
           {
-            iStatus = (int)Nucleus_GateWay.Utilities.Enumerations.CHECKLIST_STATUS.Completed;// It should change to complete only when all checkpoints are not answered
+            iStatus = (int)Nucleus_GateWay.Utilities.Enumerations.CHECKLIST_STATUS.Completed;// It should change to complete only when no checkpoint is left not answered
           }
 
-          else if (lodrs.Length != 0)//To check wether any intermediate steps are completed
+          else if (lodrs.Length != 0)//To check wether any checkpoint is still not answered
           {
-            iStatus = (int)Nucleus_GateWay.Utilities.Enumerations.CHECKLIST_STATUS.PARTIALLY_COMPLETED;// It should change to partially completed when some of the checkpoints are answered or there is no change in states
+            iStatus = (int)Nucleus_GateWay.Utilities.Enumerations.CHECKLIST_STATUS.PARTIALLY_COMPLETED;// It should change to partially completed while some of the checkpoints are not answered
           }
 
 
