@@ -1,5 +1,6 @@
 // Writes the connect string into EPCSysConfig.XML with the library's own encryption and
-// configuration writer: WriteConfig FILE CONNECT-STRING
+// configuration writer, and the web service's base address (read by Nucleus_GateWay.cWebAPI):
+// WriteConfig FILE CONNECT-STRING WEB-API-URL
 using System;
 using WBizLogics;
 
@@ -9,7 +10,8 @@ class WriteConfig
     {
         string sEncrypted = "", sErr = "";
         if (CCryptography.Encrypt_String(args[1], ref sEncrypted, ref sErr) != CEnum.ReturnCodes.Success
-            || CConfigManager.WriteData(CConfigConstants.CONFIG_FILE_SECTION_NAME_DB, CConfigConstants.CONFIG_DB_CONNECTION_STRING_KEY, sEncrypted, args[0], ref sErr) != 1)
+            || CConfigManager.WriteData(CConfigConstants.CONFIG_FILE_SECTION_NAME_DB, CConfigConstants.CONFIG_DB_CONNECTION_STRING_KEY, sEncrypted, args[0], ref sErr) != 1
+            || CConfigManager.WriteData("OPTIONS", "Web API URL", args[2], args[0], ref sErr) != 1)
         {
             Console.Error.WriteLine(sErr);
             return 1;

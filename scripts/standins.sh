@@ -1,19 +1,22 @@
 #!/usr/bin/env bash
 # Starts what the tests and the example run against, or stops it again:
 #   scripts/standins.sh start DIR...   PostgreSQL in a temporary folder with the schema of db/,
-#                                      the SQL Server stand-in (stubs/SqlServer), and
-#                                      EPCSysConfig.XML written beside the built library in each DIR
+#                                      the SQL Server stand-in (stubs/SqlServer), the web-service
+#                                      stand-in (stubs/WebService), and EPCSysConfig.XML written
+#                                      beside the built library in each DIR
 #   scripts/standins.sh stop
-# Ports: WBIZ_PG_PORT (55433), WBIZ_SQL_PORT (14330).
+# Ports: WBIZ_PG_PORT (55433), WBIZ_SQL_PORT (14330), WBIZ_WEB_PORT (18080).
 set -euo pipefail
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 STATE=${WBIZ_STATE:-/tmp/wbiz-standins}
 PG_PORT=${WBIZ_PG_PORT:-55433}
 SQL_PORT=${WBIZ_SQL_PORT:-14330}
+WEB_PORT=${WBIZ_WEB_PORT:-18080}
 PG_BIN=/usr/lib/postgresql/15/bin
 
 stop() {
     [ -f "$STATE/sqlserver.pid" ] && kill "$(cat "$STATE/sqlserver.pid")" 2>/dev/null || true
+    [ -f "$STATE/webservice.pid" ] && kill "$(cat "$STATE/webservice.pid")" 2>/dev/null || true
     [ -d "$STATE/data" ] && su postgres -c "$PG_BIN/pg_ctl -D $STATE/data -m fast stop" >/dev/null 2>&1 || true
     rm -rf "$STATE"
 }
@@ -37,10 +40,16 @@ start() {
     echo $! > "$STATE/sqlserver.pid"
     wait_for "$STATE/sqlserver.log" "listening"
 
+    dotnet build "$ROOT/stubs/WebService" -c Release -o "$STATE/webservice" -v q -nologo >/dev/null
+    nohup dotnet "$STATE/webservice/WebServiceStandIn.dll" --urls "http://127.0.0.1:$WEB_PORT" \
+        --pg "Host=127.0.0.1;Port=$PG_PORT;Username=postgres;Database=wbiz" > "$STATE/webservice.log" 2>&1 &
+    echo $! > "$STATE/webservice.pid"
+    wait_for "$STATE/webservice.log" "listening"
+
     for dir in "$@"; do
         mcs -nologo -out:"$STATE/WriteConfig.exe" -r:"$dir/WBizLogics.dll" "$ROOT/scripts/WriteConfig.cs"
         MONO_PATH="$dir" mono "$STATE/WriteConfig.exe" "$dir/EPCSysConfig.XML" \
-            "Data Source=127.0.0.1,$SQL_PORT;Initial Catalog=wbiz;User ID=wbiz;Password=wbiz"
+            "Data Source=127.0.0.1,$SQL_PORT;Initial Catalog=wbiz;User ID=wbiz;Password=wbiz" "http://127.0.0.1:$WEB_PORT/"
     done
 }
 

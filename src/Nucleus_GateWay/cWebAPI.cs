@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Net;
@@ -37,17 +39,23 @@ namespace Nucleus_GateWay
         {
             DataSet oDs = new DataSet();
             DataTable oTable = oDs.Tables.Add();
-            foreach (JObject oItem in voDataList ?? new JArray())
+            HashSet<string> oUntyped = new HashSet<string>();
+            voDataList = voDataList ?? new JArray();
+            foreach (JObject oItem in voDataList)
+                foreach (JProperty oProperty in oItem.Properties())
+                    if (!oTable.Columns.Contains(oProperty.Name) || (oUntyped.Contains(oProperty.Name) && oProperty.Value.Type != JTokenType.Null))
+                    {
+                        if (!oTable.Columns.Contains(oProperty.Name)) oTable.Columns.Add(oProperty.Name);
+                        JTokenType eType = oProperty.Value.Type;
+                        oTable.Columns[oProperty.Name].DataType = eType == JTokenType.Integer ? typeof(int) : eType == JTokenType.Float ? typeof(double)
+                            : eType == JTokenType.Boolean ? typeof(bool) : eType == JTokenType.Date ? typeof(DateTime) : typeof(string);
+                        if (eType == JTokenType.Null) oUntyped.Add(oProperty.Name); else oUntyped.Remove(oProperty.Name);
+                    }
+            foreach (JObject oItem in voDataList)
             {
                 DataRow oRow = oTable.NewRow();
                 foreach (JProperty oProperty in oItem.Properties())
-                {
-                    if (oProperty.Value.Type == JTokenType.Null) continue;
-                    if (!oTable.Columns.Contains(oProperty.Name))
-                        oTable.Columns.Add(oProperty.Name, oProperty.Value.Type == JTokenType.Integer ? typeof(int) : oProperty.Value.Type == JTokenType.Float ? typeof(double)
-                            : oProperty.Value.Type == JTokenType.Boolean ? typeof(bool) : oProperty.Value.Type == JTokenType.Date ? typeof(System.DateTime) : typeof(string));
-                    oRow[oProperty.Name] = oProperty.Value.ToObject(oTable.Columns[oProperty.Name].DataType);
-                }
+                    oRow[oProperty.Name] = oProperty.Value.Type == JTokenType.Null ? DBNull.Value : oProperty.Value.ToObject(oTable.Columns[oProperty.Name].DataType);
                 oTable.Rows.Add(oRow);
             }
             return oDs;
