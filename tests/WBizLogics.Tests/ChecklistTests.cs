@@ -49,6 +49,11 @@ namespace WBizLogics.Tests
             return new[] { ChecklistOf(vsDescription), Convert.ToInt32(oItems.Rows[0][0]), Convert.ToInt32(oItems.Rows[2][0]), Convert.ToInt32(oItems.Rows[1][0]) };
         }
 
+        private static long Count(string vsFromWhere)
+        {
+            return Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM " + vsFromWhere));
+        }
+
         private static int ChecklistOf(string vsDescription)
         {
             return Convert.ToInt32(Session.Scalar("SELECT CHKL_ID FROM CHKL_MST_HDR WHERE DESCR = N'" + vsDescription + "'"));
@@ -110,7 +115,7 @@ namespace WBizLogics.Tests
             DataRow oError = oDs.Tables[1].Rows.Cast<DataRow>().Single();
             Assert.Equal("Unknown|1.1", oError["ITEM_DESCRIPTION"] + "|" + oError["LEVEL"]);
             Assert.Contains("999", oError["Error"].ToString());
-            Assert.Equal(0L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_MST_HDR WHERE DESCR = N'Edited copy'")));
+            Assert.Equal(0L, Count("CHKL_MST_HDR WHERE DESCR = N'Edited copy'"));
 
             oDs.Tables[0].Rows[3]["CHECK_POINT_ID"] = "902";
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.BulkImportCheckList(ref oDs, moTools, ref msErr));
@@ -142,9 +147,9 @@ namespace WBizLogics.Tests
 
             oDs = Rows("GROUP_CODE", new object[] { "91" });
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.ManageChecklistGroupLink(ref oDs, iGroupId, Create, ref moTools, ref msErr));
-            Assert.Equal(1L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_ITEM_USER_GROUPS WHERE CHECKLIST_ITEM_ID = " + iGroupId)));
+            Assert.Equal(1L, Count("CHKL_ITEM_USER_GROUPS WHERE CHECKLIST_ITEM_ID = " + iGroupId));
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.ManageChecklistGroupLink(ref oDs, iGroupId, Attach, ref moTools, ref msErr));
-            Assert.Equal(0L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_ITEM_USER_GROUPS WHERE CHECKLIST_ITEM_ID = " + iGroupId)));
+            Assert.Equal(0L, Count("CHKL_ITEM_USER_GROUPS WHERE CHECKLIST_ITEM_ID = " + iGroupId));
         }
 
         [Fact]
@@ -152,9 +157,9 @@ namespace WBizLogics.Tests
         {
             int[] aiWhole = Import("Drop whole"), aiItem = Import("Drop item"), aiInUse = Import("Drop in use"), aiBulk = Import("Drop bulk");
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.DropChecklist(aiItem[0], aiItem[2], false, ref moTools, ref msErr));
-            Assert.Equal(1L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_ITEMS WHERE CHECKLIST_ID = " + aiItem[0])));
+            Assert.Equal(1L, Count("CHKL_ITEMS WHERE CHECKLIST_ID = " + aiItem[0]));
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.DropChecklist(aiWhole[0], 0, true, ref moTools, ref msErr));
-            Assert.Equal(0L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_MST_HDR WHERE CHKL_ID = " + aiWhole[0])));
+            Assert.Equal(0L, Count("CHKL_MST_HDR WHERE CHKL_ID = " + aiWhole[0]));
 
             Make(2, 7401, aiInUse[0]);
             DataSet oDs = null, oErrors = null;
@@ -164,8 +169,8 @@ namespace WBizLogics.Tests
             oDrop.Tables[0].ImportRow(oDs.Tables[0].Rows.Find(aiBulk[3]));
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.DropBulkChecklistItems(oDrop, ref oErrors, ref moTools, ref msErr));
             Assert.Equal("Checklist|Drop in use", oErrors.Tables[0].Rows[0]["Item Type"] + "|" + oErrors.Tables[0].Rows[0]["Item Description"]);
-            Assert.Equal(1L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_MST_HDR WHERE CHKL_ID = " + aiInUse[0])));
-            Assert.Equal(2L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_ITEMS WHERE CHECKLIST_ID = " + aiBulk[0])));
+            Assert.Equal(1L, Count("CHKL_MST_HDR WHERE CHKL_ID = " + aiInUse[0]));
+            Assert.Equal(2L, Count("CHKL_ITEMS WHERE CHECKLIST_ID = " + aiBulk[0]));
         }
 
         private int Weighted(string vsDescription)
@@ -227,7 +232,7 @@ namespace WBizLogics.Tests
             Assert.Equal(CEnum.ReturnCodes.Error, moChecklist.MakeCheckList(2, 0, 9102, iId, ref iTrnId, ref msErr));
             Assert.Equal(WMsg.MsgManager.GetMessage("M_6326"), msErr);
             iTrnId = Make(2, 7701, iId);
-            Assert.Equal(2L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_TRN_DTL WHERE CH_VALUE = 0 AND CHKL_TRN_ID = " + iTrnId)));
+            Assert.Equal(2L, Count("CHKL_TRN_DTL WHERE CH_VALUE = 0 AND CHKL_TRN_ID = " + iTrnId));
 
             DataSet oDs = null;
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.GetCheckListTRN(iTrnId, ref oDs, ref msErr));
@@ -236,7 +241,7 @@ namespace WBizLogics.Tests
             Assert.Equal(iTrnId, oDs.Tables[0].Rows.Cast<DataRow>().Single()["CHKL_TRN_ID"]);
 
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.DropCheckListTRN(iTrnId, ref msErr));
-            Assert.Equal(0L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_TRN_HDR WHERE CHKL_TRN_ID = " + iTrnId)));
+            Assert.Equal(0L, Count("CHKL_TRN_HDR WHERE CHKL_TRN_ID = " + iTrnId));
         }
 
         private string Header(int viTrnId)
@@ -268,7 +273,7 @@ namespace WBizLogics.Tests
 
             oDs = Rows("CHKL_TRN_ID,PERCENTAGE_COMPL", new object[] { iTrnId.ToString(), "100" });
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.UpdateCheckListPercentage(oDs, ref msErr));
-            Assert.Equal(2L, Convert.ToInt64(Session.Scalar("SELECT COUNT(*) FROM CHKL_TRN_DTL WHERE CH_VALUE = 2 AND PERCENTAGE_COMPL = 100 AND CHKL_TRN_ID = " + iTrnId)));
+            Assert.Equal(2L, Count("CHKL_TRN_DTL WHERE CH_VALUE = 2 AND PERCENTAGE_COMPL = 100 AND CHKL_TRN_ID = " + iTrnId));
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.UpdateChecklistStatus(iTrnId, ref iStatus, ref msErr));
             Assert.Equal(Completed, iStatus);
             Assert.Equal("2:100", Header(iTrnId));
