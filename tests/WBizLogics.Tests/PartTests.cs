@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using Shared;
 using WBizLogics;
 using Xunit;
 
@@ -122,6 +123,83 @@ namespace WBizLogics.Tests
             int iPartId = 0;
             Assert.Equal(CEnum.ReturnCodes.Error, moPart.Create(ref oDs, ref iPartId, ref iStatus, ref sMsg, moTools));
             Assert.Equal(0, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM PART_MASTER WHERE PART_NO = N'PRT-2001'")));
+        }
+    
+        private DataSet Load(int iPartId)
+        {
+            DataSet oDs = null;
+            string sErr = "";
+            Assert.True(moPart.GetPartDetails(ref moTools, ref oDs, "PM.PART_ID = " + iPartId, ref sErr) == CEnum.ReturnCodes.Success, sErr);
+            return oDs;
+        }
+
+        [Fact]
+        public void PartIsEditedRenumberedAndDeleted()
+        {
+            int iStatus = 0;
+            int iPartId = Create(NewPart("PRT-3000"), ref iStatus);
+            DataSet oDs = Load(iPartId);
+            oDs.Tables[0].Rows[0]["PART_DESC"] = "Bracket, bent";
+            oDs.Tables[0].Rows[0]["PART_LENGTH"] = "";
+            string sMsg = "";
+            Assert.True(moPart.Edit(ref oDs, ref iStatus, 0, 0, ref sMsg) == CEnum.ReturnCodes.Success, sMsg);
+            Assert.Equal("Bracket, bent", Session.Scalar("SELECT PART_DESC FROM PART_MASTER WHERE PART_ID = " + iPartId));
+
+            Assert.True(moPart.Replace(iPartId, "PRT-3000", "PRT-3000A", "renumbered", ref sMsg) == CEnum.ReturnCodes.Success, sMsg);
+            DataRow oRow = Session.Query("SELECT PART_NO, OLD_PART_NO FROM PART_MASTER WHERE PART_ID = " + iPartId).Rows[0];
+            Assert.Equal("PRT-3000A", oRow["PART_NO"]);
+            Assert.Equal("PRT-3000", oRow["OLD_PART_NO"]);
+            Assert.Equal(CEnum.ReturnCodes.Error, moPart.Replace(iPartId, "PRT-3000A", "PRT-3000A", "", ref sMsg));
+
+            Assert.True(moPart.Delete(iPartId, ref sMsg) == CEnum.ReturnCodes.Success, sMsg);
+            Assert.Equal(0, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM PART_MASTER WHERE PART_ID = " + iPartId)));
+            Assert.Equal(0, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM PLANT_OBJECTS WHERE OBJECT_TYPE = 2 AND OBJECT_ID = " + iPartId)));
+
+            // A released part is neither edited nor deleted.
+            iPartId = Create(NewPart("PRT-3001", "0"), ref iStatus);
+            oDs = Load(iPartId);
+            Assert.Equal(CEnum.ReturnCodes.Error, moPart.Edit(ref oDs, ref iStatus, 0, 0, ref sMsg));
+            Assert.Equal("Only Part in Work In Progress can be Edited.", sMsg);
+            Assert.Equal(CEnum.ReturnCodes.Error, moPart.Delete(iPartId, ref sMsg));
+            Assert.Equal(1, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM PART_MASTER WHERE PART_ID = " + iPartId)));
+        }
+
+        [Fact]
+        public void PartDetailsAndListsAreRead()
+        {
+            int iStatus = 0;
+            int iPartId = Create(NewPart("PRT-4000"), ref iStatus);
+            DataSet oDs = null;
+            string sErr = "";
+
+            Assert.True(moPart.GetPartDetails(iPartId, ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
+            Assert.Equal("PRT-4000", oDs.Tables[0].Rows[0]["PART_NO"]);
+
+            Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails(ref moTools, ref oDs, "", ref sErr));
+            Assert.Contains(oDs.Tables[0].Select(), r => r["PART_NO"].Equals("PRT-4000"));
+            Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails(ref oDs, ref sErr));
+            Assert.Empty(oDs.Tables["PART"].Rows);
+            Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails("PRT-40", "PART_NO", ref oDs, ref sErr));
+            Assert.Single(oDs.Tables[0].Rows);
+
+            oDs = Load(iPartId);
+            Assert.Equal(CEnum.ReturnCodes.Success, moPart.SAVE_RECENT_ACCESSED_LIST(ref oDs, ref sErr));
+            Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails(ref moTools, ref oDs, "Recent", ref sErr));
+            Assert.Single(oDs.Tables[0].Rows);
+
+            Enumerators.Part_Status eStatus = Enumerators.Part_Status.Released;
+            Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartStatus(iPartId, ref eStatus, ref sErr));
+            Assert.Equal(Enumerators.Part_Status.WIP, eStatus);
+            bool bFlag = true;
+            Assert.Equal(CEnum.ReturnCodes.Success, moPart.IsPartUsed(iPartId, ref bFlag, ref sErr));
+            Assert.False(bFlag);
+            Assert.Equal(CEnum.ReturnCodes.Success, moPart.IsAllDocsReleased(iPartId, ref bFlag, ref sErr));
+            Assert.True(bFlag);
+
+            CEnum.ReturnCodes eRet = CEnum.ReturnCodes.Error;
+            Assert.True(moPart.GetPartDetails(iPartId, ref oDs, ref sErr, ref eRet) == CEnum.ReturnCodes.Success, sErr);
+            Assert.Equal("PRT-4000", oDs.Tables["General_Details"].Rows[0]["PART_NO"]);
+            Assert.Equal(16, oDs.Tables.Count);
         }
     }
 }
