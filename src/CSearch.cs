@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using System.Globalization;
 
-using GateWayProvider = Nucleus_GateWay;
+using GateWayProvider = WBizLogics;
 using Shared;
 
 namespace WBizLogics
