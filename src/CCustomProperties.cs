@@ -30,7 +30,11 @@ namespace WBizLogics
 			{
 				//to get objectTypeId
 				strSql[0] = "*,SELECT GENO_KEY AS ID FROM GENEALOGY WHERE OBJECT=" + iObjType + " AND LEVEL_NUMBER=-1";
-				if (oTools.GetData(oTools.Native, strSql, ref oDs, ref strErr) == -1) goto cleanUp;
+				if (oTools.GetData(oTools.Native, strSql, ref oDs, ref strErr) == -1)
+				{
+					sErrMsg = strErr;
+					goto cleanUp;
+				}
 
 				if (oDs != null && oDs.Tables.Count > 0 && oDs.Tables[0].Rows.Count > 0 && oDs.Tables[0].Rows[0]["ID"].ToString() != string.Empty)
 				{
@@ -39,6 +43,7 @@ namespace WBizLogics
 
 				if (intObjectTypeId == -1)
 				{
+					sErrMsg = "The object type has no genealogy entry.";
 					goto cleanUp;
 				}
 
@@ -289,11 +294,7 @@ namespace WBizLogics
 						int iLength = sFieldNames.Length;
 						sFieldNames = sFieldNames.Remove(iLength - 1, 1);
 
-						int iMaxTableID = Convert.ToInt32(oDsCharTemp.Tables[1].Rows[0]["MAX_TABLE_ID"].ToString());
-						for (int iLoop = 1; iLoop <= iMaxTableID; iLoop++)
-						{
-							arlTables.Add("CUSTOM_OBJECT_CHAR_DETAILS");
-						}
+						arlTables.Add(sTableName);
 
 						if (ObjType == (int)Shared.Enumerators.Objects.Doc)
 						{

@@ -385,12 +385,12 @@ namespace WBizLogics
                         {
 
                             string sType = "";
-                            if (roDr["DATA_TYPE"].ToString() == "System.decimal"
-                                || roDr["DATA_TYPE"].ToString() == "System.float"
-                                || roDr["DATA_TYPE"].ToString() == "System.int"
-                                || roDr["DATA_TYPE"].ToString() == "System.numeric"
+                            if (roDr["DATA_TYPE"].ToString() == "System.Decimal"
+                                || roDr["DATA_TYPE"].ToString() == "System.Double"
+                                || roDr["DATA_TYPE"].ToString() == "System.Int64"
+                                || roDr["DATA_TYPE"].ToString() == "System.Single"
                                 || roDr["DATA_TYPE"].ToString() == "System.Int32"
-                                || roDr["DATA_TYPE"].ToString() == "System.smallint")
+                                || roDr["DATA_TYPE"].ToString() == "System.Int16")
                                 sType = "NUMERIC";
                             else
                                 if (roDr["DATA_TYPE"].ToString() == "System.DateTime" || roDr["DATA_TYPE"].ToString() == "System.smalldatetime")
@@ -828,6 +828,17 @@ namespace WBizLogics
 
                 #endregion
 
+                // Parts and BOMs keep their custom-property values in the custom object table; the
+                // custom criteria select the objects whose values there match.
+                if (sCustSrchCriteria != "" && (oSearchId == Enumerators.SearchIds.SearchCharge || oSearchId == Enumerators.SearchIds.SearchBOM))
+                {
+                    int iObjType = (int)(oSearchId == Enumerators.SearchIds.SearchCharge ? Enumerators.Objects.Parts : Enumerators.Objects.Bom);
+                    string sCustIn = (iObjType == (int)Enumerators.Objects.Parts ? "PART_MASTER.PART_ID" : "BOM_HDR.BOM_ID")
+                                   + " in (select OBJECT_ID from " + GateWayProvider.CAccessGateway.moTools.GetCustomObjectTableName(iObjType, false)
+                                   + " where OBJECT_TYPE=" + iObjType + " and " + sCustSrchCriteria + ")";
+                    sWrenchSrchCritria = sWrenchSrchCritria != "" ? sWrenchSrchCritria + " and " + sCustIn : sCustIn;
+                }
+
                 oParamArray1[0] = "";
                 oParamArray[0] = "";
                 oParamArray2[0] = "";
@@ -838,7 +849,7 @@ namespace WBizLogics
 
                         if (sWrenchSrchCritria != "" )
                         {
-                            oParamArray1[0] = "*,Select distinct  " + iSel +" as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
+                            oParamArray1[0] = "*,Select "  + iSel +" as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
                                           + sSearchRsltDispCols + "  from PART_MASTER  "
                                           +" LEFT OUTER JOIN UOM_MSTR "
                                           +" ON  " 
@@ -858,8 +869,8 @@ namespace WBizLogics
 
                             oParamArray[0] = "*,Select 0 as _W_SEARCH_RESULT_ID,PART_MASTER.*,UOM_MSTR.UOM "
                                             + ",SM.*,SC_M.* "
-                                            + "  from UOM_MSTR " 
-                                            +",PART_MASTER left outer join "
+                                            + "  from PART_MASTER LEFT OUTER JOIN UOM_MSTR ON UOM_MSTR.UOM_CODE=PART_MASTER.UOM_CODE"
+                                            +" left outer join "
                                             + " SHAPE_MASTER SM"
                                             + " on "
                                             + " SM.SHAPE_ID=PART_MASTER.SHAPE_ID "
@@ -867,7 +878,6 @@ namespace WBizLogics
                                             + " ON " 
                                             + " SC_M.SOURCE_ID=PART_MASTER.SOURCE_ID "
                                             + " where "
-                                            + " UOM_MSTR.UOM_CODE=PART_MASTER.UOM_CODE AND "
                                             + sWrenchSrchCritria + "  Order by PART_MASTER.PART_NO ";
 
 
@@ -877,7 +887,7 @@ namespace WBizLogics
                         }
                         else
                         {                           
-                            oParamArray1[0] = "*,Select distinct  " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
                                              + sSearchRsltDispCols + "  from PART_MASTER  " 
                                               +" LEFT OUTER JOIN UOM_MSTR "
                                               +" ON  "
@@ -897,16 +907,15 @@ namespace WBizLogics
                             oParamArray[0] = " *,Select 0 as _W_SEARCH_RESULT_ID,PART_MASTER.* "
                                               +" ,UOM_MSTR.UOM"
                                               + ",SM.*,SC_M.* "
-                                              + "  from UOM_MSTR"
-                                              +",PART_MASTER left outer join "
+                                              + "  from PART_MASTER LEFT OUTER JOIN UOM_MSTR ON UOM_MSTR.UOM_CODE=PART_MASTER.UOM_CODE"
+                                              +" left outer join "
                                               + " SHAPE_MASTER SM"
                                               + " on "
                                               + " SM.SHAPE_ID=PART_MASTER.SHAPE_ID "
                                               + " LEFT OUTER JOIN SOURCE_MASTER SC_M "
                                               + " ON " 
                                               + " SC_M.SOURCE_ID=PART_MASTER.SOURCE_ID "
-                                              + " where "
-                                            + " UOM_MSTR.UOM_CODE=PART_MASTER.UOM_CODE ORDER BY PART_MASTER.PART_NO ";
+                                            + " ORDER BY PART_MASTER.PART_NO ";
 
 
                         }
@@ -916,7 +925,7 @@ namespace WBizLogics
 
                         if (sWrenchSrchCritria != "" )
                         {
-                            oParamArray1[0] = "*,Select  distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
                                             + sSearchRsltDispCols + "  from UOM_MSTR "  
                                             +" where "
                                             + sWrenchSrchCritria + "  Order by UOM_MSTR.UOM_CODE ";
@@ -929,7 +938,7 @@ namespace WBizLogics
                         }
                         else
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
                                             + sSearchRsltDispCols + "  from UOM_MSTR Order by UOM_MSTR.UOM_CODE";
 
 
@@ -945,7 +954,7 @@ namespace WBizLogics
                     case Enumerators.SearchIds.SearchParttype:
                         if (sWrenchSrchCritria != "" )
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," + sSearchRsltDispCols + "  from PART_TYPE_MASTER " +
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," + sSearchRsltDispCols + "  from PART_TYPE_MASTER " +
                                              " where " +
                                              sWrenchSrchCritria + " Order by PART_TYPE_MASTER.PART_TYPE_CODE";
 
@@ -957,7 +966,7 @@ namespace WBizLogics
                         }
                         else
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," + sSearchRsltDispCols + "  from PART_TYPE_MASTER " +
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," + sSearchRsltDispCols + "  from PART_TYPE_MASTER " +
                                               "Order by PART_TYPE_MASTER.PART_TYPE_CODE ";
 
 
@@ -976,7 +985,7 @@ namespace WBizLogics
 
                         if (sWrenchSrchCritria != "" )
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
                                              + sSearchRsltDispCols + "  from SHAPE_MASTER" +
                                              " where "  
                                              +  sWrenchSrchCritria + " order by SHAPE_MASTER.SHAPE_CODE";
@@ -985,21 +994,21 @@ namespace WBizLogics
                             oParamArray1[1] = "*,Select count(*) as ICOUNT from   SHAPE_MASTER ";
 
                             oParamArray[0] = "*,Select 0 as _W_SEARCH_RESULT_ID,SHAPE_MASTER.*,UOM_MSTR.UOM " +
-                                             "  from SHAPE_MASTER ,UOM_MSTR " 
-                                             + " where " + sWrenchSrchCritria + " and UOM_MSTR.UOM_CODE=SHAPE_MASTER.UOM_CODE "
+                                             "  from SHAPE_MASTER LEFT OUTER JOIN UOM_MSTR ON UOM_MSTR.UOM_CODE=SHAPE_MASTER.UOM_CODE " 
+                                             + " where " + sWrenchSrchCritria
                                              + " order by SHAPE_MASTER.SHAPE_CODE ";
                         }
                         else
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID," 
                                             + sSearchRsltDispCols + "  from SHAPE_MASTER order by SHAPE_MASTER.SHAPE_CODE ";
 
 
                             oParamArray1[1] = "*,Select count(*) as ICOUNT from   SHAPE_MASTER ";
 
                             oParamArray[0] = "*,Select 0 as _W_SEARCH_RESULT_ID,SHAPE_MASTER.* ,UOM_MSTR.UOM" +
-                                             " from SHAPE_MASTER ,UOM_MSTR  " 
-                                             +" where UOM_MSTR.UOM_CODE=SHAPE_MASTER.UOM_CODE order by SHAPE_MASTER.SHAPE_CODE " ;
+                                             " from SHAPE_MASTER LEFT OUTER JOIN UOM_MSTR ON UOM_MSTR.UOM_CODE=SHAPE_MASTER.UOM_CODE " 
+                                             +" order by SHAPE_MASTER.SHAPE_CODE " ;
                         }
 
 
@@ -1010,7 +1019,7 @@ namespace WBizLogics
                         if (sWrenchSrchCritria != "" )
                         {
 
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
                                 + sSearchRsltDispCols + "  from BOM_HDR "
                                 + " inner join "
                                 + " Part_Master "
@@ -1030,7 +1039,7 @@ namespace WBizLogics
                         else
                         {
 
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
                                             + sSearchRsltDispCols + "  from " +
                                             " BOM_HDR " 
                                             + " inner join "
@@ -1056,7 +1065,7 @@ namespace WBizLogics
 
                         if (sWrenchSrchCritria != "" )
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
                                             + sSearchRsltDispCols + "  from PROCESS_MASTER  " +
                                             "  where " + sWrenchSrchCritria + " ORDER BY PROCESS_MASTER.PROCESS";
 
@@ -1069,7 +1078,7 @@ namespace WBizLogics
                         }
                         else
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
                                             + sSearchRsltDispCols + "  from " +
                                             " PROCESS_MASTER ORDER BY PROCESS_MASTER.PROCESS  ";
 
@@ -1085,7 +1094,7 @@ namespace WBizLogics
 
                         if (sWrenchSrchCritria != "" )
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
                                             + sSearchRsltDispCols + "  from SPARE_PART_IND_MASTER  " +
                                             "  where " + sWrenchSrchCritria + " ORDER BY SPARE_PART_IND_MASTER.SPARE_PART_IND";
 
@@ -1098,7 +1107,7 @@ namespace WBizLogics
                         }
                         else
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
                                             + sSearchRsltDispCols + "  from " +
                                             " SPARE_PART_IND_MASTER ORDER BY SPARE_PART_IND_MASTER.SPARE_PART_IND ";
 
@@ -1114,7 +1123,7 @@ namespace WBizLogics
 
                         if (sWrenchSrchCritria != "" )
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
                                             + sSearchRsltDispCols + "  from SOURCE_MASTER  " +
                                             "  where " + sWrenchSrchCritria + " ORDER BY SOURCE_MASTER.SOURCE_CODE";
 
@@ -1127,7 +1136,7 @@ namespace WBizLogics
                         }
                         else
                         {
-                            oParamArray1[0] = "*,Select distinct " + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
+                            oParamArray1[0] = "*,Select "  + iSel + " as _W_SEARCH_RESULT_SEL,0 as _W_SEARCH_RESULT_ID,"
                                             + sSearchRsltDispCols + "  from " +
                                             " SOURCE_MASTER ORDER BY SOURCE_MASTER.SOURCE_CODE ";
 

@@ -435,7 +435,7 @@ namespace WBizLogics
                     " WBS_OBJECTS_REV ON WBS_DETAILS_REV.TASK_ID = WBS_OBJECTS_REV.TASK_ID  " +
                     "INNER JOIN WBS_HEADER ON  " +
                     "WBS_DETAILS_REV.WBS_ID = WBS_HEADER.WBS_ID " +
-                    "INNER JOIN ORDER_MASTER OM ON OM.ORDER_ID=WH.ORDER_ID  " +
+                    "INNER JOIN ORDER_MASTER OM ON OM.ORDER_ID=WBS_HEADER.ORDER_ID  " +
                     "WHERE     (WBS_OBJECTS_REV.OBJECT_TYPE = 0)  AND  WBS_OBJECTS_REV.OBJECT_ID =" +
                     iDocID + " AND WBS_OBJECTS_REV.REVISION_NO=" + iDocRevNo;
 
@@ -727,11 +727,9 @@ namespace WBizLogics
 
             try
             {
-                // A FileIdentifier of File_Id is matched against IDOC_ID, and Doc_Id is matched
-                // against FILE_ID.
                 if (fType == Shared.Enumerators.FileIdentifier.File_Id)
                 {
-                    strSql[0] = "*,SELECT GENO_KEY FROM DOC_INFO WHERE IDOC_ID = " + ObjId;
+                    strSql[0] = "*,SELECT GENO_KEY FROM DOC_INFO WHERE FILE_ID = " + ObjId;
                     cRet = CAccessGateway.GetData(strSql, ref roDsUsage, ref rsErr);
 
                     if (cRet == CEnum.ReturnCodes.Success)
@@ -745,7 +743,7 @@ namespace WBizLogics
                 }
                 else if (fType == Shared.Enumerators.FileIdentifier.Doc_Id)
                 {
-                    strSql[0] = "*,SELECT GENO_KEY FROM DOC_INFO WHERE FILE_ID = " + ObjId;
+                    strSql[0] = "*,SELECT GENO_KEY FROM DOC_INFO WHERE IDOC_ID = " + ObjId;
                     cRet = CAccessGateway.GetData(strSql, ref roDsUsage, ref rsErr);
 
                     if (cRet == CEnum.ReturnCodes.Success)
@@ -767,8 +765,7 @@ namespace WBizLogics
 
         /// <summary>
         /// Loads the property display metadata ordered by SEQUENCE. Built-in properties are marked
-        /// with IS_CUSTOM_PROPERTY, CLASS_ID and CHAR_ID all set to 0. The DataSet is returned as
-        /// fetched, and an empty result still counts as Success.
+        /// with IS_CUSTOM_PROPERTY, CLASS_ID and CHAR_ID all set to 0. An empty result is an Error.
         /// </summary>
         public CEnum.ReturnCodes GetDocPropertiesToDisplay(ref DataSet roDsProperties, ref string rsErr)
         {
@@ -786,7 +783,7 @@ namespace WBizLogics
                 riRetCode = CAccessGateway.GetData(sSql, ref roDsProperties, ref rsErr);
                 if (riRetCode == CEnum.ReturnCodes.Error) return riRetCode;
 
-                if (roDsProperties == null && roDsProperties.Tables.Count == 0 && roDsProperties.Tables[0].Rows.Count == 0)
+                if (roDsProperties == null || roDsProperties.Tables.Count == 0 || roDsProperties.Tables[0].Rows.Count == 0)
                 {
                     riRetCode = CEnum.ReturnCodes.Error;
                     return riRetCode;
@@ -829,7 +826,7 @@ namespace WBizLogics
                 riRetCode = CAccessGateway.GetData(sSql, ref oDsDocs, ref rsErr);
                 if (riRetCode == CEnum.ReturnCodes.Error) return riRetCode;
 
-                if (oDsDocs == null && oDsDocs.Tables.Count == 0 && oDsDocs.Tables[0].Rows.Count == 0)
+                if (oDsDocs == null || oDsDocs.Tables.Count == 0 || oDsDocs.Tables[0].Rows.Count == 0)
                 {
                     riRetCode = CEnum.ReturnCodes.Error;
                     return riRetCode;

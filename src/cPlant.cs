@@ -647,6 +647,8 @@ namespace WBizLogics
                 
                 sSql[0] = "*, SELECT * FROM OBJECT_ATTRIBUTE_VALUES WHERE OBJECT_ID = " + iObjectID + " AND OBJECT_TYPE=" + ObjectType + "  AND OBJECT_REV_NO= " + iRevisionNo + " AND PLANT_ID= " + iPlantID;
                 Retval = oTools.GetData(oTools.Native, sSql, ref oDs, ref sErr);
+                if (Retval != 1)
+                    throw new Exception(sErr);
 
                 if (oDs != null && oDs.Tables.Count > 0)
                 {
@@ -788,8 +790,7 @@ namespace WBizLogics
                     }
                 }
 
-                // 1 is returned when the statement succeeds, and also when nothing was run because
-                // the lookup gave no table.
+                // 1 is returned when the statement succeeds.
                 return 1;
             }
             catch (Exception ex)
