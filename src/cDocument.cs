@@ -58,7 +58,7 @@ namespace WBizLogics
                 strSql[1] = "*, " +
                     "SELECT DISTINCT WBS_DETAILS.STATUS, WBS_DETAILS.TASK_NAME,  WBS_OBJECTS.LINK_TYPE," +
                     "WBS_DETAILS.WBS_ID, WBS_OBJECTS.OBJECT_ID, WBS_DETAILS.TASK_ID," +
-                    "OM.ORDER_NO AS WBS_REF_NO,'Task' as Task " +
+                    "ORDER_MASTER.ORDER_NO AS WBS_REF_NO,'Task' as Task " +
                     "FROM WBS_DETAILS INNER JOIN  " +
                     "WBS_OBJECTS ON WBS_DETAILS.TASK_ID = WBS_OBJECTS.TASK_ID  " +
                     "INNER JOIN WBS_HEADER ON  " +
