@@ -834,8 +834,8 @@ namespace WBizLogics
                 {
                     int iObjType = (int)(oSearchId == Enumerators.SearchIds.SearchCharge ? Enumerators.Objects.Parts : Enumerators.Objects.Bom);
                     string sCustIn = (iObjType == (int)Enumerators.Objects.Parts ? "PART_MASTER.PART_ID" : "BOM_HDR.BOM_ID")
-                                   + " in (select OBJECT_ID from " + GateWayProvider.CAccessGateway.moTools.GetCustomObjectTableName(iObjType, false)
-                                   + " where OBJECT_TYPE=" + iObjType + " and " + sCustSrchCriteria + ")";
+                                   + " in (select OBJECT_ID from CUSTOM_OBJECT_CHAR_DETAILS where OBJECT_TYPE=" + iObjType
+                                   + " and " + sCustSrchCriteria + ")";
                     sWrenchSrchCritria = sWrenchSrchCritria != "" ? sWrenchSrchCritria + " and " + sCustIn : sCustIn;
                 }
 
