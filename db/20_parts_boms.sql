@@ -8,32 +8,34 @@ SET search_path = dbo, public;
 -- Parts. Ids come from SYS_COUNTERS.NEXT_PART_ID; dates are written as 'yyyy/MM/dd HH:mm' strings.
 CREATE TABLE PART_MASTER (
     PART_ID int PRIMARY KEY, APPROVED_BY varchar(50), APPROVED_ON datetime, CLBTR_PART_NO varchar(100),
-    COMMENT_ON_CURRENT_STATUS varchar(1000), COST numeric(18,4), CREATED_ON datetime, DIM_VALUE_1 varchar(100),
-    DIM_VALUE_2 varchar(100), DIM_VALUE_3 varchar(100), DIM_VALUE_4 varchar(100), DIM_VALUE_5 varchar(100),
-    DIM_VALUE_6 varchar(100), DIM_VALUE_7 varchar(100), DIM_VALUE_8 varchar(100), DIM_VALUE_9 varchar(100),
-    EFFECTIVE_DATE datetime, END_OF_LIFE datetime, GENO_KEY int, HAS_DOCUMENTS int DEFAULT 0, IMAGE_ID int,
-    INT_REV_NO int DEFAULT 0, INT_REV_NO_INDEX int DEFAULT 0, INT_VER_NO int DEFAULT 0,
-    IS_APPROVAL_REQD int DEFAULT 0, IS_ASSEMBLY int DEFAULT 0, IS_ASSEMBLY_DRIVEN int DEFAULT 0,
-    IS_CIR_REF_REQD int DEFAULT 0, IS_CONFIGURABLE int DEFAULT 0, IS_DELETED int DEFAULT 0,
-    IS_DESIGN_DRIVEN int DEFAULT 0, IS_UNDER_REV int DEFAULT 0, IS_WF_REQD int DEFAULT 0,
-    LAST_EDITED_BY varchar(50), LAST_EDITED_ON datetime, MANUFACTURER_PART_NO varchar(100),
-    OBSOLETED_BY varchar(50), OBSOLETED_ON datetime, OLD_PART_NO varchar(100), PART_DESC varchar(1000),
-    PART_LONG_DESC text, PART_NO varchar(100), PART_ORIGIN int, PART_STATUS int DEFAULT 0, PART_TYPE_ID int,
-    REJECTED_BY varchar(50), REJECTED_ON datetime, RELEASED_BY varchar(50), RELEASED_ON datetime,
-    REVISED_BY varchar(50), REVISED_ON datetime, REVOKED_BY varchar(50), REVOKED_ON datetime, REV_SERIES_ID int,
-    SHAPE_ID int, SOURCE_ID int, SRV_ID int, UNIT_WEIGHT numeric(18,4), UOM_CODE varchar(50),
-    VALID_FROM datetime, WEIGHT_UOM varchar(50), WORK_FLOW_TEAM_ID int, CREATED_BY varchar(50)
+    COMMENT_ON_CURRENT_STATUS varchar(1000), COST numeric(18,4), CREATED_ON datetime,
+    DIM_VALUE_1 varchar(100), DIM_VALUE_2 varchar(100), DIM_VALUE_3 varchar(100), DIM_VALUE_4 varchar(100),
+    DIM_VALUE_5 varchar(100), DIM_VALUE_6 varchar(100), DIM_VALUE_7 varchar(100), DIM_VALUE_8 varchar(100),
+    DIM_VALUE_9 varchar(100), EFFECTIVE_DATE datetime, END_OF_LIFE datetime, GENO_KEY int,
+    HAS_DOCUMENTS int DEFAULT 0, IMAGE_ID int, INT_REV_NO int DEFAULT 0, INT_REV_NO_INDEX int DEFAULT 0,
+    INT_VER_NO int DEFAULT 0, IS_APPROVAL_REQD int DEFAULT 0, IS_ASSEMBLY int DEFAULT 0,
+    IS_ASSEMBLY_DRIVEN int DEFAULT 0, IS_CIR_REF_REQD int DEFAULT 0, IS_CONFIGURABLE int DEFAULT 0,
+    IS_DELETED int DEFAULT 0, IS_DESIGN_DRIVEN int DEFAULT 0, IS_UNDER_REV int DEFAULT 0,
+    IS_WF_REQD int DEFAULT 0, LAST_EDITED_BY varchar(50), LAST_EDITED_ON datetime,
+    MANUFACTURER_PART_NO varchar(100), OBSOLETED_BY varchar(50), OBSOLETED_ON datetime,
+    OLD_PART_NO varchar(100), PART_DESC varchar(1000), PART_LONG_DESC text, PART_NO varchar(100),
+    PART_ORIGIN int, PART_STATUS int DEFAULT 0, PART_TYPE_ID int, REJECTED_BY varchar(50),
+    REJECTED_ON datetime, RELEASED_BY varchar(50), RELEASED_ON datetime, REVISED_BY varchar(50),
+    REVISED_ON datetime, REVOKED_BY varchar(50), REVOKED_ON datetime, REV_SERIES_ID int, SHAPE_ID int,
+    SOURCE_ID int, SRV_ID int, UNIT_WEIGHT numeric(18,4), UOM_CODE varchar(50), VALID_FROM datetime,
+    WEIGHT_UOM varchar(50), WORK_FLOW_TEAM_ID int, CREATED_BY varchar(50)
 );
 CREATE TABLE PART_TYPE_MASTER (
-    PART_TYPE_ID int PRIMARY KEY, IS_ASSEMBLY int DEFAULT 0, PART_TYPE_CODE varchar(50)
+    PART_TYPE_ID int PRIMARY KEY, IS_ASSEMBLY int DEFAULT 0, PART_TYPE_CODE varchar(50),
+    PART_TYPE_DESC varchar(255)
 );
 CREATE TABLE SOURCE_MASTER (
-    SOURCE_ID int PRIMARY KEY, SOURCE_NAME varchar(255)
+    SOURCE_ID int PRIMARY KEY, SOURCE_NAME varchar(255), SOURCE_CODE varchar(50), SOURCE_DESC varchar(255)
 );
 CREATE TABLE SHAPE_MASTER (
     SHAPE_ID int PRIMARY KEY, SHAPE_CODE varchar(50), UOM_CODE varchar(50), FORMULA varchar(1000),
     CONSTANT1 int, CONSTANT2 int, CONSTANT3 int, CONSTANT4 int, CONSTANT5 int, CONSTANT6 int, CONSTANT7 int,
-    CONSTANT8 int, CONSTANT9 int
+    CONSTANT8 int, CONSTANT9 int, SHAPE_DESC varchar(255)
 );
 CREATE TABLE CONVERSION_TYPE_MASTER (
     CON_FORMULA varchar(1000), CON_ID int, CON_TYPE varchar(50), CON_UOM varchar(50), SHAPE_ID int
@@ -43,7 +45,7 @@ CREATE TABLE PART_UOM_CONV_FACTOR (
     CON_UOM varchar(50), PART_ID int
 );
 CREATE TABLE UOM_MSTR (
-    UOM_CODE varchar(50) PRIMARY KEY, UOM varchar(50)
+    UOM_CODE varchar(50) PRIMARY KEY, UOM varchar(50), UOM_DESC varchar(255)
 );
 CREATE TABLE PART_SOURCE_VENDOR_DETAILS (
     PART_ID int, PRIORITY int, VENDOR_CODE varchar(50), VENDOR_REMARKS varchar(1000)
@@ -64,24 +66,25 @@ CREATE TABLE CONFIG_PART (
 
 CREATE TABLE PART_MASTER_REV (
     APPROVED_BY varchar(50), APPROVED_ON datetime, CLBTR_PART_NO varchar(100),
-    COMMENT_ON_CURRENT_STATUS varchar(1000), COST numeric(18,4), CREATED_ON datetime, DIM_VALUE_1 varchar(100),
-    DIM_VALUE_2 varchar(100), DIM_VALUE_3 varchar(100), DIM_VALUE_4 varchar(100), DIM_VALUE_5 varchar(100),
-    DIM_VALUE_6 varchar(100), DIM_VALUE_7 varchar(100), DIM_VALUE_8 varchar(100), DIM_VALUE_9 varchar(100),
-    END_OF_LIFE datetime, GENO_KEY int, IMAGE_ID int, INT_REV_NO int DEFAULT 0, INT_REV_NO_INDEX int DEFAULT 0,
-    IS_APPROVAL_REQD int DEFAULT 0, IS_ASSEMBLY int DEFAULT 0, IS_ASSEMBLY_DRIVEN int DEFAULT 0,
-    IS_CIR_REF_REQD int DEFAULT 0, IS_CONFIGURABLE int DEFAULT 0, IS_DESIGN_DRIVEN int DEFAULT 0,
-    IS_WF_REQD int DEFAULT 0, LAST_EDITED_BY varchar(50), LAST_EDITED_ON datetime,
-    MANUFACTURER_PART_NO varchar(100), OBSOLETED_BY varchar(50), OBSOLETED_ON datetime,
-    OLD_PART_NO varchar(100), PART_DESC varchar(1000), PART_ID int, PART_LONG_DESC text, PART_NO varchar(100),
-    PART_STATUS int DEFAULT 0, PART_TYPE_ID int, REJECTED_BY varchar(50), REJECTED_ON datetime,
-    RELEASED_BY varchar(50), RELEASED_ON datetime, REVISED_BY varchar(50), REVISED_ON datetime,
-    REVOKED_BY varchar(50), REVOKED_ON datetime, REV_SERIES_ID int, SHAPE_ID int, SOURCE_ID int, SRV_ID int,
-    UNIT_WEIGHT numeric(18,4), UOM_CODE varchar(50), VALID_FROM datetime, WEIGHT_UOM varchar(50),
-    WORK_FLOW_TEAM_ID int, CREATED_BY varchar(50)
+    COMMENT_ON_CURRENT_STATUS varchar(1000), COST numeric(18,4), CREATED_ON datetime,
+    DIM_VALUE_1 varchar(100), DIM_VALUE_2 varchar(100), DIM_VALUE_3 varchar(100), DIM_VALUE_4 varchar(100),
+    DIM_VALUE_5 varchar(100), DIM_VALUE_6 varchar(100), DIM_VALUE_7 varchar(100), DIM_VALUE_8 varchar(100),
+    DIM_VALUE_9 varchar(100), END_OF_LIFE datetime, GENO_KEY int, IMAGE_ID int, INT_REV_NO int DEFAULT 0,
+    INT_REV_NO_INDEX int DEFAULT 0, IS_APPROVAL_REQD int DEFAULT 0, IS_ASSEMBLY int DEFAULT 0,
+    IS_ASSEMBLY_DRIVEN int DEFAULT 0, IS_CIR_REF_REQD int DEFAULT 0, IS_CONFIGURABLE int DEFAULT 0,
+    IS_DESIGN_DRIVEN int DEFAULT 0, IS_WF_REQD int DEFAULT 0, LAST_EDITED_BY varchar(50),
+    LAST_EDITED_ON datetime, MANUFACTURER_PART_NO varchar(100), OBSOLETED_BY varchar(50),
+    OBSOLETED_ON datetime, OLD_PART_NO varchar(100), PART_DESC varchar(1000), PART_ID int,
+    PART_LONG_DESC text, PART_NO varchar(100), PART_STATUS int DEFAULT 0, PART_TYPE_ID int,
+    REJECTED_BY varchar(50), REJECTED_ON datetime, RELEASED_BY varchar(50), RELEASED_ON datetime,
+    REVISED_BY varchar(50), REVISED_ON datetime, REVOKED_BY varchar(50), REVOKED_ON datetime,
+    REV_SERIES_ID int, SHAPE_ID int, SOURCE_ID int, SRV_ID int, UNIT_WEIGHT numeric(18,4),
+    UOM_CODE varchar(50), VALID_FROM datetime, WEIGHT_UOM varchar(50), WORK_FLOW_TEAM_ID int,
+    CREATED_BY varchar(50)
 );
 CREATE TABLE REV_SERIES_HDR_MST (
     REV_SERIES_ID int PRIMARY KEY, DESCR varchar(1000), INTERNAL_REV_NO int, REV_SERIES varchar(50),
-    REV_SERIES_DESCR varchar(1000)
+    REV_SERIES_DESCR varchar(1000), REV_SERIES_DESC varchar(100)
 );
 CREATE TABLE REV_SERIES_DTL_MSTR (
     EXTERNAL_REV_NO varchar(50), EXTERNAL_REV_NO_MINOR varchar(50), INTERNAL_REV_NO int, REV_SERIES_ID int
@@ -97,10 +100,11 @@ CREATE TABLE DP_LEVEL_PART (
     CAN_CHANGE_NUM_LOGIC int, GENO_KEY int, IS_APPROVAL_REQD int DEFAULT 0, IS_ASSEMBLY_DRIVEN int DEFAULT 0,
     IS_CIR_REF_REQD int DEFAULT 0, IS_CONFIGURABLE int DEFAULT 0, IS_DESIGN_DRIVEN int DEFAULT 0,
     IS_WF_REQD int DEFAULT 0, PART_DESC varchar(1000), PART_LENGTH int, PART_LONG_DESC text,
-    PART_NUM_TMPL_ID int, PART_TYPE_ID int, REVISION_SERIES_ID int, UOM_CODE varchar(50), WORK_FLOW_TEAM_ID int
+    PART_NUM_TMPL_ID int, PART_TYPE_ID int, REVISION_SERIES_ID int, UOM_CODE varchar(50),
+    WORK_FLOW_TEAM_ID int
 );
 CREATE TABLE DP_LEVEL_DOC (
-    GENO_KEY int
+    GENO_KEY int, TRANSMITTAL_NEEDED int DEFAULT 0, CORR_SOURCE int DEFAULT 0
 );
 CREATE TABLE DP_LEVEL_LINK_GENO (
     GENO_KEY int, LINKED_GENO_KEY int, OBJECT_GENO_KEY int, PART_ID int, OBJECT int
@@ -117,12 +121,13 @@ CREATE TABLE PART_DOCUMENTS_REV (
 CREATE TABLE DOC_INFO (
     IDOC_ID int PRIMARY KEY, DOC_DESCRIPTION varchar(1000), DOC_NO varchar(100), DOC_STATUS int DEFAULT 0,
     FILE_ID int, GENO_KEY int, INT_REV_NO int DEFAULT 0, NO_OF_SHEETS int, REV_NO_VALUE varchar(50),
-    SHEET_NO int, SHEET_SIZE varchar(50)
+    SHEET_NO varchar(20), SHEET_SIZE varchar(50), ORDER_ID int, REV_SERIES_ID int, USER_REV_NO_VALUE varchar(20),
+    IS_DEPENDENT int DEFAULT 0, RECIVE_BACK_ON datetime, APP_STAT_CODE varchar(20), CLIENT_REF varchar(100)
 );
 CREATE TABLE DOC_INFO_REV (
     DOC_DESCRIPTION varchar(1000), DOC_NO varchar(100), DOC_STATUS int DEFAULT 0, FILE_ID int, GENO_KEY int,
     IDOC_ID int, INT_REV_NO int DEFAULT 0, NO_OF_SHEETS int, REV_NO_VALUE varchar(50), SHEET_NO int,
-    SHEET_SIZE varchar(50)
+    SHEET_SIZE varchar(50), RECIVE_BACK_ON datetime, APP_STAT_CODE varchar(20), CLIENT_REF varchar(100)
 );
 -- Parent/child relations between document revisions, walked by DOC_RELATION_RECURSE_DOWN below
 -- (the code names no relation table; this one is the procedure's own input).
@@ -136,7 +141,8 @@ CREATE TABLE DOC_SIZE_MSTR (
     SHT_DESC varchar(1000), SHT_SIZE varchar(50)
 );
 CREATE TABLE FILE_INDEX (
-    FILE_ID int PRIMARY KEY, COUT_BY varchar(50), DOC_TYPE varchar(50), FILE_TYPE varchar(50)
+    FILE_ID int PRIMARY KEY, COUT_BY varchar(50), DOC_TYPE varchar(50), FILE_TYPE varchar(50),
+    ORIGINAL_F_NAME varchar(255), COUT_PATH varchar(255)
 );
 CREATE TABLE SEC_GENEALOGY_USER (
     GENO_KEY int, LOGIN_NAME varchar(50), CAN_ADD int
@@ -169,12 +175,13 @@ CREATE TABLE USER_PLANTS (
 CREATE TABLE PART_PLANT (
     ATT1 varchar(100), ATT10 varchar(100), ATT11 varchar(100), ATT12 varchar(100), ATT13 varchar(100),
     ATT14 varchar(100), ATT15 varchar(100), ATT2 varchar(100), ATT3 varchar(100), ATT4 varchar(100),
-    ATT5 varchar(100), ATT6 varchar(100), ATT7 varchar(100), ATT8 varchar(100), ATT9 varchar(100), PART_ID int,
-    PLANT_ID int
+    ATT5 varchar(100), ATT6 varchar(100), ATT7 varchar(100), ATT8 varchar(100), ATT9 varchar(100),
+    PART_ID int, PLANT_ID int
 );
 -- Which plant an object (OBJECT_TYPE 2 part, 8 BOM) was added to (OPERATION_TYPE) or removed from.
 CREATE TABLE PLANT_OBJECTS (
-    OBJECT_ERP_STATUS int DEFAULT 0, OBJECT_ID int, OBJECT_TYPE int, OPERATION_TYPE int DEFAULT 0, PLANT_ID int
+    OBJECT_ERP_STATUS int DEFAULT 0, OBJECT_ID int, OBJECT_TYPE int, OPERATION_TYPE int DEFAULT 0,
+    PLANT_ID int
 );
 CREATE TABLE ATTRIBUTE_MASTER (
     ATTRIBUTE_ID int PRIMARY KEY, ATTRIBUTE_LABEL varchar(255), ATTRIBUTE_NAME varchar(255),
@@ -182,10 +189,10 @@ CREATE TABLE ATTRIBUTE_MASTER (
     LOV_TYPE int, MANDATORY int, VISIBLE int
 );
 CREATE TABLE ATTRIBUTE_CATEGORY_LINK (
-    ATTRIBUTE_CATEGORY_ID int
+    ATTRIBUTE_CATEGORY_ID int, ATTRIBUTE_ID int NOT NULL
 );
 CREATE TABLE PLANT_ATTRIBUTE_CATEGORY_LINK (
-    ATTRIBUTE_CATEGORY_ID int
+    ATTRIBUTE_CATEGORY_ID int, PLANT_ID int NOT NULL
 );
 CREATE TABLE ATTRIBUTE_DATE_LOV (
     ATTRIBUTE_ID int, LOV_VALUE varchar(255)
@@ -198,27 +205,28 @@ CREATE TABLE ATTRIBUTE_TEXT_LOV (
 );
 -- Attribute values of an object in a plant: TEXT_n / NUMBER_n / DATE_n slots.
 CREATE TABLE OBJECT_ATTRIBUTE_VALUES (
-    DATE_1 datetime, DATE_10 datetime, DATE_11 datetime, DATE_12 datetime, DATE_13 datetime, DATE_14 datetime,
-    DATE_15 datetime, DATE_16 datetime, DATE_17 datetime, DATE_18 datetime, DATE_19 datetime, DATE_2 datetime,
-    DATE_20 datetime, DATE_21 datetime, DATE_22 datetime, DATE_23 datetime, DATE_24 datetime, DATE_25 datetime,
-    DATE_26 datetime, DATE_27 datetime, DATE_28 datetime, DATE_29 datetime, DATE_3 datetime, DATE_30 datetime,
-    DATE_4 datetime, DATE_5 datetime, DATE_6 datetime, DATE_7 datetime, DATE_8 datetime, DATE_9 datetime,
-    NUMBER_1 numeric(18,4), NUMBER_10 numeric(18,4), NUMBER_11 numeric(18,4), NUMBER_12 numeric(18,4),
-    NUMBER_13 numeric(18,4), NUMBER_14 numeric(18,4), NUMBER_15 numeric(18,4), NUMBER_16 numeric(18,4),
-    NUMBER_17 numeric(18,4), NUMBER_18 numeric(18,4), NUMBER_19 numeric(18,4), NUMBER_2 numeric(18,4),
-    NUMBER_20 numeric(18,4), NUMBER_21 numeric(18,4), NUMBER_22 numeric(18,4), NUMBER_23 numeric(18,4),
-    NUMBER_24 numeric(18,4), NUMBER_25 numeric(18,4), NUMBER_26 numeric(18,4), NUMBER_27 numeric(18,4),
-    NUMBER_28 numeric(18,4), NUMBER_29 numeric(18,4), NUMBER_3 numeric(18,4), NUMBER_30 numeric(18,4),
-    NUMBER_4 numeric(18,4), NUMBER_5 numeric(18,4), NUMBER_6 numeric(18,4), NUMBER_7 numeric(18,4),
-    NUMBER_8 numeric(18,4), NUMBER_9 numeric(18,4), OBJECT_ID int, OBJECT_REV_NO int, OBJECT_TYPE int,
-    PLANT_ID int, TEXT_1 varchar(1000), TEXT_10 varchar(1000), TEXT_11 varchar(1000), TEXT_12 varchar(1000),
+    DATE_1 datetime, DATE_10 datetime, DATE_11 datetime, DATE_12 datetime, DATE_13 datetime,
+    DATE_14 datetime, DATE_15 datetime, DATE_16 datetime, DATE_17 datetime, DATE_18 datetime,
+    DATE_19 datetime, DATE_2 datetime, DATE_20 datetime, DATE_21 datetime, DATE_22 datetime,
+    DATE_23 datetime, DATE_24 datetime, DATE_25 datetime, DATE_26 datetime, DATE_27 datetime,
+    DATE_28 datetime, DATE_29 datetime, DATE_3 datetime, DATE_30 datetime, DATE_4 datetime, DATE_5 datetime,
+    DATE_6 datetime, DATE_7 datetime, DATE_8 datetime, DATE_9 datetime, NUMBER_1 numeric(18,4),
+    NUMBER_10 numeric(18,4), NUMBER_11 numeric(18,4), NUMBER_12 numeric(18,4), NUMBER_13 numeric(18,4),
+    NUMBER_14 numeric(18,4), NUMBER_15 numeric(18,4), NUMBER_16 numeric(18,4), NUMBER_17 numeric(18,4),
+    NUMBER_18 numeric(18,4), NUMBER_19 numeric(18,4), NUMBER_2 numeric(18,4), NUMBER_20 numeric(18,4),
+    NUMBER_21 numeric(18,4), NUMBER_22 numeric(18,4), NUMBER_23 numeric(18,4), NUMBER_24 numeric(18,4),
+    NUMBER_25 numeric(18,4), NUMBER_26 numeric(18,4), NUMBER_27 numeric(18,4), NUMBER_28 numeric(18,4),
+    NUMBER_29 numeric(18,4), NUMBER_3 numeric(18,4), NUMBER_30 numeric(18,4), NUMBER_4 numeric(18,4),
+    NUMBER_5 numeric(18,4), NUMBER_6 numeric(18,4), NUMBER_7 numeric(18,4), NUMBER_8 numeric(18,4),
+    NUMBER_9 numeric(18,4), OBJECT_ID int, OBJECT_REV_NO int, OBJECT_TYPE int, PLANT_ID int,
+    TEXT_1 varchar(1000), TEXT_10 varchar(1000), TEXT_11 varchar(1000), TEXT_12 varchar(1000),
     TEXT_13 varchar(1000), TEXT_14 varchar(1000), TEXT_15 varchar(1000), TEXT_16 varchar(1000),
     TEXT_17 varchar(1000), TEXT_18 varchar(1000), TEXT_19 varchar(1000), TEXT_2 varchar(1000),
     TEXT_20 varchar(1000), TEXT_21 varchar(1000), TEXT_22 varchar(1000), TEXT_23 varchar(1000),
     TEXT_24 varchar(1000), TEXT_25 varchar(1000), TEXT_26 varchar(1000), TEXT_27 varchar(1000),
     TEXT_28 varchar(1000), TEXT_29 varchar(1000), TEXT_3 varchar(1000), TEXT_30 varchar(1000),
     TEXT_4 varchar(1000), TEXT_5 varchar(1000), TEXT_6 varchar(1000), TEXT_7 varchar(1000),
-    TEXT_8 varchar(1000), TEXT_9 varchar(1000)
+    TEXT_8 varchar(1000), TEXT_9 varchar(1000), ATTR1 varchar(255), ATTR2 varchar(255), ATTR3 varchar(255)
 );
 
 -- ===== Custom properties =====
@@ -280,11 +288,11 @@ CREATE TABLE BOM_DTL (
     CONV_UOM4 varchar(50), CONV_UOM5 varchar(50), CONV_VOL1 numeric(18,4), CONV_VOL2 numeric(18,4),
     CONV_VOL3 numeric(18,4), CONV_VOL4 numeric(18,4), CONV_VOL5 numeric(18,4), DEPEND_ID int,
     GROSS_WEIGHT numeric(18,4), IS_DELETED int DEFAULT 0, IS_NON_MOUNTED int DEFAULT 0, ITEM_CAT_ID int,
-    ITEM_INDICATOR int DEFAULT 0, ITEM_NO int, ITEM_PART_REV_NO_ON_RELEASE varchar(50), ITEM_QTY numeric(18,4),
-    LAST_MODIFIED_BOM_INT_REV_NO int, MBOM_ID int, NET_VOLUME numeric(18,4), NET_WEIGHT_UOM varchar(50),
-    ORDER_ID int, PARENT_BOM_INT_REV_NO int, PART_ID int, PLANT_ID int, PROCESS_ID int,
-    QTY_AS_REQD int DEFAULT 0, SHAPE_ID int, SOURCE_ID int, SPARE_PART_IND_ID int, STD_BOM_ITEM_ID int,
-    STORE_ID int, SUB_ITEM_NO varchar(50), SUPPLY_TYPE_ID int, TEXT_ITEM1 varchar(1000),
+    ITEM_INDICATOR int DEFAULT 0, ITEM_NO int, ITEM_PART_REV_NO_ON_RELEASE varchar(50),
+    ITEM_QTY numeric(18,4), LAST_MODIFIED_BOM_INT_REV_NO int, MBOM_ID int, NET_VOLUME numeric(18,4),
+    NET_WEIGHT_UOM varchar(50), ORDER_ID int, PARENT_BOM_INT_REV_NO int, PART_ID int, PLANT_ID int,
+    PROCESS_ID int, QTY_AS_REQD int DEFAULT 0, SHAPE_ID int, SOURCE_ID int, SPARE_PART_IND_ID int,
+    STD_BOM_ITEM_ID int, STORE_ID int, SUB_ITEM_NO varchar(50), SUPPLY_TYPE_ID int, TEXT_ITEM1 varchar(1000),
     TEXT_ITEM2 varchar(1000), UNIT_WEIGHT numeric(18,4), VAR_SIZE1 varchar(100), VAR_SIZE2 varchar(100),
     VAR_SIZE3 varchar(100), VAR_SIZE4 varchar(100), VAR_SIZE5 varchar(100), VAR_SIZE6 varchar(100),
     VAR_SIZE7 varchar(100), VAR_SIZE8 varchar(100), VAR_SIZE9 varchar(100), WEIGHT_UOM varchar(50)
@@ -323,11 +331,11 @@ CREATE TABLE REDLINE_BOM_DTL (
     IS_DELETED int DEFAULT 0, IS_NON_MOUNTED int DEFAULT 0, ITEM_CAT_ID int, ITEM_ID int,
     ITEM_INDICATOR int DEFAULT 0, ITEM_MODE int, ITEM_NO int, ITEM_QTY numeric(18,4),
     LAST_MODIFIED_BOM_INT_REV_NO int, NET_VOLUME numeric(18,4), OLD_CHILD_PART_ID int, ORDER_ID int,
-    PLANT_ID int, QTY_AS_REQD int DEFAULT 0, REQUEST_ID int, SHAPE_ID int, SOURCE_ID int, STD_BOM_ITEM_ID int,
-    SUB_ITEM_NO varchar(50), TEXT_ITEM1 varchar(1000), TEXT_ITEM2 varchar(1000), VAR_SIZE1 varchar(100),
-    VAR_SIZE2 varchar(100), VAR_SIZE3 varchar(100), VAR_SIZE4 varchar(100), VAR_SIZE5 varchar(100),
-    VAR_SIZE6 varchar(100), VAR_SIZE7 varchar(100), VAR_SIZE8 varchar(100), VAR_SIZE9 varchar(100),
-    WEIGHT_UOM varchar(50)
+    PLANT_ID int, QTY_AS_REQD int DEFAULT 0, REQUEST_ID int, SHAPE_ID int, SOURCE_ID int,
+    STD_BOM_ITEM_ID int, SUB_ITEM_NO varchar(50), TEXT_ITEM1 varchar(1000), TEXT_ITEM2 varchar(1000),
+    VAR_SIZE1 varchar(100), VAR_SIZE2 varchar(100), VAR_SIZE3 varchar(100), VAR_SIZE4 varchar(100),
+    VAR_SIZE5 varchar(100), VAR_SIZE6 varchar(100), VAR_SIZE7 varchar(100), VAR_SIZE8 varchar(100),
+    VAR_SIZE9 varchar(100), WEIGHT_UOM varchar(50)
 );
 CREATE TABLE REDLINE_CR_BOM_LINK (
     BOM_ID int, OBJECT_TYPE int, REQUEST_ID int
@@ -345,8 +353,9 @@ CREATE TABLE CIRCUIT_DEPENDENCY_MASTER (
     CIRCUIT_DEPENDENCY_ID int PRIMARY KEY, CIRCUIT_DEPENDENCY varchar(50)
 );
 CREATE TABLE CONFIG_BOM (
-    ALLOW_PART_NO_DUPLICATE_BOM int, BOM_ROUTING int, COMP_BOM_CHILD_BOM_REL int, COMP_BOM_CHILD_PART_REL int,
-    COMP_BOM_PARENT_PART_NOT_REL int, RESTRICT_DELETED_ITEM_IN_BOM int, REV_SERIES_ID int
+    ALLOW_PART_NO_DUPLICATE_BOM int, BOM_ROUTING int, COMP_BOM_CHILD_BOM_REL int,
+    COMP_BOM_CHILD_PART_REL int, COMP_BOM_PARENT_PART_NOT_REL int, RESTRICT_DELETED_ITEM_IN_BOM int,
+    REV_SERIES_ID int
 );
 
 -- ===== Accessories, substitutes, vendors =====
@@ -361,16 +370,18 @@ CREATE TABLE SUBSTITUTE_PARTS_DEL (
     ITEM_ID int, REMARKS varchar(1000), REVISION_NO int, SUB_PART_ID int
 );
 CREATE TABLE BOM_SOURCE_VENDOR_DETAILS (
-    ITEM_ID int, PART_VENDORS varchar(50), PRIORITY int, VENDOR_CODE varchar(50), VENDOR_REMARKS varchar(1000)
+    ITEM_ID int, PART_VENDORS varchar(50), PRIORITY int, VENDOR_CODE varchar(50),
+    VENDOR_REMARKS varchar(1000)
 );
 
 -- ===== Change requests and change notices =====
 
 CREATE TABLE CR_MST (
-    CR_ID int PRIMARY KEY, CR_REF_NO varchar(100)
+    CR_ID int PRIMARY KEY, CR_REF_NO varchar(100), STATUS int DEFAULT 0, APPROVED_BY varchar(50),
+    APPROVED_ON datetime
 );
 CREATE TABLE CR_OBJECTS (
-    CR_ID int, INT_REV_NO int DEFAULT 0, OBJECT_ID int, OBJECT_TYPE int
+    CR_ID int, INT_REV_NO int DEFAULT 0, OBJECT_ID int, OBJECT_TYPE int, DCN_ID int
 );
 CREATE TABLE CR_REQUESTS (
     CR_ID int, IS_GENERATED int DEFAULT 0, OBJECT_ID int, OBJECT_TYPE int, REQUEST_ID int,
@@ -443,10 +454,10 @@ CREATE TABLE FO_DTL (
     FO_ID int, PART_ID int
 );
 CREATE TABLE WBS_HEADER (
-    ORDER_ID int, STATUS int DEFAULT 0, WBS_ID int
+    ORDER_ID int, STATUS int DEFAULT 0, WBS_ID int, WBS_REF_NO varchar(50)
 );
 CREATE TABLE WBS_DETAILS (
-    TASK_ID int, TASK_NAME varchar(255), TASK_REVNO int, WBS_ID int
+    TASK_ID int, TASK_NAME varchar(255), TASK_REVNO int, WBS_ID int, STATUS int DEFAULT 0
 );
 CREATE TABLE WBS_OBJECTS (
     LINK_TYPE int, OBJECT_ID int, OBJECT_TYPE int, PERCENTAGE_PROGRESS numeric(18,4), TASK_ID int,
