@@ -201,5 +201,41 @@ namespace WBizLogics.Tests
             Assert.Equal("PRT-4000", oDs.Tables["General_Details"].Rows[0]["PART_NO"]);
             Assert.Equal(16, oDs.Tables.Count);
         }
+    
+        [Fact]
+        public void ReferenceDataAndDefaultsAreRead()
+        {
+            Session.Sql("INSERT INTO DP_LEVEL_PART (GENO_KEY, REVISION_SERIES_ID, UOM_CODE, PART_TYPE_ID, IS_APPROVAL_REQD, PART_LENGTH) VALUES (20, 1, N'EA', 1, 1, 8)");
+            int iStatus = 0;
+            int iPartId = Create(NewPart("PRT-5000"), ref iStatus);
+            DataSet oDs = null;
+            string sErr = "";
+            Assert.True(moPart.GetMasterData(ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
+            Assert.Contains(oDs.Tables["IN"].Select(), r => r["UOM"].Equals("Kilogram"));
+            Assert.True(moPart.GetMasterAttributeData(ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
+            Assert.Equal("Colour", oDs.Tables["ATTRIBUTES"].Rows[0]["ATTRIBUTE_LABEL"]);
+            Assert.True(moPart.GetCustomProperty(ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
+            Assert.Equal(4, oDs.Tables.Count);
+
+            Assert.True(moPart.GetDefaultPropAndSettings(iPartId, 20, ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
+            Assert.Equal(8, Convert.ToInt32(oDs.Tables["DefProperties"].Rows[0]["PART_LENGTH"]));
+            Assert.Equal("Bracket PRT-5000", oDs.Tables["SavedProperties"].Rows[0]["PART_DESC"]);
+            Assert.True(moPart.GetDefaultProperties(20, ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
+            Assert.Equal("EA", oDs.Tables[0].Rows[0]["UOM_CODE"]);
+            Assert.Equal(1, moPart.GetRevisionSeriesDetailsForPart(1, ref oDs, ref sErr));
+            Assert.Equal(-1, moPart.GetRevisionSeriesDetailsForPart(99, ref oDs, ref sErr));
+            Assert.True(moPart.GetPartUsedBOM(iPartId, 0, ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
+
+            DataSet oDsAttr = new DataSet();
+            oDsAttr.Tables.Add().Columns.AddRange(new[] { new DataColumn("MANDATORY", typeof(int)), new DataColumn("CHAR_VALUE") });
+            oDsAttr.Tables[0].Rows.Add(1, "x");
+            Assert.Equal(1, moPart.CheckMandatoryAttributes(oDsAttr));
+            oDsAttr.Tables[0].Rows.Add(1, "");
+            Assert.Equal(-1, moPart.CheckMandatoryAttributes(oDsAttr));
+
+            Assert.Equal(1, moPart.SaveViewsforAddandUpdate(20, 2, 0, 7, Session.Login, ref moTools, ref sErr));
+            Assert.Equal(1, moPart.SaveViewsforAddandUpdate(20, 2, 1, 8, Session.Login, ref moTools, ref sErr));
+            Assert.Equal(8, Convert.ToInt32(Session.Scalar("SELECT VIEW_ID FROM OBJECT_VIEWS_CACHE WHERE GENO_KEY = 20 AND CUSTOMIZE_OBJECT = 2")));
+        }
     }
 }
