@@ -362,7 +362,23 @@ namespace SqlServerStandIn
                     }
                 }
                 else
-                    RunSql(((SqlStatement)statement).Sql, w);
+                {
+                    SqlStatement sql = (SqlStatement)statement;
+                    RunSql(sql.Branches == null ? sql.Sql : sql.Typed(sql.Branches.ConvertAll(Describe)), w);
+                }
+            }
+        }
+
+        // The column types of a statement, without running it.
+        Type[] Describe(string sql)
+        {
+            using (NpgsqlCommand command = new NpgsqlCommand(sql, pg))
+            using (NpgsqlDataReader reader = command.ExecuteReader(CommandBehavior.SchemaOnly))
+            {
+                Type[] types = new Type[reader.FieldCount];
+                for (int i = 0; i < types.Length; i++)
+                    types[i] = reader.GetFieldType(i);
+                return types;
             }
         }
 

@@ -34,6 +34,10 @@ namespace SqlServerStandIn
     sealed class SqlStatement : Statement
     {
         public string Sql;
+        // Set for a UNION with '' or NULL select items (TSql.UnionLiterals): each branch alone, to be
+        // described, and Typed, which gives Sql with those items converted to the branches' types.
+        public List<string> Branches;
+        public Func<List<Type[]>, string> Typed;
         public SqlStatement(string sql) { Sql = sql; }
     }
 
@@ -218,7 +222,7 @@ namespace SqlServerStandIn
                     i++;
                 i = SkipParens(t, i);
                 IfStatement stmt = new IfStatement();
-                stmt.Condition = Rewrite(t.GetRange(start, i - start), false);
+                stmt.Condition = Render(Rewrite(t.GetRange(start, i - start), false)).Trim();
                 stmt.Then = ParseBranch(t, ref i);
                 stmt.Else = new List<Statement>();
                 if (i < t.Count && t[i].Is("ELSE"))
@@ -292,10 +296,13 @@ namespace SqlServerStandIn
                 string option = t.Count > 1 ? t[1].Text.ToUpperInvariant() : "";
                 return new SetStatement(option, t[t.Count - 1].Is("ON"));
             }
-            return new SqlStatement(Rewrite(t, first));
+            t = Rewrite(t, first);
+            SqlStatement statement = new SqlStatement(Render(t).Trim());
+            UnionLiterals(t, statement);
+            return statement;
         }
 
-        static string Rewrite(List<Token> t, bool first)
+        static List<Token> Rewrite(List<Token> t, bool first)
         {
             t = ApplyTokenRules(t);
             SelectInto(t);
@@ -305,7 +312,7 @@ namespace SqlServerStandIn
             Apply(t);
             t = ProcedureCall(t, first);
             RecursiveWith(t);
-            return Render(t).Trim();
+            return t;
         }
 
         // Rules that look at one token at a time.
@@ -328,6 +335,14 @@ namespace SqlServerStandIn
                     string name = tok.Text.Substring(1, tok.Text.Length - 2).Replace("]]", "]");
                     string text = IsPlainIdentifier(name) ? name : "\"" + name.Replace("\"", "\"\"") + "\"";
                     result.Add(new Token(TokenKind.Name, text, tok.Space));
+                    continue;
+                }
+                // DO as a table alias ("FROM DCN_OBJECTS DO", "DO.OBJECT_ID") -> "DO", a reserved word
+                // in PostgreSQL; not the DO of "ON CONFLICT ... DO NOTHING/UPDATE"
+                if (tok.Kind == TokenKind.Word && tok.Is("DO") && i > 0 && (t[i - 1].Kind == TokenKind.Word || t[i - 1].Kind == TokenKind.Name
+                    || t[i - 1].Is(".") || (i + 1 < t.Count && t[i + 1].Is("."))) && !(i + 1 < t.Count && (t[i + 1].Is("NOTHING") || t[i + 1].Is("UPDATE"))))
+                {
+                    result.Add(new Token(TokenKind.Name, "\"DO\"", tok.Space));
                     continue;
                 }
                 result.Add(tok);
@@ -437,23 +452,10 @@ namespace SqlServerStandIn
             {
                 if (!t[i].Is("SELECT"))
                     continue;
-                int itemStart = i + 1;
-                if (itemStart < t.Count && (t[itemStart].Is("DISTINCT") || t[itemStart].Is("ALL")))
-                    itemStart++;
-                int depth = 0;
-                for (int k = itemStart; k <= t.Count; k++)
+                List<int[]> items = SelectItems(t, i);
+                for (int n = items.Count - 1; n >= 0; n--)
                 {
-                    bool end = k == t.Count || (depth == 0 && (t[k].Is(")") || t[k].Is(";") || IsAny(t[k], SelectListEnd)));
-                    if (k < t.Count && !end)
-                    {
-                        if (t[k].Is("("))
-                            depth++;
-                        else if (t[k].Is(")"))
-                            depth--;
-                        if (!(depth == 0 && t[k].Is(",")))
-                            continue;
-                    }
-                    // t[itemStart .. k) is one item
+                    int itemStart = items[n][0], k = items[n][1];
                     if (k - itemStart >= 3 && (t[itemStart].Kind == TokenKind.Word || t[itemStart].Kind == TokenKind.Name) && t[itemStart + 1].Is("="))
                     {
                         Token alias = t[itemStart];
@@ -462,11 +464,150 @@ namespace SqlServerStandIn
                         t.Insert(k, new Token(TokenKind.Word, "AS", " "));
                         t.RemoveRange(itemStart, 2);
                     }
-                    if (end)
-                        break;
-                    itemStart = k + 1;
                 }
             }
+        }
+
+        // The items of the select list of the SELECT at t[select], as [start, end) token ranges.
+        static List<int[]> SelectItems(List<Token> t, int select)
+        {
+            List<int[]> items = new List<int[]>();
+            int itemStart = select + 1;
+            if (itemStart < t.Count && (t[itemStart].Is("DISTINCT") || t[itemStart].Is("ALL")))
+                itemStart++;
+            int depth = 0;
+            for (int k = itemStart; ; k++)
+            {
+                bool end = k == t.Count || (depth == 0 && (t[k].Is(")") || t[k].Is(";") || IsAny(t[k], SelectListEnd)));
+                if (end || (depth == 0 && t[k].Is(",")))
+                {
+                    items.Add(new[] { itemStart, k });
+                    if (end)
+                        return items;
+                    itemStart = k + 1;
+                }
+                else if (t[k].Is("("))
+                    depth++;
+                else if (t[k].Is(")"))
+                    depth--;
+            }
+        }
+
+        // SQL Server converts a '' or NULL select item of one UNION branch to the type that column
+        // has in the other branches ('' to 0, 1900-01-01 or false), and types a lone bare NULL item
+        // int; PostgreSQL makes them text. A lone SELECT's NULL items become CAST(NULL AS int) here;
+        // for a UNION the stand-in describes each branch alone and Typed converts the items.
+        static void UnionLiterals(List<Token> t, SqlStatement statement)
+        {
+            if (!t[0].Is("SELECT"))
+                return;
+            List<int[]> branches = new List<int[]>();
+            int start = 0, depth = 0, k = 0;
+            for (; k < t.Count; k++)
+            {
+                if (t[k].Is("("))
+                    depth++;
+                else if (t[k].Is(")"))
+                    depth--;
+                else if (depth == 0 && t[k].Is("UNION"))
+                {
+                    branches.Add(new[] { start, k });
+                    start = k + 1 < t.Count && t[k + 1].Is("ALL") ? k + 2 : k + 1;
+                    if (start >= t.Count || !t[start].Is("SELECT"))
+                        return;
+                }
+                else if (depth == 0 && (t[k].Is("ORDER") || t[k].Is("LIMIT") || t[k].Is("EXCEPT") || t[k].Is("INTERSECT")))
+                    break;
+            }
+            branches.Add(new[] { start, k });
+
+            // literals[b][c]: the token index of branch b's '' or NULL item c, else -1
+            List<int[]> literals = branches.ConvertAll(b => SelectItems(t, b[0]).ConvertAll(item => IsLiteralItem(t, item) ? item[0] : -1).ToArray());
+            Func<int, Type, string> converted = (index, type) =>
+            {
+                string name = PgType(type);
+                string value = t[index].Is("NULL") ? "NULL" : type == typeof(bool) ? "false" : type == typeof(DateTime) || type == typeof(DateOnly) ? "'1900-01-01'" : "0";
+                bool alias = index + 1 < t.Count && (t[index + 1].Kind == TokenKind.Word || t[index + 1].Kind == TokenKind.Name) && !IsAny(t[index + 1], SelectListEnd);
+                return "CAST(" + value + " AS " + name + ")" + (alias ? "" : " AS \"?column?\"");
+            };
+            if (branches.Count == 1)
+            {
+                foreach (int index in literals[0])
+                {
+                    if (index >= 0 && t[index].Is("NULL"))
+                        t[index] = new Token(TokenKind.Word, converted(index, typeof(int)), t[index].Space);
+                }
+                statement.Sql = Render(t).Trim();
+                return;
+            }
+            bool mixed = false;
+            for (int c = 0; c < literals[0].Length; c++)
+            {
+                mixed |= literals.Exists(b => c < b.Length && b[c] >= 0) && literals.Exists(b => c < b.Length && b[c] < 0);
+                mixed |= literals.TrueForAll(b => c < b.Length && b[c] >= 0 && t[b[c]].Is("NULL"));
+            }
+            if (!mixed)
+                return;
+            statement.Branches = branches.ConvertAll(b => Render(t.GetRange(b[0], b[1] - b[0])).Trim());
+            statement.Typed = types =>
+            {
+                string[] text = new string[t.Count];
+                for (int b = 0; b < branches.Count; b++)
+                {
+                    if (types[b].Length != literals[b].Length || types[b].Length != literals[0].Length)
+                        return statement.Sql;
+                }
+                for (int c = 0; c < literals[0].Length; c++)
+                {
+                    Type type = null;
+                    bool allNull = true;
+                    for (int b = 0; b < branches.Count; b++)
+                    {
+                        if (literals[b][c] < 0 && type == null && PgType(types[b][c]) != null)
+                            type = types[b][c];
+                        allNull &= literals[b][c] >= 0 && t[literals[b][c]].Is("NULL");
+                    }
+                    if (type == null && allNull)
+                        type = typeof(int);
+                    for (int b = 0; type != null && b < branches.Count; b++)
+                    {
+                        if (literals[b][c] >= 0)
+                            text[literals[b][c]] = converted(literals[b][c], type);
+                    }
+                }
+                StringBuilder sb = new StringBuilder();
+                for (int i = 0; i < t.Count; i++)
+                    sb.Append(t[i].Space).Append(text[i] ?? t[i].Text);
+                return sb.ToString().Trim();
+            };
+        }
+
+        // A select item that is only '' or NULL, with or without an alias.
+        static bool IsLiteralItem(List<Token> t, int[] item)
+        {
+            int length = item[1] - item[0];
+            if (length == 0)
+                return false;
+            Token first = t[item[0]];
+            if (!(first.Kind == TokenKind.String && first.Text == "''") && !(first.Kind == TokenKind.Word && first.Is("NULL")))
+                return false;
+            return length == 1 || (length == 2 && (t[item[0] + 1].Kind == TokenKind.Word || t[item[0] + 1].Kind == TokenKind.Name))
+                || (length == 3 && t[item[0] + 1].Is("AS"));
+        }
+
+        // The PostgreSQL type that a described non-text column has, or null.
+        static string PgType(Type type)
+        {
+            if (type == typeof(short)) return "smallint";
+            if (type == typeof(int)) return "int";
+            if (type == typeof(long)) return "bigint";
+            if (type == typeof(decimal)) return "numeric";
+            if (type == typeof(float)) return "real";
+            if (type == typeof(double)) return "float8";
+            if (type == typeof(DateTime)) return "timestamp";
+            if (type == typeof(DateOnly)) return "date";
+            if (type == typeof(bool)) return "boolean";
+            return null;
         }
 
         // OUTER APPLY x -> LEFT JOIN LATERAL x ON TRUE; CROSS APPLY -> CROSS JOIN LATERAL.
