@@ -716,8 +716,12 @@ namespace SqlServerStandIn
         static string Render(List<Token> t)
         {
             StringBuilder sb = new StringBuilder();
-            foreach (Token tok in t)
-                sb.Append(tok.Space).Append(tok.Text);
+            for (int i = 0; i < t.Count; i++)
+            {
+                // T-SQL takes a word right after a number ("GENO_KEY=20AND ..."); PostgreSQL wants a space.
+                bool glued = t[i].Space == "" && i > 0 && t[i - 1].Kind == TokenKind.Number && t[i].Kind == TokenKind.Word;
+                sb.Append(glued ? " " : t[i].Space).Append(t[i].Text);
+            }
             return sb.ToString();
         }
     }
