@@ -35,7 +35,7 @@ namespace WBizLogics.Tests
                 "INSERT INTO DOC_CORRESPONDENCE (CORR_ID, IDOC_ID, MAIL_SUBJECT, MAIL_DIRECTION, REPLY_REQUIRED, TO_BE_REPLIED_BY) VALUES " +
                 "(13800, 13100, N'Spec sent', 1, 1, NULL), (13801, 13101, N'Frame received', 0, 0, N'CLIENT')",
                 "INSERT INTO DOC_CORRESPONDENCE_DET (CORR_ID, OBJECT_ID, OBJECT_REVNO, PARENT_CORR_ID, GROUP_CORR_ID) VALUES (13800, 13300, 1, NULL, 13800), (13801, 13300, 0, 13800, 13800)",
-                "INSERT INTO PART_MASTER (PART_ID, PART_NO, PART_DESC) VALUES (13110, N'S13-DOCPART', N'Pump')",
+                "INSERT INTO PART_MASTER (PART_ID, PART_NO, PART_DESC) VALUES (13110, N'D13-DOCPART', N'Pump')",
                 "INSERT INTO PART_DOCUMENTS (PART_ID, IDOC_ID, DOC_REVNO) VALUES (13110, 13100, 1)",
                 "INSERT INTO DOC_INFO_LINKS (IDOC_ID, INT_REV_NO, X_IDOC_ID, X_INT_REV_NO) VALUES (13101, 0, 13100, 1), (13100, 1, 13102, 0), (13102, 0, 13103, 0)",
                 "INSERT INTO BOM_USAGE_MASTER (BOM_USAGE_ID, BOM_USAGE) VALUES (13121, N'Production')",
@@ -70,7 +70,7 @@ namespace WBizLogics.Tests
             Assert.Equal(new object[] { 13300, 13301 }, Column(oDs.Tables["PROJECTS"], "ORDER_ID").OrderBy(o => o).ToArray());
             Assert.Equal(new object[] { "Review spec" }, Column(oDs.Tables["TASKS"], "TASK_NAME"));
             Assert.Equal(new object[] { "Yes|Outgoing", "No|Incoming" }, oDs.Tables["CORRESPONDENCE"].Rows.Cast<DataRow>().Select(r => r["REPLAY_REQ"] + "|" + r["MAIL_DIR"]).ToArray());
-            Assert.Equal(new object[] { "S13-DOCPART" }, Column(oDs.Tables["PART"], "PART_NO"));
+            Assert.Equal(new object[] { "D13-DOCPART" }, Column(oDs.Tables["PART"], "PART_NO"));
             Assert.Equal(new object[] { "13101|.CHECKOUTICON" }, oDs.Tables["XREF"].Rows.Cast<DataRow>().Select(r => r["IDOC_ID"] + "|" + r["FILE_ICONS"]).ToArray());
             Assert.Equal(new object[] { "Production|COMPLETED|ALTERNATE" }, oDs.Tables["BOM"].Rows.Cast<DataRow>().Select(r => r["BOM_USAGE"] + "|" + r["BOM_STATUS_DESC"] + "|" + r["BOM_TYPE"]).ToArray());
             // A released client transmittal keeps its return data, a work-in-process one loses it;
@@ -88,7 +88,7 @@ namespace WBizLogics.Tests
             Assert.Equal(CEnum.ReturnCodes.Success, new cDocument().GetUsageInformationOld(13100, 1, ref oDs, ref sErr));
             Assert.True(oDs.Tables.Count == 11, sErr);
             Assert.Equal(new object[] { "Check spec", "Review spec" }, Column(oDs.Tables["TASKS"], "TASK_NAME").OrderBy(o => o).ToArray());
-            Assert.Equal(new object[] { "S13-DOCPART" }, Column(oDs.Tables["PART"], "PART_NO"));
+            Assert.Equal(new object[] { "D13-DOCPART" }, Column(oDs.Tables["PART"], "PART_NO"));
         }
 
         [Fact]

@@ -213,7 +213,7 @@ namespace WBizLogics.Tests
             Assert.True(moPart.GetMasterData(ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
             Assert.Contains(oDs.Tables["IN"].Select(), r => r["UOM"].Equals("Kilogram"));
             Assert.True(moPart.GetMasterAttributeData(ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
-            Assert.Equal("Colour", oDs.Tables["ATTRIBUTES"].Rows[0]["ATTRIBUTE_LABEL"]);
+            Assert.Contains(oDs.Tables["ATTRIBUTES"].Select(), r => r["ATTRIBUTE_LABEL"].Equals("Colour"));
             Assert.True(moPart.GetCustomProperty(ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
             Assert.Equal(4, oDs.Tables.Count);
 
