@@ -175,8 +175,9 @@ namespace WBizLogics.Tests
             Assert.True(moPart.GetPartDetails(iPartId, ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
             Assert.Equal("PRT-4000", oDs.Tables[0].Rows[0]["PART_NO"]);
 
+            Session.Sql("UPDATE PART_MASTER SET UNIT_WEIGHT = 2, WEIGHT_UOM = N'KG' WHERE PART_ID = " + iPartId);
             Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails(ref moTools, ref oDs, "", ref sErr));
-            Assert.Contains(oDs.Tables[0].Select(), r => r["PART_NO"].Equals("PRT-4000"));
+            Assert.Equal("Kilogram", oDs.Tables[0].Select("PART_NO = 'PRT-4000'")[0]["WEIGHT_UOM_DISPLAY"]);
             Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails(ref oDs, ref sErr));
             Assert.Empty(oDs.Tables["PART"].Rows);
             Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails("PRT-40", "PART_NO", ref oDs, ref sErr));
@@ -195,6 +196,10 @@ namespace WBizLogics.Tests
             Assert.False(bFlag);
             Assert.Equal(CEnum.ReturnCodes.Success, moPart.IsAllDocsReleased(iPartId, ref bFlag, ref sErr));
             Assert.True(bFlag);
+            Session.Sql("INSERT INTO DOC_INFO (IDOC_ID, DOC_NO, DOC_STATUS) VALUES (901, N'SPEC-901', 0)",
+                        "INSERT INTO PART_DOCUMENTS (PART_ID, IDOC_ID, LINK_TYPE) VALUES (" + iPartId + ", 901, 1)");
+            Assert.Equal(CEnum.ReturnCodes.Success, moPart.IsAllDocsReleased(iPartId, ref bFlag, ref sErr));
+            Assert.False(bFlag);
 
             CEnum.ReturnCodes eRet = CEnum.ReturnCodes.Error;
             Assert.True(moPart.GetPartDetails(iPartId, ref oDs, ref sErr, ref eRet) == CEnum.ReturnCodes.Success, sErr);
