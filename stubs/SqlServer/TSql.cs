@@ -312,7 +312,36 @@ namespace SqlServerStandIn
             Apply(t);
             t = ProcedureCall(t, first);
             RecursiveWith(t);
+            UnionOrderBy(t);
             return t;
+        }
+
+        // SQL Server lets the ORDER BY of a UNION name a select-list column with its table alias
+        // (ORDER BY PMR.INT_REV_NO); PostgreSQL takes the bare column name.
+        static void UnionOrderBy(List<Token> t)
+        {
+            bool union = false;
+            for (int k = 0, depth = 0; k < t.Count; k++)
+            {
+                if (t[k].Is("("))
+                    depth++;
+                else if (t[k].Is(")"))
+                    depth--;
+                else if (depth == 0 && t[k].Is("UNION"))
+                    union = true;
+                else if (depth == 0 && union && t[k].Is("ORDER"))
+                {
+                    for (int i = k + 1; i + 2 < t.Count && !t[i].Is(";"); i++)
+                    {
+                        if ((t[i].Kind == TokenKind.Word || t[i].Kind == TokenKind.Name) && t[i + 1].Is(".") && t[i + 2].Space == "")
+                        {
+                            t[i + 2].Space = t[i].Space;
+                            t.RemoveRange(i, 2);
+                        }
+                    }
+                    return;
+                }
+            }
         }
 
         // Rules that look at one token at a time.
