@@ -126,7 +126,7 @@ CREATE TABLE DOC_INFO (
 );
 CREATE TABLE DOC_INFO_REV (
     DOC_DESCRIPTION varchar(1000), DOC_NO varchar(100), DOC_STATUS int DEFAULT 0, FILE_ID int, GENO_KEY int,
-    IDOC_ID int, INT_REV_NO int DEFAULT 0, NO_OF_SHEETS int, REV_NO_VALUE varchar(50), SHEET_NO int,
+    IDOC_ID int, INT_REV_NO int DEFAULT 0, NO_OF_SHEETS int, REV_NO_VALUE varchar(50), SHEET_NO varchar(20),
     SHEET_SIZE varchar(50), RECIVE_BACK_ON datetime, APP_STAT_CODE varchar(20), CLIENT_REF varchar(100)
 );
 -- Parent/child relations between document revisions, walked by DOC_RELATION_RECURSE_DOWN below

@@ -28,8 +28,8 @@ namespace WBizLogics
 
         /// <summary>DCN_MST.STATUS: 0 under creation, 1 completed (in review), 2 accepted (released), 3 cancelled.</summary>
         public enum EnumCNStatus { UnderCreation = 0, Completed = 1, Accepted = 2, Cancelled = 3 }
-        /// <summary>DCN_REQUEST_DET.REQUEST_STATUS.</summary>
-        public enum EnumPartCNReqStatus { Pending = 0, Accepted = 1, Approved = Accepted, Released = 2 }
+        /// <summary>DCN_REQUEST_DET.REQUEST_STATUS: 0 pending, 1 accepted (cCommon's twin query reads 1 for released and approved).</summary>
+        public enum EnumPartCNReqStatus { Pending = 0, Accepted = 1, Approved = Accepted, Released = Accepted }
         /// <summary>WF_RUN_ROUTING_HISTORY.STATUS of an open step.</summary>
         public enum EnumWFStatus { ActiveRunning = 0, ActiveNotRunning = 1 }
         public enum EnumStageTypes { Start = 0 }

@@ -299,7 +299,7 @@ namespace WBizLogics
                         rsErr = WMsg.MsgManager.GetMessage("M_5397") + sDCN_REF_NO + ")";//There are objects in Part CN which were not accepted. Cannot release the CN.
                         return -1;
                     }
-                    if (ds.Tables[3].Rows.Count > 1 && ds.Tables[3].Rows[0]["CNT"] != DBNull.Value
+                    if (ds.Tables[3].Rows.Count > 0 && ds.Tables[3].Rows[0]["CNT"] != DBNull.Value
                         && Convert.ToInt32(ds.Tables[3].Rows[0]["CNT"].ToString()) > 0)
                     {
                         rsErr = WMsg.MsgManager.GetMessage("M_6920") + sDCN_REF_NO + ")";
@@ -666,7 +666,7 @@ namespace WBizLogics
                 {
                     throw new Exception(sErr);
                 }
-
+                r = (int)rCode;
                 if (!((r == 1) && (ds != null)) || (ds.Tables.Count < 1))
                 {
                     rsErr = CAccessGateway.GetMessage(WMsg.MsgManager.GetMessage("M_5678"), 2222453, true);

@@ -109,10 +109,7 @@ namespace WBizLogics
 						}
 						if( oOldTempRow!=null && oNewTempRow!=null )
 						{
-							// This label also reads "Revision series", so a GENO_KEY change and a
-							// REV_SERIES_ID change give the same wording and differ only in the
-							// values shown.
-							sChanges = sChanges+ " Revision series changed (" + oOldTempRow["GENEALOGY_STRING"].ToString()+ " -->" + oNewTempRow["GENEALOGY_STRING"].ToString() + ") ";
+							sChanges = sChanges+ " Genealogy changed (" + oOldTempRow["GENEALOGY_STRING"].ToString()+ " -->" + oNewTempRow["GENEALOGY_STRING"].ToString() + ") ";
 						}
 					}	
 					
@@ -426,7 +423,7 @@ namespace WBizLogics
 			// and deletions, and the second reports additions. This block indexes PART_VENDORS by
 			// name, so a set without that table throws and the whole call returns Error, dropping
 			// changes already collected.
-			if (oDsOld != null && oDsOld.Tables.Count > 0 && oDsOld.Tables["PART_VENDORS"].Rows.Count > 0)
+			if (oDsOld != null && oDsOld.Tables.Count > 0)
 			{
 				foreach (DataRow odtRow in oDsOld.Tables["PART_VENDORS"].Rows)
 				{
@@ -583,7 +580,7 @@ namespace WBizLogics
 
 		/// <summary>
 		/// Lists the documents linked to the part along with the part's revision numbers. LR is
-		/// "Link" when LINK_TYPE is 1 and "Refer" for any other value.
+		/// "Link" when LINK_TYPE is 0 and "Refer" for any other value.
 		/// </summary>
 		public CEnum.ReturnCodes GetPartDocDetails(int iPartId, ref   DataSet oDs, ref string GetPartDocDetailsErr)
 		{
@@ -597,7 +594,7 @@ namespace WBizLogics
 				// The inner join on REV_SERIES_DTL_MSTR keeps only documents whose part has a
 				// matching revision detail row. A part without one returns no documents at all.
 				ssQry[0]="*, SELECT distinct  PD.PART_ID,DI.*,RSDM.EXTERNAL_REV_NO,"
-				+" ( select D.EXTERNAL_REV_NO_MINOR  from REV_SERIES_DTL_MSTR D where D.REV_SERIES_ID=PM.REV_SERIES_ID and D.INTERNAL_REV_NO=PM.INT_VER_NO )as EXTERNAL_REV_NO_MINOR,  (select case PD.LINK_TYPE when 1 then 'Link' else 'Refer' end)" +
+				+" ( select D.EXTERNAL_REV_NO_MINOR  from REV_SERIES_DTL_MSTR D where D.REV_SERIES_ID=PM.REV_SERIES_ID and D.INTERNAL_REV_NO=PM.INT_VER_NO )as EXTERNAL_REV_NO_MINOR,  (select case PD.LINK_TYPE when 0 then 'Link' else 'Refer' end)" +
 				" as LR    FROM  PART_DOCUMENTS PD,DOC_INFO  DI,REV_SERIES_DTL_MSTR RSDM,PART_MASTER PM"+
 				" where PD.PART_ID="+iPartId+" and PD.IDOC_ID=DI.IDOC_ID  and PD.PART_ID=PM.PART_ID and RSDM.REV_SERIES_ID=PM.REV_SERIES_ID"+
 				" and RSDM.INTERNAL_REV_NO=PM.INT_REV_NO";
