@@ -11,6 +11,7 @@ namespace WBizLogics.Tests
     public class PartStatusTests
     {
         private Shared.Tools moTools = Session.Start();
+        private string msBody = "";
 
         static PartStatusTests()
         {
@@ -46,8 +47,8 @@ namespace WBizLogics.Tests
         private CEnum.ReturnCodes Change(CPartMaster oPart, int iPartId, Enumerators.Part_Actions eAction, ref string sMsg, ref DataSet oDsMail, ref string sSubject)
         {
             int iStatus = -1;
-            string sComment = "", sBody = "";
-            return oPart.ChangeStatus(iPartId, ref iStatus, eAction, ref sComment, ref oDsMail, ref sSubject, ref sBody, ref sMsg, ref moTools);
+            string sComment = "";
+            return oPart.ChangeStatus(iPartId, ref iStatus, eAction, ref sComment, ref oDsMail, ref sSubject, ref msBody, ref sMsg, ref moTools);
         }
 
         [Fact]
@@ -70,6 +71,7 @@ namespace WBizLogics.Tests
             Assert.Equal(1, Convert.ToInt32(oRow["PART_STATUS"]));
             Assert.Equal(Session.Login, oRow["APPROVED_BY"]);
             Assert.Equal(" Part (PRT-5101) Approved.", sSubject);
+            Assert.StartsWith("Part PRT-5101 has been Approved\r\nApproved by : TESTER", msBody);
             Assert.Contains(oDsMail.Tables[0].Select(), r => r["LOGIN_NAME"].Equals("PS_AUTHOR") && r["ACTION"].Equals("Created"));
 
             Assert.Equal(CEnum.ReturnCodes.Error, Change(oPart, 5101, Enumerators.Part_Actions.Obsolete, ref sMsg, ref oDsMail, ref sSubject));
