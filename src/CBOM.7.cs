@@ -234,7 +234,7 @@ namespace WBizLogics
             int iRet = 0;
             iCount = 0;
             string sTable = string.Empty;
-            IsMatConfigurPart = true;
+            IsMatConfigurPart = false;
 
             try
             {

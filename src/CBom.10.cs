@@ -231,16 +231,17 @@ namespace WBizLogics
         }
 
         /// <summary>
-        /// The lines of a BOM with their parts and the status of their child BOMs. With
-        /// bFullStructure the lines of each child BOM follow the line that holds it. LEVEL counts
-        /// from 1, SL_NO numbers the rows in order and P_SL_NO is the SL_NO of the parent line.
+        /// A BOM and its lines with their parts and the status of their child BOMs. The first row
+        /// stands for the BOM itself: no BOM_ID, LEVEL 0, its own id as CHILD_BOM_ID and its part
+        /// as CHILD_PART_ID. With bFullStructure the lines of each child BOM follow the line that
+        /// holds it. SL_NO numbers the rows in order and P_SL_NO is the SL_NO of the parent row.
         /// </summary>
         public CEnum.ReturnCodes GetBOMDetails(int iBOMId, ref System.Data.DataSet oDsBOMDtl, bool bFullStructure, ref string rsErr)
         {
             try
             {
                 oDsBOMDtl = null;
-                AddBOMLines(iBOMId, 1, 0, bFullStructure, ref oDsBOMDtl);
+                AddBOMLines(iBOMId, 0, 0, bFullStructure, ref oDsBOMDtl);
                 return CEnum.ReturnCodes.Success;
             }
             catch (Exception ex)
@@ -254,10 +255,14 @@ namespace WBizLogics
         {
             System.Data.DataSet oDsLines = null;
             string sError = string.Empty;
-            string[] asSql = { "*,SELECT BD.*, PM.PART_NO, PM.PART_DESC, PM.PART_STATUS, PM.IS_ASSEMBLY_DRIVEN, PM.IS_DESIGN_DRIVEN, PM.IS_APPROVAL_REQD,"
-                + " PM.HAS_DOCUMENTS AS HAS_DOC, CBH.BOM_STATUS, " + iLevel + " AS LEVEL, 0 AS SL_NO, " + iParentSlNo + " AS P_SL_NO"
-                + " FROM BOM_DTL BD INNER JOIN PART_MASTER PM ON PM.PART_ID = BD.CHILD_PART_ID LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BD.CHILD_BOM_ID"
-                + " WHERE BD.BOM_ID = " + iBOMId + " ORDER BY BD.ITEM_NO, BD.SUB_ITEM_NO" };
+            string[] asSql = { "*,SELECT BD.*, BH.PARENT_PART_ID, PM.PART_ID, PM.PART_NO, PM.PART_DESC, PM.PART_STATUS, PM.IS_CONFIGURABLE, PM.IS_ASSEMBLY_DRIVEN,"
+                + " PM.IS_DESIGN_DRIVEN, PM.IS_APPROVAL_REQD, PM.HAS_DOCUMENTS AS HAS_DOC, GENO.GENEALOGY_STRING, CAST(BD.ITEM_NO AS varchar(10)) AS ITEM_NO_DESC,"
+                + " CBH.BOM_STATUS, " + iLevel + " AS LEVEL, 0 AS SL_NO, " + iParentSlNo + " AS P_SL_NO FROM "
+                + (iLevel == 0
+                    ? "BOM_HDR CBH INNER JOIN PART_MASTER PM ON PM.PART_ID = CBH.PARENT_PART_ID LEFT OUTER JOIN BOM_DTL BD ON 1 = 0"
+                    : "BOM_DTL BD INNER JOIN PART_MASTER PM ON PM.PART_ID = BD.CHILD_PART_ID LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BD.CHILD_BOM_ID")
+                + " LEFT OUTER JOIN BOM_HDR BH ON BH.BOM_ID = BD.BOM_ID LEFT OUTER JOIN GENEALOGY GENO ON GENO.GENO_KEY = PM.GENO_KEY"
+                + (iLevel == 0 ? " WHERE CBH.BOM_ID = " + iBOMId : " WHERE BD.BOM_ID = " + iBOMId + " ORDER BY BD.ITEM_NO, BD.SUB_ITEM_NO") };
             if (CAccessGateway.GetData(asSql, ref oDsLines, ref sError) != CEnum.ReturnCodes.Success)
                 throw new Exception(sError);
             if (oDsBOMDtl == null)
@@ -269,9 +274,14 @@ namespace WBizLogics
             foreach (DataRow oLine in oDsLines.Tables[0].Rows)
             {
                 oLine["SL_NO"] = oDtAll.Rows.Count + 1;
+                if (iLevel == 0)
+                {
+                    oLine["CHILD_BOM_ID"] = iBOMId;
+                    oLine["CHILD_PART_ID"] = oLine["PART_ID"];
+                }
                 oDtAll.ImportRow(oLine);
-                if (bFullStructure && oLine["CHILD_BOM_ID"] != DBNull.Value)
-                    AddBOMLines(Convert.ToInt32(oLine["CHILD_BOM_ID"]), iLevel + 1, Convert.ToInt32(oLine["SL_NO"]), true, ref oDsBOMDtl);
+                if ((bFullStructure || iLevel == 0) && oLine["CHILD_BOM_ID"] != DBNull.Value)
+                    AddBOMLines(Convert.ToInt32(oLine["CHILD_BOM_ID"]), iLevel + 1, Convert.ToInt32(oLine["SL_NO"]), bFullStructure, ref oDsBOMDtl);
             }
             oDsBOMDtl.AcceptChanges();
         }
@@ -469,7 +479,7 @@ namespace WBizLogics
                                     //For validation Purpose
                                     iStartIndex = GetCharPos(s.Trim());
                                     iEndIndex = GetNumPos(s.Trim());
-                                    if (iStartIndex > -1)
+                                    if (iEndIndex > -1)
                                         str2 = s.Trim().Substring(0, iEndIndex);
                                     if (iEndIndex < 0)
                                     {

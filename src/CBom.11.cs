@@ -197,7 +197,7 @@ namespace WBizLogics
                     rc = CEnum.ReturnCodes.Success;
 
                     //insert to substitute parts deleted records
-                    if (oDsSubstituteParts != null && oDsSubstituteParts.Tables.Count > 0 && oDsSubstituteParts.Tables[0].Rows.Count > 0)
+                    if (oDsSubstituteParts != null && oDsSubstituteParts.Tables.Count > 0)
                     {
                         if (dsSubsParts != null && dsSubsParts.Tables.Count > 0 && dsSubsParts.Tables[0].Rows.Count > 0)
                         {
@@ -372,7 +372,7 @@ namespace WBizLogics
 
                 ssql[0] = " UPDATE_CHILD_BOMID " + isVariant + "," + iBomTypeNo + "," +
 					iBomUsageId + "," + iBomGroupID + "," + iChildBOMId + "," + 
-                    sChildPlantVal + "," + iChildPartID;
+                    iChildPlant + "," + iChildPartID;
 
 
                 if (CAccessGateway.ExecuteSQL(ssql, ref sReturn, ref rsErr)==CEnum.ReturnCodes.Error)
@@ -434,7 +434,7 @@ namespace WBizLogics
 
 			try
 			{
-                if (CAccessGateway.GetFieldValue("PLANT_ID", "BOM_HDR", " BOM_ID =" + viParentID, ref sPlantVal, ref sErr) == CEnum.ReturnCodes.Success)
+                if (CAccessGateway.GetFieldValue("PLANT_ID", "BOM_HDR", " PARENT_PART_ID =" + viParentID, ref sPlantVal, ref sErr) == CEnum.ReturnCodes.Success)
                 {
                     if (sPlantVal.Length > 0)
                     {

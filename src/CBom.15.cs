@@ -615,9 +615,9 @@ namespace WBizLogics
                 }
                 else
                 {
-                    if (rsErr != "")
+                    if (sErr != "")
                     {
-                        throw new Exception(rsErr);
+                        throw new Exception(sErr);
                     }
                 }
             }

@@ -444,9 +444,9 @@ namespace WBizLogics
             // A value that does not parse leaves the count at 0, so no copy statements are queued.
             int.TryParse(ds.Tables[0].Rows[0]["TABLE_ID"].ToString(), out noOfCustomCharTable);
 
-            // One statement is queued for each value of i from 1 to the highest table id. For
-            // example, a highest id of 3 queues three statements.
-            for (int i = 1; i <= noOfCustomCharTable; i++)
+            // All characteristic tables are held in the one table below, so the copy is queued
+            // once when any table id exists.
+            if (noOfCustomCharTable > 0)
             {
               // Copies the source line's characteristic rows, read by the row's original ITEM_ID,
               // under the new line id. The temp table lets every column be copied while only

@@ -66,7 +66,7 @@ namespace WBizLogics
             int retVal = -1;
             try
             {
-                ssql[0] = "*,Select *  from PART_MASTER PM,PART_TYPE_MASTER PTM  Left outer join BOM_HDR BH on BH.prent_part_id=PM.Parent_part_id  inner join BOM_PLANT BP on BP.BOM_ID=BH.BOM_ID and BP.PLANT_ID= " + oTools.miPlantID + " where PM.part_id=PTM.part_id  and CAN_HAVE_BOM =1 ";
+                ssql[0] = "*,Select *  from PART_MASTER PM inner join PART_TYPE_MASTER PTM on PM.PART_TYPE_ID=PTM.PART_TYPE_ID  Left outer join BOM_HDR BH on BH.PARENT_PART_ID=PM.PART_ID  inner join BOM_PLANT BP on BP.BOM_ID=BH.BOM_ID and BP.PLANT_ID= " + oTools.miPlantID + " where CAN_HAVE_BOM =1 ";
                 retVal = oTools.GetData(oTools.Native, ssql, ref oDsSubAssy, ref sErr);
                 if (retVal < 0)
                 {
