@@ -231,6 +231,12 @@ namespace WBizLogics
                     oSQLList.Add(sSQL);
 
                 }
+                else if (sActions == Shared.Enumerators.BOM_Actions.reject)
+                {
+                    // Reject returns the header itself to work in progress and records who
+                    // rejected it.
+                    oSQLList.Add("Update  BOM_HDR set BOM_STATUS =" + iAction + " ," + sTrackingfields + " where BOM_ID =" + iBOMId);
+                }
                 // When no statement was queued, nothing is executed and no recipients are
                 // gathered. The method still reaches iRet = 1 and reports success. This covers any
                 // action without a branch above, or approve-type actions with no matching detail
@@ -342,7 +348,7 @@ namespace WBizLogics
                                 sMessage = sPARTNO + "  with Variant No " + sAlternate + " and BOM Usage " + sBOMUsage + "  has been  rejected. \n Rejected by " + LoginName + "\n Rejected   on " + Convert.ToDateTime(sServerDate).ToString("dd-MMM-yyy HH:mm") + "\n Reason: " + sRejectReason;
                                 sMessage = CAccessGateway.CompileSQL(sMessage);
                             }
-                            sMailSQL = "select '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,BOM_HDR.CREATED_BY as  LOGIN_NAME,'Created' as ACTION,1 as IS_MANDATORY,USER_NAME,EXT_MAIL_ID ,N'" + CAccessGateway.CompileSQL(sSubject) + "' as SUBJECT,N'" + sMessage + " ' as MESSAGE  from BOM_HDR  inner join  USER_MSTR on  USER_MSTR.LOGIN_NAME = BOM_HDR.CREATED_BY   where  BOM_HDR.BOM_ID =" + iBOMId + "  AND USER_MSTR.USERDISABLED =0";
+                            sMailSQL = "*,select '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,BOM_HDR.CREATED_BY as  LOGIN_NAME,'Created' as ACTION,1 as IS_MANDATORY,USER_NAME,EXT_MAIL_ID ,N'" + CAccessGateway.CompileSQL(sSubject) + "' as SUBJECT,N'" + sMessage + " ' as MESSAGE  from BOM_HDR  inner join  USER_MSTR on  USER_MSTR.LOGIN_NAME = BOM_HDR.CREATED_BY   where  BOM_HDR.BOM_ID =" + iBOMId + "  AND USER_MSTR.USERDISABLED =0";
                             sMailSQL = sMailSQL + " union  select '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,BOM_HDR.LAST_EDITED_BY as  LOGIN_NAME,'Edited' as ACTION,1 as IS_MANDATORY,USER_NAME,EXT_MAIL_ID,N'" + CAccessGateway.CompileSQL(sSubject) + "' as SUBJECT,N'" + sMessage + " ' as MESSAGE  from BOM_HDR  inner join  USER_MSTR on  USER_MSTR.LOGIN_NAME = BOM_HDR.LAST_EDITED_BY   where  BOM_HDR.BOM_ID =" + iBOMId + " AND  USER_MSTR.USERDISABLED =0";
                             // Reject also notifies the approver. Release adds the rejecter, and
                             // revise adds the releaser, so later stages reach more of the people
@@ -549,9 +555,9 @@ namespace WBizLogics
             bool bIsInsert = false;
             string sServerDate = string.Empty;
             string sValid = string.Empty;
-            string[] sRetArray = new string[2];
+            string[] sRetArray = new string[1];
 
-            ssql = new string[2];
+            ssql = new string[1];
 
             try
             {

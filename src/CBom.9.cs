@@ -463,15 +463,15 @@ namespace WBizLogics
                                         else
                                         {
                                             ret = CAccessGateway.GetData(sSQL, ref _dsData, ref sErr);
-                                            if (_dsData == null || _dsData.Tables.Count == 0 || _dsData.Tables[0].Rows.Count == 0)
-                                            {
-                                                DataRow[] dro1 = oDsBOMDtl.Tables[0].Select("BOM_ID IS NOT NULL AND PART_STATUS <>" + Convert.ToInt32(Part_Status.Released) + " AND ITEM_CAT_ID <>" + Convert.ToInt32(ItemCategories.Fasteners) + "AND CHILD_PART_ID = " + CAccessGateway.CompileSQL(dro[CConstants.CHILD_PART_ID].ToString()));
+                                        }
+                                        if (_dsData == null || _dsData.Tables.Count == 0 || _dsData.Tables[0].Rows.Count == 0)
+                                        {
+                                            DataRow[] dro1 = oDsBOMDtl.Tables[0].Select("BOM_ID IS NOT NULL AND PART_STATUS <>" + Convert.ToInt32(Part_Status.Released) + " AND ITEM_CAT_ID <>" + Convert.ToInt32(ItemCategories.Fasteners) + "AND CHILD_PART_ID = " + CAccessGateway.CompileSQL(dro[CConstants.CHILD_PART_ID].ToString()));
 
-                                                if (dro1.Length != 0)
-                                                {
-                                                    DefineErrors(ref oDtReason, dro1, "Failed to Validate/Complete BOM", "Child Part or any of it's substitute not yet released.");
-                                                    iError = 1;
-                                                }
+                                            if (dro1.Length != 0)
+                                            {
+                                                DefineErrors(ref oDtReason, dro1, "Failed to Validate/Complete BOM", "Child Part or any of it's substitute not yet released.");
+                                                iError = 1;
                                             }
                                         }
 
@@ -509,15 +509,15 @@ namespace WBizLogics
                                     else
                                     {
                                         ret = CAccessGateway.GetData(sSQL, ref _dsData, ref sErr);
-                                        if (_dsData == null || _dsData.Tables.Count == 0 || _dsData.Tables[0].Rows.Count == 0)
-                                        {
-                                            DataRow[] dro1 = oDsBOMDtl.Tables[0].Select("BOM_ID IS NOT NULL AND PART_STATUS <>" + Convert.ToInt32(Part_Status.Released) + " AND ITEM_CAT_ID <>" + Convert.ToInt32(ItemCategories.Fasteners) + "AND CHILD_PART_ID = " + CAccessGateway.CompileSQL(dro[CConstants.CHILD_PART_ID].ToString()));
+                                    }
+                                    if (_dsData == null || _dsData.Tables.Count == 0 || _dsData.Tables[0].Rows.Count == 0)
+                                    {
+                                        DataRow[] dro1 = oDsBOMDtl.Tables[0].Select("BOM_ID IS NOT NULL AND PART_STATUS <>" + Convert.ToInt32(Part_Status.Released) + " AND ITEM_CAT_ID <>" + Convert.ToInt32(ItemCategories.Fasteners) + "AND CHILD_PART_ID = " + CAccessGateway.CompileSQL(dro[CConstants.CHILD_PART_ID].ToString()));
 
-                                            if (dro1.Length != 0)
-                                            {
-                                                DefineErrors(ref oDtReason, dro1, "Failed to Validate/Complete BOM", "Child Part or any of it's substitute not yet released.");
-                                                iError = 1;
-                                            }
+                                        if (dro1.Length != 0)
+                                        {
+                                            DefineErrors(ref oDtReason, dro1, "Failed to Validate/Complete BOM", "Child Part or any of it's substitute not yet released.");
+                                            iError = 1;
                                         }
                                     }
 
@@ -589,6 +589,7 @@ namespace WBizLogics
                             rsErr = WMsg.MsgManager.GetMessage(CMsgIds.M_6588);
                             return eError;
                         }
+                        eError = CEnum.ReturnCodes.Success;
                         break;
                     case Shared.Enumerators.BOM_Actions.ReConfigure:
                         //To Check whether these feature is allowed by admin or not 
