@@ -139,7 +139,8 @@ namespace WBizLogics
             BOM_RevisedStatus = 0,
             BOM_CompletedStatus = 1,
             BOM_ReleasedStatus = 2,
-            BOM_VariantStatus = 3,
+            /// <summary>The work-in-progress status that approve completes.</summary>
+            BOM_VariantStatus = 0,
             BOM_NCTaskStatus = 8
         }
 
@@ -221,7 +222,8 @@ namespace WBizLogics
             WORK_IN_PROGRESS = 0,
             Inwork = 0,
             Created = 0,
-            Approved = 1,
+            /// <summary>ORDER_MASTER.STATUS of an approved project order, which CBom.UpdateOrderStatus compares with this value.</summary>
+            Approved = 3,
             Rejected = 6
         }
 

@@ -52,8 +52,8 @@ namespace Shared
 
         /// <summary>BOM_HDR.BOM_STATUS: 0 work in progress, 1 completed, 2 released.</summary>
         public enum BOM_Status { WorkInProgress = 0, WIP = WorkInProgress, Complete = 1, Completed = Complete, Released = 2 }
-        /// <summary>BOM_HDR.BOM_STATUS of a child BOM as the status checks read it; configured BOMs are released.</summary>
-        public enum Prod_BOM_Status { WIP = 0, Complete = 1, Release = 2, Config = Release }
+        /// <summary>BOM_HDR.BOM_STATUS of a child BOM as the status checks read it; a child still at Config is not yet completed.</summary>
+        public enum Prod_BOM_Status { WIP = 0, Complete = 1, Release = 2, Config = WIP }
         /// <summary>BOM_DTL.ITEM_CAT_ID.</summary>
         public enum ItemCategories { Fasteners = 4 }
         public enum DocLink_Ref { Part = DocumentLinkType.Design }
