@@ -1,10 +1,6 @@
 using System;
 using System.Data;
-using System.Web; 
-using System.Net.Mail; 
-using System.Net.Mime; 
 using System.Globalization;
-using System.Linq; 
 
 namespace WBizLogics
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using Shared;
-using WMsg;
-using Nucleus_GateWay;
 
 namespace WBizLogics
 {
