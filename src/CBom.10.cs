@@ -255,14 +255,14 @@ namespace WBizLogics
         {
             System.Data.DataSet oDsLines = null;
             string sError = string.Empty;
-            string[] asSql = { "*,SELECT BD.*, BH.PARENT_PART_ID, PM.PART_ID, PM.PART_NO, PM.PART_DESC, PM.PART_STATUS, PM.IS_CONFIGURABLE, PM.IS_ASSEMBLY_DRIVEN,"
+            string[] asSql = { "*,SELECT BD.*, BH.PARENT_PART_ID, PM.PART_NO, PM.PART_DESC, PM.PART_STATUS, PM.IS_CONFIGURABLE, PM.IS_ASSEMBLY_DRIVEN,"
                 + " PM.IS_DESIGN_DRIVEN, PM.IS_APPROVAL_REQD, PM.HAS_DOCUMENTS AS HAS_DOC, GENO.GENEALOGY_STRING, CAST(BD.ITEM_NO AS varchar(10)) AS ITEM_NO_DESC,"
                 + " CBH.BOM_STATUS, " + iLevel + " AS LEVEL, 0 AS SL_NO, " + iParentSlNo + " AS P_SL_NO FROM "
                 + (iLevel == 0
-                    ? "BOM_HDR CBH INNER JOIN PART_MASTER PM ON PM.PART_ID = CBH.PARENT_PART_ID LEFT OUTER JOIN BOM_DTL BD ON 1 = 0"
-                    : "BOM_DTL BD INNER JOIN PART_MASTER PM ON PM.PART_ID = BD.CHILD_PART_ID LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BD.CHILD_BOM_ID")
-                + " LEFT OUTER JOIN BOM_HDR BH ON BH.BOM_ID = BD.BOM_ID LEFT OUTER JOIN GENEALOGY GENO ON GENO.GENO_KEY = PM.GENO_KEY"
-                + (iLevel == 0 ? " WHERE CBH.BOM_ID = " + iBOMId : " WHERE BD.BOM_ID = " + iBOMId + " ORDER BY BD.ITEM_NO, BD.SUB_ITEM_NO") };
+                    ? "BOM_HDR BH INNER JOIN PART_MASTER PM ON PM.PART_ID = BH.PARENT_PART_ID LEFT OUTER JOIN BOM_DTL BD ON 1 = 0 LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BH.BOM_ID"
+                    : "BOM_DTL BD INNER JOIN BOM_HDR BH ON BH.BOM_ID = BD.BOM_ID INNER JOIN PART_MASTER PM ON PM.PART_ID = BD.CHILD_PART_ID LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BD.CHILD_BOM_ID")
+                + " LEFT OUTER JOIN GENEALOGY GENO ON GENO.GENO_KEY = PM.GENO_KEY WHERE BH.BOM_ID = " + iBOMId
+                + (iLevel == 0 ? "" : " ORDER BY BD.ITEM_NO, BD.SUB_ITEM_NO") };
             if (CAccessGateway.GetData(asSql, ref oDsLines, ref sError) != CEnum.ReturnCodes.Success)
                 throw new Exception(sError);
             if (oDsBOMDtl == null)
@@ -277,7 +277,8 @@ namespace WBizLogics
                 if (iLevel == 0)
                 {
                     oLine["CHILD_BOM_ID"] = iBOMId;
-                    oLine["CHILD_PART_ID"] = oLine["PART_ID"];
+                    oLine["CHILD_PART_ID"] = oLine["PARENT_PART_ID"];
+                    oLine["PARENT_PART_ID"] = DBNull.Value;
                 }
                 oDtAll.ImportRow(oLine);
                 if ((bFullStructure || iLevel == 0) && oLine["CHILD_BOM_ID"] != DBNull.Value)

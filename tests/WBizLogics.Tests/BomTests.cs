@@ -1,0 +1,195 @@
+using System;
+using System.Data;
+using System.Linq;
+using WBizLogics;
+using WMsg;
+using Xunit;
+
+namespace WBizLogics.Tests
+{
+    /// <summary>BOMs (CBom): reference lists, finding BOMs, headers and lines.</summary>
+    public class BomTests
+    {
+        protected const CEnum.ReturnCodes Ok = CEnum.ReturnCodes.Success;
+        protected const int Plant = 7101;
+        protected Shared.Tools moTools = Session.Start();
+        protected readonly CBom moBom;
+        protected string msErr = "";
+
+        /// <summary>Parts 7001 BT-ASSY, 7002 BT-SUB (assemblies), 7003/7005/7006 (released) and 7004 (WIP);
+        /// BOM 7201 of BT-ASSY holds 7002 (with its BOM 7202, which holds 7004) and 7003.</summary>
+        public BomTests()
+        {
+            moTools.LoginName = "BT_USER";
+            moTools.miPlantID = Plant;
+            CAccessGateway.Initialise(CEnum.AppLocation.Local, ref moTools);
+            moBom = new CBom(ref moTools);
+            Session.Sql("DELETE FROM BOM_DTL WHERE BOM_ID IN (SELECT BOM_ID FROM BOM_HDR WHERE PARENT_PART_ID BETWEEN 7000 AND 7099) OR CHILD_PART_ID BETWEEN 7000 AND 7099",
+                "DELETE FROM BOM_HDR WHERE PARENT_PART_ID BETWEEN 7000 AND 7099",
+                "DELETE FROM PLANT_OBJECTS WHERE PLANT_ID IN (7101, 7102)", "DELETE FROM BOM_PLANT WHERE PLANT_ID IN (7101, 7102)",
+                "DELETE FROM PART_MASTER WHERE PART_ID BETWEEN 7000 AND 7099",
+                "INSERT INTO PART_MASTER (PART_ID, PART_NO, PART_DESC, PART_TYPE_ID, IS_ASSEMBLY, PART_STATUS, GENO_KEY, UOM_CODE) VALUES"
+                + " (7001, N'BT-ASSY', N'Frame', 7001, 1, 2, 7001, N'BT-EA'), (7002, N'BT-SUB', N'Arm', 7001, 1, 2, 7001, N'BT-EA'),"
+                + " (7003, N'BT-LEAF1', N'Bolt', 7002, 0, 2, 7001, N'BT-EA'), (7004, N'BT-LEAF2', N'Nut', 7002, 0, 0, 7001, N'BT-EA'),"
+                + " (7005, N'BT-SUBST', N'Screw', 7002, 0, 2, 7001, N'BT-EA'), (7006, N'BT-ACC', N'Washer', 7002, 0, 2, 7001, N'BT-EA')",
+                "DELETE FROM PART_TYPE_MASTER WHERE PART_TYPE_ID IN (7001, 7002)",
+                "INSERT INTO PART_TYPE_MASTER (PART_TYPE_ID, PART_TYPE_CODE, IS_ASSEMBLY, CAN_HAVE_BOM) VALUES (7001, N'BT-ASM', 1, 1), (7002, N'BT-STD', 0, 0)",
+                "DELETE FROM GENEALOGY WHERE GENO_KEY IN (7001, 7010, 7011)",
+                "INSERT INTO GENEALOGY (GENO_KEY, OBJECT, OBJECT_CATEGORY, GENEALOGY_STRING) VALUES (7001, 2, 0, N'BT parts'), (7010, 8, 0, N'Standard BOMs'), (7011, 8, 1, N'Material BOMs')",
+                "DELETE FROM BOM_USAGE_MASTER WHERE BOM_USAGE_ID IN (7001, 7002)",
+                "INSERT INTO BOM_USAGE_MASTER VALUES (7001, N'BT-PROD'), (7002, N'BT-ENG')",
+                "DELETE FROM BOM_GROUP_MASTER WHERE BOM_GROUP_ID IN (7001, 7002)",
+                "INSERT INTO BOM_GROUP_MASTER VALUES (7001, N'BT-G1', 1), (7002, N'BT-G2', 0)",
+                "DELETE FROM SUB_ITEM_SERIES_MASTER WHERE EXTERNAL_SERIES_ID BETWEEN 7000 AND 7099",
+                "INSERT INTO SUB_ITEM_SERIES_MASTER VALUES (7010, 1, 0), (7020, 2, 0), (7011, 1, 1)",
+                "DELETE FROM BOM_CAT_MASTER WHERE BOM_CAT_ID = 7001", "INSERT INTO BOM_CAT_MASTER VALUES (7001, N'BT-CAT')",
+                "DELETE FROM CIRCUIT_DEPENDENCY_MASTER WHERE CIRCUIT_DEPENDENCY_ID = 7001", "INSERT INTO CIRCUIT_DEPENDENCY_MASTER VALUES (7001, N'BT-DEP')",
+                "DELETE FROM CONVERSION_TYPE_MASTER WHERE CON_ID = 7001", "DELETE FROM PART_UOM_CONV_FACTOR WHERE CON_ID = 7001",
+                "INSERT INTO CONVERSION_TYPE_MASTER (CON_ID, CON_TYPE, CON_FORMULA, CON_UOM) VALUES (7001, N'BT-LEN', N'L*F', N'M')",
+                "INSERT INTO PART_UOM_CONV_FACTOR (PART_ID, CON_ID, CON_FACT) VALUES (7003, 7001, 2.5)",
+                "DELETE FROM SERVER_MST WHERE SERVER_ID IN (7101, 7102)", "INSERT INTO SERVER_MST VALUES (7101, N'BT plant one'), (7102, N'BT plant two')",
+                "DELETE FROM USER_MSTR WHERE LOGIN_NAME = N'BT_USER'",
+                "INSERT INTO USER_MSTR (LOGIN_NAME, USER_NAME, EXT_MAIL_ID, USERDISABLED) VALUES (N'BT_USER', N'BOM tester', N'bt@example.com', 0)");
+            Bom(7201, 7001, 0);
+            Bom(7202, 7002, 2);
+            Line(7301, 7201, 7002, 10, 7202);
+            Line(7302, 7201, 7003, 20);
+            Line(7303, 7202, 7004, 10);
+        }
+
+        protected static void Bom(int viBom, int viPart, int viStatus, int viAlt = 0, int viCategory = 0, int viVariant = 0, string vsGroup = "NULL", string vsStd = "NULL")
+        {
+            Session.Sql("INSERT INTO BOM_HDR (BOM_ID, PARENT_PART_ID, BOM_STATUS, BOM_ALT, BOM_CATEGORY_ID, IS_VARIANT, BOM_GROUP_ID, STD_BOM_ID, BOM_USAGE_ID,"
+                + " PLANT_ID, QTY, INT_REV_NO, REV_SERIES_ID, CREATED_BY, LAST_EDITED_BY) VALUES (" + viBom + "," + viPart + "," + viStatus + "," + viAlt + ","
+                + viCategory + "," + viVariant + "," + vsGroup + "," + vsStd + ", 7001, " + Plant + ", 1, 0, 1, N'BT_USER', N'BT_USER')",
+                "INSERT INTO BOM_PLANT VALUES (" + viBom + ", " + Plant + ")");
+        }
+
+        protected static void Line(int viItem, int viBom, int viPart, int viItemNo, int viChildBom = 0)
+        {
+            Session.Sql("INSERT INTO BOM_DTL (ITEM_ID, BOM_ID, CHILD_PART_ID, ITEM_NO, SUB_ITEM_NO, CHILD_BOM_ID, ITEM_CAT_ID, ITEM_INDICATOR, BASE_QTY, IS_DELETED, PLANT_ID)"
+                + " VALUES (" + viItem + "," + viBom + "," + viPart + "," + viItemNo + ", N'0', " + (viChildBom == 0 ? "NULL" : viChildBom.ToString()) + ", 0, 0, 1, 0, " + Plant + ")");
+        }
+
+        protected static string Column(DataTable voTable, string vsColumn)
+        {
+            return string.Join(",", voTable.Rows.Cast<DataRow>().Select(r => r[vsColumn].ToString()).OrderBy(s => s));
+        }
+
+        protected static string Column(string vsSql)
+        {
+            DataTable oTable = Session.Query(vsSql);
+            return Column(oTable, oTable.Columns[0].ColumnName);
+        }
+
+        /// <summary>A one-row table with the given columns, as a caller's edit form hands it over.</summary>
+        protected static DataSet Row(params (string Name, object Value)[] vaCells)
+        {
+            DataTable oTable = new DataTable();
+            foreach (var oCell in vaCells)
+                oTable.Columns.Add(oCell.Name);
+            oTable.Rows.Add(vaCells.Select(c => c.Value).ToArray());
+            DataSet oDs = new DataSet();
+            oDs.Tables.Add(oTable);
+            return oDs;
+        }
+
+        /// <summary>A new line in the shape of the BOM line list (GetBOMDetails of no BOM).</summary>
+        protected DataSet NewLine(int viBom, int viPart, int viItemNo, double vdQty = 1)
+        {
+            DataSet oDs = null;
+            Assert.Equal(Ok, moBom.GetBOMDetails(0, ref oDs, false, ref msErr));
+            DataRow oRow = oDs.Tables[0].NewRow();
+            oRow["ITEM_ID"] = 0; oRow["BOM_ID"] = viBom; oRow["CHILD_PART_ID"] = viPart; oRow["ITEM_NO"] = viItemNo; oRow["SUB_ITEM_NO"] = "0";
+            oRow["STD_BOM_ITEM_ID"] = 0; oRow["ITEM_CAT_ID"] = 0; oRow["ITEM_INDICATOR"] = 0; oRow["BASE_QTY"] = vdQty; oRow["BASE_UOM_CODE"] = "BT-EA";
+            oRow["QTY_AS_REQD"] = 0; oRow["IS_NON_MOUNTED"] = 0; oRow["IS_DELETED"] = 0;
+            oDs.Tables[0].Rows.Add(oRow);
+            oDs.Tables[0].PrimaryKey = new[] { oDs.Tables[0].Columns["ITEM_ID"] };
+            return oDs;
+        }
+
+        protected static DataSet PartDetails()
+        {
+            return Row(("PART_ID", 7003), ("FORMULA", ""));
+        }
+
+        [Fact]
+        public void ReferenceListsAreRead()
+        {
+            DataSet oDs = null;
+            Assert.Equal(Ok, moBom.GetBOMUsages(ref oDs, ref msErr));
+            Assert.Contains("BT-ENG,BT-PROD", Column(oDs.Tables[0], "BOM_USAGE"));
+            Assert.Equal(Ok, moBom.GetBOMGroup(ref oDs, ref msErr));
+            Assert.Contains("BT-G1,BT-G2", Column(oDs.Tables[0], "BOM_GROUP"));
+            Assert.Equal(Ok, moBom.GetBOMGroup(1, ref oDs, ref msErr));
+            Assert.Contains("BT-G1", Column(oDs.Tables[0], "BOM_GROUP"));
+            Assert.DoesNotContain("BT-G2", Column(oDs.Tables[0], "BOM_GROUP"));
+            Assert.Equal(Ok, moBom.GetSubItemSeries(ref oDs, ref msErr));
+            Assert.Contains("7010,7011,7020", Column(oDs.Tables[0], "EXTERNAL_SERIES_ID"));
+            Assert.Equal(1, moBom.GetBOMCategory(ref oDs, ref msErr));
+            Assert.Contains("BT-CAT", Column(oDs.Tables[0], "BOM_CAT"));
+            Assert.Equal(1, moBom.GetCircuitDependency(ref oDs, ref msErr));
+            Assert.Contains("BT-DEP", Column(oDs.Tables[0], "CIRCUIT_DEPENDENCY"));
+            Assert.Equal(Ok, moBom.GetConversionTypes(7003, ref oDs, ref msErr));
+            Assert.Equal("BT-LEN", Column(oDs.Tables[0], "CON_TYPE"));
+            Assert.Equal(2.5m, oDs.Tables[0].Rows[0]["CON_FACT"]);
+            Assert.Equal(Ok, moBom.GetControlSetting(ref oDs, ref msErr));
+            Assert.Equal(0, Convert.ToInt32(oDs.Tables[0].Rows[0]["ALLOW_PART_NO_DUPLICATE_BOM"]));
+            // The assemblies are the parts of a BOM-capable type that have a BOM in this plant.
+            Assert.Equal(1, moBom.GetAssemblies(ref oDs, ref msErr));
+            Assert.Equal("BT-ASSY,BT-SUB", Column(oDs.Tables[0], "PART_NO"));
+        }
+        [Fact]
+        public void BomsAreFoundAndLookedUp()
+        {
+            Bom(7203, 7001, 1, 1, 1, 0, "NULL", "7201");
+            Bom(7204, 7002, 0, 1, 1, 1, "7001");
+            Session.Sql("UPDATE BOM_HDR SET ORDER_ID = 7401, INT_REV_NO = 3 WHERE BOM_ID = 7203");
+            DataSet oDs = null;
+            Assert.Equal(Ok, moBom.GetBOMHdrDetails("BH.PARENT_PART_ID = 7001", "", 0, "", "BH.PARENT_PART_ID = 7001", "TOP 10", ref oDs, false, ref msErr));
+            Assert.Equal("7201,7203", Column(oDs.Tables[0], "BOM_ID"));
+            Assert.Equal("Completed,Work-In-Progress", Column(oDs.Tables[0], "BOM_STATUS_DESC"));
+            Assert.Equal(2, Convert.ToInt32(oDs.Tables[1].Rows[0]["ICOUNT"]));
+            Assert.Equal(Ok, moBom.GetBOMHdrDetails("BH.BOM_ID = 7204", "", ref oDs, ref msErr));
+            Assert.Equal("BT-SUB VARIANT BT-G1", oDs.Tables[0].Rows[0]["PART_NO"] + " " + oDs.Tables[0].Rows[0]["BOM_TYPE"] + " " + oDs.Tables[0].Rows[0]["BOM_GROUP"]);
+
+            Assert.Equal(Ok, moBom.GetGeneratedBOMDetails(7201, ref oDs, ref msErr));
+            Assert.Equal("7203", Column(oDs.Tables[0], "BOM_ID"));
+            // Alternates of the part and variants of the group, in the plant of the part's BOMs.
+            Assert.Equal(Ok, moBom.GetAlternatesVariants(7001, 7001, ref oDs, ref msErr));
+            Assert.Equal("7201,7203", Column(oDs.Tables[0], "BOM_ID"));
+            Assert.Equal("7204", Column(oDs.Tables[1], "BOM_ID"));
+
+            int iRevNo = 0, iOrder = 0, iGeno = 0, iCategory = 0, iPart = 0;
+            string sGenoString = "";
+            Assert.Equal(Ok, moBom.GetBomHdrIntRevNo(7203, ref iRevNo, ref iOrder, ref msErr));
+            Assert.Equal((3, 7401), (iRevNo, iOrder));
+            Assert.Equal(Ok, moBom.GetBOMCategoryGenoKey(7203, ref iCategory, ref iGeno, ref msErr));
+            Assert.Equal((1, 7011), (iCategory, iGeno));
+            Assert.Equal(Ok, moBom.GetBOMCategoryGenoKey(ref iGeno, CEnum.BOMCategory.Standard, ref msErr));
+            Assert.Equal(7010, iGeno);
+            Assert.Equal(Ok, moBom.GetPartGenokeyByBOM(7202, ref iGeno, ref sGenoString, ref msErr));
+            Assert.Equal((7001, "BT parts"), (iGeno, sGenoString));
+            Assert.Equal(Ok, moBom.GetPartGenokeyByBOM(7202, ref iPart, ref iGeno, ref sGenoString, ref msErr));
+            Assert.Equal(7002, iPart);
+            Assert.Equal(Ok, moBom.GetPartDetailsByBOM(7201, ref iGeno, ref iPart, ref sGenoString, ref msErr));
+            Assert.Equal(7001, iPart);
+            Assert.Equal(Ok, moBom.GetPartIDByBOM(7202, ref iPart, ref sGenoString, ref msErr));
+            Assert.Equal(7002, iPart);
+            Assert.Equal(Ok, moBom.GetPartGenokey(7004, ref iGeno, ref sGenoString, ref msErr));
+            Assert.Equal(7001, iGeno);
+
+            // The parts below the selected ones in a structure: the leaves only, or with the assemblies.
+            DataTable oTree = new DataTable();
+            foreach (string sColumn in new[] { "PARENT_PART_ID", "CHILD_PART_ID", "PART_ID" })
+                oTree.Columns.Add(sColumn, typeof(int));
+            oTree.Rows.Add(7001, 7002, 7002); oTree.Rows.Add(7001, 7003, 7003); oTree.Rows.Add(7002, 7004, 7004);
+            DataTable oSelected = oTree.Clone();
+            oSelected.Rows.Add(DBNull.Value, 7001, 7001);
+            oDs = new DataSet();
+            oDs.Tables.Add(oTree);
+            Assert.Equal("7003,7004", Column(moBom.GetAllChildParts(oSelected, oDs, false), "PART_ID"));
+            Assert.Equal("7001,7002,7003,7004", Column(moBom.GetAllChildParts(oSelected, oDs, true), "PART_ID"));
+        }
+    }
+}
