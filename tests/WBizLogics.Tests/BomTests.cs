@@ -7,8 +7,8 @@ using Xunit;
 
 namespace WBizLogics.Tests
 {
-    /// <summary>BOMs (CBom): reference lists, finding BOMs, headers and lines.</summary>
-    public class BomTests
+    /// <summary>BOMs (CBom) 1 of 3: reference lists, finding BOMs, headers and lines.</summary>
+    public partial class BomTests
     {
         protected const CEnum.ReturnCodes Ok = CEnum.ReturnCodes.Success;
         protected const int Plant = 7101;
@@ -98,7 +98,7 @@ namespace WBizLogics.Tests
         protected DataSet NewLine(int viBom, int viPart, int viItemNo, double vdQty = 1)
         {
             DataSet oDs = null;
-            Assert.Equal(Ok, moBom.GetBOMDetails(0, ref oDs, false, ref msErr));
+            Succeeds(moBom.GetBOMDetails(0, ref oDs, false, ref msErr));
             DataRow oRow = oDs.Tables[0].NewRow();
             oRow["ITEM_ID"] = 0; oRow["BOM_ID"] = viBom; oRow["CHILD_PART_ID"] = viPart; oRow["ITEM_NO"] = viItemNo; oRow["SUB_ITEM_NO"] = "0";
             oRow["STD_BOM_ITEM_ID"] = 0; oRow["ITEM_CAT_ID"] = 0; oRow["ITEM_INDICATOR"] = 0; oRow["BASE_QTY"] = vdQty; oRow["BASE_UOM_CODE"] = "BT-EA";
@@ -106,6 +106,12 @@ namespace WBizLogics.Tests
             oDs.Tables[0].Rows.Add(oRow);
             oDs.Tables[0].PrimaryKey = new[] { oDs.Tables[0].Columns["ITEM_ID"] };
             return oDs;
+        }
+
+        /// <summary>Asserts success and shows the message the call left.</summary>
+        protected void Succeeds(CEnum.ReturnCodes veRet)
+        {
+            Assert.True(veRet == Ok, msErr);
         }
 
         protected static DataSet PartDetails()
@@ -117,23 +123,23 @@ namespace WBizLogics.Tests
         public void ReferenceListsAreRead()
         {
             DataSet oDs = null;
-            Assert.Equal(Ok, moBom.GetBOMUsages(ref oDs, ref msErr));
+            Succeeds(moBom.GetBOMUsages(ref oDs, ref msErr));
             Assert.Contains("BT-ENG,BT-PROD", Column(oDs.Tables[0], "BOM_USAGE"));
-            Assert.Equal(Ok, moBom.GetBOMGroup(ref oDs, ref msErr));
+            Succeeds(moBom.GetBOMGroup(ref oDs, ref msErr));
             Assert.Contains("BT-G1,BT-G2", Column(oDs.Tables[0], "BOM_GROUP"));
-            Assert.Equal(Ok, moBom.GetBOMGroup(1, ref oDs, ref msErr));
+            Succeeds(moBom.GetBOMGroup(1, ref oDs, ref msErr));
             Assert.Contains("BT-G1", Column(oDs.Tables[0], "BOM_GROUP"));
             Assert.DoesNotContain("BT-G2", Column(oDs.Tables[0], "BOM_GROUP"));
-            Assert.Equal(Ok, moBom.GetSubItemSeries(ref oDs, ref msErr));
+            Succeeds(moBom.GetSubItemSeries(ref oDs, ref msErr));
             Assert.Contains("7010,7011,7020", Column(oDs.Tables[0], "EXTERNAL_SERIES_ID"));
             Assert.Equal(1, moBom.GetBOMCategory(ref oDs, ref msErr));
             Assert.Contains("BT-CAT", Column(oDs.Tables[0], "BOM_CAT"));
             Assert.Equal(1, moBom.GetCircuitDependency(ref oDs, ref msErr));
             Assert.Contains("BT-DEP", Column(oDs.Tables[0], "CIRCUIT_DEPENDENCY"));
-            Assert.Equal(Ok, moBom.GetConversionTypes(7003, ref oDs, ref msErr));
+            Succeeds(moBom.GetConversionTypes(7003, ref oDs, ref msErr));
             Assert.Equal("BT-LEN", Column(oDs.Tables[0], "CON_TYPE"));
             Assert.Equal(2.5m, oDs.Tables[0].Rows[0]["CON_FACT"]);
-            Assert.Equal(Ok, moBom.GetControlSetting(ref oDs, ref msErr));
+            Succeeds(moBom.GetControlSetting(ref oDs, ref msErr));
             Assert.Equal(0, Convert.ToInt32(oDs.Tables[0].Rows[0]["ALLOW_PART_NO_DUPLICATE_BOM"]));
             // The assemblies are the parts of a BOM-capable type that have a BOM in this plant.
             Assert.Equal(1, moBom.GetAssemblies(ref oDs, ref msErr));
@@ -146,37 +152,37 @@ namespace WBizLogics.Tests
             Bom(7204, 7002, 0, 1, 1, 1, "7001");
             Session.Sql("UPDATE BOM_HDR SET ORDER_ID = 7401, INT_REV_NO = 3 WHERE BOM_ID = 7203");
             DataSet oDs = null;
-            Assert.Equal(Ok, moBom.GetBOMHdrDetails("BH.PARENT_PART_ID = 7001", "", 0, "", "BH.PARENT_PART_ID = 7001", "TOP 10", ref oDs, false, ref msErr));
+            Succeeds(moBom.GetBOMHdrDetails("BH.PARENT_PART_ID = 7001", "", 0, "", "BH.PARENT_PART_ID = 7001", "TOP 10", ref oDs, false, ref msErr));
             Assert.Equal("7201,7203", Column(oDs.Tables[0], "BOM_ID"));
             Assert.Equal("Completed,Work-In-Progress", Column(oDs.Tables[0], "BOM_STATUS_DESC"));
             Assert.Equal(2, Convert.ToInt32(oDs.Tables[1].Rows[0]["ICOUNT"]));
-            Assert.Equal(Ok, moBom.GetBOMHdrDetails("BH.BOM_ID = 7204", "", ref oDs, ref msErr));
+            Succeeds(moBom.GetBOMHdrDetails("BH.BOM_ID = 7204", "", ref oDs, ref msErr));
             Assert.Equal("BT-SUB VARIANT BT-G1", oDs.Tables[0].Rows[0]["PART_NO"] + " " + oDs.Tables[0].Rows[0]["BOM_TYPE"] + " " + oDs.Tables[0].Rows[0]["BOM_GROUP"]);
 
-            Assert.Equal(Ok, moBom.GetGeneratedBOMDetails(7201, ref oDs, ref msErr));
+            Succeeds(moBom.GetGeneratedBOMDetails(7201, ref oDs, ref msErr));
             Assert.Equal("7203", Column(oDs.Tables[0], "BOM_ID"));
             // Alternates of the part and variants of the group, in the plant of the part's BOMs.
-            Assert.Equal(Ok, moBom.GetAlternatesVariants(7001, 7001, ref oDs, ref msErr));
+            Succeeds(moBom.GetAlternatesVariants(7001, 7001, ref oDs, ref msErr));
             Assert.Equal("7201,7203", Column(oDs.Tables[0], "BOM_ID"));
             Assert.Equal("7204", Column(oDs.Tables[1], "BOM_ID"));
 
             int iRevNo = 0, iOrder = 0, iGeno = 0, iCategory = 0, iPart = 0;
             string sGenoString = "";
-            Assert.Equal(Ok, moBom.GetBomHdrIntRevNo(7203, ref iRevNo, ref iOrder, ref msErr));
+            Succeeds(moBom.GetBomHdrIntRevNo(7203, ref iRevNo, ref iOrder, ref msErr));
             Assert.Equal((3, 7401), (iRevNo, iOrder));
-            Assert.Equal(Ok, moBom.GetBOMCategoryGenoKey(7203, ref iCategory, ref iGeno, ref msErr));
+            Succeeds(moBom.GetBOMCategoryGenoKey(7203, ref iCategory, ref iGeno, ref msErr));
             Assert.Equal((1, 7011), (iCategory, iGeno));
-            Assert.Equal(Ok, moBom.GetBOMCategoryGenoKey(ref iGeno, CEnum.BOMCategory.Standard, ref msErr));
+            Succeeds(moBom.GetBOMCategoryGenoKey(ref iGeno, CEnum.BOMCategory.Standard, ref msErr));
             Assert.Equal(7010, iGeno);
-            Assert.Equal(Ok, moBom.GetPartGenokeyByBOM(7202, ref iGeno, ref sGenoString, ref msErr));
+            Succeeds(moBom.GetPartGenokeyByBOM(7202, ref iGeno, ref sGenoString, ref msErr));
             Assert.Equal((7001, "BT parts"), (iGeno, sGenoString));
-            Assert.Equal(Ok, moBom.GetPartGenokeyByBOM(7202, ref iPart, ref iGeno, ref sGenoString, ref msErr));
+            Succeeds(moBom.GetPartGenokeyByBOM(7202, ref iPart, ref iGeno, ref sGenoString, ref msErr));
             Assert.Equal(7002, iPart);
-            Assert.Equal(Ok, moBom.GetPartDetailsByBOM(7201, ref iGeno, ref iPart, ref sGenoString, ref msErr));
+            Succeeds(moBom.GetPartDetailsByBOM(7201, ref iGeno, ref iPart, ref sGenoString, ref msErr));
             Assert.Equal(7001, iPart);
-            Assert.Equal(Ok, moBom.GetPartIDByBOM(7202, ref iPart, ref sGenoString, ref msErr));
+            Succeeds(moBom.GetPartIDByBOM(7202, ref iPart, ref sGenoString, ref msErr));
             Assert.Equal(7002, iPart);
-            Assert.Equal(Ok, moBom.GetPartGenokey(7004, ref iGeno, ref sGenoString, ref msErr));
+            Succeeds(moBom.GetPartGenokey(7004, ref iGeno, ref sGenoString, ref msErr));
             Assert.Equal(7001, iGeno);
 
             // The parts below the selected ones in a structure: the leaves only, or with the assemblies.
@@ -190,6 +196,118 @@ namespace WBizLogics.Tests
             oDs.Tables.Add(oTree);
             Assert.Equal("7003,7004", Column(moBom.GetAllChildParts(oSelected, oDs, false), "PART_ID"));
             Assert.Equal("7001,7002,7003,7004", Column(moBom.GetAllChildParts(oSelected, oDs, true), "PART_ID"));
+        }
+        [Fact]
+        public void BomHeaderIsCreatedEditedAndDeleted()
+        {
+            DataSet oDs = Row(("PART_NO", "BT-SUB"), ("PART_ID", ""), ("IS_VARIANT", 0), ("BOM_CATEGORY_ID", 1), ("BOM_ALT", 1), ("BOM_GROUP_ID", ""),
+                ("BOM_USAGE", "BT-PROD"), ("BOM_USAGE_ID", ""), ("REV_SERIES_DESCR", "Default series"), ("REV_SERIES_ID", ""), ("QTY", 2), ("VALID_FROM", DateTime.Today.AddDays(1)),
+                ("UOM_CODE", "BT-EA"), ("STD_BOM_ID", 7202), ("STD_BOM_INT_REV_NO", 0), ("BOM_STATUS", 0), ("INT_REV_NO", 0), ("IS_UNDER_REV", 0),
+                ("ORDER_ID", ""), ("REMARKS", "New"), ("BOM_ID", ""));
+            int iExisting = 0, iBom = 0;
+            bool bValid = false;
+            Assert.Equal(1, moBom.ValidateHdr(ref iExisting, CEnum.Action.Add, CEnum.BOMCategory.Material, false, ref oDs, ref bValid, ref msErr));
+            Assert.True(bValid);
+            Assert.Equal("7002 7001 1", oDs.Tables[0].Rows[0]["PART_ID"] + " " + oDs.Tables[0].Rows[0]["BOM_USAGE_ID"] + " " + oDs.Tables[0].Rows[0]["REV_SERIES_ID"]);
+            Succeeds(moBom.CreateBOMHdr(ref oDs, ref msErr, ref iBom));
+            Assert.Equal("7002 1 1 2.0000 0 BT_USER " + Plant, Session.Query("SELECT PARENT_PART_ID, BOM_CATEGORY_ID, BOM_ALT, QTY, BOM_STATUS, CREATED_BY, PLANT_ID FROM BOM_HDR WHERE BOM_ID = " + iBom).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal(Plant.ToString(), Column("SELECT PLANT_ID FROM PLANT_OBJECTS WHERE OBJECT_TYPE = 8 AND OBJECT_ID = " + iBom));
+            Assert.Equal(iBom.ToString(), oDs.Tables[0].Rows[0]["BOM_ID"].ToString());
+
+            // The same part, usage and alternate again: refused, or handed back when generating from a standard BOM.
+            Assert.Equal(0, moBom.ValidateHdr(ref iExisting, CEnum.Action.Add, CEnum.BOMCategory.Material, false, ref oDs, ref bValid, ref msErr));
+            Assert.Equal("BOM with same alternate and usage already exists. ", msErr);
+            Assert.Equal(2, moBom.ValidateHdr(ref iExisting, CEnum.Action.Add, CEnum.BOMCategory.Material, true, ref oDs, ref bValid, ref msErr));
+            Assert.Equal(iBom, iExisting);
+
+            oDs.Tables[0].Rows[0]["QTY"] = 3;
+            oDs.Tables[0].Rows[0]["REMARKS"] = "Three";
+            Succeeds(moBom.UpdateBOMHdr(iBom, oDs, ref msErr));
+            Assert.Equal("3.0000 Three", Session.Query("SELECT QTY, REMARKS FROM BOM_HDR WHERE BOM_ID = " + iBom).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            DataSet oEdit = Row(("BOM_ID", iBom), ("PARENT_PART_ID", 7002), ("BOM_USAGE_ID", 7002), ("BOM_ALT", 2), ("STD_BOM_ID", 7202), ("REV_SERIES_ID", 1),
+                ("QTY", "4.5"), ("REMARKS", "Edited"), ("VALID_FROM", ""));
+            Assert.Equal(1, moBom.EditHdr(ref oEdit, ref msErr));
+            Assert.Equal("BOM Edited Successfully.  ", msErr);
+            Assert.Equal("7002 2 4.5000 Edited BT_USER", Session.Query("SELECT BOM_USAGE_ID, BOM_ALT, QTY, REMARKS, LAST_EDITED_BY FROM BOM_HDR WHERE BOM_ID = " + iBom).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal(1, moBom.ValidateHdr(ref iExisting, CEnum.Action.Edit, CEnum.BOMCategory.Material, false, ref oDs, ref bValid, ref msErr));
+            Session.Sql("UPDATE BOM_HDR SET BOM_STATUS = 1 WHERE BOM_ID = " + iBom);
+            Assert.Equal(0, moBom.ValidateHdr(ref iExisting, CEnum.Action.Edit, CEnum.BOMCategory.Material, false, ref oDs, ref bValid, ref msErr));
+            Assert.Equal("Only BOM in Work In Progress can be Edited.   ", msErr);
+
+            bool bUsed = true;
+            Succeeds(moBom.IsBOMUsed(iBom, ref bUsed, ref msErr));
+            Assert.False(bUsed);
+            Succeeds(moBom.IsBOMUsed(7202, ref bUsed, ref msErr));
+            Assert.True(bUsed);
+            Succeeds(moBom.DeleteHdr(iBom, ref msErr));
+            Assert.Equal("", Column("SELECT BOM_ID FROM BOM_HDR WHERE BOM_ID = " + iBom));
+        }
+        [Fact]
+        public void BomLinesAreAddedEditedAndRemoved()
+        {
+            DataSet oLine = NewLine(7201, 7004, 30, 2), oCircuits = null;
+            bool bValid = false;
+            Succeeds(moBom.ValidateDtl(false, 7001, CEnum.Action.Add, CEnum.BOMCategory.Standard, PartDetails(), 0, CEnum.BOM_Status.WORK_IN_PROGRESS, ref oLine, ref oCircuits, ref bValid, ref msErr));
+            Assert.True(bValid);
+            int iItem = 0;
+            Succeeds(moBom.CreateBOMDtl(ref iItem, ref oLine, ref msErr));
+            Assert.Equal("7004 30 2.0000 0 " + Plant, Session.Query("SELECT CHILD_PART_ID, ITEM_NO, BASE_QTY, IS_DELETED, PLANT_ID FROM BOM_DTL WHERE BOM_ID = 7201 AND ITEM_ID = " + iItem).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal(iItem, Convert.ToInt32(oLine.Tables[0].Rows[0]["ITEM_ID"]));
+
+            oLine.Tables[0].Rows[0]["BASE_QTY"] = 5;
+            oLine.Tables[0].Rows[0]["TEXT_ITEM1"] = "Torque 5 Nm";
+            Succeeds(moBom.UpdateBomDtl(iItem, ref oLine, "", ref msErr));
+            Assert.Equal("5.0000 Torque 5 Nm", Session.Query("SELECT BASE_QTY, TEXT_ITEM1 FROM BOM_DTL WHERE ITEM_ID = " + iItem).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal("0040", moBom.GetNextItemNo(10, 7201));
+
+            Session.Sql("UPDATE BOM_HDR SET INT_REV_NO = 2 WHERE BOM_ID = 7201");
+            Succeeds(moBom.DeleteBomItem(iItem, ref msErr));
+            Assert.Equal("1 2", Session.Query("SELECT IS_DELETED, PARENT_BOM_INT_REV_NO FROM BOM_DTL WHERE ITEM_ID = " + iItem).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal("0030", moBom.GetNextItemNo(10, 7201));
+            Succeeds(moBom.RevokeBomItem(iItem, ref msErr));
+            Assert.Equal("0", Column("SELECT IS_DELETED FROM BOM_DTL WHERE ITEM_ID = " + iItem));
+            Succeeds(moBom.PermanentDeletion_BomItem(iItem, ref msErr));
+            Assert.Equal("", Column("SELECT ITEM_ID FROM BOM_DTL WHERE ITEM_ID = " + iItem));
+
+            // Lines that use a part get the part's BOM as their child BOM: in the plant's BOMs, or in an order's BOMs.
+            Bom(7205, 7003, 0);
+            Succeeds(moBom.UpdateChildBOMID(0, 0, 7001, 0, 7205, 7003, ref msErr));
+            Assert.Equal("7205", Column("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE ITEM_ID = 7302"));
+            Session.Sql("UPDATE BOM_HDR SET ORDER_ID = 7401 WHERE BOM_ID = 7201");
+            Succeeds(moBom.UpdateMATBOMChildBOMID(0, 7001, 0, 7202, Plant, 7003, 7401, ref msErr));
+            Assert.Equal("7202", Column("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE ITEM_ID = 7302"));
+
+            DataSet oSeries = null;
+            string sSubItemNo = "";
+            Succeeds(moBom.GetSubItemSeries(ref oSeries, ref msErr));
+            moBom.SetSubItemNo(CEnum.ItemIndicator.MAIN_ITEM, 2, oSeries, ref sSubItemNo);
+            Assert.Equal("7020", sSubItemNo);
+            // A child BOM fits when usage, type, alternate and plant match its parent's.
+            Assert.Equal(1, moBom.CanAddChildBOM(7201, 7205, ref msErr));
+            Session.Sql("UPDATE BOM_HDR SET BOM_ALT = 3 WHERE BOM_ID = 7205");
+            Assert.Equal(-1, moBom.CanAddChildBOM(7201, 7205, ref msErr));
+        }
+
+        [Fact]
+        public void BomLinesThatDoNotFitAreRefused()
+        {
+            DataSet oCircuits = null;
+            bool bValid = false;
+            var aCases = new (int Parent, DataSet Line, string Message)[]
+            {
+                (7001, NewLine(7201, 7001, 30), "Both parent and child Part Numbers are same."),
+                (7002, NewLine(7202, 7001, 30), " Adding this BOM may cause recursive. "),
+                (7001, NewLine(7201, 7004, 20), "Item Number already exists or you might have tried to import multiple parts with same item number subitem number combination."),
+                (7001, NewLine(7201, 7003, 30), "Part already exists "),
+                (7001, NewLine(7201, 7004, 30, 0), "Please specify the quantity."),
+            };
+            foreach (var oCase in aCases)
+            {
+                DataSet oLine = oCase.Line;
+                Assert.Equal(CEnum.ReturnCodes.Error, moBom.ValidateDtl(false, oCase.Parent, CEnum.Action.Add, CEnum.BOMCategory.Standard, PartDetails(), 0, CEnum.BOM_Status.WORK_IN_PROGRESS, ref oLine, ref oCircuits, ref bValid, ref msErr));
+                Assert.Equal(oCase.Message, msErr);
+            }
+            Assert.False(bValid);
         }
     }
 }
