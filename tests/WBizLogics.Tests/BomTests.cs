@@ -309,5 +309,35 @@ namespace WBizLogics.Tests
             }
             Assert.False(bValid);
         }
+        [Fact]
+        public void CopiedLinesAndChildBomsKeepTheirData()
+        {
+            // A copied line takes the source line's custom characteristics once, however many characteristic tables exist.
+            Session.Sql("DELETE FROM CUSTOM_CHAR_MSTR WHERE CHAR_ID = 7001", "INSERT INTO CUSTOM_CHAR_MSTR (CHAR_ID, CHAR_NAME, TABLE_ID) VALUES (7001, N'BT finish', 3)",
+                "DELETE FROM CUSTOM_PRODUCT_STRUCTURE_CHAR_DETAILS WHERE OBJECT_TYPE = 8 AND OBJECT_ID = 7302",
+                "INSERT INTO CUSTOM_PRODUCT_STRUCTURE_CHAR_DETAILS (ITEM_ID, OBJECT_ID, OBJECT_TYPE) VALUES (7302, 7302, 8)");
+            try
+            {
+                DataSet oLine = NewLine(7202, 7003, 20);
+                oLine.Tables[0].Rows[0]["ITEM_ID"] = 7302;
+                int iItem = 0;
+                Succeeds(moBom.CreateBOMDtl(ref iItem, ref oLine, ref msErr));
+                Assert.Equal("1", Column("SELECT COUNT(*) FROM CUSTOM_PRODUCT_STRUCTURE_CHAR_DETAILS WHERE OBJECT_TYPE = 8 AND OBJECT_ID = " + iItem));
+            }
+            finally
+            {
+                Session.Sql("DELETE FROM CUSTOM_CHAR_MSTR WHERE CHAR_ID = 7001");
+            }
+            // A child BOM without a header plant points no lines at it, and does not fail.
+            Succeeds(moBom.UpdateChildBOMID(0, 0, 7001, 0, 7299, 7003, ref msErr));
+            Assert.Equal("", Column("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE ITEM_ID = 7302"));
+            // A part is mapped for configuration only when it has both a standard and a generated BOM.
+            bool bMapped = true;
+            Succeeds(moBom.IsMatConfigurPart(7002, ref bMapped));
+            Assert.False(bMapped);
+            Bom(7206, 7002, 0, 1, (int)CEnum.BOMCategory.Generated);
+            Succeeds(moBom.IsMatConfigurPart(7002, ref bMapped));
+            Assert.True(bMapped);
+        }
     }
 }
