@@ -1,0 +1,121 @@
+using System;
+using System.Data;
+using System.Linq;
+using WBizLogics;
+using WMsg;
+using Xunit;
+using Actions = Shared.Enumerators.BOM_Actions;
+
+namespace WBizLogics.Tests
+{
+    /// <summary>BOMs (CBom) 2 of 3: status changes, redlining, accessories, substitutes and vendors, circuit references, plants, order status.</summary>
+    public partial class BomTests
+    {
+        private static string Cells(string vsSql)
+        {
+            return string.Join(" ", Session.Query(vsSql).Rows[0].ItemArray);
+        }
+
+        private CEnum.ReturnCodes Validate(int viBom, int viStatus, Actions veAction, ref DataTable roReasons)
+        {
+            DataSet oDtl = null;
+            Succeeds(moBom.GetBOMDetails(viBom, ref oDtl, true, ref msErr));
+            return moBom.ValidateHdr(CEnum.BOMCategory.Standard, viBom, viStatus, veAction, oDtl, ref roReasons, ref msErr);
+        }
+
+        private int Change(int viBom, Actions veAction, string vsComment, ref DataSet roUsers, ref string rsSubject)
+        {
+            DataSet oHdr = null, oDtl = null;
+            string sBody = "";
+            Succeeds(moBom.GetBOMHdrDetails("BH.BOM_ID = " + viBom, "", ref oHdr, ref msErr));
+            Succeeds(moBom.GetBOMDetails(viBom, ref oDtl, true, ref msErr));
+            return moBom.ChangeStatus(CEnum.BOMCategory.Standard, viBom, veAction, vsComment, oHdr, oDtl, ref roUsers, ref rsSubject, ref sBody, ref msErr);
+        }
+
+        [Fact]
+        public void BomIsCompletedReleasedAndRevised()
+        {
+            Session.Sql("DELETE FROM WBS_OBJECTS WHERE OBJECT_TYPE = 8 AND OBJECT_ID = 7201",
+                "INSERT INTO WBS_OBJECTS (TASK_ID, OBJECT_ID, OBJECT_TYPE, PERCENTAGE_PROGRESS) VALUES (7501, 7201, 8, 0)");
+            DataTable oReasons = null;
+            DataSet oUsers = null;
+            string sSubject = "";
+            Succeeds(Validate(7201, 0, Actions.Complete, ref oReasons));
+            Assert.Equal(1, Change(7201, Actions.Complete, "Checked", ref oUsers, ref sSubject));
+            Assert.Equal("BOM  Completed  Successfully.   ", msErr);
+            Assert.Equal("1 BT_USER Checked", Cells("SELECT BOM_STATUS, APPROVED_BY, COMMENT_ON_COMPLETE FROM BOM_HDR WHERE BOM_ID = 7201"));
+            Assert.Equal(" BOM Completed", sSubject);
+            Assert.Equal("Created,Edited", Column(oUsers.Tables[0], "ACTION"));
+            Assert.Contains("BT-ASSY  with  BOM Usage BT-PROD  has been  completed.", oUsers.Tables[0].Rows[0]["MESSAGE"].ToString());
+
+            Succeeds(Validate(7201, 1, Actions.Release, ref oReasons));
+            Assert.Equal(1, Change(7201, Actions.Release, "Go", ref oUsers, ref sSubject));
+            Assert.Equal("2 BT_USER Go 0", Cells("SELECT BOM_STATUS, RELEASED_BY, COMMENT_ON_RELEASE, IS_UNDER_REV FROM BOM_HDR WHERE BOM_ID = 7201"));
+            Assert.Equal("100.0000", Column("SELECT PERCENTAGE_PROGRESS FROM WBS_OBJECTS WHERE TASK_ID = 7501"));
+            Assert.Equal("BOM (BT-ASSY) Released", sSubject);
+            Assert.Equal("Completed,Created,Edited", Column(oUsers.Tables[0], "ACTION"));
+
+            Assert.Equal(1, Change(7201, Actions.revise, "Longer arm", ref oUsers, ref sSubject));
+            Assert.Equal("0 1 1 Longer arm", Cells("SELECT BOM_STATUS, INT_REV_NO, IS_UNDER_REV, COMMENT_ON_REVISE FROM BOM_HDR WHERE BOM_ID = 7201"));
+            Assert.Equal("BOM (BT-ASSY) Revised", sSubject);
+            Assert.Null(oReasons);
+        }
+        [Fact]
+        public void StatusChangesTheRulesForbidAreRefused()
+        {
+            DataTable oReasons = null;
+            Assert.Equal(CEnum.ReturnCodes.Error, Validate(7201, 0, Actions.Release, ref oReasons));
+            Assert.Equal(MsgManager.GetMessage("M_5419"), msErr);
+            Assert.Equal(CEnum.ReturnCodes.Error, Validate(7202, 2, Actions.Release, ref oReasons));
+            Assert.Equal(MsgManager.GetMessage("M_5414"), msErr);
+            Session.Sql("UPDATE BOM_HDR SET BOM_STATUS = 0 WHERE BOM_ID = 7202");
+            Assert.Equal(CEnum.ReturnCodes.Error, Validate(7201, 1, Actions.Release, ref oReasons));
+            Assert.Equal("BT-SUB Child BOM not yet released.", oReasons.Rows[0]["PART_NO"] + " " + oReasons.Rows[0]["DESCRIPTION"]);
+            oReasons = null;
+            Assert.Equal(CEnum.ReturnCodes.Error, Validate(7201, 1, Actions.Completed_Released, ref oReasons));
+            Assert.Equal("7202 Child BOM not yet completed.", oReasons.Rows[0]["BOM_ID"] + " " + oReasons.Rows[0]["DESCRIPTION"]);
+            Session.Sql("UPDATE BOM_HDR SET BOM_STATUS = 1 WHERE BOM_ID = 7202");
+            Succeeds(Validate(7201, 1, Actions.Completed_Released, ref oReasons));
+
+            Assert.Equal(CEnum.ReturnCodes.Error, Validate(7201, 0, Actions.Configure, ref oReasons));
+            Assert.Equal(MsgManager.GetMessage("M_6588"), msErr);
+            Succeeds(Validate(7201, 1, Actions.Configure, ref oReasons));
+            Assert.Equal(CEnum.ReturnCodes.Error, Validate(7201, 1, Actions.ReConfigure, ref oReasons));
+            Assert.Equal(MsgManager.GetMessage("M_5420"), msErr);
+            Succeeds(Validate(7201, 2, Actions.ReConfigure, ref oReasons));
+
+            // An unreleased parent part blocks completing; with released child parts required, an obsolete child
+            // part passes only when one of its substitutes is released.
+            Session.Sql("UPDATE PART_MASTER SET PART_STATUS = 0 WHERE PART_ID = 7001");
+            Assert.Equal(CEnum.ReturnCodes.Error, Validate(7201, 0, Actions.Complete, ref oReasons));
+            Assert.Equal(MsgManager.GetMessage("M_6621"), msErr);
+            Session.Sql("UPDATE PART_MASTER SET PART_STATUS = 2 WHERE PART_ID IN (7001, 7004)", "UPDATE PART_MASTER SET PART_STATUS = 3 WHERE PART_ID = 7003",
+                "UPDATE CONFIG_BOM SET COMP_BOM_CHILD_PART_REL = 1", "DELETE FROM SUBSTITUTE_PARTS WHERE ITEM_ID = 7302");
+            try
+            {
+                oReasons = null;
+                Assert.Equal(CEnum.ReturnCodes.Error, Validate(7201, 1, Actions.Validate, ref oReasons));
+                Assert.Equal("BT-LEAF1 Child Part or any of it's substitute not yet released.", oReasons.Rows[0]["PART_NO"] + " " + oReasons.Rows[0]["DESCRIPTION"]);
+                Session.Sql("INSERT INTO SUBSTITUTE_PARTS (ITEM_ID, SUB_PART_ID) VALUES (7302, 7005)");
+                Succeeds(Validate(7201, 1, Actions.Validate, ref oReasons));
+            }
+            finally
+            {
+                Session.Sql("UPDATE CONFIG_BOM SET COMP_BOM_CHILD_PART_REL = 0");
+            }
+        }
+
+        [Fact]
+        public void RejectedBomGoesBackToWorkInProgress()
+        {
+            Session.Sql("UPDATE BOM_HDR SET BOM_STATUS = 1, APPROVED_BY = N'BT_USER', COMMENT_ON_COMPLETE = N'Wrong arm' WHERE BOM_ID = 7201");
+            DataSet oUsers = null;
+            string sSubject = "";
+            Assert.Equal(1, Change(7201, Actions.reject, "", ref oUsers, ref sSubject));
+            Assert.Equal("0 BT_USER", Cells("SELECT BOM_STATUS, REJECTED_BY FROM BOM_HDR WHERE BOM_ID = 7201 AND REJECTED_ON IS NOT NULL"));
+            Assert.Equal("BOM (BT-ASSY) Rejected", sSubject);
+            Assert.Equal("Completed,Created,Edited", Column(oUsers.Tables[0], "ACTION"));
+            Assert.Contains("Reason: Wrong arm", oUsers.Tables[0].Rows[0]["MESSAGE"].ToString());
+        }
+    }
+}
