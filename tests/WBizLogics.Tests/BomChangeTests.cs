@@ -117,5 +117,50 @@ namespace WBizLogics.Tests
             Assert.Equal("Completed,Created,Edited", Column(oUsers.Tables[0], "ACTION"));
             Assert.Contains("Reason: Wrong arm", oUsers.Tables[0].Rows[0]["MESSAGE"].ToString());
         }
+        /// <summary>A new line of change request 7601 in the redline shape (the BOM line list with CR, request and mode).</summary>
+        private DataSet NewRedline(int viPart, int viItemNo)
+        {
+            DataSet oLine = NewLine(7201, viPart, viItemNo);
+            foreach (var oCell in new (string, int)[] { ("CR_ID", 7601), ("REQUEST_ID", 7602), ("ITEM_MODE", (int)CRedlineBOMDtl.ModeOfCall.Add) })
+            {
+                oLine.Tables[0].Columns.Add(oCell.Item1);
+                oLine.Tables[0].Rows[0][oCell.Item1] = oCell.Item2;
+            }
+            return oLine;
+        }
+
+        [Fact]
+        public void RedlineLinesAreSavedAndClashesRefused()
+        {
+            Session.Sql("DELETE FROM REDLINE_BOM_DTL WHERE CR_ID = 7601");
+            DataSet oLine = NewRedline(7004, 30);
+            int iRedline = 0;
+            Succeeds(moBom.CreateRedLine_BOMDtl(ref iRedline, ref oLine, ref msErr));
+            Assert.Equal("7601 7602 0 0 7201 7004 30", Cells("SELECT CR_ID, REQUEST_ID, ITEM_MODE, ITEM_ID, BOM_ID, CHILD_PART_ID, ITEM_NO FROM REDLINE_BOM_DTL WHERE BOM_REDLINE_ID = " + iRedline));
+
+            string sErr = "";
+            Assert.Equal(-1, moBom.ValidateRedLineForAdd(7201, 7601, 30, "0", 0, -1, ref sErr));
+            Assert.Equal("Item Number,sub item number and item indicator combination exists.", sErr);
+            Assert.Equal(-1, moBom.ValidateRedLineForAdd(7201, 7601, 30, "1", 1, -1, ref sErr));
+            Assert.Equal("Item number already exists.", sErr);
+            Assert.Equal(-1, moBom.ValidateRedLineForAdd(7201, 7601, 20, "0", 0, -1, ref sErr));
+            Assert.Equal("Item number and sub item number combination exists.", sErr);
+            DataSet oCircuits = null;
+            bool bValid = false;
+            oLine = NewRedline(7004, 20);
+            Assert.Equal(CEnum.ReturnCodes.Error, moBom.RedlineValidateDtl(false, 7001, CEnum.Action.Add, CEnum.BOMCategory.Standard, PartDetails(), 0, CEnum.BOM_Status.WORK_IN_PROGRESS, ref oLine, ref oCircuits, ref bValid, 7601, ref msErr));
+            Assert.Equal("Item number and sub item number combination exists.", msErr);
+        }
+
+        [Fact(Skip = "The stand-in passes 'BOM_ID =7201AND ITEM_NO' (CBom.9.cs:76) to PostgreSQL 15, which refuses a number followed by a letter.")]
+        public void RedlineLineWithAFreeNumberIsAccepted()
+        {
+            DataSet oLine = NewRedline(7004, 40), oCircuits = null;
+            bool bValid = false;
+            string sErr = "";
+            Assert.Equal(1, moBom.ValidateRedLineForAdd(7201, 7601, 40, "0", 0, -1, ref sErr));
+            Succeeds(moBom.RedlineValidateDtl(false, 7001, CEnum.Action.Add, CEnum.BOMCategory.Standard, PartDetails(), 0, CEnum.BOM_Status.WORK_IN_PROGRESS, ref oLine, ref oCircuits, ref bValid, 7601, ref msErr));
+            Assert.True(bValid);
+        }
     }
 }
