@@ -162,5 +162,57 @@ namespace WBizLogics.Tests
             Succeeds(moBom.RedlineValidateDtl(false, 7001, CEnum.Action.Add, CEnum.BOMCategory.Standard, PartDetails(), 0, CEnum.BOM_Status.WORK_IN_PROGRESS, ref oLine, ref oCircuits, ref bValid, 7601, ref msErr));
             Assert.True(bValid);
         }
+        [Fact]
+        public void AccessoriesAreAddedToBomItems()
+        {
+            Session.Sql("DELETE FROM PART_ACC_SUB_TOOLS WHERE PART_ID = 7003",
+                "INSERT INTO PART_ACC_SUB_TOOLS (PART_ID, ACC_SUB_TOOL, ACC_SUB_TOOL_PART_ID) VALUES (7003, 0, 7006), (7003, 1, 7005)");
+            DataSet oDs = null;
+            Succeeds(moBom.GetAccessoriesForPart(7003, ref oDs, ref msErr));
+            Assert.Equal("BT-ACC 0 BT-EA", oDs.Tables[0].Rows[0]["PART_NO"] + " " + oDs.Tables[0].Rows[0]["IS_SELECTED"] + " " + oDs.Tables[0].Rows[0]["BASE_UOM_CODE"]);
+            Assert.Equal(CEnum.ReturnCodes.Empty, moBom.GetAccessoriesForPart(7004, ref oDs, ref msErr));
+            Succeeds(moBom.GetExistingSubstitutePart(7003, "", ref oDs, ref msErr));
+            Assert.Equal("7006", Column(oDs.Tables[0], "SUB_PART_ID"));
+            Succeeds(moBom.GetExistingSubstitutePart(7003, "PM.PART_NO = N'BT-NONE'", ref oDs, ref msErr));
+            Assert.Equal(0, oDs.Tables[0].Rows.Count);
+
+            DataSet oItem = Row(("ITEM_ID", 0), ("BOM_ID", 7201), ("CHILD_PART_ID", 7006), ("ITEM_NO", 21), ("SUB_ITEM_NO", "0"), ("ITEM_CAT_ID", 0),
+                ("ITEM_INDICATOR", 0), ("BASE_UOM_CODE", "BT-EA"), ("BASE_QTY", 2), ("ITEM_QTY", ""), ("IS_NON_MOUNTED", 0), ("QTY_AS_REQD", 0));
+            bool bValid = false;
+            Succeeds(moBom.ValidateAccessoriesDtl(7001, CEnum.Action.Add, CEnum.BOMCategory.Standard, 0, CEnum.BOM_Status.Inwork, ref oItem, ref bValid, ref msErr));
+            Assert.True(bValid);
+            int iItem = 0;
+            Succeeds(moBom.AddAccessoriesToBOMItem(ref iItem, ref oItem, ref msErr));
+            Assert.Equal("7006 21 2.0000 0 " + Plant, Cells("SELECT CHILD_PART_ID, ITEM_NO, BASE_QTY, IS_DELETED, PLANT_ID FROM BOM_DTL WHERE BOM_ID = 7201 AND ITEM_ID = " + iItem));
+            Assert.Equal(CEnum.ReturnCodes.Error, moBom.ValidateAccessoriesDtl(7001, CEnum.Action.Add, CEnum.BOMCategory.Standard, 0, CEnum.BOM_Status.Inwork, ref oItem, ref bValid, ref msErr));
+            Assert.Equal("Item number already exists.", msErr);
+            Assert.Equal(CEnum.ReturnCodes.Error, moBom.ValidateAccessoriesDtl(7001, CEnum.Action.Edit, CEnum.BOMCategory.Standard, 0, CEnum.BOM_Status.Completed, ref oItem, ref bValid, ref msErr));
+            Assert.Equal("Only BOM in Work In Progress can be Edited.   ", msErr);
+        }
+
+        [Fact]
+        public void SubstitutesAndVendorsAreSaved()
+        {
+            Session.Sql("DELETE FROM SUBSTITUTE_PARTS WHERE ITEM_ID = 7302", "DELETE FROM SUBSTITUTE_PARTS_DEL WHERE ITEM_ID = 7302",
+                "DELETE FROM BOM_SOURCE_VENDOR_DETAILS WHERE ITEM_ID = 7302", "UPDATE BOM_HDR SET INT_REV_NO = 4 WHERE BOM_ID = 7201");
+            DataSet oSubs = Row(("SUB_PART_ID", 7005), ("REMARKS", "Same thread"));
+            Succeeds(moBom.SaveSubstituteParts(7302, oSubs, 7201, ref msErr));
+            DataSet oDs = null;
+            Succeeds(moBom.GetSubstituteParts(7302, ref oDs, ref msErr));
+            Assert.Equal("BT-SUBST Same thread", oDs.Tables[0].Rows[0]["PART_NO"] + " " + oDs.Tables[0].Rows[0]["REMARKS"]);
+            // Substitutes taken away are logged with the BOM's revision, also when none are left.
+            oSubs.Tables[0].Rows.Clear();
+            Succeeds(moBom.SaveSubstituteParts(7302, oSubs, 7201, ref msErr));
+            Assert.Equal("", Column("SELECT SUB_PART_ID FROM SUBSTITUTE_PARTS WHERE ITEM_ID = 7302"));
+            Assert.Equal("7005 4 Same thread", Cells("SELECT SUB_PART_ID, REVISION_NO, REMARKS FROM SUBSTITUTE_PARTS_DEL WHERE ITEM_ID = 7302"));
+
+            DataSet oVendors = Row(("PRIORITY", 1), ("VENDOR_CODE", "BT-V1"), ("VENDOR_REMARKS", "Main"));
+            oVendors.Tables[0].Rows.Add(2, "BT-V2", "Spare");
+            Succeeds(moBom.AssignVendorsToSource(7302, oVendors, ref msErr));
+            Assert.Equal("BT-V1,BT-V2", Column("SELECT VENDOR_CODE FROM BOM_SOURCE_VENDOR_DETAILS WHERE ITEM_ID = 7302"));
+            oVendors.Tables[0].Rows.RemoveAt(0);
+            Succeeds(moBom.AssignVendorsToSource(7302, oVendors, ref msErr));
+            Assert.Equal("2 BT-V2 Spare", Cells("SELECT PRIORITY, VENDOR_CODE, VENDOR_REMARKS FROM BOM_SOURCE_VENDOR_DETAILS WHERE ITEM_ID = 7302"));
+        }
     }
 }
