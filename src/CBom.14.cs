@@ -33,7 +33,7 @@ public partial class CBom
                     sSelectQuerysExt[0] = "*,SELECT OBJECT_TYPE,OBJECT_ID FROM ORDER_LINE_ITEMS WHERE ORDER_ID=" + oDataSet.Tables[0].Rows[0]["ORDER_ID"] + "";
                     sSelectQuerysExt[1] = "*, SELECT BOM_ID, BOM_STATUS FROM BOM_HDR WHERE ORDER_ID = " + oDataSet.Tables[0].Rows[0]["ORDER_ID"] + ""; 
                     sSelectQuerysExt[2] = "*,SELECT PART_ID, PART_STATUS, OBJECT_TYPE FROM PART_MASTER AS PM INNER JOIN ORDER_LINE_ITEMS AS LTD ON PM.PART_ID = LTD.OBJECT_ID WHERE ORDER_ID=" + oDataSet.Tables[0].Rows[0]["ORDER_ID"] + "";
-                    sSelectQuerysExt[3] = "*,SELECT EXTERNAL_REV_NO AS ORDER_REVISION_NUMBER, INT_REV_NO ,REV_SERIES_ID AS REVISION_SERIES_ID FROM ORDER_MASTER AS OM INNER JOIN REV_SERIES_DTL_MSTR AS RSDM ON OM.REV_SERIES_ID=RSDM.REV_SERIES_ID AND OM.INT_REV_NO=RSDM.INTERNAL_REV_NO WHERE OM.ORDER_ID=" + oDataSet.Tables[0].Rows[0]["ORDER_ID"] + "";
+                    sSelectQuerysExt[3] = "*,SELECT EXTERNAL_REV_NO AS ORDER_REVISION_NUMBER, INT_REV_NO ,OM.REV_SERIES_ID AS REVISION_SERIES_ID FROM ORDER_MASTER AS OM INNER JOIN REV_SERIES_DTL_MSTR AS RSDM ON OM.REV_SERIES_ID=RSDM.REV_SERIES_ID AND OM.INT_REV_NO=RSDM.INTERNAL_REV_NO WHERE OM.ORDER_ID=" + oDataSet.Tables[0].Rows[0]["ORDER_ID"] + "";
                                    
                     CAccessGateway.GetData(sSelectQuerysExt, ref oDsSet, ref sErrMsg);                    
                     

@@ -214,5 +214,73 @@ namespace WBizLogics.Tests
             Succeeds(moBom.AssignVendorsToSource(7302, oVendors, ref msErr));
             Assert.Equal("2 BT-V2 Spare", Cells("SELECT PRIORITY, VENDOR_CODE, VENDOR_REMARKS FROM BOM_SOURCE_VENDOR_DETAILS WHERE ITEM_ID = 7302"));
         }
+        [Fact]
+        public void CircuitReferencesAreExpandedAndSaved()
+        {
+            Session.Sql("DELETE FROM BOM_CIRCUIT_REF WHERE BOM_ID = 7201", "INSERT INTO BOM_CIRCUIT_REF VALUES (7201, N'C1', 7301)");
+            DataSet oRefs = null;
+            Succeeds(moBom.CreateCircuitRefList(7201, 7302, "R1-R3, C5", ref oRefs, ref msErr));
+            Assert.Equal("C5,R1,R2,R3", Column(oRefs.Tables[0], "CIRCUIT_REF"));
+            Succeeds(moBom.SaveCircuitReference(7302, oRefs, ref msErr));
+            Assert.Equal("C5,R1,R2,R3", Column("SELECT CIRCUIT_REF FROM BOM_CIRCUIT_REF WHERE ITEM_ID = 7302"));
+            DataSet oDs = null;
+            Succeeds(moBom.GetCircuitReference("7201", ref oDs, ref msErr));
+            Assert.Equal("C1,C5,R1,R2,R3", Column(oDs.Tables[0], "CIRCUIT_REF"));
+
+            // A line's quantity must match its references; used, reversed or malformed references are refused.
+            DataSet oLine = NewLine(7201, 7004, 30, 3);
+            oLine.Tables[0].Rows[0]["CIRCUIT_REF"] = "D1-D2";
+            bool bValid = false;
+            Assert.Equal(CEnum.ReturnCodes.Error, moBom.ValidateDtl(false, 7001, CEnum.Action.Add, CEnum.BOMCategory.Standard, PartDetails(), 0, CEnum.BOM_Status.WORK_IN_PROGRESS, ref oLine, ref oRefs, ref bValid, ref msErr));
+            Assert.Equal("Mismatch between quantity specified and circuit reference.", msErr);
+            foreach (var oCase in new[] { ("C1", "M_6938"), ("R4-R2", "M_6720"), ("R1-R", "M_6720"), ("R1-5X", "M_6720"), ("RESISTOR123456789", "M_6585") })
+            {
+                Assert.Equal(CEnum.ReturnCodes.Error, moBom.CreateCircuitRefList(7201, 7302, oCase.Item1, ref oRefs, ref msErr));
+                Assert.Equal(MsgManager.GetMessage(oCase.Item2), msErr);
+            }
+        }
+
+        [Fact]
+        public void BomIsExtendedToPlantsAndRemoved()
+        {
+            DataSet oDs = null;
+            Assert.Equal(1, moBom.GetBOMPlantDetails(7201, ref oDs, ref msErr));
+            Assert.Equal(Plant + " BT plant one BT-ASSY", oDs.Tables[0].Rows[0]["PLANT_ID"] + " " + oDs.Tables[0].Rows[0]["PLANT_DESC"] + " " + oDs.Tables[0].Rows[0]["PART_NO"]);
+            DataRow oOther = oDs.Tables[1].Select("PLANT_ID = 7102")[0];
+            Assert.Equal(Plant.ToString(), Column(oDs.Tables[0], "PLANT_ID"));
+            Assert.Equal(0, moBom.ExtendAssignBOMToPlants(7201, ref oDs, 1, ref msErr));
+            Assert.Equal(" Select Any Plant.   ", msErr);
+            oOther["SELECTED"] = 1;
+            Assert.Equal(1, moBom.ExtendAssignBOMToPlants(7201, ref oDs, 1, ref msErr));
+            Assert.Equal(" BOM Extended Successfully.   ", msErr);
+            Assert.Equal("0", Column("SELECT OPERATION_TYPE FROM PLANT_OBJECTS WHERE OBJECT_TYPE = 8 AND OBJECT_ID = 7201 AND PLANT_ID = 7102"));
+            Assert.Equal(1, moBom.GetBOMPlantDetails(7201, ref oDs, ref msErr));
+            Assert.Equal("7101,7102", Column(oDs.Tables[0], "PLANT_ID"));
+
+            Assert.Equal(0, moBom.DeleteBOMFromPlant(7201, Plant, ref msErr));
+            Assert.Equal(" Cannot Remove. Its the same plant where it created.", msErr);
+            Assert.Equal(1, moBom.DeleteBOMFromPlant(7201, 7102, ref msErr));
+            Assert.Equal(Plant.ToString(), Column("SELECT PLANT_ID FROM BOM_PLANT WHERE BOM_ID = 7201"));
+        }
+
+        [Fact]
+        public void ProjectOrderFollowsItsLineItems()
+        {
+            Session.Sql("DELETE FROM ORDER_MASTER WHERE ORDER_ID = 7401", "DELETE FROM ORDER_LINE_ITEMS WHERE ORDER_ID = 7401",
+                "DELETE FROM ORDER_AMMENDMENT WHERE ORDER_ID = 7401",
+                "INSERT INTO ORDER_MASTER (ORDER_ID, ORDER_NO, STATUS, INT_REV_NO, REV_SERIES_ID) VALUES (7401, N'BT-P1', 0, 0, 1)",
+                "INSERT INTO ORDER_LINE_ITEMS (ORDER_ID, OBJECT_ID, OBJECT_TYPE) VALUES (7401, 7201, 8), (7401, 7003, 2)",
+                "UPDATE BOM_HDR SET ORDER_ID = 7401, BOM_STATUS = 1 WHERE BOM_ID = 7201");
+            // Approved only once every BOM and part of the order is released.
+            moBom.UpdateOrderStatus(7201, (int)CEnum.BOM_Status.Approved);
+            Assert.Equal("0", Column("SELECT STATUS FROM ORDER_MASTER WHERE ORDER_ID = 7401"));
+            Session.Sql("UPDATE BOM_HDR SET BOM_STATUS = 2 WHERE BOM_ID = 7201");
+            moBom.UpdateOrderStatus(7201, (int)CEnum.BOM_Status.Approved);
+            Assert.Equal("3", Column("SELECT STATUS FROM ORDER_MASTER WHERE ORDER_ID = 7401"));
+            // A rejected line item reopens the approved order under a new revision and records the amendment.
+            moBom.UpdateOrderStatus(7003, (int)CEnum.BOM_Status.Rejected);
+            Assert.Equal("0 1", Cells("SELECT STATUS, INT_REV_NO FROM ORDER_MASTER WHERE ORDER_ID = 7401"));
+            Assert.Equal("A LINE ITEM REVISED 1 0 BT_USER", Cells("SELECT ORDER_REV_NO, AMMENDMENT_REASON, REV_SERIES_ID, INT_REV_NO, REVISED_BY FROM ORDER_AMMENDMENT WHERE ORDER_ID = 7401"));
+        }
     }
 }
