@@ -61,6 +61,22 @@ namespace WBizLogics.Tests
             Assert.Null(oReasons);
         }
         [Fact]
+        public void WholeStructureIsCompletedAndRevoked()
+        {
+            Session.Sql("UPDATE BOM_HDR SET BOM_STATUS = 0 WHERE BOM_ID = 7202", "UPDATE PART_MASTER SET IS_ASSEMBLY_DRIVEN = 1 WHERE PART_ID = 7004");
+            DataSet oUsers = null;
+            string sSubject = "";
+            // Every BOM of the structure still in work is completed, and assembly-driven parts in it are released.
+            Assert.Equal(1, Change(7201, Actions.CompleteAndRelease, "All", ref oUsers, ref sSubject));
+            Assert.Equal("1,1", Column("SELECT BOM_STATUS FROM BOM_HDR WHERE BOM_ID IN (7201, 7202)"));
+            Assert.Equal("2 BT_USER", Cells("SELECT PART_STATUS, RELEASED_BY FROM PART_MASTER WHERE PART_ID = 7004"));
+            Assert.Equal(" BOM Completed", sSubject);
+            Assert.Equal(1, Change(7201, Actions.Revoke, "Not yet", ref oUsers, ref sSubject));
+            Assert.Equal("0 BT_USER Not yet", Cells("SELECT BOM_STATUS, REVOKED_BY, COMMENT_ON_REVOKE FROM BOM_HDR WHERE BOM_ID = 7201"));
+            Assert.Equal("BOM  Revoke  Successfully.   ", msErr);
+        }
+
+        [Fact]
         public void StatusChangesTheRulesForbidAreRefused()
         {
             DataTable oReasons = null;

@@ -26,7 +26,8 @@ namespace WBizLogics.Tests
             moBom = new CBom(ref moTools);
             Session.Sql("DELETE FROM BOM_DTL WHERE BOM_ID IN (SELECT BOM_ID FROM BOM_HDR WHERE PARENT_PART_ID BETWEEN 7000 AND 7099) OR CHILD_PART_ID BETWEEN 7000 AND 7099",
                 "DELETE FROM BOM_HDR WHERE PARENT_PART_ID BETWEEN 7000 AND 7099",
-                "DELETE FROM PLANT_OBJECTS WHERE PLANT_ID IN (7101, 7102)", "DELETE FROM BOM_PLANT WHERE PLANT_ID IN (7101, 7102)",
+                "DELETE FROM PLANT_OBJECTS WHERE PLANT_ID IN (7101, 7102)", "DELETE FROM WF_RUN WHERE RUN_ID IN (7501, 7502)",
+                "DELETE FROM WBS_OBJECTS WHERE TASK_ID = 7501", "DELETE FROM PART_DOCUMENTS WHERE PART_ID = 7001", "DELETE FROM BOM_PLANT WHERE PLANT_ID IN (7101, 7102)",
                 "DELETE FROM PART_MASTER WHERE PART_ID BETWEEN 7000 AND 7099",
                 "INSERT INTO PART_MASTER (PART_ID, PART_NO, PART_DESC, PART_TYPE_ID, IS_ASSEMBLY, PART_STATUS, GENO_KEY, UOM_CODE) VALUES"
                 + " (7001, N'BT-ASSY', N'Frame', 7001, 1, 2, 7001, N'BT-EA'), (7002, N'BT-SUB', N'Arm', 7001, 1, 2, 7001, N'BT-EA'),"
@@ -307,6 +308,16 @@ namespace WBizLogics.Tests
                 Assert.Equal(CEnum.ReturnCodes.Error, moBom.ValidateDtl(false, oCase.Parent, CEnum.Action.Add, CEnum.BOMCategory.Standard, PartDetails(), 0, CEnum.BOM_Status.WORK_IN_PROGRESS, ref oLine, ref oCircuits, ref bValid, ref msErr));
                 Assert.Equal(oCase.Message, msErr);
             }
+            // A part under a workflow task with documents takes no child that has a workflow of its own.
+            Session.Sql("INSERT INTO WF_RUN (RUN_ID, OBJECT_ID, OBJECT_TYPE, STATUS) VALUES (7501, 7501, N'TSK', 1), (7502, 7004, N'PRT', 0)",
+                "INSERT INTO WBS_OBJECTS (TASK_ID, OBJECT_ID, OBJECT_TYPE, LINK_TYPE) VALUES (7501, 7001, 2, 0)",
+                "INSERT INTO PART_DOCUMENTS (PART_ID, IDOC_ID, LINK_TYPE) VALUES (7001, 7501, 0)");
+            DataSet oWorkflow = null;
+            Succeeds(moBom.getBOM_WF(ref oWorkflow, 7001, ref msErr));
+            Assert.Equal("0 1 1", string.Join(" ", oWorkflow.Tables[0].Rows[0].ItemArray));
+            DataSet oWorkflowLine = NewLine(7201, 7004, 30);
+            Assert.Equal(CEnum.ReturnCodes.Error, moBom.ValidateDtl(false, 7001, CEnum.Action.Add, CEnum.BOMCategory.Standard, PartDetails(), 0, CEnum.BOM_Status.WORK_IN_PROGRESS, ref oWorkflowLine, ref oCircuits, ref bValid, ref msErr));
+            Assert.Equal("Failed to add Item(s) to BOM, Parent BOM is linked to a task having workflow, some of the selected item(s) part/BOM or related documents has independent workflow.", msErr);
             Assert.False(bValid);
         }
         [Fact]
