@@ -11,11 +11,6 @@ namespace WBizLogics.Tests
     /// <summary>BOMs (CBom) 2 of 3: status changes, redlining, accessories, substitutes and vendors, circuit references, plants, order status.</summary>
     public partial class BomTests
     {
-        private static string Cells(string vsSql)
-        {
-            return string.Join(" ", Session.Query(vsSql).Rows[0].ItemArray);
-        }
-
         private CEnum.ReturnCodes Validate(int viBom, int viStatus, Actions veAction, ref DataTable roReasons)
         {
             DataSet oDtl = null;

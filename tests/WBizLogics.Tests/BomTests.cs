@@ -77,6 +77,12 @@ namespace WBizLogics.Tests
             return string.Join(",", voTable.Rows.Cast<DataRow>().Select(r => r[vsColumn].ToString()).OrderBy(s => s));
         }
 
+        /// <summary>The first row's values, space-separated.</summary>
+        protected static string Cells(string vsSql)
+        {
+            return string.Join(" ", Session.Query(vsSql).Rows[0].ItemArray);
+        }
+
         protected static string Column(string vsSql)
         {
             DataTable oTable = Session.Query(vsSql);
@@ -211,7 +217,7 @@ namespace WBizLogics.Tests
             Assert.True(bValid);
             Assert.Equal("7002 7001 1", oDs.Tables[0].Rows[0]["PART_ID"] + " " + oDs.Tables[0].Rows[0]["BOM_USAGE_ID"] + " " + oDs.Tables[0].Rows[0]["REV_SERIES_ID"]);
             Succeeds(moBom.CreateBOMHdr(ref oDs, ref msErr, ref iBom));
-            Assert.Equal("7002 1 1 2.0000 0 BT_USER " + Plant, Session.Query("SELECT PARENT_PART_ID, BOM_CATEGORY_ID, BOM_ALT, QTY, BOM_STATUS, CREATED_BY, PLANT_ID FROM BOM_HDR WHERE BOM_ID = " + iBom).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal("7002 1 1 2.0000 0 BT_USER " + Plant, Cells("SELECT PARENT_PART_ID, BOM_CATEGORY_ID, BOM_ALT, QTY, BOM_STATUS, CREATED_BY, PLANT_ID FROM BOM_HDR WHERE BOM_ID = " + iBom));
             Assert.Equal(Plant.ToString(), Column("SELECT PLANT_ID FROM PLANT_OBJECTS WHERE OBJECT_TYPE = 8 AND OBJECT_ID = " + iBom));
             Assert.Equal(iBom.ToString(), oDs.Tables[0].Rows[0]["BOM_ID"].ToString());
 
@@ -224,12 +230,12 @@ namespace WBizLogics.Tests
             oDs.Tables[0].Rows[0]["QTY"] = 3;
             oDs.Tables[0].Rows[0]["REMARKS"] = "Three";
             Succeeds(moBom.UpdateBOMHdr(iBom, oDs, ref msErr));
-            Assert.Equal("3.0000 Three", Session.Query("SELECT QTY, REMARKS FROM BOM_HDR WHERE BOM_ID = " + iBom).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal("3.0000 Three", Cells("SELECT QTY, REMARKS FROM BOM_HDR WHERE BOM_ID = " + iBom));
             DataSet oEdit = Row(("BOM_ID", iBom), ("PARENT_PART_ID", 7002), ("BOM_USAGE_ID", 7002), ("BOM_ALT", 2), ("STD_BOM_ID", 7202), ("REV_SERIES_ID", 1),
                 ("QTY", "4.5"), ("REMARKS", "Edited"), ("VALID_FROM", ""));
             Assert.Equal(1, moBom.EditHdr(ref oEdit, ref msErr));
             Assert.Equal("BOM Edited Successfully.  ", msErr);
-            Assert.Equal("7002 2 4.5000 Edited BT_USER", Session.Query("SELECT BOM_USAGE_ID, BOM_ALT, QTY, REMARKS, LAST_EDITED_BY FROM BOM_HDR WHERE BOM_ID = " + iBom).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal("7002 2 4.5000 Edited BT_USER", Cells("SELECT BOM_USAGE_ID, BOM_ALT, QTY, REMARKS, LAST_EDITED_BY FROM BOM_HDR WHERE BOM_ID = " + iBom));
             Assert.Equal(1, moBom.ValidateHdr(ref iExisting, CEnum.Action.Edit, CEnum.BOMCategory.Material, false, ref oDs, ref bValid, ref msErr));
             Session.Sql("UPDATE BOM_HDR SET BOM_STATUS = 1 WHERE BOM_ID = " + iBom);
             Assert.Equal(0, moBom.ValidateHdr(ref iExisting, CEnum.Action.Edit, CEnum.BOMCategory.Material, false, ref oDs, ref bValid, ref msErr));
@@ -252,18 +258,18 @@ namespace WBizLogics.Tests
             Assert.True(bValid);
             int iItem = 0;
             Succeeds(moBom.CreateBOMDtl(ref iItem, ref oLine, ref msErr));
-            Assert.Equal("7004 30 2.0000 0 " + Plant, Session.Query("SELECT CHILD_PART_ID, ITEM_NO, BASE_QTY, IS_DELETED, PLANT_ID FROM BOM_DTL WHERE BOM_ID = 7201 AND ITEM_ID = " + iItem).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal("7004 30 2.0000 0 " + Plant, Cells("SELECT CHILD_PART_ID, ITEM_NO, BASE_QTY, IS_DELETED, PLANT_ID FROM BOM_DTL WHERE BOM_ID = 7201 AND ITEM_ID = " + iItem));
             Assert.Equal(iItem, Convert.ToInt32(oLine.Tables[0].Rows[0]["ITEM_ID"]));
 
             oLine.Tables[0].Rows[0]["BASE_QTY"] = 5;
             oLine.Tables[0].Rows[0]["TEXT_ITEM1"] = "Torque 5 Nm";
             Succeeds(moBom.UpdateBomDtl(iItem, ref oLine, "", ref msErr));
-            Assert.Equal("5.0000 Torque 5 Nm", Session.Query("SELECT BASE_QTY, TEXT_ITEM1 FROM BOM_DTL WHERE ITEM_ID = " + iItem).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal("5.0000 Torque 5 Nm", Cells("SELECT BASE_QTY, TEXT_ITEM1 FROM BOM_DTL WHERE ITEM_ID = " + iItem));
             Assert.Equal("0040", moBom.GetNextItemNo(10, 7201));
 
             Session.Sql("UPDATE BOM_HDR SET INT_REV_NO = 2 WHERE BOM_ID = 7201");
             Succeeds(moBom.DeleteBomItem(iItem, ref msErr));
-            Assert.Equal("1 2", Session.Query("SELECT IS_DELETED, PARENT_BOM_INT_REV_NO FROM BOM_DTL WHERE ITEM_ID = " + iItem).Rows[0].ItemArray.Aggregate("", (a, v) => a + " " + v).Trim());
+            Assert.Equal("1 2", Cells("SELECT IS_DELETED, PARENT_BOM_INT_REV_NO FROM BOM_DTL WHERE ITEM_ID = " + iItem));
             Assert.Equal("0030", moBom.GetNextItemNo(10, 7201));
             Succeeds(moBom.RevokeBomItem(iItem, ref msErr));
             Assert.Equal("0", Column("SELECT IS_DELETED FROM BOM_DTL WHERE ITEM_ID = " + iItem));
