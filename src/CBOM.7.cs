@@ -1,10 +1,6 @@
 using System;
 using System.Data;
-using System.Web; 
-using System.Net.Mail; 
-using System.Net.Mime; 
 using System.Globalization;
-using System.Linq; 
 
 namespace WBizLogics
 {
@@ -234,7 +230,7 @@ namespace WBizLogics
             int iRet = 0;
             iCount = 0;
             string sTable = string.Empty;
-            IsMatConfigurPart = true;
+            IsMatConfigurPart = false;
 
             try
             {

@@ -1,9 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using Shared;
-using WMsg;
-using Nucleus_GateWay;
 
 namespace WBizLogics
 {
@@ -615,9 +612,9 @@ namespace WBizLogics
                 }
                 else
                 {
-                    if (rsErr != "")
+                    if (sErr != "")
                     {
-                        throw new Exception(rsErr);
+                        throw new Exception(sErr);
                     }
                 }
             }
