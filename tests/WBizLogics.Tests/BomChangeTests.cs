@@ -163,7 +163,7 @@ namespace WBizLogics.Tests
             Assert.Equal("Item number and sub item number combination exists.", msErr);
         }
 
-        [Fact(Skip = "The stand-in passes 'BOM_ID =7201AND ITEM_NO' (CBom.9.cs:67, :93) to PostgreSQL 15, which refuses a number followed by a letter.")]
+        [Fact]
         public void RedlineLineWithAFreeNumberIsAccepted()
         {
             DataSet oLine = NewRedline(7004, 40), oCircuits = null;
