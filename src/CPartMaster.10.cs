@@ -178,6 +178,7 @@ namespace WBizLogics
                 oDs.Tables[5].TableName = "NUM_LOV_MASTER";
                 oDs.Tables[6].TableName = "TEXT_LOV_MASTER";
 
+                functionReturnValue = CEnum.ReturnCodes.Success;
             }
             catch (Exception e)
             {

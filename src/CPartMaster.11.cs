@@ -131,7 +131,7 @@ namespace WBizLogics
                         // the matching GENO_KEY, and only the first match is used. The field is
                         // required, so an empty value is looked up too and fails unless the
                         // reference data has an empty string.
-                        orws = oDsMasterData.Tables["GENEALOGY"].Select("GENEALOGY_STRING = '" + CAccessGateway.CompileSQL(dr["GENO_KEY"].ToString()) + "'");
+                        orws = oDsMasterData.Tables["PART_GENEALOGY"].Select("GENEALOGY_STRING = '" + CAccessGateway.CompileSQL(dr["GENO_KEY"].ToString()) + "'");
                         if (orws.Length != 0)
                         {
                             dr["GENO_KEY"] = orws[0]["GENO_KEY"];
@@ -150,7 +150,7 @@ namespace WBizLogics
                         orws = new DataRow[1];
                         // The revision series is given by its description and swapped for
                         // REV_SERIES_ID. Like genealogy, it is looked up even when empty.
-                        orws = oDsMasterData.Tables["REV_SERIES_HDR_MST"].Select("DESCR = '" + CAccessGateway.CompileSQL(dr["REV_SERIES_ID"].ToString()) + "' ");
+                        orws = oDsMasterData.Tables["REV_SERIES_HDR_MST"].Select("REV_SERIES = '" + CAccessGateway.CompileSQL(dr["REV_SERIES_ID"].ToString()) + "' ");
                         if (orws.Length != 0)
                         {
                             dr["REV_SERIES_ID"] = orws[0]["REV_SERIES_ID"];
@@ -215,14 +215,14 @@ namespace WBizLogics
                         if (dr["VENDOR_NAME"].ToString() != string.Empty)
                         {
                             orws = new DataRow[1];
-                            orws = oDsMasterData.Tables["VENDOR_HDR_MST"].Select("VENDOR_NAME = '" + CAccessGateway.CompileSQL(dr["VENDOR_CODE"].ToString()) + "'");
+                            orws = oDsMasterData.Tables["VENDOR_HDR_MST"].Select("VENDOR_NAME = '" + CAccessGateway.CompileSQL(dr["VENDOR_NAME"].ToString()) + "'");
                             if (orws.Length != 0)
                             {
                                 dr["VENDOR_NAME"] = orws[0]["VENDOR_NAME"];
                             }
                             else
                             {
-                                ErrorString = "Invalid Vendor of part no : " + part_nos + " (" + dr["VENDOR_CODE"].ToString() + ") ";
+                                ErrorString = "Invalid Vendor of part no : " + part_nos + " (" + dr["VENDOR_NAME"].ToString() + ") ";
                                 newRow = oDtError.NewRow();
                                 newRow["SL_NO"] = i;
                                 newRow["ERROR"] = ErrorString;
@@ -240,7 +240,7 @@ namespace WBizLogics
                             orws = oDsMasterData.Tables["WF_TEAM_MST"].Select("WF_TEAM_NAME = '" + CAccessGateway.CompileSQL(dr["WORK_FLOW_TEAM_ID"].ToString()) + "'");
                             if (orws.Length != 0)
                             {
-                                dr["WORK_FLOW_TEAM_ID"] = orws[0]["WORK_FLOW_TEAM_ID"];
+                                dr["WORK_FLOW_TEAM_ID"] = orws[0]["WF_TEAM_ID"];
                             }
                             else
                             {
@@ -719,8 +719,7 @@ namespace WBizLogics
                 strArySql[0] = "*,Select ATTRIBUTE_NAME,DATA_TYPE,DEFAULT_VALUE FROM ATTRIBUTE_MASTER";
                 strArySql[1] = "*,SELECT PLANT_ID,PLANT_CODE FROM PLANT_MASTER";
                 // Only parts that are already linked to some plant as object type 2 are loaded. A
-                // part number without such a link finds no id, and iPartID then keeps its earlier
-                // value.
+                // part number without such a link finds no id, and the row is written for id 0.
                 strArySql[2] = "*,select PM.PART_NO AS PART_NO,PM.PART_ID AS PART_ID,PO.PLANT_ID,PO.OPERATION_TYPE AS IS_EXTENDED FROM PART_MASTER PM INNER JOIN PLANT_OBJECTS PO ON PM.PART_ID = PO.OBJECT_ID AND PO.OBJECT_TYPE = 2 ";
                 ret = CAccessGateway.GetData(strArySql, ref dsDest, ref sMsg);
                 if (ret == CEnum.ReturnCodes.Error)
@@ -740,6 +739,8 @@ namespace WBizLogics
                                 foreach (DataRow dr in oDsPart.Tables["PART_ATTRIBUTE"].Rows)
                                 {
                                     sqLFields = "OBJECT_TYPE,OBJECT_ID,OBJECT_REV_NO,PLANT_ID";
+                                    PlantID = 0;
+                                    iPartID = 0;
                                     // When several plants have the same code, the last match wins.
                                     foreach (DataRow dr1 in dsDest.Tables["PLANT_MASTER"].Select("PLANT_CODE= '" + oTools.CompileSQL(dr["PLANT_ID"].ToString()) + "'"))
                                     {
@@ -890,13 +891,10 @@ namespace WBizLogics
                     CreateMsg = "Failed to Import Part." + CreateMsg;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // CreateMsg takes sMsg, which holds the gateway's message. It does not take the
-                // exception text, so a literal or date error raised while building the statements
-                // leaves CreateMsg with whatever sMsg held before.
                 retCode = CEnum.ReturnCodes.Error;
-                CreateMsg = sMsg;
+                CreateMsg = ex.Message;
             }
             finally
             {

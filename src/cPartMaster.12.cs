@@ -44,9 +44,6 @@ namespace WBizLogics
 
                 // get the part_id end    
 
-                if (id >1)
-                    return eimpassprt;
-
 
 
 
@@ -72,15 +69,15 @@ namespace WBizLogics
                             // The id is bumped before use. Starting from 1, the first row gets
                             // PART_ID 2, the second 3, and so on.
                             id++;
-                            ssql[i] ="Insert into PART_MASTER (PART_ID,PART_NO,PART_LONG_DESC,GENO_KEY,REV_SERIES_ID,INT_REV_NO,INT_VER_NO,UOM_CODE,SOURCE_ID,PART_STATUS,IS_UNDER_REV,IS_DESIGN_DRIVEN,IS_CONFIGURABLE,IS_APPROVAL_REQD,IS_CIR_REF_REQD, IS_ASSEMBLY,IS_WF_REQD,WORK_FLOW_TEAM_ID,OLD_PART_NO,END_OF_LIFE, CREATED_BY.CREATED_ON,SRV_ID,PART_ORIGIN,CLBTR_PART_NO,MANUFACTURER_PART_NO,COST,SHAPE_IDDIM_VALUE_1,DIM_VALUE_2,DIM_VALUE_3,DIM_VALUE_4,DIM_VALUE_5,DIM_VALUE_6,DIM_VALUE_7,DIM_VALUE_8,DIM_VALUE_9,UNIT_WEIGHT  " +
+                            ssql[i] ="Insert into PART_MASTER (PART_ID,PART_NO,PART_DESC,PART_LONG_DESC,GENO_KEY,REV_SERIES_ID,INT_REV_NO,INT_VER_NO,UOM_CODE,SOURCE_ID,PART_STATUS,IS_UNDER_REV,IS_DESIGN_DRIVEN,IS_CONFIGURABLE,IS_APPROVAL_REQD,IS_CIR_REF_REQD, IS_ASSEMBLY,IS_WF_REQD,WORK_FLOW_TEAM_ID,OLD_PART_NO,END_OF_LIFE, CREATED_BY,CREATED_ON,SRV_ID,PART_ORIGIN,CLBTR_PART_NO,MANUFACTURER_PART_NO,COST,SHAPE_ID,DIM_VALUE_1,DIM_VALUE_2,DIM_VALUE_3,DIM_VALUE_4,DIM_VALUE_5,DIM_VALUE_6,DIM_VALUE_7,DIM_VALUE_8,DIM_VALUE_9,UNIT_WEIGHT  " +
                                      ") VALUES ("
-                                     + id + ",N'" + CAccessGateway.CompileSQL(dr["PART_NO"].ToString()) + "',N'" + CAccessGateway.CompileSQL(dr["PART_LONG_DESC"].ToString());
-                            if (dr["GENO_KEY"] == System.DBNull.Value || dr["GENO_KEY"] == "")
+                                     + id + ",N'" + CAccessGateway.CompileSQL(dr["PART_NO"].ToString()) + "',N'" + CAccessGateway.CompileSQL(dr["PART_DESC"].ToString()) + "',N'" + CAccessGateway.CompileSQL(dr["PART_LONG_DESC"].ToString());
+                            if (dr["GENO_KEY"] == System.DBNull.Value || dr["GENO_KEY"].ToString() == "")
                                 ssql[i] += "',NULL";
                             else
                                 ssql[i] += "'," + FormatSqlNumber(dr["GENO_KEY"]);
 
-                            if (dr["REV_SERIES_ID"] == System.DBNull.Value || dr["REV_SERIES_ID"] == "")
+                            if (dr["REV_SERIES_ID"] == System.DBNull.Value || dr["REV_SERIES_ID"].ToString() == "")
                                 ssql[i] +=",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["REV_SERIES_ID"]);
@@ -91,9 +88,9 @@ namespace WBizLogics
                             // INT_VER_NO for a newly imported part is always 0.
                             ssql[i] = ssql[i] + ",0";
 
-                            ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["UOM_CODE"].ToString());
+                            ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["UOM_CODE"].ToString()) + "'";
 
-                            if (dr["SOURCE_ID"] == System.DBNull.Value || dr["SOURCE_ID"] == "")
+                            if (dr["SOURCE_ID"] == System.DBNull.Value || dr["SOURCE_ID"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["SOURCE_ID"]);
@@ -102,42 +99,42 @@ namespace WBizLogics
                             // the source row holds.
                             ssql[i] = ssql[i] + ",2";
 
-                            if (dr["IS_UNDER_REV"] == System.DBNull.Value || dr["IS_UNDER_REV"] == "")
-                                ssql[i] += "',NULL";
+                            if (dr["IS_UNDER_REV"] == System.DBNull.Value || dr["IS_UNDER_REV"].ToString() == "")
+                                ssql[i] += ",NULL";
                             else
-                                ssql[i] += "'," + FormatSqlNumber(dr["IS_UNDER_REV"]);
+                                ssql[i] += "," + FormatSqlNumber(dr["IS_UNDER_REV"]);
 
-                            if (dr["IS_DESIGN_DRIVEN"] == System.DBNull.Value || dr["IS_DESIGN_DRIVEN"] == "")
+                            if (dr["IS_DESIGN_DRIVEN"] == System.DBNull.Value || dr["IS_DESIGN_DRIVEN"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["IS_DESIGN_DRIVEN"]);
 
-                            if (dr["IS_CONFIGURABLE"] == System.DBNull.Value || dr["IS_CONFIGURABLE"] == "")
+                            if (dr["IS_CONFIGURABLE"] == System.DBNull.Value || dr["IS_CONFIGURABLE"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["IS_CONFIGURABLE"]);
 
-                            if (dr["IS_APPROVAL_REQD"] == System.DBNull.Value || dr["IS_APPROVAL_REQD"] == "")
+                            if (dr["IS_APPROVAL_REQD"] == System.DBNull.Value || dr["IS_APPROVAL_REQD"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["IS_APPROVAL_REQD"]);
 
-                            if (dr["IS_CIR_REF_REQD"] == System.DBNull.Value || dr["IS_CIR_REF_REQD"] == "")
+                            if (dr["IS_CIR_REF_REQD"] == System.DBNull.Value || dr["IS_CIR_REF_REQD"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["IS_CIR_REF_REQD"]);
 
-                            if (dr["IS_ASSEMBLY"] == System.DBNull.Value || dr["IS_ASSEMBLY"] == "")
+                            if (dr["IS_ASSEMBLY"] == System.DBNull.Value || dr["IS_ASSEMBLY"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["IS_ASSEMBLY"]);
 
-                            if (dr["IS_WF_REQD"] == System.DBNull.Value || dr["IS_WF_REQD"] == "")
+                            if (dr["IS_WF_REQD"] == System.DBNull.Value || dr["IS_WF_REQD"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["IS_WF_REQD"]);
 
-                            if (dr["WORK_FLOW_TEAM_ID"] == System.DBNull.Value || dr["WORK_FLOW_TEAM_ID"] == "")
+                            if (dr["WORK_FLOW_TEAM_ID"] == System.DBNull.Value || dr["WORK_FLOW_TEAM_ID"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["WORK_FLOW_TEAM_ID"]);
@@ -150,84 +147,85 @@ namespace WBizLogics
 
                             ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["CREATED_ON"].ToString()) + "'";   
 
-                            if (dr["SRV_ID"] == System.DBNull.Value || dr["SRV_ID"] == "")
-                                ssql[i] += "',NULL";
+                            if (dr["SRV_ID"] == System.DBNull.Value || dr["SRV_ID"].ToString() == "")
+                                ssql[i] += ",NULL";
                             else
-                                ssql[i] += "'," + FormatSqlNumber(dr["SRV_ID"]);
+                                ssql[i] += "," + FormatSqlNumber(dr["SRV_ID"]);
 
-                            if (dr["PART_ORIGIN"] == System.DBNull.Value || dr["PART_ORIGIN"] == "")
+                            if (dr["PART_ORIGIN"] == System.DBNull.Value || dr["PART_ORIGIN"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["PART_ORIGIN"]);
 
                             ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["CLBTR_PART_NO"].ToString()) + "'";
 
-                            if (dr["MANUFACTURER_PART_NO"] == System.DBNull.Value || dr["MANUFACTURER_PART_NO"] == "")
+                            if (dr["MANUFACTURER_PART_NO"] == System.DBNull.Value || dr["MANUFACTURER_PART_NO"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += ",N'" + CAccessGateway.CompileSQL(dr["MANUFACTURER_PART_NO"].ToString()) + "'";
 
-                            if (dr["COST"] == System.DBNull.Value || dr["COST"] == "")
+                            if (dr["COST"] == System.DBNull.Value || dr["COST"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["COST"]);
 
 
 
-                            if (dr["SHAPE_ID"] == System.DBNull.Value || dr["SHAPE_ID"] == "")
+                            if (dr["SHAPE_ID"] == System.DBNull.Value || dr["SHAPE_ID"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["SHAPE_ID"]);
 
-                            if (dr["DIM_VALUE_1"] == System.DBNull.Value || dr["DIM_VALUE_1"] == "")
+                            if (dr["DIM_VALUE_1"] == System.DBNull.Value || dr["DIM_VALUE_1"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["DIM_VALUE_1"]);
 
-                            if (dr["DIM_VALUE_2"] == System.DBNull.Value || dr["DIM_VALUE_2"] == "")
+                            if (dr["DIM_VALUE_2"] == System.DBNull.Value || dr["DIM_VALUE_2"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["DIM_VALUE_2"]);
 
-                            if (dr["DIM_VALUE_3"] == System.DBNull.Value || dr["DIM_VALUE_3"] == "")
+                            if (dr["DIM_VALUE_3"] == System.DBNull.Value || dr["DIM_VALUE_3"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["DIM_VALUE_3"]);
 
-                            if (dr["DIM_VALUE_4"] == System.DBNull.Value || dr["DIM_VALUE_4"] == "")
+                            if (dr["DIM_VALUE_4"] == System.DBNull.Value || dr["DIM_VALUE_4"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["DIM_VALUE_4"]);
 
-                            if (dr["DIM_VALUE_5"] == System.DBNull.Value || dr["DIM_VALUE_5"] == "")
+                            if (dr["DIM_VALUE_5"] == System.DBNull.Value || dr["DIM_VALUE_5"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["DIM_VALUE_5"]);
 
-                            if (dr["DIM_VALUE_6"] == System.DBNull.Value || dr["DIM_VALUE_6"] == "")
+                            if (dr["DIM_VALUE_6"] == System.DBNull.Value || dr["DIM_VALUE_6"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["DIM_VALUE_6"]);
 
-                            if (dr["DIM_VALUE_7"] == System.DBNull.Value || dr["DIM_VALUE_7"] == "")
+                            if (dr["DIM_VALUE_7"] == System.DBNull.Value || dr["DIM_VALUE_7"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["DIM_VALUE_7"]);
 
-                            if (dr["DIM_VALUE_8"] == System.DBNull.Value || dr["DIM_VALUE_8"] == "")
+                            if (dr["DIM_VALUE_8"] == System.DBNull.Value || dr["DIM_VALUE_8"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["DIM_VALUE_8"]);
 
-                            if (dr["DIM_VALUE_9"] == System.DBNull.Value || dr["DIM_VALUE_9"] == "")
+                            if (dr["DIM_VALUE_9"] == System.DBNull.Value || dr["DIM_VALUE_9"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
                                 ssql[i] += "," + FormatSqlNumber(dr["DIM_VALUE_9"]);
 
-                            if (dr["UNIT_WEIGHT"] == System.DBNull.Value || dr["UNIT_WEIGHT"] == "")
+                            if (dr["UNIT_WEIGHT"] == System.DBNull.Value || dr["UNIT_WEIGHT"].ToString() == "")
                                 ssql[i] += ",NULL";
                             else
-                                ssql[i] += "," + FormatSqlNumber(dr["UNIT_WEIGHT"]) + ") ";
+                                ssql[i] += "," + FormatSqlNumber(dr["UNIT_WEIGHT"]);
+                            ssql[i] += ") ";
 
                         }
 
@@ -257,8 +255,8 @@ namespace WBizLogics
             catch (Exception ex)
             {
                 // eimpassprt is still Error on this path, so the caller gets Error with the
-                // gateway text in CreateMsg.
-                CreateMsg = sErr;
+                // exception text (the gateway's for a failed insert) in CreateMsg.
+                CreateMsg = ex.Message;
                 
             }
             finally
