@@ -111,7 +111,11 @@ namespace WBizLogics
             Standard = 0,
             Alternate = 1,
             Optional = 2,
-            MAIN_ITEM = 0
+            MAIN_ITEM = 0,
+            // Material-BOM lines: added in the material BOM itself, or standard lines copied in.
+            ConfigLocal = 3,
+            StdMounted = 4,
+            StdNonMounted = 5
         }
 
         public enum BOMGenoKey
@@ -164,10 +168,11 @@ namespace WBizLogics
             AllHavingCheckpoints = 99
         }
 
+        /// <summary>SELECT_ITEM / SAVE_STATUS of a row: the rows are selected and saved as 1.</summary>
         public enum Selection
         {
-            Check = 0,
-            Uncheck = 1
+            Check = 1,
+            Uncheck = 0
         }
 
         public enum LCSSearchAccessMode
