@@ -27,7 +27,6 @@ namespace WBizLogics
             int iBomUsgID = -1;
             int? iBomGroupID = null;
             int iStdBomID = -1;
-            int iStdBomUsgID = -1;
             int iStdBomGroupID = -1;
 
             string sServerDate = string.Empty;
@@ -82,11 +81,9 @@ namespace WBizLogics
                 {
                     if (oDS != null && oDS.Tables.Count > 0)
                     {
-                        // A header is inserted only when the lookup found no row. The field reads
-                        // below use Rows[0] of that same empty table, so this branch depends on
-                        // that read behaving. When a row exists, its BOM_ID is returned and
-                        // nothing is written.
-                        if (oDS.Tables[0].Rows.Count < 1)
+                        // A header is inserted for the assembly from the header the lookup found,
+                        // whose category, group, status, series, revision and quantity it takes.
+                        if (oDS.Tables[0].Rows.Count > 0)
                         {
                             sServerDate = string.Empty;
                             rRetCode = CAccessGateway.GetDate(ref sServerDate, ref sErr);
@@ -118,10 +115,6 @@ namespace WBizLogics
                             if (oDS.Tables[0].Rows[0]["BOM_USAGE_ID"].ToString() != string.Empty) iBomUsgID = Convert.ToInt32(oDS.Tables[0].Rows[0]["BOM_USAGE_ID"].ToString());
                             if (oDS.Tables[0].Rows[0]["BOM_GROUP_ID"].ToString() != string.Empty) iBomGroupID = Convert.ToInt32(oDS.Tables[0].Rows[0]["BOM_GROUP_ID"].ToString());
                             if (oDS.Tables[0].Rows[0]["STD_BOM_ID"].ToString() != string.Empty) iStdBomID = Convert.ToInt32(oDS.Tables[0].Rows[0]["STD_BOM_ID"].ToString());
-                            // STD_BOM_ID is read a second time into iStdBomUsgID, which is then
-                            // written to the IS_UNDER_REV column.
-                            if (oDS.Tables[0].Rows[0]["STD_BOM_ID"].ToString() != string.Empty) iStdBomUsgID = Convert.ToInt32(oDS.Tables[0].Rows[0]["STD_BOM_ID"].ToString());
-
 
                             // BOM_GROUP_ID is nullable, so there are two INSERT forms. When the
                             // source has no group, the column is left out, and 0 is passed to
@@ -134,7 +127,7 @@ namespace WBizLogics
                                         + iBomGroupID + "," + iStdBomID + "," + Convert.ToInt32(oDS.Tables[0].Rows[0]["IS_VARIANT"].ToString()) + "," + iBomAlt + "," + Convert.ToInt32(oDS.Tables[0].Rows[0]["BOM_STATUS"].ToString()) + "," + Convert.ToInt32(oDS.Tables[0].Rows[0]["REV_SERIES_ID"].ToString()) + ","
                                         + Convert.ToInt32(oDS.Tables[0].Rows[0]["INT_REV_NO"].ToString()) + ","
                                         + Convert.ToInt32(oDS.Tables[0].Rows[0]["INT_REV_NO"].ToString()) + ","
-                                        + oDS.Tables[0].Rows[0]["QTY"].ToString() + "," + iStdBomUsgID + "," + CAccessGateway.miPlantID + ","
+                                        + oDS.Tables[0].Rows[0]["QTY"].ToString() + ",0," + CAccessGateway.miPlantID + ","
                                         + (sLastEdited == "" ? "null" : "N'" + Convert.ToDateTime(sLastEdited).ToString("yyyy/MM/dd HH:mm", System.Globalization.CultureInfo.CreateSpecificCulture("en-US"))) + "',"
                                         + "N'" + CAccessGateway.CompileSQL(CAccessGateway.msLoginName) + "'," + "N'" + CAccessGateway.CompileSQL(CAccessGateway.msLoginName) + "'" + ","
                                         + "N'" + CAccessGateway.CompileSQL(oDsBOM.Tables[0].Rows[0]["BOM_REMARKS"].ToString()) + "',"
@@ -151,7 +144,7 @@ namespace WBizLogics
                                          + iStdBomID + "," + Convert.ToInt32(oDS.Tables[0].Rows[0]["IS_VARIANT"].ToString()) + "," + iBomAlt + "," + Convert.ToInt32(oDS.Tables[0].Rows[0]["BOM_STATUS"].ToString()) + "," + Convert.ToInt32(oDS.Tables[0].Rows[0]["REV_SERIES_ID"].ToString()) + ","
                                         + Convert.ToInt32(oDS.Tables[0].Rows[0]["INT_REV_NO"].ToString()) + ","
                                         + Convert.ToInt32(oDS.Tables[0].Rows[0]["INT_REV_NO"].ToString()) + ","
-                                        + oDS.Tables[0].Rows[0]["QTY"].ToString() + "," + iStdBomUsgID + "," + CAccessGateway.miPlantID + ","
+                                        + oDS.Tables[0].Rows[0]["QTY"].ToString() + ",0," + CAccessGateway.miPlantID + ","
                                         + (sLastEdited == "" ? "null" : "N'" + Convert.ToDateTime(sLastEdited).ToString("yyyy/MM/dd HH:mm", System.Globalization.CultureInfo.CreateSpecificCulture("en-US"))) + "',"
                                         + "N'" + CAccessGateway.CompileSQL(CAccessGateway.msLoginName) + "'," + "N'" + CAccessGateway.CompileSQL(CAccessGateway.msLoginName) + "'" + ","
                                         + "N'" + CAccessGateway.CompileSQL(oDsBOM.Tables[0].Rows[0]["BOM_REMARKS"].ToString()) + "',"

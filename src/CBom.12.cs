@@ -734,8 +734,9 @@ namespace WBizLogics
                  }
                 return 1;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                sErr = ex.Message;
                 return -1;
             }
         }

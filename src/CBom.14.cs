@@ -263,7 +263,7 @@ public partial class CBom
             string strErrMsg = string.Empty;
 			bool bValidated = false;
             CPartMaster oPartMaster = new CPartMaster();
-            CBom oBom = new CBom();
+            CBom oBom = this;
 
             DataSet oDsDetails = new DataSet();
             DataSet oDsBomDtlList = new DataSet();

@@ -151,12 +151,13 @@ namespace WBizLogics
 
                             iCntOfWrkSpaceItemsWithRedlinedDelete = 0;
                             // The loop leaves only the description of the last failing row in the
-                            // message. The full list is still in oDtErrorTable until the finally
-                            // block clears it.
+                            // message; the full list goes back in oDsErrors.
                             for (; iCntOfWrkSpaceItemsWithRedlinedDelete < oDtErrorTable.Rows.Count; iCntOfWrkSpaceItemsWithRedlinedDelete++)
                             {
                                 MsgIdForRedlinedDelete = oDtErrorTable.Rows[iCntOfWrkSpaceItemsWithRedlinedDelete]["DESCRIPTION"].ToString();
                             }
+                            if (oDsErrors == null) oDsErrors = new DataSet();
+                            oDsErrors.Tables.Add(oDtErrorTable);
                             throw new Exception("Validation Failed. " + MsgIdForRedlinedDelete);
                         }
                     }
@@ -1150,10 +1151,8 @@ namespace WBizLogics
                         StrcomntonRev = "Revision incremented on Bom Revision";
                         saFldValues = new string[4];
                         // The part row and its documents are backed up before PART_MASTER is
-                        // incremented, so both backups carry the old revision. The attribute copy
-                        // uses iRevNo, which is already old + 1, and writes it with +1 again, so
-                        // the new attribute row gets old + 2. The rows it copies from have
-                        // OBJECT_REV_NO equal to old + 1.
+                        // incremented, so both backups carry the old revision. The attributes of
+                        // the old revision are copied to the new one (iRevNo, already old + 1).
                         saFldValues[0] = "INSERT INTO PART_MASTER_REV (PART_ID,PART_NO,PART_DESC,PART_LONG_DESC,GENO_KEY,REV_SERIES_ID,INT_REV_NO,INT_REV_NO_INDEX,UOM_CODE,SOURCE_ID, PART_TYPE_ID,PART_STATUS,IS_DESIGN_DRIVEN,IS_CONFIGURABLE,IS_ASSEMBLY_DRIVEN, IS_APPROVAL_REQD,IS_CIR_REF_REQD,IS_ASSEMBLY,IS_WF_REQD,WORK_FLOW_TEAM_ID,OLD_PART_NO, COMMENT_ON_CURRENT_STATUS,END_OF_LIFE,CREATED_BY,CREATED_ON,LAST_EDITED_BY,LAST_EDITED_ON,APPROVED_BY,APPROVED_ON,REJECTED_BY,REJECTED_ON,RELEASED_BY, RELEASED_ON,REVISED_BY,REVISED_ON,OBSOLETED_BY,OBSOLETED_ON,REVOKED_BY,REVOKED_ON,SRV_ID,CLBTR_PART_NO,MANUFACTURER_PART_NO,COST,IMAGE_ID,SHAPE_ID,DIM_VALUE_1,DIM_VALUE_2,  DIM_VALUE_3,DIM_VALUE_4,DIM_VALUE_5,DIM_VALUE_6,DIM_VALUE_7,DIM_VALUE_8,DIM_VALUE_9) Select PART_ID,PART_NO,PART_DESC,PART_LONG_DESC,GENO_KEY,REV_SERIES_ID,INT_REV_NO,INT_REV_NO_INDEX,UOM_CODE,SOURCE_ID, PART_TYPE_ID,PART_STATUS,IS_DESIGN_DRIVEN,IS_CONFIGURABLE,IS_ASSEMBLY_DRIVEN,IS_APPROVAL_REQD,IS_CIR_REF_REQD,IS_ASSEMBLY,IS_WF_REQD,WORK_FLOW_TEAM_ID,OLD_PART_NO,N'" + StrcomntonRev + "',END_OF_LIFE,CREATED_BY,CREATED_ON,LAST_EDITED_BY,LAST_EDITED_ON,APPROVED_BY,APPROVED_ON,REJECTED_BY,REJECTED_ON,RELEASED_BY," +
                         " RELEASED_ON,N'" + CAccessGateway.CompileSQL(CAccessGateway.msLoginName) + "'," + (@sDate == "" ? "null" : "N'" + System.Convert.ToDateTime(@sDate).ToString("yyyy/MM/dd HH:mm", CultureInfo.CreateSpecificCulture("en-US")) + "'") + ",OBSOLETED_BY,OBSOLETED_ON, " +
                         "REVOKED_BY,REVOKED_ON,SRV_ID,CLBTR_PART_NO,MANUFACTURER_PART_NO,COST,IMAGE_ID,SHAPE_ID,DIM_VALUE_1,DIM_VALUE_2, " +
@@ -1169,11 +1168,11 @@ namespace WBizLogics
                     + "NUMBER_18,NUMBER_19,NUMBER_20,NUMBER_21,NUMBER_22,NUMBER_23,NUMBER_24,NUMBER_25,NUMBER_26,NUMBER_27,NUMBER_28,NUMBER_29,NUMBER_30,DATE_1,DATE_2,DATE_3,DATE_4,DATE_5,  "
                     + "DATE_6,DATE_7,DATE_8,DATE_9,DATE_10,DATE_11,DATE_12,DATE_13,DATE_14,DATE_15,DATE_16,DATE_17,DATE_18,DATE_19,DATE_20,DATE_21,DATE_22,DATE_23,DATE_24,DATE_25,DATE_26,  "
                     + "DATE_27,DATE_28,DATE_29,DATE_30)  "
-                    + "(SELECT OAV.OBJECT_TYPE,OAV.OBJECT_ID," + iRevNo + "+1, OAV.PLANT_ID,OAV.TEXT_1,OAV.TEXT_2,OAV.TEXT_3,OAV.TEXT_4,OAV.TEXT_5,OAV.TEXT_6,OAV.TEXT_7,  "
+                    + "(SELECT OAV.OBJECT_TYPE,OAV.OBJECT_ID," + iRevNo + ", OAV.PLANT_ID,OAV.TEXT_1,OAV.TEXT_2,OAV.TEXT_3,OAV.TEXT_4,OAV.TEXT_5,OAV.TEXT_6,OAV.TEXT_7,  "
                     + "OAV.TEXT_8,OAV.TEXT_9,OAV.TEXT_10,OAV.TEXT_11,OAV.TEXT_12,OAV.TEXT_13,OAV.TEXT_14,OAV.TEXT_15,OAV.TEXT_16,OAV.TEXT_17,OAV.TEXT_18,OAV.TEXT_19,OAV.TEXT_20,OAV.TEXT_21,  "
                     + "OAV.TEXT_22,OAV.TEXT_23,OAV.TEXT_24,OAV.TEXT_25,OAV.TEXT_26,OAV.TEXT_27,OAV.TEXT_28,OAV.TEXT_29,OAV.TEXT_30,OAV.NUMBER_1,OAV.NUMBER_2,OAV.NUMBER_3,OAV.NUMBER_4,OAV.NUMBER_5,  OAV.NUMBER_6,OAV.NUMBER_7,OAV.NUMBER_8,OAV.NUMBER_9,OAV.NUMBER_10,OAV.NUMBER_11,OAV.NUMBER_12,OAV.NUMBER_13,OAV.NUMBER_14,OAV.NUMBER_15,OAV.NUMBER_16,OAV.NUMBER_17,OAV.NUMBER_18,  "
                     + "OAV.NUMBER_19,OAV.NUMBER_20,OAV.NUMBER_21,OAV.NUMBER_22,OAV.NUMBER_23,OAV.NUMBER_24,OAV.NUMBER_25,OAV.NUMBER_26,OAV.NUMBER_27,OAV.NUMBER_28,OAV.NUMBER_29,OAV.NUMBER_30,OAV.DATE_1,  OAV.DATE_2,OAV.DATE_3,OAV.DATE_4,OAV.DATE_5,OAV.DATE_6,OAV.DATE_7,OAV.DATE_8,OAV.DATE_9,OAV.DATE_10,OAV.DATE_11,OAV.DATE_12,OAV.DATE_13,OAV.DATE_14,OAV.DATE_15,OAV.DATE_16,OAV.DATE_17,  OAV.DATE_18,OAV.DATE_19,OAV.DATE_20,OAV.DATE_21,OAV.DATE_22,OAV.DATE_23,OAV.DATE_24,OAV.DATE_25,OAV.DATE_26,OAV.DATE_27,OAV.DATE_28,OAV.DATE_29,OAV.DATE_30 FROM OBJECT_ATTRIBUTE_VALUES OAV "
-                    + " WHERE OBJECT_TYPE =" + (int)CEnum.OAVTypes.PART + "AND OBJECT_ID=" + iPARTID + "AND OBJECT_REV_NO =" + iRevNo + ")";
+                    + " WHERE OBJECT_TYPE =" + (int)CEnum.OAVTypes.PART + "AND OBJECT_ID=" + iPARTID + "AND OBJECT_REV_NO =" + (iRevNo - 1) + ")";
 
                         eMForce = CAccessGateway.ExecuteSQL(saFldValues, ref straArr, ref rsErr);
                         if (eMForce == CEnum.ReturnCodes.Error)
@@ -1315,7 +1314,7 @@ namespace WBizLogics
         /// This brings a standard BOM's changes into a material BOM. Deleted standard items are
         /// removed from the material BOM, and added items are copied in. The header then records
         /// the standard BOM and its current revision. The method returns 1 on success and -1
-        /// otherwise, with the message in sStatusMsg only when a step sets it.
+        /// otherwise, with the message in sStatusMsg.
         /// </summary>
         public int ImportBOM(int iBomAlt, int iParentMBOMID, int iParentSBOMID, DataSet voDsStandardBOM, ref DataSet oDsAddedItems, ref DataSet oDsDeletedItems, ref string sStatusMsg)
         {
@@ -1506,13 +1505,13 @@ namespace WBizLogics
                     }
                     catch (Exception oEx)
                     {
-                        sMessage = oEx.Message;
+                        sStatusMsg = oEx.Message;
                     }
                 }
             }
             catch (Exception oEx)
             {
-                sMessage = oEx.Message;
+                sStatusMsg = oEx.Message;
             }
 
             finally
@@ -1665,23 +1664,18 @@ namespace WBizLogics
         /// </summary>
         private static void MarkAllChildAsDeleted(DataRow[] drChildsToBeDeleted, ref DataSet voDsDeletedItems)
         {
-            int iCounter = 0;
             int iCHLDBOMID = 0;
             int iSLnoVal = 0;
-            if (drChildsToBeDeleted.Length > 0)
-                while (drChildsToBeDeleted.Length != iCounter + 1)
+            foreach (DataRow drChild in drChildsToBeDeleted)
+            {
+                drChild["DELETE_STATUS"] = 1;
+                int.TryParse(drChild["CHILD_BOM_ID"].ToString(), out iCHLDBOMID);
+                int.TryParse(drChild["SL_NO"].ToString(), out iSLnoVal);
+                if (iCHLDBOMID > 0 && iSLnoVal > 0)
                 {
-                    drChildsToBeDeleted[iCounter]["DELETE_STATUS"] = 1;
-                    int.TryParse(drChildsToBeDeleted[iCounter]["CHILD_BOM_ID"].ToString(), out iCHLDBOMID);
-                    int.TryParse(drChildsToBeDeleted[iCounter]["SL_NO"].ToString(), out iSLnoVal);
-                    if (iCHLDBOMID > 0 && iSLnoVal > 0)
-                    {
-
-                        drChildsToBeDeleted = voDsDeletedItems.Tables[0].Select("BOM_ID=" + iCHLDBOMID + "AND P_SL_NO=" + iSLnoVal + "");
-                        MarkAllChildAsDeleted(drChildsToBeDeleted, ref voDsDeletedItems);
-                    }
-                    iCounter++;
+                    MarkAllChildAsDeleted(voDsDeletedItems.Tables[0].Select("BOM_ID=" + iCHLDBOMID + "AND P_SL_NO=" + iSLnoVal + ""), ref voDsDeletedItems);
                 }
+            }
         }
         /// <summary>
         /// This completes a redlined BOM and, for a standard BOM, releases it. Standard BOMs are
@@ -1760,7 +1754,7 @@ namespace WBizLogics
             DataSet dsBomDtl = new DataSet();
             CEnum.BOMCategory eBomCategory = CEnum.BOMCategory.Material;
             int iBOMCatGenoKey = 0;
-            CBom oBom = new CBom();
+            CBom oBom = new CBom(ref oTools);
             bool bIsBOMCheck = false;
             bool bIsRev = false;
             int iCommited = -1;
@@ -2083,7 +2077,7 @@ namespace WBizLogics
                         }
                         if (iOrderID > 0)
                         {
-                            if (oBom.UpdateMATBOMChildBOMID(iIsVariant, iBomUsageID, iBomGroupID, iSequenceMBOMID, CAccessGateway.miOrganisationKey, iPartID, iOrderID, ref rsErr) == CEnum.ReturnCodes.Error)
+                            if (oBom.UpdateMATBOMChildBOMID(iIsVariant, iBomUsageID, iBomGroupID, iSequenceMBOMID, iPlant, iPartID, iOrderID, ref rsErr) == CEnum.ReturnCodes.Error)
                             {
                                 throw new Exception("Failed to update child BOM id. " + rsErr);
                             }
@@ -2301,7 +2295,7 @@ namespace WBizLogics
             CEnum.BOMCategory eBomCategory = CEnum.BOMCategory.Material;
             CEnum.ReturnCodes eRetCode = CEnum.ReturnCodes.Error;
             int iBOMCatGenoKey = 0;
-            CBom oBom = new CBom();
+            CBom oBom = new CBom(ref oTools);
             int iCommited = -1;
             sBOMStatus = string.Empty;
             int iRetVal = -1;
