@@ -1,0 +1,95 @@
+using System;
+using System.Data;
+using WBizLogics;
+using Xunit;
+
+namespace WBizLogics.Tests
+{
+    /// <summary>Checking and applying change requests, revising BOMs, material BOMs from standard BOMs (CChangeManagement).</summary>
+    public class ChangeManagementTests
+    {
+        private Shared.Tools moTools = Session.Start();
+
+        /// <summary>Runs a test body with CONFIG_CR / CONFIG_PART flags set, and puts them back afterwards.</summary>
+        private static void WithConfig(string sConfigCr, string sConfigPart, Action oBody)
+        {
+            Session.Sql("UPDATE CONFIG_CR SET " + sConfigCr, "UPDATE CONFIG_PART SET " + sConfigPart);
+            try { oBody(); }
+            finally
+            {
+                Session.Sql("UPDATE CONFIG_CR SET IS_BOM_REDLINE_ENABLED = 0, IS_CR_REQ_PART = 0",
+                            "UPDATE CONFIG_PART SET REV_PART_ON_BOM_REV = '0', INCREASE_PART_REV_NO_ON_BOM_REV = 0");
+            }
+        }
+
+        /// <summary>A change request on BOM iBomId with one request (in process) that redlines it.</summary>
+        private static void ChangeRequest(int iCrId, int iRequestId, int iBomId)
+        {
+            Session.Sql("INSERT INTO CR_MST (CR_ID, CR_REF_NO) VALUES (" + iCrId + ", N'CR-" + iCrId + "')",
+                "INSERT INTO CR_OBJECTS (CR_ID, OBJECT_ID, OBJECT_TYPE) VALUES (" + iCrId + ", " + iBomId + ", 8)",
+                "INSERT INTO CR_REQUESTS (CR_ID, REQUEST_ID, OBJECT_ID, OBJECT_TYPE, REQUEST_STATUS, IS_GENERATED) VALUES (" + iCrId + ", " + iRequestId + ", " + iBomId + ", 8, 1, 0)");
+        }
+
+        /// <summary>A redlined line: id, CR, request, BOM, mode, item id, child part, item number, sub item number, indicator.</summary>
+        private static void Redline(int iId, int iCrId, int iRequestId, int iBomId, CRedlineBOMDtl.ModeOfCall eMode, object oItemId, int iPartId, int iItemNo, string sSub, int iIndicator, string sMore = "", string sMoreValues = "")
+        {
+            Session.Sql("INSERT INTO REDLINE_BOM_DTL (BOM_REDLINE_ID, CR_ID, REQUEST_ID, BOM_ID, ITEM_MODE, ITEM_ID, CHILD_PART_ID, ITEM_NO, SUB_ITEM_NO, ITEM_INDICATOR,"
+                + " ITEM_CAT_ID, BASE_QTY, ITEM_QTY, BASE_UOM_CODE, QTY_AS_REQD, IS_DELETED, PLANT_ID, STD_BOM_ITEM_ID" + sMore + ") VALUES (" + iId + ", " + iCrId + ", " + iRequestId + ", " + iBomId + ", "
+                + (int)eMode + ", " + oItemId + ", " + iPartId + ", " + iItemNo + ", N'" + sSub + "', " + iIndicator + ", 0, 3, 3, N'EA', 0, 0, 1, 0" + sMoreValues + ")");
+        }
+
+        [Fact]
+        public void ValidateBOMPartReturnsTheRedlinesAndPartsACrBreaks()
+        {
+            BomSeed.Parts(2, 9401, "CR1-TOP", 1, 9402, "CR1-X", 0, 9403, "CR1-Y", 0, 9404, "CR1-Z", 0);
+            BomSeed.Header(9410, 9401, 0, 2);
+            BomSeed.Line(9411, 9410, 9402, 10, "0", 0);
+            ChangeRequest(9420, 9421, 9410);
+            Redline(9422, 9420, 9421, 9410, CRedlineBOMDtl.ModeOfCall.Add, "NULL", 9403, 30, "0", 0);
+            Redline(9423, 9420, 9421, 9410, CRedlineBOMDtl.ModeOfCall.Add, "NULL", 9404, 10, "0", 0);
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            DataSet oDsErrors = null;
+            string sErr = "";
+
+            WithConfig("IS_BOM_REDLINE_ENABLED = 1, IS_CR_REQ_PART = 1", "REV_PART_ON_BOM_REV = '1'", () =>
+            {
+                Assert.Equal(-1, oCm.ValidateBOMPart(9420, ref oDsErrors, ref sErr));
+                Assert.Equal("Validation Failed. Item number and sub item number combination exists.", sErr);
+                Assert.Single(oDsErrors.Tables[0].Rows);
+                Assert.Equal(new object[] { "CR1-TOP", "CR1-Z", "0010", "0", "Item number and sub item number combination exists.", 9423 }, oDsErrors.Tables[0].Rows[0].ItemArray);
+
+                // With the redlines in order, the released parent part of the BOM must be in the CR too.
+                Session.Sql("DELETE FROM REDLINE_BOM_DTL WHERE BOM_REDLINE_ID = 9423");
+                oDsErrors = null;
+                Assert.Equal(-1, oCm.ValidateBOMPart(9420, ref oDsErrors, ref sErr));
+                Assert.Equal("Some BOM(s) can revise only along with its Parts.", sErr);
+                Assert.Null(oDsErrors);
+
+                Session.Sql("INSERT INTO CR_OBJECTS (CR_ID, OBJECT_ID, OBJECT_TYPE) VALUES (9420, 9401, 2)");
+                Assert.Equal(1, oCm.ValidateBOMPart(9420, ref oDsErrors, ref sErr));
+            });
+        }
+
+        [Fact]
+        public void ValidateRedLineForAddReusesAnItemNumberOnlyWhenTheCrDeletesIt()
+        {
+            BomSeed.Parts(2, 9431, "CR2-TOP", 1, 9432, "CR2-X", 0, 9433, "CR2-Y", 0, 9434, "CR2-Z", 0);
+            BomSeed.Header(9435, 9431, 0, 2);
+            BomSeed.Line(9436, 9435, 9432, 10, "0", 0);
+            BomSeed.Line(9437, 9435, 9433, 20, "1", 1);
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            string sErr = "";
+
+            Assert.Equal(-1, oCm.ValidateRedLineForAdd(9435, 9438, 20, "2", 2, 0, ref sErr));
+            Assert.Equal("Item number already exists.", sErr);
+
+            Redline(9439, 9438, 9440, 9435, CRedlineBOMDtl.ModeOfCall.Delete, 9437, 9433, 20, "1", 1);
+            Assert.Equal(1, oCm.ValidateRedLineForAdd(9435, 9438, 20, "2", 2, 0, ref sErr));
+
+            // A standard item number is not reused by a non-standard item even when it is deleted.
+            Redline(9441, 9438, 9440, 9435, CRedlineBOMDtl.ModeOfCall.Delete, 9436, 9432, 10, "0", 0);
+            Assert.Equal(-1, oCm.ValidateRedLineForAdd(9435, 9438, 10, "1", 1, 0, ref sErr));
+            Assert.Equal("Item number already exists.", sErr);
+        }
+    }
+}
