@@ -91,5 +91,62 @@ namespace WBizLogics.Tests
             Assert.Equal(-1, oCm.ValidateRedLineForAdd(9435, 9438, 10, "1", 1, 0, ref sErr));
             Assert.Equal("Item number already exists.", sErr);
         }
+        [Fact]
+        public void CompleteAndReleaseARedlinedBom()
+        {
+            BomSeed.Parts(2, 9601, "CMP-TOP", 1, 9602, "CMP-X", 0, 9603, "CMP-Y", 0);
+            BomSeed.Header(9610, 9601, 0, 0);
+            BomSeed.Line(9611, 9610, 9602, 10, "0", 0);
+            BomSeed.Line(9612, 9610, 9603, 20, "0", 0);
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            string sStatus = "", sErr = "";
+
+            Assert.True(oCm.CompleteRedlinedBOM(9610, true, ref sStatus, ref sErr) == 1, sErr);
+            Assert.Equal("Completed", sStatus);
+            Assert.Equal(1, Convert.ToInt32(Session.Scalar("SELECT BOM_STATUS FROM BOM_HDR WHERE BOM_ID = 9610")));
+            Assert.Equal(0, oCm.CompleteRedlinedBOM(9610, true, ref sStatus, ref sErr));
+            Assert.Equal(WMsg.MsgManager.GetMessage("M_5417"), sErr);
+
+            Assert.True(oCm.ReleaseRedlinedBOM(9610, Shared.Enumerators.BOM_Actions.Release, ref sStatus, ref sErr) == 1, sErr);
+            Assert.Equal(2, Convert.ToInt32(Session.Scalar("SELECT BOM_STATUS FROM BOM_HDR WHERE BOM_ID = 9610")));
+        }
+        [Fact]
+        public void ApproveBOMPartAppliesTheRedlinesToTheStandardAndMaterialBoms()
+        {
+            BomSeed.Parts(2, 9501, "APR-TOP", 1, 9502, "APR-X", 0, 9503, "APR-Y", 0, 9504, "APR-W", 0, 9505, "APR-Z", 0, 9506, "APR-V", 0);
+            BomSeed.Header(9510, 9501, 0, 2);
+            BomSeed.Line(9511, 9510, 9502, 10, "0", 0);
+            BomSeed.Line(9512, 9510, 9503, 20, "0", 0);
+            BomSeed.Line(9513, 9510, 9504, 30, "0", 0);
+            BomSeed.Header(9520, 9501, 1, 2, ", ORDER_ID, STD_BOM_ID", ", 9529, 9510");
+            BomSeed.Line(9521, 9520, 9502, 10, "0", 0, ", STD_BOM_ITEM_ID", ", 9511");
+            BomSeed.Line(9522, 9520, 9503, 20, "0", 0, ", STD_BOM_ITEM_ID", ", 9512");
+            BomSeed.Line(9523, 9520, 9504, 30, "0", 0, ", STD_BOM_ITEM_ID", ", 9513");
+            ChangeRequest(9530, 9531, 9510);
+            Session.Sql("INSERT INTO REDLINE_CR_BOM_LINK (BOM_ID, OBJECT_TYPE, REQUEST_ID) VALUES (9520, 8, 9531)",
+                "INSERT INTO WBS_OBJECTS (OBJECT_ID, OBJECT_TYPE, TASK_ID, PERCENTAGE_PROGRESS, WORK_PERCENT) VALUES (9510, 8, 9539, 100, 100)");
+            Redline(9532, 9530, 9531, 9510, CRedlineBOMDtl.ModeOfCall.Update, 9511, 9502, 10, "0", 0);
+            Session.Sql("UPDATE REDLINE_BOM_DTL SET BASE_QTY = 5 WHERE BOM_REDLINE_ID = 9532");
+            Redline(9533, 9530, 9531, 9510, CRedlineBOMDtl.ModeOfCall.Add, 0, 9505, 40, "0", 0);
+            Redline(9534, 9530, 9531, 9510, CRedlineBOMDtl.ModeOfCall.Delete, 9512, 9503, 20, "0", 0);
+            Redline(9535, 9530, 9531, 9510, CRedlineBOMDtl.ModeOfCall.Edit, 9513, 9506, 30, "0", 0, ", OLD_CHILD_PART_ID", ", 9504");
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            string sErr = "";
+
+            WithConfig("IS_BOM_REDLINE_ENABLED = 1", "INCREASE_PART_REV_NO_ON_BOM_REV = 0", () =>
+                Assert.True(oCm.ApproveBOMPart(9530, 9510, 8, false, ref sErr) == 1, sErr));
+
+            Assert.Equal("9502:10/0 9506:30/0 9505:40/0", BomSeed.Lines(9510));
+            Assert.Equal("9502:10/0 9506:30/0 9505:40/0", BomSeed.Lines(9520));
+            Assert.Equal(5m, Session.Scalar("SELECT BASE_QTY FROM BOM_DTL WHERE ITEM_ID = 9521"));
+            // The lines the CR added to the standard BOM come into the material BOM as its own (ConfigLocal) lines.
+            Assert.Equal(2, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM BOM_DTL M JOIN BOM_DTL S ON S.ITEM_ID = M.STD_BOM_ITEM_ID AND S.BOM_ID = 9510"
+                + " WHERE M.BOM_ID = 9520 AND M.IS_DELETED = 0 AND M.ITEM_INDICATOR = 3 AND M.CHILD_PART_ID = S.CHILD_PART_ID")));
+            Assert.Equal(new object[] { 1, 2, 0 }, Session.Query("SELECT INT_REV_NO, BOM_STATUS, IS_UNDER_REV FROM BOM_HDR WHERE BOM_ID = 9510").Rows[0].ItemArray);
+            Assert.Equal(new object[] { 1, 2, 1 }, Session.Query("SELECT INT_REV_NO, BOM_STATUS, STD_BOM_INT_REV_NO FROM BOM_HDR WHERE BOM_ID = 9520").Rows[0].ItemArray);
+            Assert.Equal(2, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM BOM_HDR_REV WHERE BOM_ID IN (9510, 9520) AND INT_REV_NO = 0 AND BOM_STATUS = 2")));
+            Assert.Equal(6, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM BOM_DTL_REV WHERE BOM_ID IN (9510, 9520) AND BOM_REV_NO = 0")));
+            Assert.Equal(0m, Session.Scalar("SELECT PERCENTAGE_PROGRESS FROM WBS_OBJECTS WHERE OBJECT_ID = 9510"));
+        }
     }
 }
