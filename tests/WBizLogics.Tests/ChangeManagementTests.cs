@@ -148,5 +148,59 @@ namespace WBizLogics.Tests
             Assert.Equal(6, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM BOM_DTL_REV WHERE BOM_ID IN (9510, 9520) AND BOM_REV_NO = 0")));
             Assert.Equal(0m, Session.Scalar("SELECT PERCENTAGE_PROGRESS FROM WBS_OBJECTS WHERE OBJECT_ID = 9510"));
         }
+        [Fact]
+        public void ReviseBOMKeepsTheOldRevisionAndRevisesTheReleasedParentPart()
+        {
+            BomSeed.Parts(2, 9541, "REV-TOP", 1, 9542, "REV-X", 0);
+            BomSeed.Header(9545, 9541, 0, 2);
+            BomSeed.Line(9546, 9545, 9542, 10, "0", 0);
+            Session.Sql("INSERT INTO OBJECT_ATTRIBUTE_VALUES (OBJECT_TYPE, OBJECT_ID, OBJECT_REV_NO, PLANT_ID, TEXT_1) VALUES (2, 9541, 0, 1, N'blue')");
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            string sErr = "";
+
+            WithConfig("IS_CR_REQ_PART = 0", "INCREASE_PART_REV_NO_ON_BOM_REV = 1", () =>
+            {
+                Assert.True(oCm.ReviseBOM(9545, ref sErr) == 1, sErr);
+                Assert.True(oCm.ReviseBOM(9545, ref sErr) == 1, sErr);
+            });
+
+            Assert.Equal(new object[] { 1, 0, 1, Session.Login }, Session.Query("SELECT INT_REV_NO, BOM_STATUS, IS_UNDER_REV, REVISED_BY FROM BOM_HDR WHERE BOM_ID = 9545").Rows[0].ItemArray);
+            Assert.Equal(new object[] { 0, 2, 0 }, Session.Query("SELECT INT_REV_NO, BOM_STATUS, PART_REV_NO FROM BOM_HDR_REV WHERE BOM_ID = 9545").Rows[0].ItemArray);
+            Assert.Equal(new object[] { 9542, 0, 0 }, Session.Query("SELECT CHILD_PART_ID, BOM_REV_NO, CHILD_PART_REV_NO FROM BOM_DTL_REV WHERE BOM_ID = 9545").Rows[0].ItemArray);
+            Assert.Equal(1, Convert.ToInt32(Session.Scalar("SELECT INT_REV_NO FROM PART_MASTER WHERE PART_ID = 9541")));
+            Assert.Equal(0, Convert.ToInt32(Session.Scalar("SELECT INT_REV_NO FROM PART_MASTER_REV WHERE PART_ID = 9541")));
+            Assert.Equal("0:blue 1:blue", string.Join(" ", Array.ConvertAll(Session.Query("SELECT OBJECT_REV_NO, TEXT_1 FROM OBJECT_ATTRIBUTE_VALUES WHERE OBJECT_TYPE = 2 AND OBJECT_ID = 9541 ORDER BY OBJECT_REV_NO").Select(),
+                r => r[0] + ":" + r[1])));
+
+            // A series without a next revision refuses the revision.
+            Session.Sql("INSERT INTO REV_SERIES_HDR_MST (REV_SERIES_ID, DESCR) VALUES (9547, N'Single')",
+                "INSERT INTO REV_SERIES_DTL_MSTR (REV_SERIES_ID, INTERNAL_REV_NO, EXTERNAL_REV_NO) VALUES (9547, 0, N'A')");
+            BomSeed.Header(9548, 9541, 0, 2);
+            Session.Sql("UPDATE BOM_HDR SET REV_SERIES_ID = 9547 WHERE BOM_ID = 9548");
+            Assert.Equal(-1, oCm.ReviseBOM(9548, ref sErr));
+            Assert.EndsWith("Next revision series values are not specified for the Single revision series.", sErr);
+            Assert.Equal(0, Convert.ToInt32(Session.Scalar("SELECT INT_REV_NO FROM BOM_HDR WHERE BOM_ID = 9548")));
+        }
+
+        [Fact]
+        public void ApproveBOMPartRevisesAPartAndRecordsItsRevisionInReleasedMaterialBoms()
+        {
+            BomSeed.Parts(2, 9551, "APP-X", 0, 9552, "APP-TOP", 1);
+            BomSeed.Header(9555, 9552, 1, 2);
+            BomSeed.Line(9556, 9555, 9551, 10, "0", 0);
+            Session.Sql("INSERT INTO CR_MST (CR_ID, CR_REF_NO) VALUES (9550, N'CR-9550')",
+                "INSERT INTO CR_REQUESTS (CR_ID, REQUEST_ID, OBJECT_ID, OBJECT_TYPE, REQUEST_STATUS, IS_GENERATED) VALUES (9550, 9553, 9551, 2, 1, 0)",
+                "INSERT INTO REDLINE_CR_BOM_LINK (BOM_ID, OBJECT_TYPE, REQUEST_ID) VALUES (9555, 8, 9553)",
+                "INSERT INTO WBS_OBJECTS (OBJECT_ID, OBJECT_TYPE, TASK_ID, PERCENTAGE_PROGRESS, WORK_PERCENT) VALUES (9551, 2, 9559, 100, 100)");
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            string sErr = "";
+
+            WithConfig("IS_BOM_REDLINE_ENABLED = 1", "INCREASE_PART_REV_NO_ON_BOM_REV = 0", () =>
+                Assert.True(oCm.ApproveBOMPart(9550, 9551, 2, false, ref sErr) == 1, sErr));
+
+            Assert.Equal(new object[] { 1, 1 }, Session.Query("SELECT INT_REV_NO, IS_UNDER_REV FROM PART_MASTER WHERE PART_ID = 9551").Rows[0].ItemArray);
+            Assert.Equal("1", Session.Scalar("SELECT ITEM_PART_REV_NO_ON_RELEASE FROM BOM_DTL WHERE ITEM_ID = 9556"));
+            Assert.Equal(0m, Session.Scalar("SELECT WORK_PERCENT FROM WBS_OBJECTS WHERE OBJECT_ID = 9551"));
+        }
     }
 }
