@@ -202,5 +202,54 @@ namespace WBizLogics.Tests
             Assert.Equal("1", Session.Scalar("SELECT ITEM_PART_REV_NO_ON_RELEASE FROM BOM_DTL WHERE ITEM_ID = 9556"));
             Assert.Equal(0m, Session.Scalar("SELECT WORK_PERCENT FROM WBS_OBJECTS WHERE OBJECT_ID = 9551"));
         }
+        [Fact]
+        public void ImportBOMBringsTheMarkedStandardItemsIntoAMaterialBom()
+        {
+            BomSeed.Parts(2, 9701, "IMP-TOP", 1, 9702, "IMP-X", 0, 9703, "IMP-C", 1, 9704, "IMP-Y", 0, 9705, "IMP-Q", 0);
+            BomSeed.Header(9710, 9701, 0, 2);
+            BomSeed.Line(9711, 9710, 9702, 10, "0", 0);
+            BomSeed.Line(9712, 9710, 9703, 20, "0", 0, ", CHILD_BOM_ID", ", 9720");
+            BomSeed.Line(9713, 9710, 9705, 30, "0", 0);
+            BomSeed.Header(9720, 9703, 0, 2, ", VALID_FROM", ", N'2026/01/01 00:00'");
+            BomSeed.Line(9721, 9720, 9704, 10, "0", 0);
+            BomSeed.Header(9730, 9701, 1, 0, ", ORDER_ID", ", 9739");
+            BomSeed.Line(9731, 9730, 9705, 30, "0", 0, ", STD_BOM_ITEM_ID", ", 9713");
+            // Another material BOM of the order uses the child part; it follows the new material child BOM.
+            BomSeed.Header(9740, 9705, 1, 0, ", ORDER_ID", ", 9739");
+            BomSeed.Line(9741, 9740, 9703, 10, "0", 0);
+            BomSeed.SubItem(0, 1);
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            DataSet oDsStd = null, oDsDeleted = new DataSet();
+            string sErr = "";
+
+            Assert.Equal(1, oCm.GetStandardBOM(9710, true, ref oDsStd));
+            DataTable oDtStd = oDsStd.Tables[0];
+            oDtStd.Columns.Add("ORIGINAL_BOM_ID", typeof(int), "BOM_ID");
+            oDtStd.Columns.Add("PART_UOM_CODE", typeof(string), "BASE_UOM_CODE");
+            oDtStd.Columns.Add("DISPLAY_QTY", typeof(decimal), "BASE_QTY");
+            oCm.MarkAllStandardItems(oDtStd.Select("BOM_ID = 9710"), CEnum.Selection.Check, ref oDsStd);
+            Assert.Equal("9702 9703 9704 9705", string.Join(" ", Array.ConvertAll(oDtStd.Select("SELECT_ITEM = 1", "SL_NO"), r => r["CHILD_PART_ID"].ToString())));
+            // The caller unticks Q, which the material BOM holds: it is deleted there.
+            oDtStd.Select("CHILD_PART_ID = 9705")[0]["SELECT_ITEM"] = (int)CEnum.Selection.Uncheck;
+            oDsDeleted.Merge(oDtStd.Select("CHILD_PART_ID = 9705"));
+            DataSet oDsAdded = new DataSet();
+            oDsAdded.Merge(oDtStd.Select("SELECT_ITEM = 1"));
+
+            int iOrganisation = CAccessGateway.miOrganisationKey;
+            CAccessGateway.miOrganisationKey = 7;
+            try { Assert.True(oCm.ImportBOM(1, 9730, 9710, oDsStd, ref oDsAdded, ref oDsDeleted, ref sErr) == 1, sErr); }
+            finally { CAccessGateway.miOrganisationKey = iOrganisation; }
+
+            DataTable oDtChild = Session.Query("SELECT BOM_ID, BOM_CATEGORY_ID, STD_BOM_ID, ORDER_ID, BOM_ALT, BOM_STATUS FROM BOM_HDR WHERE PARENT_PART_ID = 9703 AND BOM_ID <> 9720");
+            Assert.Single(oDtChild.Rows);
+            int iChild = Convert.ToInt32(oDtChild.Rows[0]["BOM_ID"]);
+            Assert.Equal(new object[] { iChild, 1, 9720, 9739, 2, 1 }, oDtChild.Rows[0].ItemArray);
+            Assert.Equal("9702:10/0 9703:20/0", BomSeed.Lines(9730));
+            Assert.Equal("9711 9712", string.Join(" ", Array.ConvertAll(Session.Query("SELECT STD_BOM_ITEM_ID FROM BOM_DTL WHERE BOM_ID = 9730 ORDER BY ITEM_NO").Select(), r => r[0].ToString())));
+            Assert.Equal(iChild, Convert.ToInt32(Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE BOM_ID = 9730 AND CHILD_PART_ID = 9703")));
+            Assert.Equal("9704:10/0", BomSeed.Lines(iChild));
+            Assert.Equal(iChild, Convert.ToInt32(Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE ITEM_ID = 9741")));
+            Assert.Equal(new object[] { 9710, 0, 2 }, Session.Query("SELECT STD_BOM_ID, STD_BOM_INT_REV_NO, BOM_STATUS FROM BOM_HDR WHERE BOM_ID = 9730").Rows[0].ItemArray);
+        }
     }
 }
