@@ -169,6 +169,7 @@ namespace WBizLogics.Tests
             BomSeed.Header(9210, 9201, 0, 0);
             Session.Sql("UPDATE SYS_COUNTERS SET NEXT_ITEM_ID = NEXT_ITEM_ID + 5");
             int iFirstItem = Convert.ToInt32(Session.Scalar("SELECT NEXT_ITEM_ID FROM SYS_COUNTERS"));
+            moTools.ServerID = 5;   // the lines go to the session's plant (1), not to its server
             CBom oBom = new CBom(ref moTools);
             DataSet oDsMaster = MasterData();
             DataSet oDsSheet = Sheet(out DataView oMapping, "9203", "Stock", "4", "M'3", "9204", "Stock", "2", "", "9999", "Stock", "1", "");
