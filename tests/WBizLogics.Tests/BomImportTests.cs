@@ -55,23 +55,15 @@ namespace WBizLogics.Tests
     {
         private Shared.Tools moTools = Session.Start();
 
-        /// <summary>The source lines as the caller's grid holds them: the BOM lines (not the row of the BOM itself) with quantity, part unit and source BOM.</summary>
+        /// <summary>The source lines as the caller's grid holds them: the BOM lines, not the row of the BOM itself.</summary>
         private static DataSet SourceLines(CBom oBom, int iBomId)
         {
             DataSet oDs = null;
             string sErr = "";
             Assert.Equal(CEnum.ReturnCodes.Success, oBom.GetBOMDetails(iBomId, ref oDs, false, ref sErr));
-            oDs.Tables[0].Columns.Add("DISPLAY_QTY");
-            oDs.Tables[0].Columns.Add("PART_UOM_CODE");
-            oDs.Tables[0].Columns.Add("ORIGINAL_BOM_ID");
             foreach (DataRow oRow in oDs.Tables[0].Select("BOM_ID IS NULL"))
                 oRow.Delete();
             oDs.AcceptChanges();
-            foreach (DataRow oRow in oDs.Tables[0].Rows)
-            {
-                oRow["PART_UOM_CODE"] = "EA";
-                oRow["ORIGINAL_BOM_ID"] = iBomId;
-            }
             return oDs;
         }
 

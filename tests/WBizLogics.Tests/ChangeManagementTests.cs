@@ -224,9 +224,6 @@ namespace WBizLogics.Tests
 
             Assert.Equal(1, oCm.GetStandardBOM(9710, true, ref oDsStd));
             DataTable oDtStd = oDsStd.Tables[0];
-            oDtStd.Columns.Add("ORIGINAL_BOM_ID", typeof(int), "BOM_ID");
-            oDtStd.Columns.Add("PART_UOM_CODE", typeof(string), "BASE_UOM_CODE");
-            oDtStd.Columns.Add("DISPLAY_QTY", typeof(decimal), "BASE_QTY");
             oCm.MarkAllStandardItems(oDtStd.Select("BOM_ID = 9710"), CEnum.Selection.Check, ref oDsStd);
             Assert.Equal("9702 9703 9704 9705", string.Join(" ", Array.ConvertAll(oDtStd.Select("SELECT_ITEM = 1", "SL_NO"), r => r["CHILD_PART_ID"].ToString())));
             // The caller unticks Q, which the material BOM holds: it is deleted there.

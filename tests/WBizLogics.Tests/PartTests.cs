@@ -15,7 +15,7 @@ namespace WBizLogics.Tests
         static PartTests()
         {
             Session.Start();
-            Session.Sql("INSERT INTO UOM_MSTR (UOM_CODE, UOM) VALUES (N'EA', N'Each'), (N'KG', N'Kilogram')",
+            Session.Sql("INSERT INTO UOM_MSTR (UOM_CODE, UOM) VALUES (N'PEA', N'Pieces'), (N'PKG', N'Kilograms')",
                         "INSERT INTO PART_TYPE_MASTER (PART_TYPE_ID, PART_TYPE_CODE, IS_ASSEMBLY) VALUES (1, N'STD', 0), (2, N'ASM', 1)",
                         "INSERT INTO GENEALOGY (GENO_KEY, PARENT_GENO_KEY, OBJECT, GENEALOGY_STRING) VALUES (20, 0, 2, N'Parts')",
                         "INSERT INTO SERVER_MST (SERVER_ID, SERVER_DESC) VALUES (1, N'Main plant')",
@@ -34,8 +34,8 @@ namespace WBizLogics.Tests
             DataRow oRow = oDs.Tables[0].NewRow();
             oRow["PART_NO"] = sPartNo;
             oRow["PART_DESC"] = "Bracket " + sPartNo;
-            oRow["UOM"] = "Each";
-            oRow["UOM_CODE"] = "EA";
+            oRow["UOM"] = "Pieces";
+            oRow["UOM_CODE"] = "PEA";
             oRow["PART_TYPE_CODE"] = "STD";
             oRow["PART_TYPE_ID"] = 1;
             oRow["GENO_KEY"] = 20;
@@ -75,7 +75,7 @@ namespace WBizLogics.Tests
             DataSet oDs = NewPart("PRT-1000");
             oDs.Tables[0].Rows[0]["IS_DESIGN_DRIVEN"] = 1;
             AddTable(oDs, "PART_VENDORS", "PRIORITY,VENDOR_CODE,VENDOR_REMARKS", 1, "V1", "First choice");
-            AddTable(oDs, "Conv_Type_Details", "CON_ID,CON_TYPE,CON_UOM,CON_FACT", 3, "Weight", "KG", "2.5");
+            AddTable(oDs, "Conv_Type_Details", "CON_ID,CON_TYPE,CON_UOM,CON_FACT", 3, "Weight", "PKG", "2.5");
             AddTable(oDs, "PartPlantDetails", "ATT1,ATT2,ATT3,ATT4,ATT5,ATT6,ATT7,ATT8,ATT9,ATT10,ATT11,ATT12,ATT13,ATT14,ATT15",
                       "Shelf 4", "", "", "", "", "", "", "", "", "", "", "", "", "", "");
             AddTable(oDs, "Doc_Details", "IDOC_ID,REVISION_NO,LINKED_REFERED_DESC,LR", 900, 0, "Drawing", "LINK");
@@ -175,9 +175,9 @@ namespace WBizLogics.Tests
             Assert.True(moPart.GetPartDetails(iPartId, ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
             Assert.Equal("PRT-4000", oDs.Tables[0].Rows[0]["PART_NO"]);
 
-            Session.Sql("UPDATE PART_MASTER SET UNIT_WEIGHT = 2, WEIGHT_UOM = N'KG' WHERE PART_ID = " + iPartId);
+            Session.Sql("UPDATE PART_MASTER SET UNIT_WEIGHT = 2, WEIGHT_UOM = N'PKG' WHERE PART_ID = " + iPartId);
             Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails(ref moTools, ref oDs, "", ref sErr));
-            Assert.Equal("Kilogram", oDs.Tables[0].Select("PART_NO = 'PRT-4000'")[0]["WEIGHT_UOM_DISPLAY"]);
+            Assert.Equal("Kilograms", oDs.Tables[0].Select("PART_NO = 'PRT-4000'")[0]["WEIGHT_UOM_DISPLAY"]);
             Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails(ref oDs, ref sErr));
             Assert.Empty(oDs.Tables["PART"].Rows);
             Assert.Equal(CEnum.ReturnCodes.Success, moPart.GetPartDetails("PRT-40", "PART_NO", ref oDs, ref sErr));
@@ -210,13 +210,13 @@ namespace WBizLogics.Tests
         [Fact]
         public void ReferenceDataAndDefaultsAreRead()
         {
-            Session.Sql("INSERT INTO DP_LEVEL_PART (GENO_KEY, REVISION_SERIES_ID, UOM_CODE, PART_TYPE_ID, IS_APPROVAL_REQD, PART_LENGTH) VALUES (20, 1, N'EA', 1, 1, 8)");
+            Session.Sql("INSERT INTO DP_LEVEL_PART (GENO_KEY, REVISION_SERIES_ID, UOM_CODE, PART_TYPE_ID, IS_APPROVAL_REQD, PART_LENGTH) VALUES (20, 1, N'PEA', 1, 1, 8)");
             int iStatus = 0;
             int iPartId = Create(NewPart("PRT-5000"), ref iStatus);
             DataSet oDs = null;
             string sErr = "";
             Assert.True(moPart.GetMasterData(ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
-            Assert.Contains(oDs.Tables["IN"].Select(), r => r["UOM"].Equals("Kilogram"));
+            Assert.Contains(oDs.Tables["IN"].Select(), r => r["UOM"].Equals("Kilograms"));
             Assert.True(moPart.GetMasterAttributeData(ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
             Assert.Contains(oDs.Tables["ATTRIBUTES"].Select(), r => r["ATTRIBUTE_LABEL"].Equals("Colour"));
             Assert.True(moPart.GetCustomProperty(ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
@@ -226,7 +226,7 @@ namespace WBizLogics.Tests
             Assert.Equal(8, Convert.ToInt32(oDs.Tables["DefProperties"].Rows[0]["PART_LENGTH"]));
             Assert.Equal("Bracket PRT-5000", oDs.Tables["SavedProperties"].Rows[0]["PART_DESC"]);
             Assert.True(moPart.GetDefaultProperties(20, ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
-            Assert.Equal("EA", oDs.Tables[0].Rows[0]["UOM_CODE"]);
+            Assert.Equal("PEA", oDs.Tables[0].Rows[0]["UOM_CODE"]);
             Assert.Equal(1, moPart.GetRevisionSeriesDetailsForPart(1, ref oDs, ref sErr));
             Assert.Equal(-1, moPart.GetRevisionSeriesDetailsForPart(99, ref oDs, ref sErr));
             Assert.True(moPart.GetPartUsedBOM(iPartId, 0, ref oDs, ref sErr) == CEnum.ReturnCodes.Success, sErr);
