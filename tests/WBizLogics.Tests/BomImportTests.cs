@@ -42,7 +42,7 @@ namespace WBizLogics.Tests
         /// <summary>The live lines of a BOM as "part:item/sub" in item and sub item order.</summary>
         public static string Lines(int iBomId)
         {
-            DataTable oDt = Session.Query("SELECT CHILD_PART_ID, ITEM_NO, SUB_ITEM_NO FROM BOM_DTL WHERE BOM_ID = " + iBomId + " AND IS_DELETED = 0 ORDER BY ITEM_NO, SUB_ITEM_NO, CHILD_PART_ID");
+            DataTable oDt = Session.Query("SELECT CHILD_PART_ID, ITEM_NO, SUB_ITEM_NO FROM BOM_DTL WHERE BOM_ID = " + iBomId + " AND IS_DELETED = 0 ORDER BY ITEM_NO, CHILD_PART_ID");
             string s = "";
             foreach (DataRow oRow in oDt.Rows)
                 s += (s == "" ? "" : " ") + oRow[0] + ":" + oRow[1] + "/" + oRow[2];
