@@ -538,7 +538,7 @@ $$ LANGUAGE sql;
 
 -- Same as UPDATE_CHILD_BOMID for the material (order) BOMs of order p_order: lines using child part
 -- p_child_part in BOMs of the order with the same usage (and group when > 0) get CHILD_BOM_ID =
--- p_child_bom. p_plant (the caller passes its organisation key) narrows only when > 0.
+-- p_child_bom. p_plant (the child BOM's plant) narrows only when > 0.
 -- Called by CBom.UpdateMATBOMChildBOMID (CBom.11.cs:403) from CChangeManagement.cs:2086.
 CREATE FUNCTION UPDATE_MATBOM_CHILD_BOMID(p_is_variant int, p_usage int, p_group int, p_child_bom int, p_plant int,
                                           p_child_part int, p_order int) RETURNS TABLE (ROWS_UPDATED int) AS $$
