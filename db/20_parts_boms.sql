@@ -520,8 +520,8 @@ CREATE FUNCTION BOM_WF(p_object_id int, p_plant int) RETURNS TABLE (HAS_WF int, 
 $$ LANGUAGE sql;
 
 -- Points the BOM lines that use child part p_child_part, in the plant's BOMs of the same usage (and
--- group, when p_group > 0) that belong to no order, at the child's BOM p_child_bom. p_is_variant and
--- p_bom_alt are taken as the callers pass them and do not narrow the lines. Called by
+-- group, when p_group > 0) that belong to no order and have the variant flag p_is_variant and the
+-- alternate p_bom_alt (the pairs CBom.CanAddChildBOM accepts), at the child's BOM p_child_bom. Called by
 -- CBom.UpdateChildBOMID (CBom.11.cs:373) from CBOM.13.cs:176 and CChangeManagement.cs:2093.
 CREATE FUNCTION UPDATE_CHILD_BOMID(p_is_variant int, p_bom_alt int, p_usage int, p_group int, p_child_bom int,
                                    p_plant int, p_child_part int) RETURNS TABLE (ROWS_UPDATED int) AS $$
@@ -530,6 +530,7 @@ CREATE FUNCTION UPDATE_CHILD_BOMID(p_is_variant int, p_bom_alt int, p_usage int,
         FROM BOM_HDR BH
         WHERE BH.BOM_ID = BD.BOM_ID AND BD.CHILD_PART_ID = p_child_part AND COALESCE(BD.IS_DELETED, 0) = 0
           AND BH.PLANT_ID = p_plant AND BH.BOM_USAGE_ID = p_usage
+          AND COALESCE(BH.IS_VARIANT, 0) = p_is_variant AND BH.BOM_ALT = p_bom_alt
           AND (p_group <= 0 OR BH.BOM_GROUP_ID = p_group)
           AND COALESCE(BH.ORDER_ID, 0) = 0
         RETURNING 1)

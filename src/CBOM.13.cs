@@ -192,10 +192,8 @@ namespace WBizLogics
                         }
                         else
                         {
-                             if (oDS.Tables[0].Columns.Contains("BOM_ID"))
-                            {
-                                int.TryParse(oDS.Tables[0].Rows[0]["BOM_ID"].ToString(), out iBomID);
-                            }
+                            sErr = "No BOM header to build part " + oDrAssembly[0]["PART_NO"] + " from (BOM usage " + iBomUsageID + ", alternate " + iBomAlt + ").";
+                            return -1;
                         }
                     }
 

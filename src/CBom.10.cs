@@ -232,9 +232,10 @@ namespace WBizLogics
 
         /// <summary>
         /// A BOM and its lines with their parts and the status of their child BOMs. The first row
-        /// stands for the BOM itself: no BOM_ID, LEVEL 0, its own id as CHILD_BOM_ID and its part
-        /// as CHILD_PART_ID. With bFullStructure the lines of each child BOM follow the line that
-        /// holds it. SL_NO numbers the rows in order and P_SL_NO is the SL_NO of the parent row.
+        /// stands for the BOM itself: no BOM_ID, LEVEL 0, its own id as CHILD_BOM_ID and
+        /// ORIGINAL_BOM_ID, its part as CHILD_PART_ID and the standard sub item number. With
+        /// bFullStructure the lines of each child BOM follow the line that holds it; deleted lines
+        /// are left out. SL_NO numbers the rows in order and P_SL_NO is the SL_NO of the parent row.
         /// </summary>
         public CEnum.ReturnCodes GetBOMDetails(int iBOMId, ref System.Data.DataSet oDsBOMDtl, bool bFullStructure, ref string rsErr)
         {
@@ -262,7 +263,7 @@ namespace WBizLogics
                     ? "BOM_HDR BH INNER JOIN PART_MASTER PM ON PM.PART_ID = BH.PARENT_PART_ID LEFT OUTER JOIN BOM_DTL BD ON 1 = 0 LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BH.BOM_ID"
                     : "BOM_DTL BD INNER JOIN BOM_HDR BH ON BH.BOM_ID = BD.BOM_ID INNER JOIN PART_MASTER PM ON PM.PART_ID = BD.CHILD_PART_ID LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BD.CHILD_BOM_ID")
                 + " LEFT OUTER JOIN GENEALOGY GENO ON GENO.GENO_KEY = PM.GENO_KEY WHERE BH.BOM_ID = " + iBOMId
-                + (iLevel == 0 ? "" : " ORDER BY BD.ITEM_NO, BD.SUB_ITEM_NO") };
+                + (iLevel == 0 ? "" : " AND BD.IS_DELETED = 0 ORDER BY BD.ITEM_NO, BD.SUB_ITEM_NO") };
             if (CAccessGateway.GetData(asSql, ref oDsLines, ref sError) != CEnum.ReturnCodes.Success)
                 throw new Exception(sError);
             if (oDsBOMDtl == null)
@@ -277,6 +278,8 @@ namespace WBizLogics
                 if (iLevel == 0)
                 {
                     oLine["CHILD_BOM_ID"] = iBOMId;
+                    oLine["ORIGINAL_BOM_ID"] = iBOMId;
+                    oLine["SUB_ITEM_NO"] = StandardSubItemNo();
                     oLine["CHILD_PART_ID"] = oLine["PARENT_PART_ID"];
                     oLine["PARENT_PART_ID"] = DBNull.Value;
                 }
@@ -285,6 +288,15 @@ namespace WBizLogics
                     AddBOMLines(Convert.ToInt32(oLine["CHILD_BOM_ID"]), iLevel + 1, Convert.ToInt32(oLine["SL_NO"]), bFullStructure, ref oDsBOMDtl);
             }
             oDsBOMDtl.AcceptChanges();
+        }
+
+        /// <summary>The sub item number of a standard item (position 1 of its series), which the row of the BOM itself carries.</summary>
+        private static string StandardSubItemNo()
+        {
+            string sSubItemNo = string.Empty, sError = string.Empty;
+            if (CAccessGateway.GetFieldValue("EXTERNAL_SERIES_ID", "SUB_ITEM_SERIES_MASTER", "SUB_ITEM_VAL = " + (int)CEnum.ItemIndicator.Standard + " AND INTERNAL_SERIES_ID = 1", ref sSubItemNo, ref sError) == CEnum.ReturnCodes.Error)
+                throw new Exception(sError);
+            return sSubItemNo;
         }
 
         /// <summary>BOM_HDR.BOM_STATUS of a BOM; 1 on success, -1 when it can't be read.</summary>

@@ -381,6 +381,7 @@ public partial class CBom
             catch (Exception exc)
             {
                 sErrMsg = exc.Message;
+                iRetVal = -1;
 
                 try
                 {

@@ -147,6 +147,7 @@ namespace WBizLogics
                 switch (oActions)
                 {
                     case Shared.Enumerators.BOM_Actions.Complete:
+                    case Shared.Enumerators.BOM_Actions.CompleteAndRelease:
 
                         //To Check whether these feature is allowed by admin or not 
                         if (GetControlSetting(ref _dsControlSetting, ref rsErr) == CEnum.ReturnCodes.Error)

@@ -58,11 +58,16 @@ namespace Shared
         public enum ItemCategories { Fasteners = 4 }
         public enum DocLink_Ref { Part = DocumentLinkType.Design }
         public enum DocumentStatus { WorkInProgress = 0, Released = 1 }
+        /// <summary>
+        /// Actions on a BOM. CompleteAndRelease completes a structure with its child BOMs in work
+        /// (approveall in ChangeStatus, checked as a completion); Completed_Released checks a
+        /// completed structure for its release.
+        /// </summary>
         public enum BOM_Actions
         {
             approve = 0, Complete = approve, reject = 1, release = 2, Release = release, revise = 3, Revoke = 4,
-            approveall = 5, CompleteAndRelease = approveall, Completed_Released = approveall,
-            Validate = 6, Configure = 7, ReConfigure = 8
+            approveall = 5, CompleteAndRelease = approveall,
+            Validate = 6, Configure = 7, ReConfigure = 8, Completed_Released = 9
         }
 
         /// <summary>WF_RUN_ROUTING_HISTORY / WF_RUN_STAGE_STATUS / WF_RUN status.</summary>

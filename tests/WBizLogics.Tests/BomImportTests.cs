@@ -212,6 +212,11 @@ namespace WBizLogics.Tests
         public void BuildBomCreatesHeadersAndLinesFromTheCadStructure()
         {
             SeedCadStructure();
+            // A line of SUB in an alternate-2 BOM, which a child BOM of alternate 1 does not fit.
+            BomSeed.Parts(2, 9307, "CAD-OTHER", 1);
+            BomSeed.Header(9308, 9307, 0, 0);
+            Session.Sql("UPDATE BOM_HDR SET BOM_ALT = 2 WHERE BOM_ID = 9308");
+            BomSeed.Line(9309, 9308, 9302, 10, "0", 0);
             string sStd = BomSeed.SubItem(0, 1);
             CBom oBom = new CBom(ref moTools);
             DataSet oDsStructure = null;
@@ -234,6 +239,7 @@ namespace WBizLogics.Tests
             Assert.Equal(iSubBom, Convert.ToInt32(Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE BOM_ID = 9305 AND CHILD_PART_ID = 9302")));
             Assert.Equal(4m, Session.Scalar("SELECT BASE_QTY FROM BOM_DTL WHERE BOM_ID = 9305 AND CHILD_PART_ID = 9303"));
             Assert.Equal("9304:1/" + sStd, BomSeed.Lines(iSubBom));
+            Assert.Equal(DBNull.Value, Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE ITEM_ID = 9309"));
             Assert.Equal(1, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM PLANT_OBJECTS WHERE OBJECT_TYPE = 8 AND OBJECT_ID = " + iSubBom)));
             Assert.Single(oDtMaterial.Rows);
             Assert.Equal("Steel", oDtMaterial.Rows[0]["MATERIAL_NAME"]);
@@ -266,6 +272,23 @@ namespace WBizLogics.Tests
             sErr = "";
             Assert.Equal(-1, oBom.BuildBOM(oDsBom, oDsStructure, ref oDsMaterials, ref iBomId, ref sErr));
             Assert.NotEqual("", sErr);
+        }
+
+        [Fact]
+        public void BuildBomForAPartWithNoHeaderSaysWhatIsMissing()
+        {
+            BomSeed.Parts(2, 9381, "CAD3-TOP", 1);
+            DataSet oDsBom = BomRow(9380, 9381), oDsMaterials = null, oDsStructure = new DataSet();
+            oDsBom.Tables[0].Rows[0]["BOM_ID"] = oDsBom.Tables[0].Rows[0]["CHILD_BOM_ID"] = DBNull.Value;
+            DataTable oDtRefs = oDsStructure.Tables.Add("XREFVIEW");
+            foreach (string sCol in "PART_ID,PART_NO,IS_ROOT".Split(','))
+                oDtRefs.Columns.Add(sCol);
+            oDtRefs.Rows.Add(9381, "CAD3-TOP", 1);
+            int iBomId = 0;
+            string sErr = "";
+
+            Assert.Equal(-1, new CBom(ref moTools).BuildBOM(oDsBom, oDsStructure, ref oDsMaterials, ref iBomId, ref sErr));
+            Assert.Equal("No BOM header to build part CAD3-TOP from (BOM usage -1, alternate -1).", sErr);
         }
     }
 }

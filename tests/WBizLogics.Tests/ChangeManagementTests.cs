@@ -111,6 +111,41 @@ namespace WBizLogics.Tests
             Assert.Equal(2, Convert.ToInt32(Session.Scalar("SELECT BOM_STATUS FROM BOM_HDR WHERE BOM_ID = 9610")));
         }
         [Fact]
+        public void CompleteRedlinedBOMLeavesDeletedLinesOut()
+        {
+            BomSeed.Parts(2, 9861, "DEL-TOP", 1, 9862, "DEL-X", 0);
+            BomSeed.Parts(0, 9863, "DEL-Y", 0);
+            BomSeed.Header(9870, 9861, 0, 0);
+            BomSeed.Line(9871, 9870, 9862, 10, "0", 0);
+            BomSeed.Line(9872, 9870, 9863, 20, "0", 0);
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            string sStatus = "", sErr = "";
+
+            Session.Sql("UPDATE CONFIG_BOM SET COMP_BOM_CHILD_PART_REL = 1");
+            try
+            {
+                Assert.Equal(CEnum.ReturnCodes.Success, new CBom(ref moTools).DeleteBomItem(9872, ref sErr));
+                Assert.True(oCm.CompleteRedlinedBOM(9870, true, ref sStatus, ref sErr) == 1, sErr);
+            }
+            finally { Session.Sql("UPDATE CONFIG_BOM SET COMP_BOM_CHILD_PART_REL = 0"); }
+            Assert.Equal(1, Convert.ToInt32(Session.Scalar("SELECT BOM_STATUS FROM BOM_HDR WHERE BOM_ID = 9870")));
+        }
+
+        [Fact]
+        public void CompleteRedlinedBOMCompletesTheChildBomsInWork()
+        {
+            BomSeed.Parts(2, 9881, "MLC-TOP", 1, 9882, "MLC-C", 1, 9883, "MLC-Y", 0);
+            BomSeed.Header(9890, 9881, 0, 0);
+            BomSeed.Line(9891, 9890, 9882, 10, "0", 0, ", CHILD_BOM_ID", ", 9895");
+            BomSeed.Header(9895, 9882, 0, 0);
+            BomSeed.Line(9896, 9895, 9883, 10, "0", 0);
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            string sStatus = "", sErr = "";
+
+            Assert.True(oCm.CompleteRedlinedBOM(9890, false, ref sStatus, ref sErr) == 1, sErr);
+            Assert.Equal("1,1", string.Join(",", Array.ConvertAll(Session.Query("SELECT BOM_STATUS FROM BOM_HDR WHERE BOM_ID IN (9890, 9895) ORDER BY BOM_ID").Select(), r => r[0].ToString())));
+        }
+        [Fact]
         public void ApproveBOMPartAppliesTheRedlinesToTheStandardAndMaterialBoms()
         {
             BomSeed.Parts(2, 9501, "APR-TOP", 1, 9502, "APR-X", 0, 9503, "APR-Y", 0, 9504, "APR-W", 0, 9505, "APR-Z", 0, 9506, "APR-V", 0);
@@ -247,6 +282,32 @@ namespace WBizLogics.Tests
             Assert.Equal("9704:10/0", BomSeed.Lines(iChild));
             Assert.Equal(iChild, Convert.ToInt32(Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE ITEM_ID = 9741")));
             Assert.Equal(new object[] { 9710, 0, 2 }, Session.Query("SELECT STD_BOM_ID, STD_BOM_INT_REV_NO, BOM_STATUS FROM BOM_HDR WHERE BOM_ID = 9730").Rows[0].ItemArray);
+        }
+            [Fact]
+        public void ApproveBOMPartAddsASubAssemblyWithItsMaterialChildBom()
+        {
+            BomSeed.Parts(2, 9801, "SUB-TOP", 1, 9802, "SUB-X", 0, 9803, "SUB-C", 1, 9804, "SUB-Y", 0);
+            BomSeed.Header(9810, 9801, 0, 2);
+            BomSeed.Line(9811, 9810, 9802, 10, "0", 0);
+            BomSeed.Header(9820, 9803, 0, 2, ", VALID_FROM", ", N'2026/01/01 00:00'");
+            BomSeed.Line(9821, 9820, 9804, 10, "0", 0);
+            BomSeed.Header(9830, 9801, 1, 2, ", ORDER_ID, STD_BOM_ID", ", 9839, 9810");
+            BomSeed.Line(9831, 9830, 9802, 10, "0", 0, ", STD_BOM_ITEM_ID", ", 9811");
+            BomSeed.SubItem(0, 1);
+            ChangeRequest(9840, 9841, 9810);
+            Session.Sql("INSERT INTO REDLINE_CR_BOM_LINK (BOM_ID, OBJECT_TYPE, REQUEST_ID) VALUES (9830, 8, 9841)");
+            Redline(9842, 9840, 9841, 9810, CRedlineBOMDtl.ModeOfCall.Add, 0, 9803, 20, "0", 0, ", CHILD_BOM_ID", ", 9820");
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            string sErr = "";
+
+            WithConfig("IS_BOM_REDLINE_ENABLED = 1", "INCREASE_PART_REV_NO_ON_BOM_REV = 0", () =>
+                Assert.True(oCm.ApproveBOMPart(9840, 9810, 8, false, ref sErr) == 1, sErr));
+
+            Assert.Equal("9802:10/0 9803:20/0", BomSeed.Lines(9810));
+            DataTable oDtChild = Session.Query("SELECT BOM_ID FROM BOM_HDR WHERE PARENT_PART_ID = 9803 AND BOM_ID <> 9820");
+            Assert.Single(oDtChild.Rows);
+            Assert.Equal("9804:10/0", BomSeed.Lines(Convert.ToInt32(oDtChild.Rows[0][0])));
+            Assert.Equal(oDtChild.Rows[0][0], Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE BOM_ID = 9830 AND CHILD_PART_ID = 9803 AND IS_DELETED = 0"));
         }
     }
 }
