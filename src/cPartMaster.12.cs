@@ -28,21 +28,6 @@ namespace WBizLogics
             try
             {
 
-                string maxpartid = "";
-
-                // get the part_id
-
-                string sFieldName = "Select ISNULL(max(PART_ID),0)+1 from PART_MASTER ";
-                // Reads the next free PART_ID as MAX+1. An empty table yields 1.
-                setvalue = CAccessGateway.GetFieldValue(sFieldName, ref maxpartid, ref sErr);
-                if (setvalue == CEnum.ReturnCodes.Error)
-                {
-                    throw new Exception(sErr);
-                }
-                if (maxpartid != "")
-                    id = Convert.ToInt32(maxpartid);
-
-                // get the part_id end    
 
 
 
@@ -56,6 +41,7 @@ namespace WBizLogics
                     // One slot per source row. Every slot is filled before the whole array goes to
                     // ExecuteSQL.
                     ssql = new string[f];
+                    int[] aiPartIds = new int[f];
                     i = -1;
                     iRet = 0;
                     foreach (DataRow dr in oDsPart.Tables[0].Rows)
@@ -66,9 +52,13 @@ namespace WBizLogics
                             sErr = "";
                             i = i + 1;
 
-                            // The id is bumped before use. Starting from 1, the first row gets
-                            // PART_ID 2, the second 3, and so on.
-                            id++;
+                            // Each row takes its PART_ID from the counter that Create takes its ids from.
+                            setvalue = CAccessGateway.GetNextID("NEXT_PART_ID", "SYS_COUNTERS", ref id, ref sErr);
+                            if (setvalue == CEnum.ReturnCodes.Error)
+                            {
+                                throw new Exception(sErr);
+                            }
+                            aiPartIds[i] = id;
                             ssql[i] ="Insert into PART_MASTER (PART_ID,PART_NO,PART_DESC,PART_LONG_DESC,GENO_KEY,REV_SERIES_ID,INT_REV_NO,INT_VER_NO,UOM_CODE,SOURCE_ID,PART_STATUS,IS_UNDER_REV,IS_DESIGN_DRIVEN,IS_CONFIGURABLE,IS_APPROVAL_REQD,IS_CIR_REF_REQD, IS_ASSEMBLY,IS_WF_REQD,WORK_FLOW_TEAM_ID,OLD_PART_NO,END_OF_LIFE, CREATED_BY,CREATED_ON,SRV_ID,PART_ORIGIN,CLBTR_PART_NO,MANUFACTURER_PART_NO,COST,SHAPE_ID,DIM_VALUE_1,DIM_VALUE_2,DIM_VALUE_3,DIM_VALUE_4,DIM_VALUE_5,DIM_VALUE_6,DIM_VALUE_7,DIM_VALUE_8,DIM_VALUE_9,UNIT_WEIGHT  " +
                                      ") VALUES ("
                                      + id + ",N'" + CAccessGateway.CompileSQL(dr["PART_NO"].ToString()) + "',N'" + CAccessGateway.CompileSQL(dr["PART_DESC"].ToString()) + "',N'" + CAccessGateway.CompileSQL(dr["PART_LONG_DESC"].ToString());
@@ -141,11 +131,17 @@ namespace WBizLogics
 
                             ssql[i] += ",N'" + CAccessGateway.CompileSQL(dr["OLD_PART_NO"].ToString()) + "'";
 
-                            ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["END_OF_LIFE"].ToString()) + "'";
+                            if (dr["END_OF_LIFE"] == System.DBNull.Value || dr["END_OF_LIFE"].ToString() == "")
+                                ssql[i] += ",NULL";
+                            else
+                                ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["END_OF_LIFE"].ToString()) + "'";
 
                             ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["CREATED_BY"].ToString()) + "'";
 
-                            ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["CREATED_ON"].ToString()) + "'";   
+                            if (dr["CREATED_ON"] == System.DBNull.Value || dr["CREATED_ON"].ToString() == "")
+                                ssql[i] += ",NULL";
+                            else
+                                ssql[i] = ssql[i] + ",N'" + CAccessGateway.CompileSQL(dr["CREATED_ON"].ToString()) + "'";   
 
                             if (dr["SRV_ID"] == System.DBNull.Value || dr["SRV_ID"].ToString() == "")
                                 ssql[i] += ",NULL";
@@ -237,6 +233,16 @@ namespace WBizLogics
                     if (setvalue == CEnum.ReturnCodes.Error)
                     {
                         throw (new Exception(sErr));
+                    }
+
+                    // Each imported part is linked to the session's plant, as Create links a new part.
+                    cPlant oLinkToPlant = new cPlant(ref oTools);
+                    foreach (int iPartId in aiPartIds)
+                    {
+                        if (oLinkToPlant.LinkToPlant((int)CEnum.eObjType.Part, iPartId, CAccessGateway.miPlantID, 0, ref sErr) != 1)
+                        {
+                            throw (new Exception(sErr));
+                        }
                     }
 
                 }

@@ -28,6 +28,7 @@ namespace WBizLogics.Tests
                         "INSERT INTO GENEALOGY (GENO_KEY, PARENT_GENO_KEY, OBJECT, GENEALOGY_STRING) VALUES (6000, 0, 2, N'PI Fasteners')",
                         "INSERT INTO REV_SERIES_HDR_MST (REV_SERIES_ID, DESCR) VALUES (6000, N'PI numeric')",
                         "INSERT INTO UOM_MSTR (UOM_CODE, UOM) VALUES (N'PIB', N'PI Box')",
+                        "INSERT INTO PART_TYPE_MASTER (PART_TYPE_ID, PART_TYPE_CODE, IS_ASSEMBLY) VALUES (6000, N'PI-STD', 0)",
                         "INSERT INTO SOURCE_MASTER (SOURCE_ID, SOURCE_NAME) VALUES (6000, N'PI Bought')",
                         "INSERT INTO WF_TEAM_MST (WF_TEAM_ID, WF_TEAM_NAME) VALUES (6000, N'PI team')",
                         "INSERT INTO SHAPE_MASTER (SHAPE_ID, SHAPE_CODE) VALUES (6000, N'PI-ROD')",
@@ -180,7 +181,9 @@ namespace WBizLogics.Tests
             oDsSheet.Tables.Add(Sheet(oMap));
             SheetRow(oDsSheet.Tables[0], "PI-101", "PI Box");
             // An empty cell as a sheet reader hands it over: a string of its own, not the "" literal.
-            SheetRow(oDsSheet.Tables[0], "PI-102", "PI Box")["COST"] = string.Copy("");
+            DataRow oEmpty = SheetRow(oDsSheet.Tables[0], "PI-102", "PI Box");
+            oEmpty["COST"] = string.Copy("");
+            oEmpty["END_OF_LIFE"] = string.Copy("");
             DataRow oBad = SheetRow(oDsSheet.Tables[0], "PI-103", "Crate");
             DataTable oDtError = new DataTable();
             oDtError.Columns.Add("SL_NO", typeof(int));
@@ -194,6 +197,8 @@ namespace WBizLogics.Tests
                          new[] { oGood["GENO_KEY"], oGood["REV_SERIES_ID"], oGood["UOM_CODE"], oGood["SOURCE_ID"], oGood["WORK_FLOW_TEAM_ID"], oGood["SHAPE_ID"], oGood["IS_DESIGN_DRIVEN"], oGood["IS_WF_REQD"] });
 
             oDsSheet.Tables[0].Rows.Remove(oBad);
+            // The part counter stands where the parts already there leave it.
+            Session.Sql("UPDATE SYS_COUNTERS SET NEXT_PART_ID = (SELECT MAX(PART_ID) + 1 FROM PART_MASTER)");
             Assert.True(moPart.BulckImport(ref oDsSheet, ref msMsg) == CEnum.ReturnCodes.Success, msMsg);
             DataTable oParts = Session.Query("SELECT PART_NO, PART_DESC, GENO_KEY, REV_SERIES_ID, UOM_CODE, PART_STATUS, IS_DESIGN_DRIVEN, WORK_FLOW_TEAM_ID, COST " +
                                              "FROM PART_MASTER WHERE PART_NO LIKE N'PI-10%' ORDER BY PART_NO");
@@ -202,7 +207,27 @@ namespace WBizLogics.Tests
             Assert.Equal(new object[] { "PI-101", "Hex bolt PI-101", 6000, 6000, "PIB", 2, 1, 6000, 1.25m },
                          new[] { oPart[0], oPart[1], Convert.ToInt32(oPart[2]), Convert.ToInt32(oPart[3]), oPart[4], Convert.ToInt32(oPart[5]),
                                  Convert.ToInt32(oPart[6]), Convert.ToInt32(oPart[7]), Convert.ToDecimal(oPart[8]) });
-            Assert.Equal(DBNull.Value, Session.Scalar("SELECT COST FROM PART_MASTER WHERE PART_NO = N'PI-102'"));
+            Assert.Equal(new object[] { DBNull.Value, DBNull.Value }, Session.Query("SELECT COST, END_OF_LIFE FROM PART_MASTER WHERE PART_NO = N'PI-102'").Rows[0].ItemArray);
+
+            // The imported parts stand in the session's plant, where the attribute import finds them.
+            DataSet oDsAttributes = new DataSet();
+            oDsAttributes.Tables.Add("PART_ATTRIBUTE").Columns.AddRange(new[] { new DataColumn("OBJECT_ID"), new DataColumn("PLANT_ID"), new DataColumn("TEXT_2") });
+            oDsAttributes.Tables[0].Rows.Add("PI-101", "PI-P2", "Zinc");
+            Assert.True(moPart.BulkImportAttributes(ref oDsAttributes, ref msMsg) == CEnum.ReturnCodes.Success, msMsg);
+            int iImported = Convert.ToInt32(Session.Scalar("SELECT PART_ID FROM PART_MASTER WHERE PART_NO = N'PI-101'"));
+            Assert.Equal(1, Count("PLANT_OBJECTS WHERE OBJECT_TYPE = 2 AND OPERATION_TYPE = 0 AND PLANT_ID = 1 AND OBJECT_ID = " + iImported));
+            Assert.Equal("Zinc", Session.Scalar("SELECT TEXT_2 FROM OBJECT_ATTRIBUTE_VALUES WHERE PLANT_ID = 6002 AND OBJECT_ID = " + iImported));
+
+            // A part created after the import takes a free id.
+            Tools oTools = Session.Start();
+            DataSet oDsNew = null;
+            int iPartId = 0, iStatus = 0;
+            Assert.True(moPart.GetPartDetails(ref oTools, ref oDsNew, "PM.PART_ID = " + iImported, ref msMsg) == CEnum.ReturnCodes.Success, msMsg);
+            DataRow oNew = oDsNew.Tables[0].Rows[0];
+            oNew["PART_NO"] = "PI-105";
+            oNew["PART_TYPE_CODE"] = "PI-STD";
+            oNew["IMAGE_ID"] = 0;
+            Assert.True(moPart.Create(ref oDsNew, ref iPartId, ref iStatus, ref msMsg, oTools) == CEnum.ReturnCodes.Success, msMsg);
 
             // A row not validated (names where the ids go) stops the import with the error's text.
             oDsSheet.Tables[0].Rows.Clear();
