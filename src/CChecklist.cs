@@ -1997,8 +1997,7 @@ namespace WBizLogics
 
       try
       {
-        // Only the header row is deleted here. The detail rows under this id are not deleted by
-        // this statement.
+        // Only the header row is deleted here; the database deletes its detail rows with it.
         sSql[0] = "DELETE FROM CHKL_TRN_HDR WHERE CHKL_TRN_ID=" + iCheckListTrnID;
         lReturnValue = CAccessGateway.ExecuteSQL(sSql, ref rasErrCde, ref rsErr);
 

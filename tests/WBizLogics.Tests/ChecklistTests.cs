@@ -244,6 +244,25 @@ namespace WBizLogics.Tests
             Assert.Equal(0L, Count("CHKL_TRN_HDR WHERE CHKL_TRN_ID = " + iTrnId));
         }
 
+        [Fact]
+        public void ADroppedChecklistLeavesNoCheckpointsToTheNext()
+        {
+            Import("Dropped");
+            Import("Next");
+            int iDropped = Make(2, 7711, Weighted("Dropped")), iTrnId = 0;
+            Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.DropCheckListTRN(iDropped, ref msErr));
+            Assert.Equal(0L, Count("CHKL_TRN_DTL WHERE CHKL_TRN_ID = " + iDropped));
+            iTrnId = Make(2, 7712, Weighted("Next"));
+            Assert.NotEqual(iDropped, iTrnId);
+            DataSet oDs = null;
+            Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.GetCheckPointsTRN(iTrnId, ref oDs, ref msErr));
+            Assert.Equal(2, oDs.Tables["CHECKPOINTS"].Rows.Count);
+
+            // A checklist that does not exist gives Error and no error text.
+            Assert.Equal(CEnum.ReturnCodes.Error, moChecklist.MakeCheckList(2, 7713, 9102, 999999, ref iTrnId, ref msErr));
+            Assert.Equal("", msErr);
+        }
+
         private string Header(int viTrnId)
         {
             return Session.Scalar("SELECT CAST(STATUS AS varchar) + ':' + CAST(PERCENTAGE_COMPL AS varchar) FROM CHKL_TRN_HDR WHERE CHKL_TRN_ID = " + viTrnId).ToString();
