@@ -487,7 +487,7 @@ namespace WBizLogics
 
                 sStatusCode = oDsLcs.Tables[0].Rows[0]["STATUS_CODE"].ToString();
                 iOrderId = Convert.ToInt32(oDsLcs.Tables[0].Rows[0]["ORDER_ID"].ToString());
-                iRevSertId = Convert.ToInt32(oDsLcs.Tables[0].Rows[0]["REV_SERIES_ID"].ToString());
+                int.TryParse(oDsLcs.Tables[0].Rows[0]["REV_SERIES_ID"].ToString(), out iRevSertId);
                 oProject = new cProject(ref CAccessGateway.moTools);
                 // Obtain the project schema using array for project parts required
                 if (oProject.GetSchemaUpdateProject(ref oDsOrderUpdate, iRetValue, ref sMess) !=

@@ -69,7 +69,7 @@ namespace Nucleus_GateWay
         /// <summary>
         /// Applies each process of INPUT_MAIN. A process with a refused row (unknown project, a
         /// discipline or status already there on add, or missing on update/remove) is left out
-        /// whole and its errors listed. roDs comes back as Tables[0] the processed INPUT_MAIN rows,
+        /// whole and its errors listed. roDs comes back as Tables[0] INPUT_MAIN (refused processes too),
         /// Tables[1] COMMON_ERRORS (PROCESS_ID, TABLE_NAME, ERROR_DESC), then the part tables (ADD_LCS
         /// with ORD_LCS_ID). Success when all were applied, NoData when some were refused (rsMess
         /// lists why), Failure when the database failed.
@@ -78,7 +78,6 @@ namespace Nucleus_GateWay
         {
             try
             {
-                DataTable oDone = roDs.Tables["INPUT_MAIN"].Clone();
                 DataTable oErrors = new DataTable("COMMON_ERRORS");
                 oErrors.Columns.Add("PROCESS_ID", typeof(int));
                 oErrors.Columns.Add("TABLE_NAME", typeof(string));
@@ -151,7 +150,6 @@ namespace Nucleus_GateWay
                                 + Lit(oRow["ESTIMATED_EFFORT"]) + ", " + Lit(oRow["STATUS_DESC"]) + ", " + Lit(oRow["TRANS_TYPE_CODE"]) + ")");
                         }
                     }
-                    oDone.ImportRow(oMain);
                 }
 
                 string[] asStatus = new string[1];
@@ -159,7 +157,7 @@ namespace Nucleus_GateWay
                     return NucleusEnumerators.ReturnCode_Nucleus.Failure;
 
                 DataSet oOut = new DataSet(roDs.DataSetName);
-                oOut.Tables.Add(oDone);
+                oOut.Tables.Add(roDs.Tables["INPUT_MAIN"].Copy());
                 oOut.Tables.Add(oErrors);
                 foreach (DataTable oTable in roDs.Tables)
                     if (oTable.TableName != "INPUT_MAIN")

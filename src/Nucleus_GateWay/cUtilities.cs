@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Windows.Forms;
 using Shared;
@@ -35,9 +36,20 @@ namespace Nucleus_GateWay
             return oList.Rows.Count;
         }
 
+        /// <summary>
+        /// Where a caller that lists the errors its own way puts its window (list, message, table; it
+        /// returns the DialogResult). When none is set, ShowHelpWindow shows its own modal form.
+        /// </summary>
+        public static Func<DataSet, string, int, DialogResult> HelpWindow;
+
         /// <summary>A modal window with the message above the rows of table viTable; riResult is the DialogResult.</summary>
         public void ShowHelpWindow(DataSet voDs, string vsMessage, int viTable, ref int riResult)
         {
+            if (HelpWindow != null)
+            {
+                riResult = (int)HelpWindow(voDs, vsMessage, viTable);
+                return;
+            }
             using (Form oForm = new Form())
             {
                 oForm.Text = moTools.ApplicationName;

@@ -13,10 +13,19 @@ namespace WBizLogics.Tests
         private const CEnum.ReturnCodes Ok = CEnum.ReturnCodes.Success;
         private readonly CProject moProject = new CProject();
         private string msErr = "";
+        private string msHelpMessage;
+        private DataTable moHelpList;
 
         public ProjectTests()
         {
             Session.Start();
+            // What a refused change shows in the modal help window is caught here instead.
+            Nucleus_GateWay.cUtilities.HelpWindow = (oDs, sMessage, iTable) =>
+            {
+                msHelpMessage = sMessage;
+                moHelpList = oDs.Tables[iTable];
+                return System.Windows.Forms.DialogResult.OK;
+            };
             Session.Sql("DELETE FROM USER_MSTR WHERE LOGIN_NAME LIKE 'PRJ_%'",
                 "INSERT INTO USER_MSTR (LOGIN_NAME, USER_NAME, ORIGIN_CODE, DISPLN_CODE) VALUES ('PRJ_I', 'Inside User', 'I', 'PCIV'), ('PRJ_E', 'Outside User', 'E', 'PMEC')",
                 "DELETE FROM DISCIPLINE_MSTR WHERE DISPLN_CODE LIKE 'P%'",
@@ -73,22 +82,25 @@ namespace WBizLogics.Tests
             Assert.Equal(Ok, moProject.AddProjDiscplineDefault("PRJ_I", 502, ref msErr));
             Assert.Equal("PCIV", Column("SELECT DISCIPLINE_CODE FROM ORDER_RES_DISCIPLINE WHERE ORDER_ID=502"));
 
+            // A refused change lists the gateway's reasons in the help window.
             Assert.Equal(CEnum.ReturnCodes.Error, moProject.AddProjDiscpln("PRJ_I", "PCIV", 502, ref msErr));
-            Assert.Equal("Failed to add discipline.", msErr);
+            Assert.Equal("Failed to add discipline.", msHelpMessage);
+            Assert.Equal("Discipline PCIV of PRJ_I is already on the project.", Column(moHelpList, "ERROR_DESC"));
             Assert.Equal(CEnum.ReturnCodes.Error, moProject.AddProjDiscpln("PRJ_I", "PELE", 599, ref msErr));
             Assert.Equal(CEnum.ReturnCodes.Error, moProject.RemoveSelectedDiscipline(502, "PRJ_I", "PELE", ref msErr));
-            Assert.Equal("Failed to remove discipline.", msErr);
+            Assert.Equal("Failed to remove discipline.", msHelpMessage);
+            Assert.Equal("Discipline PELE of PRJ_I is not on the project.", Column(moHelpList, "ERROR_DESC"));
             Assert.Equal("PCIV", Column("SELECT DISCIPLINE_CODE FROM ORDER_RES_DISCIPLINE WHERE ORDER_ID IN (502, 599)"));
         }
 
         /// <summary>The row a caller fills to add a status: the columns of GetLcsRevSeriesofProject's table.</summary>
-        private static DataSet LcsRow(int viOrder, string vsStatus, int viRevSeries, int viStatusType, bool vbWithStatus)
+        private static DataSet LcsRow(int viOrder, string vsStatus, object voRevSeries, int viStatusType, bool vbWithStatus)
         {
             DataTable oTable = new DataTable();
             foreach (string sColumn in new[] { "ORD_LCS_ID", "ORDER_ID", "STATUS_CODE", "STATUS_DESC", "STATUS_TYPE", "REV_SERIES_ID",
                 "ESTIMATED_EFFORT", "TRANS_TYPE_CODE", "USE_EXISTING_REV_SERIES" }.Concat(vbWithStatus ? new[] { "STATUS" } : new string[0]))
                 oTable.Columns.Add(sColumn);
-            oTable.Rows.Add(null, viOrder, vsStatus, "", viStatusType, viRevSeries, 24, "", 0);
+            oTable.Rows.Add(null, viOrder, vsStatus, "", viStatusType, voRevSeries, 24, "", 0);
             DataSet oDs = new DataSet();
             oDs.Tables.Add(oTable);
             return oDs;
@@ -142,6 +154,11 @@ namespace WBizLogics.Tests
             Assert.Equal(CEnum.ReturnCodes.Error, moProject.RemoveProjectLcs(0, 512, "PIFR", ref msErr));
             Assert.Contains("PIFR is not on the project", msErr);
             Assert.Equal(1L, Session.Scalar("SELECT COUNT(*) FROM ORDER_LCS WHERE ORDER_ID=512"));
+
+            // A status with no revision series is added without one.
+            oDs = LcsRow(512, "PIFR", "", 0, false);
+            Assert.Equal(Ok, moProject.AddLCSRevSeriesToProject(ref oDs, ref msErr));
+            Assert.Equal(DBNull.Value, Session.Scalar("SELECT REV_SERIES_ID FROM ORDER_LCS WHERE ORDER_ID=512 AND STATUS_CODE='PIFR'"));
         }
 
         /// <summary>An area row as GetProjectArea gives it.</summary>
