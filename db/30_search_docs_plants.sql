@@ -38,7 +38,6 @@ CREATE TABLE DOC_PROPERTIES_DISPLAY (
 );
 
 -- Where a document is used: project tasks, correspondence, transmittals, minutes, changes.
-ALTER TABLE USER_MSTR ADD COLUMN IF NOT EXISTS USER_NAME varchar(100);
 CREATE TABLE IF NOT EXISTS WBS_DETAILS_REV (
     TASK_ID int NOT NULL, WBS_ID int, TASK_NAME varchar(255), STATUS int DEFAULT 0
 );

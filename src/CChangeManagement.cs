@@ -1664,18 +1664,23 @@ namespace WBizLogics
         /// </summary>
         private static void MarkAllChildAsDeleted(DataRow[] drChildsToBeDeleted, ref DataSet voDsDeletedItems)
         {
+            int iCounter = 0;
             int iCHLDBOMID = 0;
             int iSLnoVal = 0;
-            foreach (DataRow drChild in drChildsToBeDeleted)
-            {
-                drChild["DELETE_STATUS"] = 1;
-                int.TryParse(drChild["CHILD_BOM_ID"].ToString(), out iCHLDBOMID);
-                int.TryParse(drChild["SL_NO"].ToString(), out iSLnoVal);
-                if (iCHLDBOMID > 0 && iSLnoVal > 0)
+            if (drChildsToBeDeleted.Length > 0)
+                while (drChildsToBeDeleted.Length != iCounter)
                 {
-                    MarkAllChildAsDeleted(voDsDeletedItems.Tables[0].Select("BOM_ID=" + iCHLDBOMID + "AND P_SL_NO=" + iSLnoVal + ""), ref voDsDeletedItems);
+                    drChildsToBeDeleted[iCounter]["DELETE_STATUS"] = 1;
+                    int.TryParse(drChildsToBeDeleted[iCounter]["CHILD_BOM_ID"].ToString(), out iCHLDBOMID);
+                    int.TryParse(drChildsToBeDeleted[iCounter]["SL_NO"].ToString(), out iSLnoVal);
+                    if (iCHLDBOMID > 0 && iSLnoVal > 0)
+                    {
+
+                        DataRow[] drChildRows = voDsDeletedItems.Tables[0].Select("BOM_ID=" + iCHLDBOMID + "AND P_SL_NO=" + iSLnoVal + "");
+                        MarkAllChildAsDeleted(drChildRows, ref voDsDeletedItems);
+                    }
+                    iCounter++;
                 }
-            }
         }
         /// <summary>
         /// This completes a redlined BOM and, for a standard BOM, releases it. Standard BOMs are

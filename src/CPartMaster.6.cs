@@ -201,7 +201,26 @@ namespace WBizLogics
 
 				// Only the first row is read. If no part row comes back, the indexer throws and
 				// the catch returns Error.
-				oPartStatus = (Enumerators.Part_Status)Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]);
+				if (Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]) == Convert.ToInt32(Enumerators.Part_Status.Active))
+				{
+					oPartStatus = Enumerators.Part_Status.Active;
+				}
+				else if (Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]) == Convert.ToInt32(Enumerators.Part_Status.Obsoleted))
+				{
+					oPartStatus = Enumerators.Part_Status.Obsoleted;
+				}
+				else if (Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]) == Convert.ToInt32(Enumerators.Part_Status.Inactive))
+				{
+					oPartStatus = Enumerators.Part_Status.Inactive;
+				}
+				else if (Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]) == Convert.ToInt32(Enumerators.Part_Status.Updated))
+				{
+					oPartStatus = Enumerators.Part_Status.Updated;
+				}
+				else
+				{
+					oPartStatus = (Enumerators.Part_Status)Convert.ToInt32(dsPartStatus.Tables[0].Rows[0].ItemArray[0]);
+				}
 
 				eRetCodes = CEnum.ReturnCodes.Success;
 			}

@@ -248,5 +248,34 @@ namespace WBizLogics.Tests
             Assert.Equal(iChild, Convert.ToInt32(Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE ITEM_ID = 9741")));
             Assert.Equal(new object[] { 9710, 0, 2 }, Session.Query("SELECT STD_BOM_ID, STD_BOM_INT_REV_NO, BOM_STATUS FROM BOM_HDR WHERE BOM_ID = 9730").Rows[0].ItemArray);
         }
+        [Fact]
+        public void ImportBOMKeepsTheLinesOfAMaterialChildBomAnotherItemStillUses()
+        {
+            BomSeed.Parts(2, 9801, "IMS-TOP", 1, 9802, "IMS-C", 1, 9803, "IMS-Y", 1, 9804, "IMS-W", 0, 9805, "IMS-Z", 0);
+            BomSeed.Header(9810, 9801, 0, 2);
+            BomSeed.Line(9812, 9810, 9802, 10, "0", 0, ", CHILD_BOM_ID", ", 9820");
+            BomSeed.Header(9820, 9802, 0, 2);
+            BomSeed.Line(9821, 9820, 9803, 10, "0", 0, ", CHILD_BOM_ID", ", 9850");
+            BomSeed.Line(9822, 9820, 9804, 20, "0", 0);
+            BomSeed.Header(9850, 9803, 0, 2);
+            BomSeed.Line(9851, 9850, 9805, 10, "0", 0);
+            BomSeed.Header(9830, 9801, 1, 0, ", ORDER_ID", ", 9839");
+            BomSeed.Line(9831, 9830, 9802, 10, "0", 0, ", STD_BOM_ITEM_ID, CHILD_BOM_ID", ", 9812, 9840");
+            BomSeed.Line(9832, 9830, 9802, 20, "0", 0, ", CHILD_BOM_ID", ", 9840");
+            BomSeed.Header(9840, 9802, 1, 0, ", ORDER_ID", ", 9839");
+            BomSeed.Line(9841, 9840, 9803, 10, "0", 0, ", STD_BOM_ITEM_ID", ", 9821");
+            BomSeed.Line(9842, 9840, 9804, 20, "0", 0, ", STD_BOM_ITEM_ID", ", 9822");
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            DataSet oDsStd = null, oDsDeleted = new DataSet(), oDsAdded = new DataSet();
+            string sErr = "";
+
+            // The caller unticks C with the whole standard structure under it.
+            Assert.Equal(1, oCm.GetStandardBOM(9810, true, ref oDsStd));
+            oDsDeleted.Merge(oDsStd.Tables[0].Select("ITEM_ID > 0"));
+            Assert.True(oCm.ImportBOM(1, 9830, 9810, oDsStd, ref oDsAdded, ref oDsDeleted, ref sErr) == 1, sErr);
+            // Only C's own line goes; its material child BOM, which item 20 still uses, keeps its lines.
+            Assert.Equal("9802:20/0", BomSeed.Lines(9830));
+            Assert.Equal("9803:10/0 9804:20/0", BomSeed.Lines(9840));
+        }
     }
 }
