@@ -283,31 +283,61 @@ namespace WBizLogics.Tests
             Assert.Equal(iChild, Convert.ToInt32(Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE ITEM_ID = 9741")));
             Assert.Equal(new object[] { 9710, 0, 2 }, Session.Query("SELECT STD_BOM_ID, STD_BOM_INT_REV_NO, BOM_STATUS FROM BOM_HDR WHERE BOM_ID = 9730").Rows[0].ItemArray);
         }
-            [Fact]
+        [Fact]
         public void ApproveBOMPartAddsASubAssemblyWithItsMaterialChildBom()
         {
-            BomSeed.Parts(2, 9801, "SUB-TOP", 1, 9802, "SUB-X", 0, 9803, "SUB-C", 1, 9804, "SUB-Y", 0);
-            BomSeed.Header(9810, 9801, 0, 2);
-            BomSeed.Line(9811, 9810, 9802, 10, "0", 0);
-            BomSeed.Header(9820, 9803, 0, 2, ", VALID_FROM", ", N'2026/01/01 00:00'");
-            BomSeed.Line(9821, 9820, 9804, 10, "0", 0);
-            BomSeed.Header(9830, 9801, 1, 2, ", ORDER_ID, STD_BOM_ID", ", 9839, 9810");
-            BomSeed.Line(9831, 9830, 9802, 10, "0", 0, ", STD_BOM_ITEM_ID", ", 9811");
+            BomSeed.Parts(2, 9901, "SUB-TOP", 1, 9902, "SUB-X", 0, 9903, "SUB-C", 1, 9904, "SUB-Y", 0);
+            BomSeed.Header(9910, 9901, 0, 2);
+            BomSeed.Line(9911, 9910, 9902, 10, "0", 0);
+            BomSeed.Header(9920, 9903, 0, 2, ", VALID_FROM", ", N'2026/01/01 00:00'");
+            BomSeed.Line(9921, 9920, 9904, 10, "0", 0);
+            BomSeed.Header(9930, 9901, 1, 2, ", ORDER_ID, STD_BOM_ID", ", 9939, 9910");
+            BomSeed.Line(9931, 9930, 9902, 10, "0", 0, ", STD_BOM_ITEM_ID", ", 9911");
             BomSeed.SubItem(0, 1);
-            ChangeRequest(9840, 9841, 9810);
-            Session.Sql("INSERT INTO REDLINE_CR_BOM_LINK (BOM_ID, OBJECT_TYPE, REQUEST_ID) VALUES (9830, 8, 9841)");
-            Redline(9842, 9840, 9841, 9810, CRedlineBOMDtl.ModeOfCall.Add, 0, 9803, 20, "0", 0, ", CHILD_BOM_ID", ", 9820");
+            ChangeRequest(9940, 9941, 9910);
+            Session.Sql("INSERT INTO REDLINE_CR_BOM_LINK (BOM_ID, OBJECT_TYPE, REQUEST_ID) VALUES (9930, 8, 9941)");
+            Redline(9942, 9940, 9941, 9910, CRedlineBOMDtl.ModeOfCall.Add, 0, 9903, 20, "0", 0, ", CHILD_BOM_ID", ", 9920");
             CChangeManagement oCm = new CChangeManagement(ref moTools);
             string sErr = "";
 
             WithConfig("IS_BOM_REDLINE_ENABLED = 1", "INCREASE_PART_REV_NO_ON_BOM_REV = 0", () =>
-                Assert.True(oCm.ApproveBOMPart(9840, 9810, 8, false, ref sErr) == 1, sErr));
+                Assert.True(oCm.ApproveBOMPart(9940, 9910, 8, false, ref sErr) == 1, sErr));
 
-            Assert.Equal("9802:10/0 9803:20/0", BomSeed.Lines(9810));
-            DataTable oDtChild = Session.Query("SELECT BOM_ID FROM BOM_HDR WHERE PARENT_PART_ID = 9803 AND BOM_ID <> 9820");
+            Assert.Equal("9902:10/0 9903:20/0", BomSeed.Lines(9910));
+            DataTable oDtChild = Session.Query("SELECT BOM_ID FROM BOM_HDR WHERE PARENT_PART_ID = 9903 AND BOM_ID <> 9920");
             Assert.Single(oDtChild.Rows);
-            Assert.Equal("9804:10/0", BomSeed.Lines(Convert.ToInt32(oDtChild.Rows[0][0])));
-            Assert.Equal(oDtChild.Rows[0][0], Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE BOM_ID = 9830 AND CHILD_PART_ID = 9803 AND IS_DELETED = 0"));
+            Assert.Equal("9904:10/0", BomSeed.Lines(Convert.ToInt32(oDtChild.Rows[0][0])));
+            Assert.Equal(oDtChild.Rows[0][0], Session.Scalar("SELECT CHILD_BOM_ID FROM BOM_DTL WHERE BOM_ID = 9930 AND CHILD_PART_ID = 9903 AND IS_DELETED = 0"));
+        }
+
+        [Fact]
+        public void ImportBOMKeepsTheLinesOfAMaterialChildBomAnotherItemStillUses()
+        {
+            BomSeed.Parts(2, 9801, "IMS-TOP", 1, 9802, "IMS-C", 1, 9803, "IMS-Y", 1, 9804, "IMS-W", 0, 9805, "IMS-Z", 0);
+            BomSeed.Header(9810, 9801, 0, 2);
+            BomSeed.Line(9812, 9810, 9802, 10, "0", 0, ", CHILD_BOM_ID", ", 9820");
+            BomSeed.Header(9820, 9802, 0, 2);
+            BomSeed.Line(9821, 9820, 9803, 10, "0", 0, ", CHILD_BOM_ID", ", 9850");
+            BomSeed.Line(9822, 9820, 9804, 20, "0", 0);
+            BomSeed.Header(9850, 9803, 0, 2);
+            BomSeed.Line(9851, 9850, 9805, 10, "0", 0);
+            BomSeed.Header(9830, 9801, 1, 0, ", ORDER_ID", ", 9839");
+            BomSeed.Line(9831, 9830, 9802, 10, "0", 0, ", STD_BOM_ITEM_ID, CHILD_BOM_ID", ", 9812, 9840");
+            BomSeed.Line(9832, 9830, 9802, 20, "0", 0, ", CHILD_BOM_ID", ", 9840");
+            BomSeed.Header(9840, 9802, 1, 0, ", ORDER_ID", ", 9839");
+            BomSeed.Line(9841, 9840, 9803, 10, "0", 0, ", STD_BOM_ITEM_ID", ", 9821");
+            BomSeed.Line(9842, 9840, 9804, 20, "0", 0, ", STD_BOM_ITEM_ID", ", 9822");
+            CChangeManagement oCm = new CChangeManagement(ref moTools);
+            DataSet oDsStd = null, oDsDeleted = new DataSet(), oDsAdded = new DataSet();
+            string sErr = "";
+
+            // The caller unticks C with the whole standard structure under it.
+            Assert.Equal(1, oCm.GetStandardBOM(9810, true, ref oDsStd));
+            oDsDeleted.Merge(oDsStd.Tables[0].Select("ITEM_ID > 0"));
+            Assert.True(oCm.ImportBOM(1, 9830, 9810, oDsStd, ref oDsAdded, ref oDsDeleted, ref sErr) == 1, sErr);
+            // Only C's own line goes; its material child BOM, which item 20 still uses, keeps its lines.
+            Assert.Equal("9802:20/0", BomSeed.Lines(9830));
+            Assert.Equal("9803:10/0 9804:20/0", BomSeed.Lines(9840));
         }
     }
 }
