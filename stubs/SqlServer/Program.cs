@@ -1,6 +1,7 @@
 // Stand-in for SQL Server for the tests and the example: a TDS listener that hands batches to
-// PostgreSQL. This file is the listener: pre-login, login, SQL batches, transaction requests and
-// attention, answered in the TDS 7.4 token format that System.Data.SqlClient reads.
+// PostgreSQL. This file is the listener: pre-login, login, SQL batches, sp_executesql calls,
+// transaction requests and attention, answered in the TDS 7.4 token format that
+// System.Data.SqlClient reads.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -69,6 +70,7 @@ namespace SqlServerStandIn
     {
         // Packet types
         const byte SqlBatch = 0x01;
+        const byte Rpc = 0x03;
         const byte Attention = 0x06;
         const byte Login7 = 0x10;
         const byte TransactionManager = 0x0E;
@@ -99,6 +101,8 @@ namespace SqlServerStandIn
         bool inTransaction;
         long transactionId;
         bool fmtOnly;
+        // The values of the sp_executesql call being run, by their @names; null for a batch.
+        List<KeyValuePair<string, object>> parameters;
 
         public Session(TcpClient client, string pgConnectionString)
         {
@@ -125,7 +129,12 @@ namespace SqlServerStandIn
                             break;
                     }
                     else if (type == SqlBatch)
-                        RunBatch(message);
+                    {
+                        int headers = (int)BitConverter.ToUInt32(message, 0);
+                        RunBatch(Encoding.Unicode.GetString(message, headers, message.Length - headers));
+                    }
+                    else if (type == Rpc)
+                        RunRpc(message);
                     else if (type == TransactionManager)
                         RunTransactionRequest(message);
                     else if (type == Attention)
@@ -308,12 +317,11 @@ namespace SqlServerStandIn
             Send(w);
         }
 
-        // Packet type 1: ALL_HEADERS, then the batch text. Inside a transaction the batch runs under
-        // a savepoint, so that a failed statement leaves the transaction usable, as SQL Server does.
-        void RunBatch(byte[] m)
+        // The text of a batch (packet type 1: ALL_HEADERS, then the text) or of an sp_executesql call.
+        // Inside a transaction it runs under a savepoint, so that a failed statement leaves the
+        // transaction usable, as SQL Server does.
+        void RunBatch(string text)
         {
-            int headers = (int)BitConverter.ToUInt32(m, 0);
-            string text = Encoding.Unicode.GetString(m, headers, m.Length - headers);
             TokenWriter w = new TokenWriter();
             bool savepoint = inTransaction;
             fmtOnly = false;
@@ -337,6 +345,106 @@ namespace SqlServerStandIn
             Send(w);
         }
 
+        // Packet type 3: SqlClient sends a command with parameters as a call of sp_executesql (by
+        // its id, 10, or by name): ALL_HEADERS, the procedure, option flags, then the parameters,
+        // each a name, status flags, its TYPE_INFO and its value. The first is the statement, the
+        // second the declaration of the others, which are the values. The statement runs as a
+        // batch, with the values bound to its @names.
+        void RunRpc(byte[] m)
+        {
+            int pos = (int)BitConverter.ToUInt32(m, 0);
+            int nameLength = BitConverter.ToUInt16(m, pos);
+            pos += 2;
+            string procedure = nameLength == 0xFFFF ? (BitConverter.ToUInt16(m, pos) == 10 ? "sp_executesql" : "") : Encoding.Unicode.GetString(m, pos, nameLength * 2);
+            pos += (nameLength == 0xFFFF ? 2 : nameLength * 2) + 2;
+            string text = null;
+            List<KeyValuePair<string, object>> values = new List<KeyValuePair<string, object>>();
+            try
+            {
+                if (!string.Equals(procedure, "sp_executesql", StringComparison.OrdinalIgnoreCase))
+                    throw new TdsException(2812, "The SQL Server stand-in runs no stored procedure but sp_executesql.");
+                for (int index = 0; pos < m.Length; index++)
+                {
+                    string name = Encoding.Unicode.GetString(m, pos + 1, m[pos] * 2);
+                    pos += 1 + m[pos] * 2 + 1;
+                    object value = ReadValue(m, ref pos);
+                    if (index == 0)
+                        text = (string)value;
+                    else if (index > 1)
+                        values.Add(new KeyValuePair<string, object>(name, value));
+                }
+            }
+            catch (Exception e)
+            {
+                TokenWriter w = new TokenWriter();
+                w.Error(e is TdsException ? ((TdsException)e).Number : 50000, ErrorText(e));
+                w.Done(DoneError, 0, 0);
+                Send(w);
+                return;
+            }
+            parameters = values;
+            try
+            {
+                RunBatch(text);
+            }
+            finally
+            {
+                parameters = null;
+            }
+        }
+
+        // A parameter value of the types the library's statements use: int (INTN) and nvarchar, the
+        // latter as nvarchar(max) (PLP chunks) too, and ntext, which SqlClient sends a statement of
+        // over 4000 characters as. NULL is null.
+        static object ReadValue(byte[] m, ref int pos)
+        {
+            byte type = m[pos++];
+            if (type == 0x26)
+            {
+                int length = m[pos + 1];
+                pos += 2 + length;
+                switch (length)
+                {
+                    case 0: return null;
+                    case 1: return (int)m[pos - 1];
+                    case 2: return (int)BitConverter.ToInt16(m, pos - 2);
+                    case 4: return BitConverter.ToInt32(m, pos - 4);
+                    default: return BitConverter.ToInt64(m, pos - 8);
+                }
+            }
+            if (type == 0x63)
+            {
+                int length = BitConverter.ToInt32(m, pos + 4 + Collation.Length);
+                pos += 8 + Collation.Length + Math.Max(length, 0);
+                return length < 0 ? null : Encoding.Unicode.GetString(m, pos - length, length);
+            }
+            if (type != 0xE7)
+                throw new TdsException(50000, "The SQL Server stand-in does not support parameters of TDS type 0x" + type.ToString("X2") + ".");
+            bool plp = BitConverter.ToUInt16(m, pos) == 0xFFFF;
+            pos += 2 + Collation.Length;
+            if (!plp)
+            {
+                int length = BitConverter.ToUInt16(m, pos);
+                pos += 2;
+                if (length == 0xFFFF)
+                    return null;
+                pos += length;
+                return Encoding.Unicode.GetString(m, pos - length, length);
+            }
+            ulong total = BitConverter.ToUInt64(m, pos);
+            pos += 8;
+            if (total == ulong.MaxValue)
+                return null;
+            MemoryStream text = new MemoryStream();
+            for (int chunk = BitConverter.ToInt32(m, pos); chunk != 0; chunk = BitConverter.ToInt32(m, pos))
+            {
+                text.Write(m, pos + 4, chunk);
+                pos += 4 + chunk;
+            }
+            pos += 4;
+            return Encoding.Unicode.GetString(text.ToArray());
+        }
+
         void Run(List<Statement> statements, TokenWriter w)
         {
             foreach (Statement statement in statements)
@@ -354,7 +462,7 @@ namespace SqlServerStandIn
                     IfStatement ifStatement = (IfStatement)statement;
                     if (fmtOnly)
                         continue;
-                    using (NpgsqlCommand command = new NpgsqlCommand("SELECT " + ifStatement.Condition, pg))
+                    using (NpgsqlCommand command = Command("SELECT " + ifStatement.Condition))
                     {
                         command.CommandTimeout = 0;
                         bool condition = (bool)command.ExecuteScalar();
@@ -372,7 +480,7 @@ namespace SqlServerStandIn
         // The column types of a statement, without running it.
         Type[] Describe(string sql)
         {
-            using (NpgsqlCommand command = new NpgsqlCommand(sql, pg))
+            using (NpgsqlCommand command = Command(sql))
             using (NpgsqlDataReader reader = command.ExecuteReader(CommandBehavior.SchemaOnly))
             {
                 Type[] types = new Type[reader.FieldCount];
@@ -384,7 +492,7 @@ namespace SqlServerStandIn
 
         void RunSql(string sql, TokenWriter w)
         {
-            using (NpgsqlCommand command = new NpgsqlCommand(sql, pg))
+            using (NpgsqlCommand command = Command(sql))
             {
                 command.CommandTimeout = 0;
                 using (NpgsqlDataReader reader = command.ExecuteReader(fmtOnly ? CommandBehavior.SchemaOnly : CommandBehavior.Default))
@@ -426,6 +534,21 @@ namespace SqlServerStandIn
                         w.Done(DoneMore | DoneCount, CmdSelect, rows.Count);
                 }
             }
+        }
+
+        // A command for a statement, with the values of the sp_executesql call being run as Npgsql
+        // parameters: Npgsql binds the @names in the text (outside string literals) to them and
+        // leaves out the values that the text does not name. A NULL goes without a type, which
+        // PostgreSQL then takes from where it stands.
+        NpgsqlCommand Command(string sql)
+        {
+            NpgsqlCommand command = new NpgsqlCommand(sql, pg);
+            if (parameters != null)
+            {
+                foreach (KeyValuePair<string, object> p in parameters)
+                    command.Parameters.Add(new NpgsqlParameter(p.Key, p.Value ?? DBNull.Value));
+            }
+            return command;
         }
 
         void Execute(string sql)
