@@ -2,6 +2,7 @@ using Shared;
 using System;
 using System.Collections;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Windows.Forms;
 using WMsg;
@@ -126,6 +127,50 @@ namespace WBizLogics
                 else
                 {//local
                     eRetCode = CManagement.ExecuteSQL(vsSQLs, ref rsStatus, ref rsErr);
+                }
+            }
+            catch (Exception oExp)
+            {
+                rsErr = oExp.Message;
+            }
+            return eRetCode;
+        }
+
+        /// <summary>GetData whose statements take their values as SqlParameters (CManagement.GetData).</summary>
+        public static CEnum.ReturnCodes GetData(string[] vsSQL, SqlParameter[] voParams, ref DataSet roDs, ref string rsErr)
+        {
+            CEnum.ReturnCodes eRetCode = CEnum.ReturnCodes.Error;
+            try
+            {
+                if (meLocation == CEnum.AppLocation.Remote)
+                {//remote
+                    if (moTools.GetData("", vsSQL, voParams, ref roDs, ref rsErr) == 1) eRetCode = CEnum.ReturnCodes.Success;
+                }
+                else
+                {//local
+                    eRetCode = CManagement.GetData(vsSQL, voParams, ref roDs, ref rsErr);
+                }
+            }
+            catch (Exception oExp)
+            {
+                rsErr = oExp.Message;
+            }
+            return eRetCode;
+        }
+
+        /// <summary>ExecuteSQL whose statements take their values as SqlParameters (CManagement.ExecuteSQL).</summary>
+        public static CEnum.ReturnCodes ExecuteSQL(string[] vsSQLs, SqlParameter[][] voParams, ref string[] rsStatus, ref string rsErr)
+        {
+            CEnum.ReturnCodes eRetCode = CEnum.ReturnCodes.Error;
+            try
+            {
+                if (meLocation == CEnum.AppLocation.Remote)
+                {//remote
+                    if (moTools.ExecuteSQL("", vsSQLs, voParams, ref rsStatus, ref rsErr) == 1) eRetCode = CEnum.ReturnCodes.Success;
+                }
+                else
+                {//local
+                    eRetCode = CManagement.ExecuteSQL(vsSQLs, voParams, ref rsStatus, ref rsErr);
                 }
             }
             catch (Exception oExp)

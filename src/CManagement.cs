@@ -417,6 +417,84 @@ namespace WBizLogics
             return oRC;
         }
 
+        /// <summary>
+        /// The parameter path for the statements this library writes: GetData whose entries
+        /// ("TableName,SQL", "*" naming the table TS_Table and the entry's index; a named table
+        /// gets its rows without GetData's key schema) all take their values from voParams, by the
+        /// @NAME of each. It runs on the shared command, so inside any transaction open on it.
+        /// </summary>
+        public static CEnum.ReturnCodes GetData(string[] vsSqls, SqlParameter[] voParams, ref DataSet roDS, ref string rsErr)
+        {
+            roDS = new DataSet();
+            if (OpenDatabase(ref rsErr) == CEnum.ReturnCodes.Error)
+                return CEnum.ReturnCodes.Error;
+            try
+            {
+                for (int i = 0; i < vsSqls.Length; i++)
+                {
+                    int iLoc = vsSqls[i].IndexOf(",");
+                    string sTable = vsSqls[i].Substring(0, iLoc).Trim();
+                    new SqlDataAdapter(Command(vsSqls[i].Substring(iLoc + 1), voParams)).Fill(roDS, sTable == "*" ? "TS_Table" + i : sTable);
+                }
+                return CEnum.ReturnCodes.Success;
+            }
+            catch (Exception oErr)
+            {
+                rsErr = oErr.Message;
+                return CEnum.ReturnCodes.Error;
+            }
+            finally
+            {
+                moCmd.Parameters.Clear();
+                CloseDatabase();
+            }
+        }
+
+        /// <summary>
+        /// The parameter path's ExecuteSQL: statement i takes its values from voParams[i] (none
+        /// when voParams or that entry is null). All run in one transaction, nested in an open one
+        /// as ExecuteSQL's are, and a failure rolls back the ones already run. rsStatus[0] is "1"
+        /// after a full run.
+        /// </summary>
+        public static CEnum.ReturnCodes ExecuteSQL(string[] vsSqls, SqlParameter[][] voParams, ref string[] rsStatus, ref string rsErr)
+        {
+            CEnum.ReturnCodes oRC = CEnum.ReturnCodes.Error;
+            if (OpenDatabase(ref rsErr) == CEnum.ReturnCodes.Error)
+                return oRC;
+            if (DBTransaction(CEnum.DBTransaction.Begin, ref rsErr) != CEnum.ReturnCodes.Error)
+            {
+                try
+                {
+                    for (int i = 0; i < vsSqls.Length; i++)
+                        Command(vsSqls[i], voParams == null ? null : voParams[i]).ExecuteNonQuery();
+                    rsStatus[0] = "1";
+                    oRC = DBTransaction(CEnum.DBTransaction.Commit, ref rsErr);
+                }
+                catch (Exception oErr)
+                {
+                    DBTransaction(CEnum.DBTransaction.Rollback, ref rsErr);
+                    rsErr = oErr.Message;
+                }
+                finally
+                {
+                    moCmd.Parameters.Clear();
+                }
+            }
+            CloseDatabase();
+            return oRC;
+        }
+
+        // The shared command set to a statement and its values; the callers clear the values
+        // again, so that the other calls send their statements as they are.
+        private static SqlCommand Command(string vsSql, SqlParameter[] voParams)
+        {
+            moCmd.Parameters.Clear();
+            moCmd.CommandText = vsSql;
+            if (voParams != null)
+                moCmd.Parameters.AddRange(voParams);
+            return moCmd;
+        }
+
         public static string GetDate()
         {
             string lsDate = "";

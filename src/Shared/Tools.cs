@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using WBizLogics;
 
@@ -41,6 +42,17 @@ namespace Shared
         public int ExecuteSQL(string vsDatabase, string[] vsSQLs, ref string[] rsStatus, ref string rsErr)
         {
             return ToInt(CManagement.ExecuteSQL(vsSQLs, ref rsStatus, ref rsErr));
+        }
+
+        /// <summary>GetData and ExecuteSQL whose statements take their values as SqlParameters.</summary>
+        public int GetData(string vsDatabase, string[] vsSQL, SqlParameter[] voParams, ref DataSet roDs, ref string rsErr)
+        {
+            return ToInt(CManagement.GetData(vsSQL, voParams, ref roDs, ref rsErr));
+        }
+
+        public int ExecuteSQL(string vsDatabase, string[] vsSQLs, SqlParameter[][] voParams, ref string[] rsStatus, ref string rsErr)
+        {
+            return ToInt(CManagement.ExecuteSQL(vsSQLs, voParams, ref rsStatus, ref rsErr));
         }
 
         public int ExecSQLOutOfTrans(string vsSQL, ref DataSet roDS, ref string rsErr)
