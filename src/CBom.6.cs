@@ -43,6 +43,7 @@ namespace WBizLogics
             DataRow[] drRow = null;
 
             ArrayList oSQLList = new ArrayList();
+            SqlParameter[][] oSQLValues = null;
 
             string sSQL = string.Empty;
 
@@ -235,7 +236,8 @@ namespace WBizLogics
                 {
                     // Reject returns the header itself to work in progress and records who
                     // rejected it.
-                    oSQLList.Add("Update  BOM_HDR set BOM_STATUS =" + iAction + " ," + sTrackingfields + " where BOM_ID =" + iBOMId);
+                    oSQLList.Add("Update  BOM_HDR set BOM_STATUS =@BOM_STATUS ," + sTrackingfields + " where BOM_ID =@BOM_ID");
+                    oSQLValues = new[] { new[] { new SqlParameter("@BOM_STATUS", iAction), new SqlParameter("@BOM_ID", iBOMId) } };
                 }
                 // When no statement was queued, nothing is executed and no recipients are
                 // gathered. The method still reaches iRet = 1 and reports success. This covers any
@@ -254,7 +256,7 @@ namespace WBizLogics
                     // text is built for a failed update.
                     if (oTools != null)
                     {
-                        iRet = oTools.ExecuteSQL(oTools.Native, sSql, ref sRetArray, ref sErr);
+                        iRet = oTools.ExecuteSQL(oTools.Native, sSql, oSQLValues, ref sRetArray, ref sErr);
 
                         if (iRet == 1)
                         {
@@ -263,7 +265,7 @@ namespace WBizLogics
                     }
                     else
                     {
-                        iRetVal = CAccessGateway.ExecuteSQL(sSql, ref sRetArray, ref sErr);
+                        iRetVal = CAccessGateway.ExecuteSQL(sSql, oSQLValues, ref sRetArray, ref sErr);
                     }
                     
                     if (iRetVal == CEnum.ReturnCodes.Error)

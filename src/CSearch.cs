@@ -583,6 +583,7 @@ namespace WBizLogics
             string[] oParamArray1 = new string[2];
             string[] oParamArray2 = new string[1];
            
+            SqlParameter[] oCustValues = null;
 
             string sSearchRsltDispCols = string.Empty;
             string sWrenchSrchCritria = string.Empty;
@@ -834,8 +835,9 @@ namespace WBizLogics
                 {
                     int iObjType = (int)(oSearchId == Enumerators.SearchIds.SearchCharge ? Enumerators.Objects.Parts : Enumerators.Objects.Bom);
                     string sCustIn = (iObjType == (int)Enumerators.Objects.Parts ? "PART_MASTER.PART_ID" : "BOM_HDR.BOM_ID")
-                                   + " in (select OBJECT_ID from CUSTOM_OBJECT_CHAR_DETAILS where OBJECT_TYPE=" + iObjType
+                                   + " in (select OBJECT_ID from CUSTOM_OBJECT_CHAR_DETAILS where OBJECT_TYPE=@OBJECT_TYPE"
                                    + " and " + sCustSrchCriteria + ")";
+                    oCustValues = new[] { new SqlParameter("@OBJECT_TYPE", iObjType) };
                     sWrenchSrchCritria = sWrenchSrchCritria != "" ? sWrenchSrchCritria + " and " + sCustIn : sCustIn;
                 }
 
@@ -1154,7 +1156,7 @@ namespace WBizLogics
                 if (oParamArray1[0].ToString() != "")
                 {
 
-                    oReturn = GateWayProvider.CAccessGateway.GetData(oParamArray1, ref roDsSearchDisplay, ref sErr);
+                    oReturn = GateWayProvider.CAccessGateway.GetData(oParamArray1, oCustValues, ref roDsSearchDisplay, ref sErr);
                     if (oReturn == CEnum.ReturnCodes.Error)
                     {
                         throw (new Exception(sErr));
@@ -1163,7 +1165,7 @@ namespace WBizLogics
 
                 if (oParamArray[0].ToString() != "")
                 {
-                    oReturn = GateWayProvider.CAccessGateway.GetData(oParamArray, ref roDsSearchResults, ref sErr);
+                    oReturn = GateWayProvider.CAccessGateway.GetData(oParamArray, oCustValues, ref roDsSearchResults, ref sErr);
                     if (oReturn == CEnum.ReturnCodes.Error)
                     {
                         throw (new Exception(sErr));

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using Shared;
 using WBizLogics;
 
@@ -28,11 +29,14 @@ namespace Nucleus_GateWay
         {
             DataRowCollection oRows = roDs.Tables["INPUT_MAIN"].Rows;
             string[] asSql = new string[oRows.Count];
+            SqlParameter[][] aoValues = new SqlParameter[oRows.Count][];
             for (int i = 0; i < oRows.Count; i++)
-                asSql[i] = "UPDATE DOC_INFO SET DOC_NO = N'" + CAccessGateway.CompileSQL(oRows[i]["DOC_NO"].ToString())
-                    + "' WHERE IDOC_ID = " + Convert.ToInt32(oRows[i]["IDOC_ID"]);
+            {
+                asSql[i] = "UPDATE DOC_INFO SET DOC_NO = @DOC_NO WHERE IDOC_ID = @IDOC_ID";
+                aoValues[i] = new[] { new SqlParameter("@DOC_NO", oRows[i]["DOC_NO"].ToString().Trim()), new SqlParameter("@IDOC_ID", Convert.ToInt32(oRows[i]["IDOC_ID"])) };
+            }
             string[] asStatus = new string[1];
-            return CAccessGateway.ExecuteSQL(asSql, ref asStatus, ref rsErr) == CEnum.ReturnCodes.Success
+            return CAccessGateway.ExecuteSQL(asSql, aoValues, ref asStatus, ref rsErr) == CEnum.ReturnCodes.Success
                 ? NucleusEnumerators.ReturnCode_Nucleus.Success : NucleusEnumerators.ReturnCode_Nucleus.Failure;
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Text.RegularExpressions;
 using Shared;
 
@@ -54,6 +55,7 @@ namespace Nucleus_GateWay
         {
             string sErr = string.Empty;
             List<string> oSql = new List<string>();
+            List<SqlParameter[]> oValues = new List<SqlParameter[]>();
             try
             {
                 foreach (DataRow oMain in roDs.Tables["INPUT_MAIN"].Rows)
@@ -62,30 +64,35 @@ namespace Nucleus_GateWay
                     if (eOperation == NucleusEnumerators.Mail.Operations.Modify)
                     {
                         iMailID = Convert.ToInt32(oMain["MAIL_ID"]);
-                        oSql.Add("UPDATE MAIL_BOX SET EXT_MAIL_TYPE = " + Convert.ToInt32(oMain["EXT_MAIL_TYPE"]) + ", SEND_RECEIVE = " + Convert.ToInt32(oMain["SEND_RECEIVE"]) + " WHERE MAIL_ID = " + iMailID);
-                        oSql.Add("UPDATE MAIL_RECIPIENTS SET EXT_MAIL_PENDING = 1 WHERE MAIL_ID = " + iMailID + " AND MAIL_TO IN (SELECT LOGIN_NAME FROM USER_MSTR WHERE ISNULL(DENY_EXT_MAIL, 0) = 0)");
+                        oSql.Add("UPDATE MAIL_BOX SET EXT_MAIL_TYPE = @EXT_MAIL_TYPE, SEND_RECEIVE = @SEND_RECEIVE WHERE MAIL_ID = @MAIL_ID");
+                        oValues.Add(new[] { new SqlParameter("@EXT_MAIL_TYPE", Convert.ToInt32(oMain["EXT_MAIL_TYPE"])), new SqlParameter("@SEND_RECEIVE", Convert.ToInt32(oMain["SEND_RECEIVE"])), new SqlParameter("@MAIL_ID", iMailID) });
+                        oSql.Add("UPDATE MAIL_RECIPIENTS SET EXT_MAIL_PENDING = 1 WHERE MAIL_ID = @MAIL_ID AND MAIL_TO IN (SELECT LOGIN_NAME FROM USER_MSTR WHERE ISNULL(DENY_EXT_MAIL, 0) = 0)");
+                        oValues.Add(new[] { new SqlParameter("@MAIL_ID", iMailID) });
                         continue;
                     }
 
                     if (moTools.GetNextID("NEXT_MAIL_ID", "SYS_COUNTERS", ref iMailID, ref sErr) != 1)
                         throw new Exception(sErr);
-                    oSql.Add("INSERT INTO MAIL_BOX (MAIL_ID, MAIL_FROM, SUBJECT, MESSAGE, DATE_SENT, OBJECT_TYPE, OBJECT_ID, PRIORITY, OPERATION_ID) VALUES (" + iMailID
-                        + ", N'" + moTools.CompileSQL(moTools.LoginName) + "', N'" + moTools.CompileSQL(oMain["SUBJECT"].ToString()) + "', N'" + moTools.CompileSQL(oMain["MESSAGE"].ToString())
-                        + "', GETDATE(), " + Convert.ToInt32(oMain["OBJECT_TYPE"]) + ", " + Convert.ToInt32(oMain["OBJECT_ID"]) + ", " + Convert.ToInt32(oMain["PRIORITY"]) + ", " + Convert.ToInt32(oMain["OPERATION_ID"]) + ")");
+                    oSql.Add("INSERT INTO MAIL_BOX (MAIL_ID, MAIL_FROM, SUBJECT, MESSAGE, DATE_SENT, OBJECT_TYPE, OBJECT_ID, PRIORITY, OPERATION_ID)"
+                        + " VALUES (@MAIL_ID, @MAIL_FROM, @SUBJECT, @MESSAGE, GETDATE(), @OBJECT_TYPE, @OBJECT_ID, @PRIORITY, @OPERATION_ID)");
+                    oValues.Add(new[] { new SqlParameter("@MAIL_ID", iMailID), new SqlParameter("@MAIL_FROM", moTools.LoginName.Trim()),
+                        new SqlParameter("@SUBJECT", oMain["SUBJECT"].ToString().Trim()), new SqlParameter("@MESSAGE", oMain["MESSAGE"].ToString().Trim()),
+                        new SqlParameter("@OBJECT_TYPE", Convert.ToInt32(oMain["OBJECT_TYPE"])), new SqlParameter("@OBJECT_ID", Convert.ToInt32(oMain["OBJECT_ID"])),
+                        new SqlParameter("@PRIORITY", Convert.ToInt32(oMain["PRIORITY"])), new SqlParameter("@OPERATION_ID", Convert.ToInt32(oMain["OPERATION_ID"])) });
 
                     // The recipient's mail rule for this sender chooses the folder; folder 1 without one.
                     foreach (DataRow oTo in roDs.Tables["INPUT_MAIL_RECIPIENTS_INTERNAL"].Select("PROCESS_ID = " + Convert.ToInt32(oMain["PROCESS_ID"])))
                     {
-                        string sTo = moTools.CompileSQL(oTo["LOGIN_NAME"].ToString());
-                        oSql.Add("INSERT INTO MAIL_RECIPIENTS (MAIL_ID, MAIL_TO, FOLDER_ID, MAIL_MODE, MAIL_STATUS, EXT_MAIL_PENDING) VALUES (" + iMailID + ", N'" + sTo
-                            + "', ISNULL((SELECT MIN(FOLDER_ID) FROM MAIL_RULES WHERE CREATED_BY = N'" + sTo + "' AND FROM_LOGIN = N'" + moTools.CompileSQL(moTools.LoginName) + "'), 1), "
-                            + Convert.ToInt32(oTo["MAIL_MODE"]) + ", 0, 0)");
+                        oSql.Add("INSERT INTO MAIL_RECIPIENTS (MAIL_ID, MAIL_TO, FOLDER_ID, MAIL_MODE, MAIL_STATUS, EXT_MAIL_PENDING) VALUES (@MAIL_ID, @MAIL_TO,"
+                            + " ISNULL((SELECT MIN(FOLDER_ID) FROM MAIL_RULES WHERE CREATED_BY = @MAIL_TO AND FROM_LOGIN = @MAIL_FROM), 1), @MAIL_MODE, 0, 0)");
+                        oValues.Add(new[] { new SqlParameter("@MAIL_ID", iMailID), new SqlParameter("@MAIL_TO", oTo["LOGIN_NAME"].ToString().Trim()),
+                            new SqlParameter("@MAIL_FROM", moTools.LoginName.Trim()), new SqlParameter("@MAIL_MODE", Convert.ToInt32(oTo["MAIL_MODE"])) });
                     }
                     oMain["MAIL_ID"] = iMailID;
                 }
 
                 rsStatus = new string[1];
-                if (oSql.Count > 0 && moTools.ExecuteSQL(moTools.Native, oSql.ToArray(), ref rsStatus, ref sErr) != 1)
+                if (oSql.Count > 0 && moTools.ExecuteSQL(moTools.Native, oSql.ToArray(), oValues.ToArray(), ref rsStatus, ref sErr) != 1)
                     throw new Exception(sErr);
                 roDs.AcceptChanges();
                 return NucleusEnumerators.ReturnCode_Nucleus.Success;

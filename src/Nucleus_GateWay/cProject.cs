@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
+using System.Data.SqlClient;
 using System.Linq;
 using Shared;
 using WBizLogics;
@@ -84,6 +84,7 @@ namespace Nucleus_GateWay
                 oErrors.Columns.Add("TABLE_NAME", typeof(string));
                 oErrors.Columns.Add("ERROR_DESC", typeof(string));
                 List<string> oSql = new List<string>();
+                List<SqlParameter[]> oValues = new List<SqlParameter[]>();
 
                 foreach (DataRow oMain in roDs.Tables["INPUT_MAIN"].Rows)
                 {
@@ -91,9 +92,9 @@ namespace Nucleus_GateWay
                     int iOrder = Convert.ToInt32(oMain["ORDER_ID"]);
                     DataSet oNow = null;
                     if (CAccessGateway.GetData(new[] {
-                            "*,SELECT ORDER_ID FROM ORDER_MASTER WHERE ORDER_ID=" + iOrder,
-                            "*,SELECT LOGIN_NAME, DISCIPLINE_CODE FROM ORDER_RES_DISCIPLINE WHERE ORDER_ID=" + iOrder,
-                            "*,SELECT STATUS_CODE FROM ORDER_LCS WHERE ORDER_ID=" + iOrder }, ref oNow, ref rsMess) != CEnum.ReturnCodes.Success)
+                            "*,SELECT ORDER_ID FROM ORDER_MASTER WHERE ORDER_ID=@ORDER_ID",
+                            "*,SELECT LOGIN_NAME, DISCIPLINE_CODE FROM ORDER_RES_DISCIPLINE WHERE ORDER_ID=@ORDER_ID",
+                            "*,SELECT STATUS_CODE FROM ORDER_LCS WHERE ORDER_ID=@ORDER_ID" }, new[] { new SqlParameter("@ORDER_ID", iOrder) }, ref oNow, ref rsMess) != CEnum.ReturnCodes.Success)
                         return NucleusEnumerators.ReturnCode_Nucleus.Failure;
 
                     int iErrors = oErrors.Rows.Count;
@@ -125,37 +126,35 @@ namespace Nucleus_GateWay
                     foreach (DataRow oRow in oRows)
                     {
                         string sTable = oRow.Table.TableName;
-                        string sWhere = " WHERE ORDER_ID=" + iOrder + (sTable.EndsWith("_LCS")
-                            ? " AND STATUS_CODE=" + Lit(oRow["STATUS_CODE"])
-                            : " AND LOGIN_NAME=" + Lit(oRow["LOGIN_NAME"]) + " AND DISCIPLINE_CODE=" + Lit(oRow["DISCIPLINE_CODE"]));
+                        string sWhere = " WHERE ORDER_ID=@ORDER_ID" + (sTable.EndsWith("_LCS")
+                            ? " AND STATUS_CODE=@STATUS_CODE"
+                            : " AND LOGIN_NAME=@LOGIN_NAME AND DISCIPLINE_CODE=@DISCIPLINE_CODE");
                         if (sTable == "ADD_USER_DISCIPLINE")
-                            oSql.Add("INSERT INTO ORDER_RES_DISCIPLINE (ORDER_ID, LOGIN_NAME, DISCIPLINE_CODE) VALUES ("
-                                + iOrder + ", " + Lit(oRow["LOGIN_NAME"]) + ", " + Lit(oRow["DISCIPLINE_CODE"]) + ")");
+                            oSql.Add("INSERT INTO ORDER_RES_DISCIPLINE (ORDER_ID, LOGIN_NAME, DISCIPLINE_CODE) VALUES (@ORDER_ID, @LOGIN_NAME, @DISCIPLINE_CODE)");
                         else if (sTable == "REMOVE_USER_DISCIPLINE")
                             oSql.Add("DELETE FROM ORDER_RES_DISCIPLINE" + sWhere);
                         else if (sTable == "REMOVE_LCS")
                             oSql.Add("DELETE FROM ORDER_LCS" + sWhere);
                         else if (sTable == "UPDATE_LCS")
                             oSql.Add("UPDATE ORDER_LCS SET REV_SERIES_ID="
-                                + (Convert.ToInt32(oRow["USE_EXISTING_REV_SERIES"]) == 1 ? "REV_SERIES_ID" : Lit(oRow["REV_SERIES_ID"]))
-                                + ", ESTIMATED_EFFORT=" + Lit(oRow["ESTIMATED_EFFORT"]) + ", STATUS_DESC=" + Lit(oRow["STATUS_DESC"])
-                                + ", TRANS_TYPE_CODE=" + Lit(oRow["TRANS_TYPE_CODE"]) + sWhere);
+                                + (Convert.ToInt32(oRow["USE_EXISTING_REV_SERIES"]) == 1 ? "REV_SERIES_ID" : "@REV_SERIES_ID")
+                                + ", ESTIMATED_EFFORT=@ESTIMATED_EFFORT, STATUS_DESC=@STATUS_DESC, TRANS_TYPE_CODE=@TRANS_TYPE_CODE" + sWhere);
                         else
                         {
                             int iId = 0;
                             if (CAccessGateway.GetNextID("PROJ_NEXT_LCS_ID", "CONFIG_PROJ", ref iId, ref rsMess) != CEnum.ReturnCodes.Success)
                                 return NucleusEnumerators.ReturnCode_Nucleus.Failure;
                             oRow["ORD_LCS_ID"] = iId;
-                            oSql.Add("INSERT INTO ORDER_LCS (ORD_LCS_ID, ORDER_ID, STATUS_CODE, REV_SERIES_ID, ESTIMATED_EFFORT, STATUS_DESC, TRANS_TYPE_CODE) VALUES ("
-                                + iId + ", " + iOrder + ", " + Lit(oRow["STATUS_CODE"]) + ", " + Lit(oRow["REV_SERIES_ID"]) + ", "
-                                + Lit(oRow["ESTIMATED_EFFORT"]) + ", " + Lit(oRow["STATUS_DESC"]) + ", " + Lit(oRow["TRANS_TYPE_CODE"]) + ")");
+                            oSql.Add("INSERT INTO ORDER_LCS (ORD_LCS_ID, ORDER_ID, STATUS_CODE, REV_SERIES_ID, ESTIMATED_EFFORT, STATUS_DESC, TRANS_TYPE_CODE)"
+                                + " VALUES (@ORD_LCS_ID, @ORDER_ID, @STATUS_CODE, @REV_SERIES_ID, @ESTIMATED_EFFORT, @STATUS_DESC, @TRANS_TYPE_CODE)");
                         }
+                        oValues.Add(Values(oRow, iOrder));
                     }
                     oDone.ImportRow(oMain);
                 }
 
                 string[] asStatus = new string[1];
-                if (oSql.Count > 0 && CAccessGateway.ExecuteSQL(oSql.ToArray(), ref asStatus, ref rsMess) != CEnum.ReturnCodes.Success)
+                if (oSql.Count > 0 && CAccessGateway.ExecuteSQL(oSql.ToArray(), oValues.ToArray(), ref asStatus, ref rsMess) != CEnum.ReturnCodes.Success)
                     return NucleusEnumerators.ReturnCode_Nucleus.Failure;
 
                 DataSet oOut = new DataSet(roDs.DataSetName);
@@ -192,14 +191,13 @@ namespace Nucleus_GateWay
             return string.Join("\u0001", Array.ConvertAll(vsColumns, c => voRow[c].ToString().Trim()));
         }
 
-        /// <summary>A value as a T-SQL literal: NULL, a number, or N'text'.</summary>
-        private static string Lit(object voValue)
+        /// <summary>The statement values of a part row: @ORDER_ID, and each column's value (text trimmed) named after it.</summary>
+        private static SqlParameter[] Values(DataRow voRow, int viOrder)
         {
-            if (voValue == null || voValue == DBNull.Value)
-                return "NULL";
-            if (voValue is string)
-                return "N'" + CAccessGateway.CompileSQL((string)voValue) + "'";
-            return Convert.ToString(voValue, CultureInfo.InvariantCulture);
+            List<SqlParameter> oValues = new List<SqlParameter> { new SqlParameter("@ORDER_ID", viOrder) };
+            foreach (DataColumn oColumn in voRow.Table.Columns)
+                oValues.Add(new SqlParameter("@" + oColumn.ColumnName, voRow[oColumn] is string ? ((string)voRow[oColumn]).Trim() : voRow[oColumn]));
+            return oValues.ToArray();
         }
 
         /// <summary>
@@ -216,12 +214,12 @@ namespace Nucleus_GateWay
                 if (ePart == NucleusEnumerators.Project.ProjectProperties.eCONFIG_PROJ_LCS)
                     oSql.Add("*,SELECT OL.ORD_LCS_ID, OL.ORDER_ID, OL.STATUS_CODE, OL.STATUS_DESC, LSM.STATUS_TYPE,"
                         + " OL.REV_SERIES_ID, OL.ESTIMATED_EFFORT, OL.TRANS_TYPE_CODE FROM ORDER_LCS OL INNER JOIN LIFECYCLE_STATUS_MASTER LSM"
-                        + " ON LSM.STATUS_CODE = OL.STATUS_CODE WHERE OL.ORDER_ID = " + viProjectId + " ORDER BY OL.ORD_LCS_ID");
+                        + " ON LSM.STATUS_CODE = OL.STATUS_CODE WHERE OL.ORDER_ID = @ORDER_ID ORDER BY OL.ORD_LCS_ID");
                 else
                     oSql.Add("*,SELECT REV_SERIES_ID, DESCR FROM REV_SERIES_HDR_MST WHERE REV_SERIES_ID IN"
-                        + " (SELECT REV_SERIES_ID FROM ORDER_LCS WHERE ORDER_ID = " + viProjectId + ")");
+                        + " (SELECT REV_SERIES_ID FROM ORDER_LCS WHERE ORDER_ID = @ORDER_ID)");
             }
-            if (CAccessGateway.GetData(oSql.ToArray(), ref roDs, ref rsMess) != CEnum.ReturnCodes.Success)
+            if (CAccessGateway.GetData(oSql.ToArray(), new[] { new SqlParameter("@ORDER_ID", viProjectId) }, ref roDs, ref rsMess) != CEnum.ReturnCodes.Success)
                 return NucleusEnumerators.ReturnCode_Nucleus.Failure;
             for (int i = 0; i < voParts.Count; i++)
                 roDs.Tables[i].TableName = voParts[i].ToString().Substring(1);

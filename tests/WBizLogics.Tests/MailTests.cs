@@ -15,7 +15,7 @@ namespace WBizLogics.Tests
             foreach (string sColumn in new[] { "LOGIN_NAME", "SUBJECT", "MESSAGE", "CC" })
                 oDt.Columns.Add(sColumn);
             foreach (string sLogin in vsLogins)
-                oDt.Rows.Add(sLogin.TrimStart('+'), "Part P-1 released", "Released by TESTER", sLogin.StartsWith("+") ? "1" : "0");
+                oDt.Rows.Add(sLogin.TrimStart('+'), "Part 'P-1' released", "Released by TESTER", sLogin.StartsWith("+") ? "1" : "0");
             DataSet oDs = new DataSet();
             oDs.Tables.Add(oDt);
             return oDs;
@@ -43,22 +43,22 @@ namespace WBizLogics.Tests
         [Fact]
         public void MailsReachTheirRecipientsAndAreQueuedForExternalSending()
         {
-            Session.Sql("INSERT INTO USER_MSTR (LOGIN_NAME, DENY_EXT_MAIL) VALUES (N'MAIL.OPEN', 0), (N'MAIL.DENY', 1)");
+            Session.Sql("INSERT INTO USER_MSTR (LOGIN_NAME, DENY_EXT_MAIL) VALUES (N'MAIL.O''PEN', 0), (N'MAIL.DENY', 1)");
             CUtilities_Mail oMail = Mail();
             int iMailID = 0;
             string sErr = "";
 
-            Assert.Equal(1, oMail.SendMail(Recipients("MAIL.OPEN", "MAIL.DENY"), ref iMailID, Session.Login, "Parts", 4711, (MailAction)7, ref sErr));
+            Assert.Equal(1, oMail.SendMail(Recipients("MAIL.O'PEN", "MAIL.DENY"), ref iMailID, Session.Login, "Parts", 4711, (MailAction)7, ref sErr));
             DataRow oBox = Session.Query("SELECT MAIL_FROM, SUBJECT, OBJECT_TYPE, OBJECT_ID, OPERATION_ID, EXT_MAIL_TYPE FROM MAIL_BOX WHERE MAIL_ID = " + iMailID).Rows[0];
-            Assert.Equal(new object[] { Session.Login, "Part P-1 released", 2, 4711, 7, 1 }, oBox.ItemArray);
+            Assert.Equal(new object[] { Session.Login, "Part 'P-1' released", 2, 4711, 7, 1 }, oBox.ItemArray);
             DataTable oTo = Session.Query("SELECT MAIL_TO, MAIL_MODE, EXT_MAIL_PENDING FROM MAIL_RECIPIENTS WHERE MAIL_ID = " + iMailID + " ORDER BY MAIL_TO");
             Assert.Equal(new object[] { "MAIL.DENY", 0, 0 }, oTo.Rows[0].ItemArray);
-            Assert.Equal(new object[] { "MAIL.OPEN", 0, 1 }, oTo.Rows[1].ItemArray);
+            Assert.Equal(new object[] { "MAIL.O'PEN", 0, 1 }, oTo.Rows[1].ItemArray);
 
             // A CC recipient gets a second mail of its own.
-            Assert.Equal(1, oMail.SendMail(Recipients("MAIL.OPEN", "+MAIL.DENY"), ref iMailID, Session.Login, "Parts", 4712, 0, (MailAction)7, ref sErr));
+            Assert.Equal(1, oMail.SendMail(Recipients("MAIL.O'PEN", "+MAIL.DENY"), ref iMailID, Session.Login, "Parts", 4712, 0, (MailAction)7, ref sErr));
             DataTable oMails = Session.Query("SELECT B.SUBJECT, R.MAIL_TO, R.MAIL_MODE FROM MAIL_BOX B JOIN MAIL_RECIPIENTS R ON R.MAIL_ID = B.MAIL_ID WHERE B.OBJECT_ID = 4712 ORDER BY B.MAIL_ID");
-            Assert.Equal(new object[] { "Part P-1 released", "MAIL.OPEN", 0 }, oMails.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "Part 'P-1' released", "MAIL.O'PEN", 0 }, oMails.Rows[0].ItemArray);
             Assert.Equal(new object[] { "Send for your information", "MAIL.DENY", 1 }, oMails.Rows[1].ItemArray);
         }
 
