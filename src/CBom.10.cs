@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.Windows.Forms;
 
 using WMsg;
@@ -258,13 +259,14 @@ namespace WBizLogics
             string sError = string.Empty;
             string[] asSql = { "*,SELECT BD.*, BH.PARENT_PART_ID, PM.PART_NO, PM.PART_DESC, PM.PART_STATUS, PM.IS_CONFIGURABLE, PM.IS_ASSEMBLY_DRIVEN,"
                 + " PM.IS_DESIGN_DRIVEN, PM.IS_APPROVAL_REQD, PM.HAS_DOCUMENTS AS HAS_DOC, GENO.GENEALOGY_STRING, CAST(BD.ITEM_NO AS varchar(10)) AS ITEM_NO_DESC,"
-                + " BD.BOM_ID AS ORIGINAL_BOM_ID, BD.BASE_QTY AS DISPLAY_QTY, PM.UOM_CODE AS PART_UOM_CODE, CBH.BOM_STATUS, " + iLevel + " AS LEVEL, 0 AS SL_NO, " + iParentSlNo + " AS P_SL_NO FROM "
+                + " BD.BOM_ID AS ORIGINAL_BOM_ID, BD.BASE_QTY AS DISPLAY_QTY, PM.UOM_CODE AS PART_UOM_CODE, CBH.BOM_STATUS, @LEVEL AS LEVEL, 0 AS SL_NO, @P_SL_NO AS P_SL_NO FROM "
                 + (iLevel == 0
                     ? "BOM_HDR BH INNER JOIN PART_MASTER PM ON PM.PART_ID = BH.PARENT_PART_ID LEFT OUTER JOIN BOM_DTL BD ON 1 = 0 LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BH.BOM_ID"
                     : "BOM_DTL BD INNER JOIN BOM_HDR BH ON BH.BOM_ID = BD.BOM_ID INNER JOIN PART_MASTER PM ON PM.PART_ID = BD.CHILD_PART_ID LEFT OUTER JOIN BOM_HDR CBH ON CBH.BOM_ID = BD.CHILD_BOM_ID")
-                + " LEFT OUTER JOIN GENEALOGY GENO ON GENO.GENO_KEY = PM.GENO_KEY WHERE BH.BOM_ID = " + iBOMId
+                + " LEFT OUTER JOIN GENEALOGY GENO ON GENO.GENO_KEY = PM.GENO_KEY WHERE BH.BOM_ID = @BOM_ID"
                 + (iLevel == 0 ? "" : " AND BD.IS_DELETED = 0 ORDER BY BD.ITEM_NO, BD.SUB_ITEM_NO") };
-            if (CAccessGateway.GetData(asSql, ref oDsLines, ref sError) != CEnum.ReturnCodes.Success)
+            SqlParameter[] aoValues = { new SqlParameter("@LEVEL", iLevel), new SqlParameter("@P_SL_NO", iParentSlNo), new SqlParameter("@BOM_ID", iBOMId) };
+            if (CAccessGateway.GetData(asSql, aoValues, ref oDsLines, ref sError) != CEnum.ReturnCodes.Success)
                 throw new Exception(sError);
             if (oDsBOMDtl == null)
             {
@@ -290,22 +292,25 @@ namespace WBizLogics
             oDsBOMDtl.AcceptChanges();
         }
 
-        /// <summary>The sub item number of a standard item (position 1 of its series), which the row of the BOM itself carries.</summary>
+        /// <summary>The sub item number of a standard item (position 1 of its series; empty without one), which the row of the BOM itself carries.</summary>
         private static string StandardSubItemNo()
         {
-            string sSubItemNo = string.Empty, sError = string.Empty;
-            if (CAccessGateway.GetFieldValue("EXTERNAL_SERIES_ID", "SUB_ITEM_SERIES_MASTER", "SUB_ITEM_VAL = " + (int)CEnum.ItemIndicator.Standard + " AND INTERNAL_SERIES_ID = 1", ref sSubItemNo, ref sError) == CEnum.ReturnCodes.Error)
+            DataSet oDs = null;
+            string sError = string.Empty;
+            string[] asSql = { "*,SELECT EXTERNAL_SERIES_ID FROM SUB_ITEM_SERIES_MASTER WHERE SUB_ITEM_VAL = @SUB_ITEM_VAL AND INTERNAL_SERIES_ID = 1" };
+            if (CAccessGateway.GetData(asSql, new[] { new SqlParameter("@SUB_ITEM_VAL", (object)(int)CEnum.ItemIndicator.Standard) }, ref oDs, ref sError) != CEnum.ReturnCodes.Success)
                 throw new Exception(sError);
-            return sSubItemNo;
+            return oDs.Tables[0].Rows.Count > 0 ? oDs.Tables[0].Rows[0][0].ToString() : string.Empty;
         }
 
         /// <summary>BOM_HDR.BOM_STATUS of a BOM; 1 on success, -1 when it can't be read.</summary>
         public int GetBOMStatus(int iBOMId, ref Shared.Enumerators.BOM_Status eBOMStatus, ref string rsErr)
         {
-            string sStatus = string.Empty;
-            if (CAccessGateway.GetFieldValue("BOM_STATUS", "BOM_HDR", "BOM_ID = " + iBOMId, ref sStatus, ref rsErr) != CEnum.ReturnCodes.Success)
+            DataSet oDs = null;
+            string[] asSql = { "*,SELECT BOM_STATUS FROM BOM_HDR WHERE BOM_ID = @BOM_ID" };
+            if (CAccessGateway.GetData(asSql, new[] { new SqlParameter("@BOM_ID", iBOMId) }, ref oDs, ref rsErr) != CEnum.ReturnCodes.Success || oDs.Tables[0].Rows.Count == 0)
                 return -1;
-            eBOMStatus = (Shared.Enumerators.BOM_Status)Convert.ToInt32(sStatus);
+            eBOMStatus = (Shared.Enumerators.BOM_Status)Convert.ToInt32(oDs.Tables[0].Rows[0][0]);
             return 1;
         }
 
