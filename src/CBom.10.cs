@@ -293,14 +293,14 @@ namespace WBizLogics
         }
 
         /// <summary>The sub item number of a standard item (position 1 of its series; empty without one), which the row of the BOM itself carries.</summary>
-        private static string StandardSubItemNo()
+        private string StandardSubItemNo()
         {
-            DataSet oDs = null;
-            string sError = string.Empty;
-            string[] asSql = { "*,SELECT EXTERNAL_SERIES_ID FROM SUB_ITEM_SERIES_MASTER WHERE SUB_ITEM_VAL = @SUB_ITEM_VAL AND INTERNAL_SERIES_ID = 1" };
-            if (CAccessGateway.GetData(asSql, new[] { new SqlParameter("@SUB_ITEM_VAL", (object)(int)CEnum.ItemIndicator.Standard) }, ref oDs, ref sError) != CEnum.ReturnCodes.Success)
+            DataSet oDsSeries = null;
+            string sSubItemNo = string.Empty, sError = string.Empty;
+            if (GetSubItemSeries(ref oDsSeries, ref sError) == CEnum.ReturnCodes.Error)
                 throw new Exception(sError);
-            return oDs.Tables[0].Rows.Count > 0 ? oDs.Tables[0].Rows[0][0].ToString() : string.Empty;
+            SetSubItemNo(CEnum.ItemIndicator.Standard, 1, oDsSeries, ref sSubItemNo);
+            return sSubItemNo;
         }
 
         /// <summary>BOM_HDR.BOM_STATUS of a BOM; 1 on success, -1 when it can't be read.</summary>
