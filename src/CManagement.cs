@@ -526,29 +526,38 @@ namespace WBizLogics
             return lsRet;
         }
         /// <summary>
-        /// NextID is the value read before the increment. The stored field is then raised by one,
-        /// or set from NULL to 2, while an empty read returns 1. The read and the update run as two
-        /// separate calls.
+        /// NextID is the value held before the increment. The stored field is raised by one,
+        /// or set from NULL to 2, while an empty read returns 1. The update and the read run in one
+        /// transaction.
         /// </summary>
         public static CEnum.ReturnCodes GetNextID(string Field, string Table, ref int NextID, ref string ErrorOnFailure)
         {
             CEnum.ReturnCodes oRC = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes oRCConn = CEnum.ReturnCodes.Error;
+            bool bTrans = false;
 
             try
             {
                 string[] psQueries = new string[1];
                 DataSet oDs = new DataSet();
-                // The "*" prefix lets GetData name the result table itself, so only Tables[0] is
-                // read below.
-                psQueries[0] = "*, SELECT " + Field + " FROM " + Table;
-                if (GetData(psQueries, ref oDs, ref ErrorOnFailure) != CEnum.ReturnCodes.Success)
+                oRCConn = OpenDatabase(ref ErrorOnFailure);
+                if (oRCConn == CEnum.ReturnCodes.Error)
                     throw new Exception(ErrorOnFailure);
+                if (DBTransaction(CEnum.DBTransaction.Begin, ref ErrorOnFailure) == CEnum.ReturnCodes.Error)
+                    throw new Exception(ErrorOnFailure);
+                bTrans = true;
 
                 string[] psStatus = new string[1];
                 // ISNULL(Field,1)+1 keeps the stored value one ahead of the id just handed out,
                 // even when the column starts as NULL (1 is returned, 2 is stored).
                 psQueries[0] = "UPDATE " + Table + " SET " + Field + " = ISNULL(" + Field + ",1) + 1";
                 if (ExecuteSQL(psQueries, ref psStatus, ref ErrorOnFailure) != CEnum.ReturnCodes.Success)
+                    throw new Exception(ErrorOnFailure);
+
+                // The "*" prefix lets GetData name the result table itself, so only Tables[0] is
+                // read below.
+                psQueries[0] = "*, SELECT " + Field + " FROM " + Table;
+                if (GetData(psQueries, ref oDs, ref ErrorOnFailure) != CEnum.ReturnCodes.Success)
                     throw new Exception(ErrorOnFailure);
 
                 // No row in the table means there is no counter to read, even though the update
@@ -558,7 +567,10 @@ namespace WBizLogics
                     if (oDs.Tables[0].Rows[0][0].ToString().Trim().Equals(string.Empty))
                         NextID = 1;
                     else
-                        NextID = Convert.ToInt32(oDs.Tables[0].Rows[0][0].ToString());
+                        NextID = Convert.ToInt32(oDs.Tables[0].Rows[0][0].ToString()) - 1;
+                    if (DBTransaction(CEnum.DBTransaction.Commit, ref ErrorOnFailure) != CEnum.ReturnCodes.Success)
+                        throw new Exception(ErrorOnFailure);
+                    bTrans = false;
                     oRC = CEnum.ReturnCodes.Success;
                     return oRC;
                 }
@@ -572,6 +584,14 @@ namespace WBizLogics
                 ErrorOnFailure = oErr.Message;
                 oRC = CEnum.ReturnCodes.Error;
                 return oRC;
+            }
+            finally
+            {
+                string sRbErr = string.Empty;
+                if (bTrans)
+                    DBTransaction(CEnum.DBTransaction.Rollback, ref sRbErr);
+                if (oRCConn != CEnum.ReturnCodes.Error)
+                    CloseDatabase();
             }
         }
 

@@ -1,5 +1,8 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
+using System.Threading;
+using System.Threading.Tasks;
 using WBizLogics;
 using WMsg;
 using Xunit;
@@ -75,6 +78,22 @@ namespace WBizLogics.Tests
             Assert.Equal(CEnum.ReturnCodes.Success, CAccessGateway.GetNextID("NEXT_BOM_REDLINE_ID", "SYS_COUNTERS", ref iFirst, ref sErr));
             Assert.Equal(1, moTools.GetNextID("NEXT_BOM_REDLINE_ID", "SYS_COUNTERS", ref iSecond, ref sErr));
             Assert.Equal(iFirst + 1, iSecond);
+
+            // Another client that has raised the counter in its open transaction holds the id
+            // before it; a caller meanwhile waits for it and gets the next one.
+            using (SqlConnection oOther = new SqlConnection("Data Source=127.0.0.1," + (Environment.GetEnvironmentVariable("WBIZ_SQL_PORT") ?? "14330") + ";Initial Catalog=wbiz;User ID=wbiz;Password=wbiz"))
+            {
+                oOther.Open();
+                SqlTransaction oTrans = oOther.BeginTransaction();
+                new SqlCommand("UPDATE SYS_COUNTERS SET NEXT_BOM_REDLINE_ID = ISNULL(NEXT_BOM_REDLINE_ID,1) + 1", oOther, oTrans).ExecuteNonQuery();
+                int iOther = Convert.ToInt32(new SqlCommand("SELECT NEXT_BOM_REDLINE_ID FROM SYS_COUNTERS", oOther, oTrans).ExecuteScalar()) - 1;
+                int iNext = 0;
+                Task oNext = Task.Run(() => CAccessGateway.GetNextID("NEXT_BOM_REDLINE_ID", "SYS_COUNTERS", ref iNext, ref sErr));
+                Thread.Sleep(500);
+                oTrans.Commit();
+                Assert.True(oNext.Wait(10000));
+                Assert.Equal(iOther + 1, iNext);
+            }
 
             Session.Sql("INSERT INTO ORDER_MASTER (ORDER_ID, ORDER_NO, STATUS) VALUES (201, N'O''Neil', 3)");
             Assert.Equal(CEnum.ReturnCodes.Success, CAccessGateway.GetFieldValue("SELECT ORDER_NO FROM ORDER_MASTER WHERE ORDER_ID = 201", ref sValue, ref sErr));
