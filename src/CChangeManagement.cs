@@ -2009,7 +2009,7 @@ namespace WBizLogics
                         dsHdr.Tables[0].Rows[0]["STD_BOM_ID"] = dsHdr.Tables[0].Rows[0]["BOM_ID"];
                         dsHdr.Tables[0].Rows[0]["QTY"] = System.Convert.ToInt32(Convert.ToDecimal(dsHdr.Tables[0].Rows[0]["QTY"].ToString()));
                         dsHdr.Tables[0].Rows[0]["STD_BOM_INT_REV_NO"] = dsHdr.Tables[0].Rows[0]["INT_REV_NO"];
-                        /*Issue 10411 - Child BOM Become Customer Bom*/
+                        /*Child BOM Become Customer Bom*/
                         if (voDsStandardBOM != null && voDsStandardBOM.Tables.Count > 0 && voDsStandardBOM.Tables[0].Rows.Count > 0)
                         {
                             int iBOMIDInt = 0;
