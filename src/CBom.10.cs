@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Windows.Forms;
 
 using WMsg;
-using CAccessGator = WBizLogics.CAccessGateway;
 using CEnum = WBizLogics.CEnum;
 
 
