@@ -1,4 +1,4 @@
--- Parts (3 of 3): what the bulk part import reads beyond db/20.
+-- Parts: what the bulk part import reads beyond db/20.
 SET search_path = dbo, public;
 
 -- The open import of a WBS started by a login (cPartMaster.12.cs GetOpenImportScript: STATUS 0 is open).

@@ -8,7 +8,7 @@ using Actions = Shared.Enumerators.BOM_Actions;
 
 namespace WBizLogics.Tests
 {
-    /// <summary>BOMs (CBom) 2 of 3: status changes, redlining, accessories, substitutes and vendors, circuit references, plants, order status.</summary>
+    /// <summary>BOMs (CBom): status changes, redlining, accessories, substitutes and vendors, circuit references, plants, order status.</summary>
     public partial class BomTests
     {
         private CEnum.ReturnCodes Validate(int viBom, int viStatus, Actions veAction, ref DataTable roReasons)

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WBizLogics.Tests
 {
-    /// <summary>BOMs (CBom) 1 of 3: reference lists, finding BOMs, headers and lines.</summary>
+    /// <summary>BOMs (CBom): reference lists, finding BOMs, headers and lines.</summary>
     public partial class BomTests
     {
         protected const CEnum.ReturnCodes Ok = CEnum.ReturnCodes.Success;

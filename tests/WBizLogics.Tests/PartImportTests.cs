@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WBizLogics.Tests
 {
-    /// <summary>Parts (3 of 3): plants, accessories/substitutes/tools, bulk import of parts and attributes.</summary>
+    /// <summary>Parts: plants, accessories/substitutes/tools, bulk import of parts and attributes.</summary>
     public class PartImportTests
     {
         private readonly CPartMaster moPart = new CPartMaster();

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WBizLogics.Tests
 {
-    /// <summary>Parts (2 of 3): status changes, revisions, change notices, part documents; cCommon.</summary>
+    /// <summary>Parts: status changes, revisions, change notices, part documents; cCommon.</summary>
     public class PartStatusTests
     {
         private Shared.Tools moTools = Session.Start();

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WBizLogics.Tests
 {
-    /// <summary>Parts (1 of 3): create, validate, edit, delete, read.</summary>
+    /// <summary>Parts: create, validate, edit, delete, read.</summary>
     public class PartTests
     {
         private Shared.Tools moTools = Session.Start();
