@@ -382,7 +382,7 @@ namespace WBizLogics
                             sSumErr = sSumErr + message;
                             throw new Exception(sSumErr);
                         }
-                        if (iIsBOMRedlineEnable == 1)
+                        if (iIsBOMRedlineEnable == (int)CEnum.ConfigBOMRedlining.Enabled)
                         {
                             string[] stArr = null;
                             int iOrderID = 0;
@@ -641,7 +641,7 @@ namespace WBizLogics
                                                             }
                                                         }
                                                     }//foreach    
-                                                    drArrpSLNO[0]["SELECT_ITEM"] = 1;
+                                                    drArrpSLNO[0]["SELECT_ITEM"] = (int)CEnum.Selection.Check;
                                                     drArrpSLNO[0].AcceptChanges();
 
                                                     // Merge with no matching rows can leave dsStdPart1
@@ -793,7 +793,7 @@ namespace WBizLogics
                             // therefore always this value, and the BOM being completed is the
                             // changed object itself.
                             iAddtypeOfItems = 0;
-                            if (iIsBOMRedlineEnable == 1 && iAddtypeOfItems == 0)
+                            if (iIsBOMRedlineEnable == (int)CEnum.ConfigBOMRedlining.Enabled && iAddtypeOfItems == 0)
                             {
                                 iRETURN_MBOMID = CompleteAndReleaseRedlinedBOM(iIsBOMRedlineEnable, iObjectId, iAddtypeOfItems, false, ref message);
                                 if (iRETURN_MBOMID == -1)
@@ -902,7 +902,7 @@ namespace WBizLogics
                     // After a part revision, a released material BOM that uses the part as a child
                     // records the part's new internal revision in ITEM_PART_REV_NO_ON_RELEASE. In
                     // this part branch, OBJECT_ID holds the part id.
-                    if (iIsBOMRedlineEnable == 1 && !bFastTrack)
+                    if (iIsBOMRedlineEnable == (int)CEnum.ConfigBOMRedlining.Enabled && !bFastTrack)
                     {
                         int iMBOMSTATUS = 0;
                         int iMBomID = 0;
@@ -1324,7 +1324,7 @@ namespace WBizLogics
             int iRetVal = -1;
             int iParentStdBOMRevNo = 0;
             int iDeletedResult = 0;
-            int iOrderID = 0;
+            int iAddedCount = 0;
             string sDate = string.Empty;
             string sMessage = string.Empty;
             int iMatBOM_ID = -1;
@@ -1370,9 +1370,7 @@ namespace WBizLogics
                 #region Add
                 if (oDsAddedItems != null && oDsAddedItems.Tables.Count > 0 && oDsAddedItems.Tables[0].Rows.Count > 0)
                 {
-                    // iOrderID here holds the count of added rows, not an order id. It only
-                    // decides whether the release procedure runs.
-                    iOrderID = oDsAddedItems.Tables[0].Rows.Count;
+                    iAddedCount = oDsAddedItems.Tables[0].Rows.Count;
                     #region For Collection checking duplicate BOMS, not assigning Mat_Bom_ID which having Children  ,and deleting
                     if (!oDsAddedItems.Tables[0].Columns.Contains("MAT_BOM_ID"))
                     {
@@ -1489,7 +1487,7 @@ namespace WBizLogics
                         string[] saReleaseSQL = new string[1];
                         // RELEASEBOMHAVINGONLYSTDITEMS runs only when something was actually added
                         // or deleted.
-                        if (iOrderID != 0 || iDeletedResult != 0)
+                        if (iAddedCount != 0 || iDeletedResult != 0)
                         {
                             saReleaseSQL[0] = "EXEC RELEASEBOMHAVINGONLYSTDITEMS " + iParentMBOMID + "";
                             string[] saResults = new string[1];
@@ -1831,9 +1829,6 @@ namespace WBizLogics
                                 dt = new DataSet();
 
                                 dt = dsBomDtl.Copy();
-                                dt = new DataSet();
-
-                                dt = dsBomDtl.Copy();
                                 // For a multi-level completion, WIP child BOM rows are dropped
                                 // when their own items appear in the loaded structure.
                                 drCUSTOMITEM = dt.Tables[0].Select("BOM_ID IS NOT NULL AND CHILD_BOM_ID IS NOT NULL AND BOM_STATUS =" + (int)CEnum.BomStatus.WIP + "");
@@ -1947,7 +1942,7 @@ namespace WBizLogics
         private int ImportNewItems(int iBomAlt, int iParentMBOMID, int iParentSBOMID, DataSet voDsStandardBOM, ref DataSet voDsAddedItems, ref string rsErr, ref int iParentStdBOMRevNo)
         {
             DataSet dsHdr = new DataSet();
-            string sdrch = string.Empty;
+            string sHdrFilter = string.Empty;
             int iSequenceMBOMID = 0;
             int iIsVariant = 0;
             int iBOMAlternate = 0;
@@ -1973,7 +1968,7 @@ namespace WBizLogics
             CBom oBom = new CBom(ref oTools);
             int iPlant = -1;
             string sMessage = string.Empty;
-            string sStdBOmIntRevNo = string.Empty;
+            string sPlantID = string.Empty;
             DataSet oDsBomHdr;
             int iOrderID;
             try
@@ -1993,15 +1988,15 @@ namespace WBizLogics
                 {
                     if (dr["CHILD_BOM_ID"].ToString().Length == 0)
                         continue;
-                    sdrch = "BOM_ID = " + dr["CHILD_BOM_ID"].ToString();
-                    if (CAccessGateway.GetFieldValue("PLANT_ID", "BOM_HDR", " BOM_ID =" + Convert.ToInt32(dr["CHILD_BOM_ID"].ToString()) + "", ref sStdBOmIntRevNo, ref sMessage) == CEnum.ReturnCodes.Success)
+                    sHdrFilter = "BOM_ID = " + dr["CHILD_BOM_ID"].ToString();
+                    if (CAccessGateway.GetFieldValue("PLANT_ID", "BOM_HDR", " BOM_ID =" + Convert.ToInt32(dr["CHILD_BOM_ID"].ToString()) + "", ref sPlantID, ref sMessage) == CEnum.ReturnCodes.Success)
                     {
-                        if (sStdBOmIntRevNo.Length > 0)
+                        if (sPlantID.Length > 0)
                         {
-                            int.TryParse(sStdBOmIntRevNo, out iPlant);
+                            int.TryParse(sPlantID, out iPlant);
                         }
                     }
-                    if (oBom.GetBOMHdrDetails(sdrch, "", ref dsHdr, ref rsErr) == CEnum.ReturnCodes.Success)
+                    if (oBom.GetBOMHdrDetails(sHdrFilter, "", ref dsHdr, ref rsErr) == CEnum.ReturnCodes.Success)
                     {
                         #region Child dsHdr setting
                         //Setting Headers to Child From Parent
@@ -2117,7 +2112,7 @@ namespace WBizLogics
                     iSequenceMBOMID = 0;
 
                     dRSlno = voDsAddedItems.Tables[0].Select("BOM_ID=" + int.Parse(dr2["BOM_ID"].ToString()) + "");
-                    string sdrArr;
+                    string sImportErr;
                     foreach (DataRow drSlno in dRSlno)
                     {
                         if (iSequenceMBOMID == 0)
@@ -2165,10 +2160,10 @@ namespace WBizLogics
                         dr1["CHILD_BOM_ID"] = dr1["MAT_BOM_ID"];
                     }
 
-                    sdrArr = "";
+                    sImportErr = "";
                     dsCust.AcceptChanges();
                     if (oBom.ImportSelectedItems(true, dsCust,
-                        dsCust, 0, CEnum.BOM_Status.WIP, CEnum.BOMCategory.Material, iSequenceMBOMID, iParentPartID, iPartGenoKey, false, ref sdrArr) == 1)
+                        dsCust, 0, CEnum.BOM_Status.WIP, CEnum.BOMCategory.Material, iSequenceMBOMID, iParentPartID, iPartGenoKey, false, ref sImportErr) == 1)
                     {
                         foreach (DataRow dr in dRSlno)
                         {
@@ -2178,7 +2173,7 @@ namespace WBizLogics
                     }
                     else
                     {
-                        throw new Exception("Failed to save child items. " + sdrArr);
+                        throw new Exception("Failed to save child items. " + sImportErr);
                     }
                     // dsCust is cleared after each BOM so that its items are not imported again
                     // under the next one.
