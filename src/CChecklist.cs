@@ -836,7 +836,6 @@ namespace WBizLogics
                 oChecklist.checklistHeader.CHECKLIST_ID = checklistId;
                 oChecklist.checklistHeader.OPERATION_ID = (int)Nucleus_GateWay.Utilities.Enumerations.OPERATION.Modify;
                 Nucleus_GateWay.CheckList.ChecklistItemDetail oChecklistItemDetail = new Nucleus_GateWay.CheckList.ChecklistItemDetail();
-                oChecklistItemDetail = new Nucleus_GateWay.CheckList.ChecklistItemDetail();
                 oChecklistItemDetail.CHECKLIST_ITEM_ID = oTools.ConvertToInt(lodrsitemids[i]["CHECKLIST_ITEM_ID"].ToString());
                 oChecklistItemDetail.OPERATION_ID = (int)Nucleus_GateWay.Utilities.Enumerations.OPERATION.Attach;
                 oChecklist.checklistItemDetails = new List<Nucleus_GateWay.CheckList.ChecklistItemDetail>();
@@ -2381,11 +2380,11 @@ namespace WBizLogics
     /// <summary>
     /// TO Get Checklist with the genokey.
     /// </summary>
-    /// <param name="iCheklistID"></param>
+    /// <param name="iGenoKey"></param>
     /// <param name="oDsCheckGenoKey"></param>
     /// <param name="rsErr"></param>
     /// <returns></returns>
-    public CEnum.ReturnCodes GetCheckList_GenoKey(int iCheklistID, ref System.Data.DataSet oDsCheckGenoKey, ref string rsErr)
+    public CEnum.ReturnCodes GetCheckList_GenoKey(int iGenoKey, ref System.Data.DataSet oDsCheckGenoKey, ref string rsErr)
     {
       CEnum.ReturnCodes returnValue = CEnum.ReturnCodes.Error;
       CEnum.ReturnCodes lReturnValue = CEnum.ReturnCodes.Error;
@@ -2399,7 +2398,7 @@ namespace WBizLogics
                     " ON CMH.CHKL_ID=CL.CHKL_ID " +
                     " INNER JOIN CHKL_MST_DTL CMD " +
                     " ON CMH.CHKL_ID=CMD.CHKL_ID " +
-                    " WHERE GENO_KEY=" + iCheklistID;
+                    " WHERE GENO_KEY=" + iGenoKey;
         lReturnValue = CAccessGateway.GetData(sSql, ref oDsCheckGenoKey, ref rsErr);
         if (lReturnValue == CEnum.ReturnCodes.Success)
         {
