@@ -345,14 +345,14 @@ namespace WBizLogics
         {
             CEnum.ReturnCodes oRC = CEnum.ReturnCodes.Error;
             int i = 0;
-            int ioLocal = 0;
+            int iLength = 0;
             int[] status = null;
             string sqlSTRING;
 
             CEnum.ReturnCodes oRCConn = CEnum.ReturnCodes.Error;
 
-            ioLocal = vsSqls.Length;
-            if (ioLocal == 0)
+            iLength = vsSqls.Length;
+            if (iLength == 0)
             {
                 rsErr = MsgManager.GetMessage("M_6520");
                 return oRC;
@@ -360,8 +360,8 @@ namespace WBizLogics
 
             try
             {
-                ioLocal = vsSqls.Length;
-                status = new int[ioLocal];
+                iLength = vsSqls.Length;
+                status = new int[iLength];
 
                 oRCConn = OpenDatabase(ref rsErr);
 
@@ -374,7 +374,7 @@ namespace WBizLogics
                     {
                         try
                         {
-                            for (i = 0; i < ioLocal; i++)
+                            for (i = 0; i < iLength; i++)
                             {
                                 if ((vsSqls[i] == null))
                                     status[i] = 0;

@@ -210,7 +210,7 @@ namespace WBizLogics
                     oDr["MESSAGE"] = oDsMail.Tables[0].Rows[0]["MESSAGE"].ToString();
                     oDr["OBJECT_ID"] = ObjectID;
                     oDr["OBJECT_TYPE"] = iObjType;
-                    oDr["PRIORITY"] = 0;
+                    oDr["PRIORITY"] = Priority.Normal;
                     oDr["OPERATION_ID"] = (int)MailAction;
                     oMailDs.Tables["INPUT_MAIN"].Rows.Add(oDr);
 
@@ -225,7 +225,7 @@ namespace WBizLogics
                         oDr["MESSAGE"] = oDsMail.Tables[0].Rows[0]["MESSAGE"].ToString();
                         oDr["OBJECT_ID"] = ObjectID;
                         oDr["OBJECT_TYPE"] = iObjType;
-                        oDr["PRIORITY"] = 0;
+                        oDr["PRIORITY"] = Priority.Normal;
                         oDr["OPERATION_ID"] = (int)MailAction;
                         oMailDs.Tables["INPUT_MAIN"].Rows.Add(oDr);
                     }
@@ -257,7 +257,7 @@ namespace WBizLogics
                 }
 
                 DataSet dsSendMail = new DataSet();
-                int MainSMtp = 0;
+                int iMainRow = 0;
                 int process_Id = 1;
 
                 //call asychronous method
@@ -267,12 +267,12 @@ namespace WBizLogics
                 // call.
                 if (dsSendMail != null && dsSendMail.Tables.Count > 0 && oMailDs.Tables["INPUT_MAIN"].Columns.Contains("MAIL_ID"))
                 {
-                    MainSMtp = 0;
-                    for (; MainSMtp < oMailDs.Tables["INPUT_MAIN"].Rows.Count; MainSMtp++)
+                    iMainRow = 0;
+                    for (; iMainRow < oMailDs.Tables["INPUT_MAIN"].Rows.Count; iMainRow++)
                     {
-                        if (oMailDs.Tables["INPUT_MAIN"].Rows[MainSMtp]["MAIL_ID"].ToString().Trim().Length > 0)
+                        if (oMailDs.Tables["INPUT_MAIN"].Rows[iMainRow]["MAIL_ID"].ToString().Trim().Length > 0)
                         {
-                            int.TryParse(oMailDs.Tables["INPUT_MAIN"].Rows[MainSMtp]["MAIL_ID"].ToString(), out iMailID);
+                            int.TryParse(oMailDs.Tables["INPUT_MAIN"].Rows[iMainRow]["MAIL_ID"].ToString(), out iMailID);
                             oDr = dsSendMail.Tables["INPUT_MAIN"].NewRow();
                             // This numbering restarts at 1 and counts only the rows that have an
                             // id. For example, a main mail plus a CC mail are numbered 1 and 2.
