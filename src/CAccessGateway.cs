@@ -274,8 +274,8 @@ namespace WBizLogics
                 {
                     if (roDsProjDetails == null || roDsProjDetails.Tables.Count == 0 || roDsProjDetails.Tables[0].Rows.Count == 0)
                     {
-                        iRetVal = 0;
-                        return (CEnum.ReturnCodes)iRetVal;
+                        iRetVal = CEnum.ReturnCodes.Empty;
+                        return iRetVal;
                     }
                 }
             }
@@ -613,13 +613,13 @@ namespace WBizLogics
                     if (odsStatus == null || odsStatus.Tables.Count.Equals(0))
                     {
 
-                        oRetVal = 0;
-                        return (CEnum.ReturnCodes)oRetVal;
+                        oRetVal = CEnum.ReturnCodes.Empty;
+                        return oRetVal;
                     }
                     else if (odsStatus.Tables[0].Rows.Count.Equals(0))
                     {
-                        oRetVal = 0;
-                        return (CEnum.ReturnCodes)oRetVal;
+                        oRetVal = CEnum.ReturnCodes.Empty;
+                        return oRetVal;
                     }
 
                 }//succeed

@@ -190,13 +190,13 @@ namespace WBizLogics
 				switch ((Shared.Enumerators.Objects)ObjType)
 				{
 					case Shared.Enumerators.Objects.Doc:
-						intObjTypeForCustomQurey = (int)ObjType;
+						intObjTypeForCustomQurey = ObjType;
 						break;
 					case Shared.Enumerators.Objects.OrderLine:
-						intObjTypeForCustomQurey = (int)ObjType;
+						intObjTypeForCustomQurey = ObjType;
 						break;
 					case Shared.Enumerators.Objects.Tasks:
-						intObjTypeForCustomQurey = (int)ObjType;
+						intObjTypeForCustomQurey = ObjType;
 						break;
 					case Shared.Enumerators.Objects.ProjectOrder:
 						intObjTypeForCustomQurey = (int)Shared.Enumerators.Objects.ProjectOrderPageLevel;
@@ -241,7 +241,7 @@ namespace WBizLogics
 				else
 				{
 
-                    strSql[0] = "*, GET_CUSTOM_CHAR_DETAILS " + iObjectTypeId + "," + (int)intObjTypeForCustomQurey + ",N'" + (oTools.LoginName ?? string.Empty).Replace("'", "''") + "'";
+                    strSql[0] = "*, GET_CUSTOM_CHAR_DETAILS " + iObjectTypeId + "," + intObjTypeForCustomQurey + ",N'" + (oTools.LoginName ?? string.Empty).Replace("'", "''") + "'";
 					strSql[1] = "*,SELECT MAX(TABLE_ID) as MAX_TABLE_ID FROM CUSTOM_CHAR_MSTR";
 					status = oTools.GetData(oTools.Native, strSql, ref oDsCharTemp, ref rsErr);
 					if (status == -1)

@@ -33,8 +33,7 @@ public class CWorkFlow
         /// </summary>
         public int GetOutboxCount(string sLoginName)
         {
-            int iRet = 0;
-            return iRet;
+            return 0;
 
         }
 

@@ -622,7 +622,7 @@ namespace WBizLogics
                         bHasWF = false;
                         // No run row means no workflow, and the notice is reported as not active
                         // (1).
-                        isNotActive = 1;
+                        isNotActive = (int)CEnum.EnumWFStatus.ActiveNotRunning;
                     }
                     else
                     {
