@@ -98,8 +98,8 @@ namespace WBizLogics
                     throw new Exception("Please map Unit of Measurement.");
                 if (!oDsLoc.Tables[0].Columns.Contains("GENO_KEY"))
                     throw new Exception("Please map genealogy.");
-                int n_is_dsn_driven = 0;
-                int n_is_assembly = 1;
+                int iNo = 0;
+                int iYes = 1;
                 // Each row is fixed up in place. A name that resolves is replaced by its id or
                 // code, and yes/no text is replaced by 1 or 0. A value that fails keeps its sheet
                 // text and adds one error line. Checking goes on to the next field, so one row can
@@ -283,16 +283,14 @@ namespace WBizLogics
                         // error that leaves the cell unchanged.
                         if (dr["IS_DESIGN_DRIVEN"].ToString() != string.Empty)
                         {
-                            // n_is_assembly is 1 and n_is_dsn_driven is 0, so this field ends up
-                            // as 1 or 0 like the other flags.
                             if (dr["IS_DESIGN_DRIVEN"].ToString().ToUpper() == "YES")
                             {
-                                dr["IS_DESIGN_DRIVEN"] = n_is_assembly;
+                                dr["IS_DESIGN_DRIVEN"] = iYes;
 
                             }
                             else if (dr["IS_DESIGN_DRIVEN"].ToString().ToUpper() == "NO")
                             {
-                                dr["IS_DESIGN_DRIVEN"] = n_is_dsn_driven;
+                                dr["IS_DESIGN_DRIVEN"] = iNo;
 
                             }
                             else
@@ -309,7 +307,7 @@ namespace WBizLogics
                         }
                         else
                         {
-                            dr["IS_DESIGN_DRIVEN"] = n_is_dsn_driven;
+                            dr["IS_DESIGN_DRIVEN"] = iNo;
                         }
 
 
@@ -731,10 +729,8 @@ namespace WBizLogics
                 dsDest.Tables[2].TableName = "PART_MASTER";
                 if (oDsPart != null && oDsPart.Tables.Count > 0 && oDsPart.Tables["PART_ATTRIBUTE"].Rows.Count > 0)
                 {
-                                int arCount = 0;
                                 int rCount = 0;
-                                arCount = oDsPart.Tables["PART_ATTRIBUTE"].Rows.Count;
-                                strQry = new string[arCount];
+                                strQry = new string[oDsPart.Tables["PART_ATTRIBUTE"].Rows.Count];
                                 iRet = 0;
                                 foreach (DataRow dr in oDsPart.Tables["PART_ATTRIBUTE"].Rows)
                                 {

@@ -21,7 +21,7 @@ namespace WBizLogics
             CEnum.ReturnCodes iRetval = CEnum.ReturnCodes.Error;
 
             cPlant oLinkToPlant = new cPlant(ref oTools);
-            DataSet orowsAffected = new DataSet();
+            DataSet oDsAttributes = new DataSet();
 
             this.ssql = new string[5];
             string[] ssqlDocument = null;
@@ -269,7 +269,7 @@ namespace WBizLogics
                     // a geno key.
                     if (oDsPart.Tables[0].Columns.Contains("IS_DESIGN_DRIVEN") && iDesignDriven == 1)
                     {
-                        StringBuilder oobject_geno_key = new StringBuilder();
+                        StringBuilder sbGenoLinkInserts = new StringBuilder();
                         ssqlDocument = new string[1];
 
                         //This will return the LINKED_GENO_KEY for the part's geno key
@@ -283,8 +283,8 @@ namespace WBizLogics
                         {
                             foreach (DataRow dr in DsDocsAssociated.Tables[0].Rows)
                             {
-                                if (oobject_geno_key.Length > 0) { oobject_geno_key = oobject_geno_key.Append(";"); }
-                                oobject_geno_key = oobject_geno_key.Append(
+                                if (sbGenoLinkInserts.Length > 0) { sbGenoLinkInserts = sbGenoLinkInserts.Append(";"); }
+                                sbGenoLinkInserts = sbGenoLinkInserts.Append(
                                 "INSERT INTO DP_OBJECT_LINK_GENO (LINKED_GENO_KEY,OBJECT_ID,OBJECT)"
                                 + " Values( " + Convert.ToInt32(dr["LINKED_GENO_KEY"].ToString()) + " , " + iNewPartID + " , " + (int)CEnum.eINCLDocRelObject.Parts + ")");
                             }
@@ -293,7 +293,7 @@ namespace WBizLogics
                             // ";" into a single slot of the batch. Two linked keys give "INSERT
                             // ...;INSERT ...". The slot stays null when the lookup returns no
                             // rows.
-                            ssql[3] = oobject_geno_key.ToString();
+                            ssql[3] = sbGenoLinkInserts.ToString();
                         }
                     }
 
@@ -418,7 +418,7 @@ namespace WBizLogics
                     }
 
 
-                    iRet = oLinkToPlant.GetAttributes(ref orowsAffected, ref sErr);
+                    iRet = oLinkToPlant.GetAttributes(ref oDsAttributes, ref sErr);
                     if (iRet != 1)
                     {
                         iValRet = CEnum.ReturnCodes.Error;
@@ -427,9 +427,9 @@ namespace WBizLogics
 
                     // Attribute values are saved only when the plant supplies at least one
                     // attribute row.
-                    if (orowsAffected != null && orowsAffected.Tables.Count > 0 && orowsAffected.Tables[0].Rows.Count > 0)
+                    if (oDsAttributes != null && oDsAttributes.Tables.Count > 0 && oDsAttributes.Tables[0].Rows.Count > 0)
                     {
-                        iRet = oLinkToPlant.SaveAttributeValues(iNewPartID, (int)CEnum.eObjType.Part, 0, CAccessGateway.miPlantID, ref orowsAffected, ref sErr);
+                        iRet = oLinkToPlant.SaveAttributeValues(iNewPartID, (int)CEnum.eObjType.Part, 0, CAccessGateway.miPlantID, ref oDsAttributes, ref sErr);
                         if (iRet != 1)
                         {
                             iValRet = CEnum.ReturnCodes.Error;

@@ -22,7 +22,7 @@ namespace WBizLogics
             String sTime = String.Empty;
             String sApprovalTime = String.Empty;
             string sEOL = string.Empty;
-            string ssqlquery = string.Empty;
+            string sPartRelOnDocRel = string.Empty;
             String[] aReturn = new String[4];
             String sSHAPEID = string.Empty;
             String sWFTID = string.Empty;
@@ -42,10 +42,10 @@ namespace WBizLogics
                         {
                             String ssqlPartRel = string.Empty;
                             ssqlPartRel = "Select REL_PART_ON_DOC_REL  from CONFIG_PART ";
-                            CAccessGateway.GetFieldValue(ssqlPartRel, ref ssqlquery, ref sErr);
+                            CAccessGateway.GetFieldValue(ssqlPartRel, ref sPartRelOnDocRel, ref sErr);
                             // PartRelOnDocRelOnly is set to true here only when
                             // CONFIG_PART.REL_PART_ON_DOC_REL reads "1".
-                            if (ssqlquery.ToString() == "1") PartRelOnDocRelOnly = true;
+                            if (sPartRelOnDocRel.ToString() == "1") PartRelOnDocRelOnly = true;
                             // Cleared so text left over from the config read does not show up as a
                             // validation message.
                             sErr = "";
@@ -418,7 +418,7 @@ namespace WBizLogics
                     int.TryParse(oDs.Tables[0].Rows[0]["STATUS"].ToString(), out iDCNStatus);
                     // A notice with status above 1 is not logged against, and the call still
                     // counts as success.
-                    if (iDCNStatus > 1) return 1;
+                    if (iDCNStatus > (int)Shared.Enumerators.DCN_Status.Submitted) return 1;
 
                     int.TryParse(oDs.Tables[0].Rows[0]["DCN_ID"].ToString(), out iDCNId);
                     int.TryParse(oDs.Tables[0].Rows[0]["IS_UNDER_REV"].ToString(), out iIsUnderRev);
@@ -437,7 +437,7 @@ namespace WBizLogics
                     iRequestId++;
                     // For BOM add and delete, the caller's sChanges is replaced by text built from
                     // the BOM line. Updates (operation 2) keep the caller's text.
-                    if (iOperation != 2 && iObjType == (int)Shared.Enumerators.Object_Type.BOM)
+                    if (iOperation != (int)Shared.Enumerators.CN_Operation.UPDATE && iObjType == (int)Shared.Enumerators.Object_Type.BOM)
                     {
 
                         // A BOM add or delete with no matching BOM_DTL line fails with a message
@@ -733,9 +733,9 @@ namespace WBizLogics
                     Nucleus_GateWay.cDocument oDoc = new Nucleus_GateWay.cDocument(ref oTools);
                     // -1 serves as the failure value for both gateway calls, so it is reset before
                     // each call.
-                    Shared.NucleusEnumerators.ReturnCode_Nucleus eRetVal = (Shared.NucleusEnumerators.ReturnCode_Nucleus)(-1);
+                    Shared.NucleusEnumerators.ReturnCode_Nucleus eRetVal = Shared.NucleusEnumerators.ReturnCode_Nucleus.Failure;
                     eRetVal = oDoc.GetSchemaUpdateDocument(ref oDSet, ref sErr);
-                    if ((int)eRetVal == -1)
+                    if (eRetVal == Shared.NucleusEnumerators.ReturnCode_Nucleus.Failure)
                     {
                         oDoc = null;
                         throw new System.Exception(MsgManager.GetMessage("M_5988"));
@@ -749,11 +749,11 @@ namespace WBizLogics
                     oDR["DOC_NO"] = sNewDocNo.ToString();
                     oDSet.Tables["INPUT_MAIN"].Rows.Add(oDR);
 
-                    eRetVal = (Shared.NucleusEnumerators.ReturnCode_Nucleus)(-1);
+                    eRetVal = Shared.NucleusEnumerators.ReturnCode_Nucleus.Failure;
                     // A return that is neither -1 nor Success is reported as "Failed to replace."
                     // without throwing.
                     eRetVal = oDoc.UpdateDocument(ref oDSet, ref sErr, false);
-                    if ((int)eRetVal == -1)
+                    if (eRetVal == Shared.NucleusEnumerators.ReturnCode_Nucleus.Failure)
                     {
                         oDoc = null;
                         throw new System.Exception(oTools.GetMessage("Failed to update document\n\n", 305071, true) + sErr);

@@ -9,8 +9,8 @@ public partial class CPartMaster
 
         public CEnum.ReturnCodes ChangeStatus(int iPartId, ref int iPartStatus, Shared.Enumerators.Part_Actions sActions, ref string sComment, ref DataSet oDsDefMailUsers, ref string sMailSubject, ref string sMailMessage, ref string ChangeStatusMsg, ref Shared.Tools oTools)
         {
-            CEnum.ReturnCodes r = CEnum.ReturnCodes.Error;
-            CEnum.ReturnCodes s = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes oReturn = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes oCurReturn = CEnum.ReturnCodes.Error;
 
             string sAction = string.Empty;
             bool bValidate = false;
@@ -24,10 +24,10 @@ public partial class CPartMaster
             string strMessage = string.Empty;
             sRow = new string[] { string.Empty };
             int iNewPartStatus = 0;
-            int sCRNId = 0;
-            int sCNId = 0;
+            int iDCNId = 0;
+            int iRunID = 0;
             int iIsUnderRev = 0;
-            String sDocNo = String.Empty;
+            String sDCNRefNo = String.Empty;
             int iUpdateWbs = -1;
             try
             {
@@ -37,19 +37,19 @@ public partial class CPartMaster
                 // A returned Error means the check itself failed and is raised to the catch block
                 // below. A false bValidate means the part may not take this action, so the method
                 // returns Error with the validation text and changes nothing.
-                s = Validate(iPartId, ref bValidate, sActions, ref oDsErr, ref oTools, ref sErr);
-                if (s == CEnum.ReturnCodes.Error)
+                oCurReturn = Validate(iPartId, ref bValidate, sActions, ref oDsErr, ref oTools, ref sErr);
+                if (oCurReturn == CEnum.ReturnCodes.Error)
                 {
                     throw new Exception(sErr);
                 }
                 if (!bValidate)
                 {
                     ChangeStatusMsg = sErr;
-                    return r;
+                    return oReturn;
                 }
 
                 //Date
-                s = CAccessGateway.GetDate(ref strDate, ref sErr);
+                oCurReturn = CAccessGateway.GetDate(ref strDate, ref sErr);
                 string sLoginNameSql = CAccessGateway.CompileSQL(CAccessGateway.msLoginName);
                 switch (sActions)
                 {
@@ -177,8 +177,8 @@ public partial class CPartMaster
                     // Every query string passed to GetData in this method starts with the same
                     // "*," prefix.
                     sSP[0] = "*, Select IS_UNDER_REV FROM PART_MASTER where PART_ID =" + iPartId;
-                    s = CAccessGateway.GetData(sSP, ref oDsUnderRev, ref sErr);
-                    if (s == CEnum.ReturnCodes.Error)
+                    oCurReturn = CAccessGateway.GetData(sSP, ref oDsUnderRev, ref sErr);
+                    if (oCurReturn == CEnum.ReturnCodes.Error)
                         throw new Exception(sErr);
                     if (oDsUnderRev != null && oDsUnderRev.Tables.Count != 0 && oDsUnderRev.Tables[0].Rows.Count != 0)
                     {
@@ -189,31 +189,31 @@ public partial class CPartMaster
                         if (iIsUnderRev > 0)
                         {
                             DataSet oDsResult = null;
-                            r = AutoCreateCNRequest(iPartId, ref oDsResult,ref sErr);
+                            oReturn = AutoCreateCNRequest(iPartId, ref oDsResult,ref sErr);
 
-                            if (r == CEnum.ReturnCodes.Error)
+                            if (oReturn == CEnum.ReturnCodes.Error)
                             {
                                 ChangeStatusMsg = ChangeStatusMsg + sErr;
-                                r = CEnum.ReturnCodes.Error;
-                                return r;
+                                oReturn = CEnum.ReturnCodes.Error;
+                                return oReturn;
                             }
                         }
                         //CN release will happen when IS_UNDER_REV=1
-                        if (iIsUnderRev == 1)
+                        if (iIsUnderRev == (int)Shared.Enumerators.Part_IsUnderRevision.UnderRevision)
                         {
                             //CN release will happen irrespective of the Approval required or not
-                            if (ValidateCN_Rel(iPartId, 2, ref sCNId, ref sDocNo, ref sCRNId, oCNDT, ref sErr) != 1)
+                            if (ValidateCN_Rel(iPartId, (int)Shared.Enumerators.Object_Type.Part, ref iRunID, ref sDCNRefNo, ref iDCNId, oCNDT, ref sErr) != 1)
                             {
                                 ChangeStatusMsg = ChangeStatusMsg + sErr;
-                                r = CEnum.ReturnCodes.Error;
-                                return r;
+                                oReturn = CEnum.ReturnCodes.Error;
+                                return oReturn;
                             }
 
-                            if (ReleaseCN(sDocNo, sCRNId, sCNId, ref sErr) != 1)
+                            if (ReleaseCN(sDCNRefNo, iDCNId, iRunID, ref sErr) != 1)
                             {
                                 ChangeStatusMsg = ChangeStatusMsg + sErr;
-                                r = CEnum.ReturnCodes.Error;
-                                return r;
+                                oReturn = CEnum.ReturnCodes.Error;
+                                return oReturn;
                             }
                         }
                     }
@@ -227,8 +227,8 @@ public partial class CPartMaster
                     DataSet oDSGetRevNo = null;
                     ssql = new string[1];
                     ssql[0] = "*, SELECT INT_REV_NO AS REVISION_NO FROM PART_MASTER WHERE PART_ID=" + iPartId;
-                    s = CAccessGateway.GetData(ssql, ref oDSGetRevNo, ref sErr);
-                    if (s == CEnum.ReturnCodes.Error)
+                    oCurReturn = CAccessGateway.GetData(ssql, ref oDSGetRevNo, ref sErr);
+                    if (oCurReturn == CEnum.ReturnCodes.Error)
                     {
                         throw new Exception(sErr);
                     }
@@ -269,15 +269,15 @@ public partial class CPartMaster
                      + "',LAST_EDITED_ON=N'" + (strDate == "" ? (DateTime.Now).ToString("yyyy/MM/dd HH:mm", CultureInfo.CreateSpecificCulture("en-US")) : Convert.ToDateTime(strDate).ToString("yyyy/MM/dd HH:mm", CultureInfo.CreateSpecificCulture("en-US")))
                     + "' ,COMMENT_ON_CURRENT_STATUS =N'" + CAccessGateway.CompileSQL(sComment) + "' , " + sSQLApprovedReleased + " where PART_ID =" + iPartId;
                 }
-                s = CAccessGateway.ExecuteSQL(ssql, ref values, ref sErr);
+                oCurReturn = CAccessGateway.ExecuteSQL(ssql, ref values, ref sErr);
 
-                if (s == CEnum.ReturnCodes.Error)
+                if (oCurReturn == CEnum.ReturnCodes.Error)
                     throw new Exception(sErr);
-                // Anything other than Success or Error from ExecuteSQL leaves r at Error and gives
+                // Anything other than Success or Error from ExecuteSQL leaves oReturn at Error and gives
                 // the "You cannot" message below.
-                if (s == CEnum.ReturnCodes.Success)
+                if (oCurReturn == CEnum.ReturnCodes.Success)
                 {
-                    r = CEnum.ReturnCodes.Success;
+                    oReturn = CEnum.ReturnCodes.Success;
                     ChangeStatusMsg = " Part  " + sAction + "  successfully. ";
 
                     // The new status is handed back through the ref parameter only after the
@@ -302,8 +302,8 @@ public partial class CPartMaster
                         // the status update, so an error here is raised after the part has already
                         // changed.
                         ssql[0] = "*,UTIL_WBS_UPDATE_PERCENTAGE_COMPLETE " + (int)Shared.Enumerators.Object_Type.Part + "," + iPartId + ",100,-1,-1,-1,N'" + sLoginNameSql + "'," + 1;
-                        s = CAccessGateway.GetData(ssql, ref oDSResp, ref sErr);
-                        if (s == CEnum.ReturnCodes.Error) throw new Exception(sErr);
+                        oCurReturn = CAccessGateway.GetData(ssql, ref oDSResp, ref sErr);
+                        if (oCurReturn == CEnum.ReturnCodes.Error) throw new Exception(sErr);
                     }
                     // Each action selects its own default recipients. Every query keeps only
                     // enabled users, and the UNIONs remove duplicate rows.
@@ -319,20 +319,20 @@ public partial class CPartMaster
                             // Workflow users are added only when the part has a run with status 1.
                             // A missing run leaves sRunID at "0", and those users are skipped.
                             String spRunId = "Select RUN_ID from  WF_RUN where  OBJECT_TYPE = 'PRT' and OBJECT_ID = " + iPartId + " and status =1 ";
-                            s = CAccessGateway.GetFieldValue(spRunId, ref sRunID, ref sErr);
+                            oCurReturn = CAccessGateway.GetFieldValue(spRunId, ref sRunID, ref sErr);
                             if (sRunID != null && sRunID != string.Empty && sRunID != "0")
                             {
                                 sRow[0] = sRow[0] + " UNION SELECT DISTINCT '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,USER_MSTR.LOGIN_NAME,'Workflow Users' as ACTION,1 as IS_MANDATORY,USER_MSTR.USER_NAME,USER_MSTR.EXT_MAIL_ID ,N'" + sMailSubjectSql + "' as SUBJECT,N'" + sMailMessage + " ' as MESSAGE  FROM WF_RUN_STAGE_RES_LIST inner join  USER_MSTR on  USER_MSTR.LOGIN_NAME = WF_RUN_STAGE_RES_LIST.LOGIN_NAME WHERE RUN_ID =" + sRunID + "";
                             }
                             break;
                         case Shared.Enumerators.Part_Actions.Reject:
-                            string sODOHKey = string.Empty;
-                            string sODOSql = "SELECT GENO_KEY FROM PART_MASTER WHERE PART_ID =" + iPartId;
-                            s = CAccessGateway.GetFieldValue(sODOSql, ref sODOHKey, ref sErr);
+                            string sGenoKey = string.Empty;
+                            string sGenoKeySql = "SELECT GENO_KEY FROM PART_MASTER WHERE PART_ID =" + iPartId;
+                            oCurReturn = CAccessGateway.GetFieldValue(sGenoKeySql, ref sGenoKey, ref sErr);
                             // An empty GENO_KEY becomes "0" so Convert.ToInt32 below does not
                             // throw.
-                            if (sODOHKey.Length == 0)
-                                sODOHKey = "0";
+                            if (sGenoKey.Length == 0)
+                                sGenoKey = "0";
                             sRow = new string[1];
                             // A rejection also notifies every user and group member with add
                             // rights on the part's genealogy key, as optional recipients
@@ -340,8 +340,8 @@ public partial class CPartMaster
                             sRow[0] = @" *,select '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,PART_MASTER.CREATED_BY as  LOGIN_NAME,'Created' as ACTION,1 as IS_MANDATORY,USER_NAME,EXT_MAIL_ID ,N'" + sMailSubjectSql + "' as SUBJECT,N'" + sMailMessage + " ' as MESSAGE  from PART_MASTER  inner join  USER_MSTR on  USER_MSTR.LOGIN_NAME = PART_MASTER.CREATED_BY   where  PART_MASTER.PART_ID =" + iPartId + "  AND USER_MSTR.USERDISABLED =0" +
                              @" union  select '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,PART_MASTER.LAST_EDITED_BY as  LOGIN_NAME,'Edited' as ACTION,1 as IS_MANDATORY,USER_NAME,EXT_MAIL_ID,N'" + sMailSubjectSql + "' as SUBJECT,N'" + sMailMessage + " ' as MESSAGE  from PART_MASTER  inner join  USER_MSTR on  USER_MSTR.LOGIN_NAME = PART_MASTER.LAST_EDITED_BY   where  PART_MASTER.PART_ID =" + iPartId + " AND  USER_MSTR.USERDISABLED =0" +
                              @" union  select '' as _W_SEARCH_RESULT_ID, 1 as _W_SEARCH_RESULT_SEL,PART_MASTER.APPROVED_BY as  LOGIN_NAME,'Approved' as ACTION,1 as IS_MANDATORY,USER_NAME,EXT_MAIL_ID,N'" + sMailSubjectSql + "' as SUBJECT,N'" + sMailMessage + " ' as MESSAGE   from PART_MASTER  inner join  USER_MSTR on  USER_MSTR.LOGIN_NAME = PART_MASTER.APPROVED_BY   where  PART_MASTER.PART_ID =" + iPartId + " AND  USER_MSTR.USERDISABLED =0" +
-                             @" UNION SELECT DISTINCT '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,USER_MSTR.LOGIN_NAME,'Created' as ACTION,0 as IS_MANDATORY, USER_MSTR.USER_NAME,USER_MSTR.EXT_MAIL_ID ,N'" + sMailSubjectSql + "' as SUBJECT,N'" + sMailMessage + " ' as MESSAGE  FROM SEC_GENEALOGY_USER,USER_MSTR  WHERE SEC_GENEALOGY_USER.GENO_KEY = " + Convert.ToInt32(sODOHKey) + " AND  SEC_GENEALOGY_USER.LOGIN_NAME =USER_MSTR.LOGIN_NAME AND CAN_ADD =1" +
-                             @" UNION  SELECT DISTINCT '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,USER_MSTR.LOGIN_NAME,'Created' as ACTION,0 as IS_MANDATORY, USER_MSTR.USER_NAME,USER_MSTR.EXT_MAIL_ID ,N'" + sMailSubjectSql + "' as SUBJECT,N'" + sMailMessage + " ' as MESSAGE  FROM USER_MSTR INNER JOIN  USERS_IN_GROUP ON USER_MSTR.LOGIN_NAME = USERS_IN_GROUP.LOGIN_NAME INNER JOIN  SEC_GENEALOGY_USER_GRP ON USERS_IN_GROUP.GROUP_CODE = SEC_GENEALOGY_USER_GRP.USER_GROUP_ID  WHERE SEC_GENEALOGY_USER_GRP.GENO_KEY = " + Convert.ToInt32(sODOHKey) + " AND  CAN_ADD =1";
+                             @" UNION SELECT DISTINCT '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,USER_MSTR.LOGIN_NAME,'Created' as ACTION,0 as IS_MANDATORY, USER_MSTR.USER_NAME,USER_MSTR.EXT_MAIL_ID ,N'" + sMailSubjectSql + "' as SUBJECT,N'" + sMailMessage + " ' as MESSAGE  FROM SEC_GENEALOGY_USER,USER_MSTR  WHERE SEC_GENEALOGY_USER.GENO_KEY = " + Convert.ToInt32(sGenoKey) + " AND  SEC_GENEALOGY_USER.LOGIN_NAME =USER_MSTR.LOGIN_NAME AND CAN_ADD =1" +
+                             @" UNION  SELECT DISTINCT '' as _W_SEARCH_RESULT_ID,1 as _W_SEARCH_RESULT_SEL,USER_MSTR.LOGIN_NAME,'Created' as ACTION,0 as IS_MANDATORY, USER_MSTR.USER_NAME,USER_MSTR.EXT_MAIL_ID ,N'" + sMailSubjectSql + "' as SUBJECT,N'" + sMailMessage + " ' as MESSAGE  FROM USER_MSTR INNER JOIN  USERS_IN_GROUP ON USER_MSTR.LOGIN_NAME = USERS_IN_GROUP.LOGIN_NAME INNER JOIN  SEC_GENEALOGY_USER_GRP ON USERS_IN_GROUP.GROUP_CODE = SEC_GENEALOGY_USER_GRP.USER_GROUP_ID  WHERE SEC_GENEALOGY_USER_GRP.GENO_KEY = " + Convert.ToInt32(sGenoKey) + " AND  CAN_ADD =1";
                             break;
                         case Shared.Enumerators.Part_Actions.Obsolete:
                             sRow = new string[1];
@@ -375,8 +375,8 @@ public partial class CPartMaster
                     // runs an empty query here.
                     ssql = new string[1];
                     ssql[0] = sRow[0];
-                    s = CAccessGateway.GetData(ssql, ref oDsDefMailUsers, ref sErr);
-                    if (s == CEnum.ReturnCodes.Error)
+                    oCurReturn = CAccessGateway.GetData(ssql, ref oDsDefMailUsers, ref sErr);
+                    if (oCurReturn == CEnum.ReturnCodes.Error)
                         throw new Exception(sErr);
                 }
                 else
@@ -386,7 +386,7 @@ public partial class CPartMaster
             }
             catch (Exception Ex)
             {
-                // Every failure becomes the message text. r keeps the value it had when the
+                // Every failure becomes the message text. oReturn keeps the value it had when the
                 // exception occurred, so an error in the progress or recipient step still returns
                 // Success with the error message.
                 ChangeStatusMsg = Ex.Message;
@@ -402,7 +402,7 @@ public partial class CPartMaster
                 sUserName = null;
                 strMessage = null;
             }
-            return r;
+            return oReturn;
         }
 	}
 }

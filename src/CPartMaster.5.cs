@@ -225,7 +225,7 @@ namespace WBizLogics
                 // CN_REL_TYPE selects the rule set: 1 blocks only notices under creation or
                 // completed, 2 runs the full checks below, and 3 always allows. Any other value
                 // falls through to return 1 with the notice ID still set.
-                if (iChangeReleaseType == 1)//new way of cn
+                if (iChangeReleaseType == (int)cCNFilters.CNRelType.BLOCK)//new way of cn
                 {
                     /* A DOCUMENT CAN NORMALLY BE CHECKEDOUT OR CHECKED IN ONLY IF THE CN WAS ACCEPTED OR COMPLETED
                      * SO WHEN ANY KIND OF RELEASE IN ANY WAY IS INVOLVED WE CAN SEND THAT TO WFE */
@@ -237,7 +237,7 @@ namespace WBizLogics
                     /* now the CN is either in accepted state or in approval pending state
                      * in both the cases, normal chechin checkout done not happen...*/
                 }
-                else if (iChangeReleaseType == 2)//old way of cn
+                else if (iChangeReleaseType == (int)cCNFilters.CNRelType.WARN)//old way of cn
                 {
                     // More than one object on the notice means it covers more than this item.
                     // Unless the document exception below applies, the object is released from the
@@ -294,7 +294,7 @@ namespace WBizLogics
                         rsErr = WMsg.MsgManager.GetMessage("M_7492") + sDCN_REF_NO + ")";//Checklist not approved
                         return -1;
                     }
-                    if (ds.Tables[8].Rows.Count > 0 && ds.Tables[8].Rows[0][0] != System.DBNull.Value && Convert.ToInt32(ds.Tables[8].Rows[0][0].ToString()) > 0 && !(iChangeReleaseType == 2))
+                    if (ds.Tables[8].Rows.Count > 0 && ds.Tables[8].Rows[0][0] != System.DBNull.Value && Convert.ToInt32(ds.Tables[8].Rows[0][0].ToString()) > 0 && !(iChangeReleaseType == (int)cCNFilters.CNRelType.WARN))
                     {
                         rsErr = WMsg.MsgManager.GetMessage("M_5397") + sDCN_REF_NO + ")";//There are objects in Part CN which were not accepted. Cannot release the CN.
                         return -1;
@@ -325,7 +325,7 @@ namespace WBizLogics
                     }
 
                     // When attachments are mandatory, at least one request attachment must exist.
-                    if (iCNAttachMandate == 1)
+                    if (iCNAttachMandate == (int)cCNFilters.CNAttachMand.YES)
                     {
                         if (ds.Tables[5].Rows.Count < 1)
                         {
@@ -383,7 +383,7 @@ namespace WBizLogics
                         }
                     }
                 }
-                else if (iChangeReleaseType == 3)//both
+                else if (iChangeReleaseType == (int)cCNFilters.CNRelType.NO_ACTION)//both
                 {
                     rsErr = string.Empty;
                     sDCN_REF_NO = string.Empty;
@@ -480,7 +480,7 @@ namespace WBizLogics
                 }
 
                 // Check if there is Pending or Rejeceted State for any of the request
-                if (ValidateCN_Rel(System.Convert.ToInt32(iPartID), (int)EnumObjectType.PRODUCT_STRUCTURE, ref iRunID, ref iCNID, dtMaxCR, ref rsErr) == 1)
+                if (ValidateCN_Rel(iPartID, (int)EnumObjectType.PRODUCT_STRUCTURE, ref iRunID, ref iCNID, dtMaxCR, ref rsErr) == 1)
                 {
                     // Not editable agasint CN
                     if (iCNID > 0)
@@ -515,7 +515,7 @@ namespace WBizLogics
                                              "(DCN_ID,REQUEST_ID,REQUEST_BY,REQUEST_ON,LAST_EDITED_BY,LAST_EDITED_ON,ACCEPTED_BY,ACCEPTED_ON,DESC_OF_CHANGE_NEEDED," +
                                              "REASON_FOR_CHANGE,REQUEST_STATUS,CAUSE_CODE,PRIORITY,REQUEST_REMARKS,OBJECT_ID,OBJECT_TYPE,AUTOCREATE) VALUES(" + iCNID + "," + iRequestID + ",N'" + sLoginName + "',N'" + sAppDate +
                                              "',N'" + sLoginName + "',N'" + sAppDate + "','" + sLoginName + "',N'" + sAppDate + @"',N'Part CN automatically got released as there is no change in the part information',N''," +
-                                             "1,N'','',''," + Convert.ToInt32(iPartID) + "," + (int)EnumObjectType.PRODUCT_STRUCTURE + ",1)";
+                                             "1,N'','',''," + iPartID + "," + (int)EnumObjectType.PRODUCT_STRUCTURE + ",1)";
                                 rCode = CAccessGateway.ExecuteSQL(sQuery1, ref sQuery, ref sErr);
                                 if (rCode == CEnum.ReturnCodes.Error)
                                 {
@@ -717,7 +717,7 @@ namespace WBizLogics
                 int.TryParse(ds.Tables[1].Rows[0]["CN_ATTACH_IS_MANDATORY"].ToString(), out iCNAttachMandate);
                 // Only release type 2 can still return 1 from this point. Every other configured
                 // type returns -1.
-                if (iChangeReleaseType == 2)//old way of cn
+                if (iChangeReleaseType == (int)cCNFilters.CNRelType.WARN)//old way of cn
                 {
                     string[] spQuery = new string[1];
                     DataSet dsP = null;
@@ -749,7 +749,7 @@ namespace WBizLogics
 
                 // A notice that requires attachments is never auto-requested here, because the
                 // automatic request carries none.
-                if (iCNAttachMandate == 1)
+                if (iCNAttachMandate == (int)cCNFilters.CNAttachMand.YES)
                 {
                     return -1;
                 }

@@ -159,7 +159,7 @@ namespace WBizLogics
 
             string[] ssT = new string[ 2 ];
 
-            string sCnd = "";
+            string sErrMsg = "";
 
             try
             {
@@ -311,12 +311,12 @@ namespace WBizLogics
 
                 // Both queries are sent in one call, so the returned data set is expected to hold
                 // their results in array order: revisions first, then documents.
-                errCode1 = CAccessGateway.GetData( ssql, ref oDsRevDetails, ref sCnd );
+                errCode1 = CAccessGateway.GetData( ssql, ref oDsRevDetails, ref sErrMsg );
 
                 if( errCode1 == CEnum.ReturnCodes.Error )
                 {
 
-                    throw new Exception( sCnd );
+                    throw new Exception( sErrMsg );
                 }
 
 
@@ -340,7 +340,7 @@ namespace WBizLogics
 
                 ssT = null;
 
-                sCnd = null;
+                sErrMsg = null;
             }
 
             return errCode;
@@ -659,7 +659,6 @@ namespace WBizLogics
                         }
                         // ends here check integrity
                     }
-                    rIsValid = true;
                 }
                 rIsValid = true;
 

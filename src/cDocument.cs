@@ -722,7 +722,7 @@ namespace WBizLogics
         {
             CEnum.ReturnCodes riRetCode = CEnum.ReturnCodes.Error;
             CEnum.ReturnCodes cRet = CEnum.ReturnCodes.Error;
-            DataSet roDsUsage = new DataSet();
+            DataSet oDsGenoKey = new DataSet();
             string[] strSql = new string[1];
 
             try
@@ -730,13 +730,13 @@ namespace WBizLogics
                 if (fType == Shared.Enumerators.FileIdentifier.File_Id)
                 {
                     strSql[0] = "*,SELECT GENO_KEY FROM DOC_INFO WHERE FILE_ID = " + ObjId;
-                    cRet = CAccessGateway.GetData(strSql, ref roDsUsage, ref rsErr);
+                    cRet = CAccessGateway.GetData(strSql, ref oDsGenoKey, ref rsErr);
 
                     if (cRet == CEnum.ReturnCodes.Success)
                     {
-                        if ((roDsUsage.Tables.Count > 0) && (roDsUsage.Tables[0].Rows.Count == 1))
+                        if ((oDsGenoKey.Tables.Count > 0) && (oDsGenoKey.Tables[0].Rows.Count == 1))
                         {
-                            GenoKey = Convert.ToInt32(roDsUsage.Tables[0].Rows[0]["GENO_KEY"].ToString());
+                            GenoKey = Convert.ToInt32(oDsGenoKey.Tables[0].Rows[0]["GENO_KEY"].ToString());
                             riRetCode = CEnum.ReturnCodes.Success;
                         }
                     }
@@ -744,13 +744,13 @@ namespace WBizLogics
                 else if (fType == Shared.Enumerators.FileIdentifier.Doc_Id)
                 {
                     strSql[0] = "*,SELECT GENO_KEY FROM DOC_INFO WHERE IDOC_ID = " + ObjId;
-                    cRet = CAccessGateway.GetData(strSql, ref roDsUsage, ref rsErr);
+                    cRet = CAccessGateway.GetData(strSql, ref oDsGenoKey, ref rsErr);
 
                     if (cRet == CEnum.ReturnCodes.Success)
                     {
-                        if ((roDsUsage.Tables.Count > 0) && (roDsUsage.Tables[0].Rows.Count == 1))
+                        if ((oDsGenoKey.Tables.Count > 0) && (oDsGenoKey.Tables[0].Rows.Count == 1))
                         {
-                            GenoKey = Convert.ToInt32(roDsUsage.Tables[0].Rows[0]["GENO_KEY"].ToString());
+                            GenoKey = Convert.ToInt32(oDsGenoKey.Tables[0].Rows[0]["GENO_KEY"].ToString());
                             riRetCode = CEnum.ReturnCodes.Success;
                         }
                     }
@@ -862,7 +862,7 @@ namespace WBizLogics
         {
             // This stays -1 when the document is not found or INT_REV_NO does not parse. The link
             // query then starts from revision -1.
-            int r = -1;
+            int iRevNo = -1;
             string[] strSql = new string[1];
             DataSet oDs = null;
             CEnum.ReturnCodes riRetCode = CEnum.ReturnCodes.Error;
@@ -880,11 +880,11 @@ namespace WBizLogics
 
                 if (oDs != null && oDs.Tables.Count > 0 && oDs.Tables[0].Rows.Count > 0)
                 {
-                    int.TryParse(oDs.Tables[0].Rows[0]["INT_REV_NO"].ToString(), out r);
+                    int.TryParse(oDs.Tables[0].Rows[0]["INT_REV_NO"].ToString(), out iRevNo);
                 }
 
                 // This is a recursive CTE. The anchor part takes the direct links of the document
-                // at revision r as LEVEL 1. Each recursive step follows links from the previous
+                // at revision iRevNo as LEVEL 1. Each recursive step follows links from the previous
                 // level's target, so a document linked through two hops gets LEVEL 2. Sorting by
                 // LEVEL DESC lists the deepest dependencies first. UNION ALL keeps a document once
                 // for every path that reaches it.
@@ -892,7 +892,7 @@ namespace WBizLogics
                     "(SELECT DIL.IDOC_ID, DIL.INT_REV_NO, DI.IDOC_ID AS X_IDOC_ID, DI.INT_REV_NO AS X_INT_REV_NO, DI.IS_DEPENDENT,FI.ORIGINAL_F_NAME,DI.DOC_STATUS,1 AS LEVEL" +
                     " FROM [DOC_INFO] DI INNER JOIN FILE_INDEX FI ON FI.FILE_ID = DI.FILE_ID" +
                     " INNER JOIN [DOC_INFO_LINKS] DIL ON DI.IDOC_ID = DIL.X_IDOC_ID AND DI.INT_REV_NO = DIL.X_INT_REV_NO " +
-                    " WHERE DIL.IDOC_ID=" + viDocID + " AND DIL.INT_REV_NO = " + r + " UNION ALL SELECT DIL.IDOC_ID, DIL.INT_REV_NO, DI.IDOC_ID AS X_IDOC_ID, DI.INT_REV_NO AS X_INT_REV_NO,  " +
+                    " WHERE DIL.IDOC_ID=" + viDocID + " AND DIL.INT_REV_NO = " + iRevNo + " UNION ALL SELECT DIL.IDOC_ID, DIL.INT_REV_NO, DI.IDOC_ID AS X_IDOC_ID, DI.INT_REV_NO AS X_INT_REV_NO,  " +
                     " DI.IS_DEPENDENT,FI.ORIGINAL_F_NAME,DI.DOC_STATUS,LEVEL+1 AS LEVEL FROM [DOC_INFO] DI INNER JOIN FILE_INDEX FI ON FI.FILE_ID = DI.FILE_ID" +
                     " INNER JOIN [DOC_INFO_LINKS] DIL ON DI.IDOC_ID=DIL.X_IDOC_ID AND DI.INT_REV_NO = DIL.X_INT_REV_NO " +
                     " INNER JOIN " + @"XREFS ON DIL.IDOC_ID=XREFS.X_IDOC_ID AND DIL.INT_REV_NO = XREFS.X_INT_REV_NO ) SELECT * FROM XREFS ORDER BY LEVEL DESC";

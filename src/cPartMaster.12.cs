@@ -19,12 +19,12 @@ namespace WBizLogics
         #region SaveMasters
         public CEnum.ReturnCodes BulckImport(ref DataSet oDsPart, ref string CreateMsg )
         {
-            string[] iPARI = new string[1];
+            string[] sResult = new string[1];
             bool vldropflag = false;
             int id = 0;
             iRet = 0;
-            CEnum.ReturnCodes eimpassprt = CEnum.ReturnCodes.Error;
-            CEnum.ReturnCodes setvalue = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes eRetCode = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes eCallRet = CEnum.ReturnCodes.Error;
             try
             {
 
@@ -35,13 +35,13 @@ namespace WBizLogics
                 int i = 0;
                 if (oDsPart != null && oDsPart.Tables.Count > 0 && oDsPart.Tables[0].Rows.Count > 0)
                 {
-                    int f = 0;
-                    f = oDsPart.Tables[0].Rows.Count;
+                    int iRowCount = 0;
+                    iRowCount = oDsPart.Tables[0].Rows.Count;
                     
                     // One slot per source row. Every slot is filled before the whole array goes to
                     // ExecuteSQL.
-                    ssql = new string[f];
-                    int[] aiPartIds = new int[f];
+                    ssql = new string[iRowCount];
+                    int[] aiPartIds = new int[iRowCount];
                     i = -1;
                     iRet = 0;
                     foreach (DataRow dr in oDsPart.Tables[0].Rows)
@@ -53,8 +53,8 @@ namespace WBizLogics
                             i = i + 1;
 
                             // Each row takes its PART_ID from the counter that Create takes its ids from.
-                            setvalue = CAccessGateway.GetNextID("NEXT_PART_ID", "SYS_COUNTERS", ref id, ref sErr);
-                            if (setvalue == CEnum.ReturnCodes.Error)
+                            eCallRet = CAccessGateway.GetNextID("NEXT_PART_ID", "SYS_COUNTERS", ref id, ref sErr);
+                            if (eCallRet == CEnum.ReturnCodes.Error)
                             {
                                 throw new Exception(sErr);
                             }
@@ -229,8 +229,8 @@ namespace WBizLogics
                     }
                     // All inserts go in one call. An Error result is turned into an exception so
                     // the catch below reports sErr.
-                    setvalue = CAccessGateway.ExecuteSQL(ssql, ref iPARI, ref sErr);
-                    if (setvalue == CEnum.ReturnCodes.Error)
+                    eCallRet = CAccessGateway.ExecuteSQL(ssql, ref sResult, ref sErr);
+                    if (eCallRet == CEnum.ReturnCodes.Error)
                     {
                         throw (new Exception(sErr));
                     }
@@ -246,9 +246,9 @@ namespace WBizLogics
                     }
 
                 }
-                eimpassprt = CEnum.ReturnCodes.Success;
+                eRetCode = CEnum.ReturnCodes.Success;
 
-                if (eimpassprt == CEnum.ReturnCodes.Success)
+                if (eRetCode == CEnum.ReturnCodes.Success)
                 {
                     // Set only after the batch has run, or when there were no rows to import.
                     CreateMsg = "Part Imported successfully. ";
@@ -260,7 +260,7 @@ namespace WBizLogics
             }
             catch (Exception ex)
             {
-                // eimpassprt is still Error on this path, so the caller gets Error with the
+                // eRetCode is still Error on this path, so the caller gets Error with the
                 // exception text (the gateway's for a failed insert) in CreateMsg.
                 CreateMsg = ex.Message;
                 
@@ -268,7 +268,7 @@ namespace WBizLogics
             finally
             {
             }
-            return eimpassprt;
+            return eRetCode;
         }
        
         #endregion
@@ -283,9 +283,9 @@ namespace WBizLogics
             string sErrMsg = "";
 
             string[] ssql;
-            DataSet iDs = null;
+            DataSet oDs = null;
             CEnum.ReturnCodes eRetStatus = CEnum.ReturnCodes.Error;
-            CEnum.ReturnCodes eRetMail = CEnum.ReturnCodes.Error;
+            CEnum.ReturnCodes eRetData = CEnum.ReturnCodes.Error;
 
             riImportID = 0;
             riFileID = 0;
@@ -296,16 +296,16 @@ namespace WBizLogics
                     "WHERE WBS_ID = " + viWBSid + " AND STATUS = 0 AND CREATED_BY =N'" + CAccessGateway.CompileSQL(CAccessGateway.msLoginName) + "'" };
             try
             {
-                eRetMail = CAccessGateway.GetData(ssql, ref iDs, ref sErrMsg);
+                eRetData = CAccessGateway.GetData(ssql, ref oDs, ref sErrMsg);
 
                 // A failed query, a missing table or more than one open import all go the same way
                 // and come back as -1 with a message.
-                if (!(eRetMail == CEnum.ReturnCodes.Success && iDs != null && iDs.Tables.Count > 0) ||
-                         iDs.Tables[0].Rows.Count > 1)
+                if (!(eRetData == CEnum.ReturnCodes.Success && oDs != null && oDs.Tables.Count > 0) ||
+                         oDs.Tables[0].Rows.Count > 1)
                 {
                     throw (new System.Exception("Inconsistent Import Data found."));
                 }
-                else if (iDs.Tables[0].Rows.Count == 0)
+                else if (oDs.Tables[0].Rows.Count == 0)
                 {
                     // riImportID and riFileID stay 0 here, as reset above.
                     iRetVal = 0; // No Import exists for the WBS
@@ -314,8 +314,8 @@ namespace WBizLogics
 
                 // A DBNull or non-numeric id throws here. The catch then returns -1, and the out
                 // ids may already be partly set.
-                riImportID = int.Parse(iDs.Tables[0].Rows[0]["IMPORT_ID"].ToString());
-                riFileID = int.Parse(iDs.Tables[0].Rows[0]["FILE_ID"].ToString());
+                riImportID = int.Parse(oDs.Tables[0].Rows[0]["IMPORT_ID"].ToString());
+                riFileID = int.Parse(oDs.Tables[0].Rows[0]["FILE_ID"].ToString());
                 iRetVal = 1;
             }
             catch (System.Exception exc)

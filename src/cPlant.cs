@@ -548,7 +548,6 @@ namespace WBizLogics
                 if (iRetVal != 1)
                     return -1;
 
-                int Length;
 
                 // With no visible attributes the value query is skipped and 1 is still returned.
                 if (oDsAttributeDetails != null && oDsAttributeDetails.Tables.Count > 0 && oDsAttributeDetails.Tables[0].Rows.Count > 0)
@@ -569,8 +568,7 @@ namespace WBizLogics
                         oDsAttributeDetails.AcceptChanges();
                     }
 
-                    Length = sObjAttrName.Length;
-                    sObjAttrName = sObjAttrName.Remove(Length - 1, 1);
+                    sObjAttrName = sObjAttrName.Remove(sObjAttrName.Length - 1, 1);
 
                     sSql[0] = "*, SELECT " + sObjAttrName + " FROM OBJECT_ATTRIBUTE_VALUES WHERE OBJECT_TYPE = " + iObjectType + " AND OBJECT_ID= " + ObjectID + " AND PLANT_ID= " + iPlantID + " AND OBJECT_REV_NO= " + iRevisionNo;
                     iRetVal = oTools.GetData(oTools.Native, sSql, ref oDsObjAttrValues, ref sErr);
