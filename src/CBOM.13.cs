@@ -232,7 +232,7 @@ namespace WBizLogics
             int iItemID = 0;
             DataSet oDS = new DataSet();
             DataSet odsPart = new DataSet();
-            string sSRNoKeySep = string.Empty;
+            string sSubItemNo = string.Empty;
             string[] sSQL = new string[1];
             string[] sOutput = null;
             sOutput = new string[1];
@@ -277,13 +277,13 @@ namespace WBizLogics
 
                             // This value is looked up again for every item. If no row comes back,
                             // the previous value is kept, starting from an empty string.
-                            sSQL[0] = "*,SELECT EXTERNAL_SERIES_ID FROM SUB_ITEM_SERIES_MASTER WHERE SUB_ITEM_VAL=" + 0 + " AND INTERNAL_SERIES_ID=1";
+                            sSQL[0] = "*,SELECT EXTERNAL_SERIES_ID FROM SUB_ITEM_SERIES_MASTER WHERE SUB_ITEM_VAL=" + (int)CEnum.ItemIndicator.Standard + " AND INTERNAL_SERIES_ID=1";
                             oDS = null;
                             if (CAccessGateway.GetData(sSQL, ref oDS, ref sError) == CEnum.ReturnCodes.Success)
                             {
                                 if (oDS.Tables[0].Rows.Count > 0)
                                 {
-                                    sSRNoKeySep = oDS.Tables[0].Rows[0]["EXTERNAL_SERIES_ID"].ToString();
+                                    sSubItemNo = oDS.Tables[0].Rows[0]["EXTERNAL_SERIES_ID"].ToString();
                                 }
                             }
 
@@ -298,7 +298,7 @@ namespace WBizLogics
                                      + "BASE_QTY,BASE_UOM_CODE,PLANT_ID) VALUES ("
                                      + iItemID + "," + iChildBomID + "," + Convert.ToInt32(oItemRow["PART_ID"].ToString()) + ","
                                      + iItemNo.ToString().PadLeft(4 - iItemNo.ToString().Trim().Length, '0') + ",N'"
-                                     + sSRNoKeySep + "',NULL,0" + ",0," + iQty + ",N'" + Convert.ToString(odsPart.Tables[0].Rows[0]["UOM_CODE"]) +
+                                     + sSubItemNo + "',NULL,0" + ",0," + iQty + ",N'" + Convert.ToString(odsPart.Tables[0].Rows[0]["UOM_CODE"]) +
                                      "'," + CAccessGateway.miPlantID + ")";
 
                             if (CAccessGateway.ExecuteSQL(sSQL, ref sOutput, ref sError) == CEnum.ReturnCodes.Error)
@@ -360,8 +360,8 @@ namespace WBizLogics
             {
                 // Any row in BOM_DTL for a header with this part, usage and alternative makes the
                 // validation fail.
-                sSQL[0] = "*,SELECT * FROM BOM_DTL WHERE BOM_ID IN (SELECT BOM_ID FROM BOM_HDR WHERE PARENT_PART_ID =" + Convert.ToInt32(iPartID)
-                    + " AND BOM_USAGE_ID=" + Convert.ToInt32(iBomUsageID) + " AND BOM_ALT=" + Convert.ToInt32(iBomAlt) + ")";
+                sSQL[0] = "*,SELECT * FROM BOM_DTL WHERE BOM_ID IN (SELECT BOM_ID FROM BOM_HDR WHERE PARENT_PART_ID =" + iPartID
+                    + " AND BOM_USAGE_ID=" + iBomUsageID + " AND BOM_ALT=" + iBomAlt + ")";
 
 
 
@@ -456,7 +456,7 @@ namespace WBizLogics
             try
             {
 
-                sSQL[0] = "*,SELECT INT_REV_NO,ORDER_ID FROM BOM_HDR WHERE BOM_ID=" + Convert.ToInt32(iParentBomID);
+                sSQL[0] = "*,SELECT INT_REV_NO,ORDER_ID FROM BOM_HDR WHERE BOM_ID=" + iParentBomID;
                 if (CAccessGateway.GetData(sSQL, ref oDS, ref sErr) == CEnum.ReturnCodes.Error)
                 {
                     throw new Exception(sErr);

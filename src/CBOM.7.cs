@@ -87,7 +87,7 @@ namespace WBizLogics
                     {
                         if (Convert.ToInt32(row["SELECTED"].ToString()) == 1)
                         {
-                            strIns = "INSERT INTO PLANT_OBJECTS(OBJECT_TYPE, OBJECT_ID, PLANT_ID, OPERATION_TYPE) VALUES(" + 8 + "," + riBOMId + "," + Convert.ToInt32(row["PLANT_ID"]) + ",0)";
+                            strIns = "INSERT INTO PLANT_OBJECTS(OBJECT_TYPE, OBJECT_ID, PLANT_ID, OPERATION_TYPE) VALUES(" + (int)CEnum.ObjectTypes.BOM + "," + riBOMId + "," + Convert.ToInt32(row["PLANT_ID"]) + ",0)";
 
                             if (sDtResult[0] != null)
                             {
@@ -147,7 +147,7 @@ namespace WBizLogics
                     {
                         throw new Exception(sErr);
                     }
-                    if ( Convert.ToInt32(strResult) == Convert.ToInt32(riPlantId))
+                    if ( Convert.ToInt32(strResult) == riPlantId)
                     {
                             DeletePartFromPlantMsg = " Cannot Remove. Its the same plant where it created.";
                             iRet = 0;
@@ -375,8 +375,7 @@ namespace WBizLogics
                                 DataSet oDsPart;
                                 if (oDsBOM.Tables[0].Rows[0]["VALID_FROM"].ToString() != "")
                                 {
-                                DateTime dtBOMFrom = System.DateTime.Now;
-                                string BOMDate = dtBOMFrom.ToString("yyyy/MM/dd", CultureInfo.CreateSpecificCulture("en-US"));
+                                string BOMDate = System.DateTime.Now.ToString("yyyy/MM/dd", CultureInfo.CreateSpecificCulture("en-US"));
 
                                 string BOMDateSel = Convert.ToDateTime(oDsBOM.Tables[0].Rows[0]["VALID_FROM"].ToString()).ToString("yyyy/MM/dd", CultureInfo.CreateSpecificCulture("en-US"));
                                 if (Convert.ToDateTime(BOMDateSel) < Convert.ToDateTime(BOMDate))
@@ -404,7 +403,6 @@ namespace WBizLogics
                                 {
                                 if (Convert.ToInt32((oDsPart.Tables[0].Rows[0]["PART_ID"].ToString())) > 0)
                                 {
-                                    //2509 CR
                                     if (eBOMCategory == CEnum.BOMCategory.Standard)
                                     {
                                         if (!(Convert.ToInt32((oDsPart.Tables[0].Rows[0]["IS_ASSEMBLY"].ToString())) == 1 && Convert.ToInt32((oDsPart.Tables[0].Rows[0]["IS_CONFIGURABLE"].ToString())) == 1) || Convert.ToInt32((oDsPart.Tables[0].Rows[0]["PART_STATUS"].ToString())) == (int)Shared.Enumerators.Part_Status.Obsolete) 
@@ -452,7 +450,6 @@ namespace WBizLogics
                                 case CEnum.Action.Add:
                                     {
                                         iCount = 0;
-                                    //Plant CR
                                     if (eBOMCategory == CEnum.BOMCategory.Standard)
                                     {
                                         sFilterQuery = " PARENT_PART_ID=" + oDsBOM.Tables[0].Rows[0]["PART_ID"] + " and BOM_USAGE_ID= " + oDsBOM.Tables[0].Rows[0]["BOM_USAGE_ID"] 
@@ -525,7 +522,6 @@ namespace WBizLogics
                                         
 
 
-                                            //2509 CR
                                             if (Convert.ToInt32(oDsBOM.Tables[0].Rows[0]["IS_VARIANT"].ToString()) == 1)
                                             {
 

@@ -526,19 +526,19 @@ namespace WBizLogics
 
                             if (sStrEnd != "")
                             {
-                                int num = 0;
-                                int num1 = 0;
-                                int.TryParse(str1, out num);
-                                int.TryParse(sStrEnd, out num1);
+                                int iRangeStart = 0;
+                                int iRangeEnd = 0;
+                                int.TryParse(str1, out iRangeStart);
+                                int.TryParse(sStrEnd, out iRangeEnd);
 
-                                if (num == 0 && str1 != "0" || num1 == 0 && sStrEnd != "0")
+                                if (iRangeStart == 0 && str1 != "0" || iRangeEnd == 0 && sStrEnd != "0")
                                 {
                                     rsErr = MsgManager.GetMessage("M_6720");//Invalid Circuit Reference number  
                                     roDsOriginalCircuitRef.Tables[0].Rows.Clear();
                                     return retCode;
                                 }
 
-                                if (num > num1)
+                                if (iRangeStart > iRangeEnd)
                                 {
                                     rsErr = MsgManager.GetMessage("M_6720");//Invalid Circuit Reference number                    
                                     roDsOriginalCircuitRef.Tables[0].Rows.Clear();
@@ -649,26 +649,22 @@ namespace WBizLogics
         }
         private int GetCharPos(string sValue)
         {
-            int result = 0;
             foreach (char myChar in sValue)
             {
                 if (char.IsLetter(myChar))
                 {
-                    result = sValue.IndexOf(myChar);
-                    return result;
+                    return sValue.IndexOf(myChar);
                 }
             }
             return -1;
         }
         private int GetNumPos(string sValue)
         {
-            int result = 0;
             foreach (char myChar in sValue)
             {
                 if (char.IsDigit(myChar))
                 {
-                    result = sValue.IndexOf(myChar);
-                    return result;
+                    return sValue.IndexOf(myChar);
                 }
             }
             return -1;

@@ -11,18 +11,18 @@ namespace WBizLogics
         public CEnum.ReturnCodes GetSubstituteParts(int viITemId, ref DataSet roDsSubstituteParts,
 			ref string sErr)
 		{
-			CEnum.ReturnCodes	r = CEnum.ReturnCodes.Error;
-			string[]			x=new string[1];
+			CEnum.ReturnCodes	rc = CEnum.ReturnCodes.Error;
+			string[]			asSql=new string[1];
 			
 			try
 			{
-				x[0]= "*,SELECT SUB_PART_ID,PART_NO,PART_DESC,REMARKS FROM " +
+				asSql[0]= "*,SELECT SUB_PART_ID,PART_NO,PART_DESC,REMARKS FROM " +
                     "SUBSTITUTE_PARTS SP  INNER JOIN PART_MASTER PM ON PM.PART_ID=SP.SUB_PART_ID " +
 					" WHERE ITEM_ID =" + viITemId + " ORDER BY PART_NO";
 
-                if(CAccessGateway.GetData(x, ref roDsSubstituteParts, ref sErr)== CEnum.ReturnCodes.Success)
+                if(CAccessGateway.GetData(asSql, ref roDsSubstituteParts, ref sErr)== CEnum.ReturnCodes.Success)
 				{
-					r=CEnum.ReturnCodes.Success;
+					rc=CEnum.ReturnCodes.Success;
 					roDsSubstituteParts.Tables[0].PrimaryKey = 
 						new DataColumn[]{roDsSubstituteParts.Tables[0].Columns["SUB_PART_ID"]};
 					roDsSubstituteParts.AcceptChanges();
@@ -34,9 +34,9 @@ namespace WBizLogics
 			}
 			finally
 			{
-				x=null;
+				asSql=null;
 			}
-			return r;
+			return rc;
 		}
 
 		/// <summary>
@@ -45,28 +45,28 @@ namespace WBizLogics
 		public CEnum.ReturnCodes GetExistingSubstitutePart(int viITemId, string sCriteria, ref DataSet roDsSubstituteParts,
 			ref string sErr)
 		{
-			CEnum.ReturnCodes	r = CEnum.ReturnCodes.Error;
-			string[]			x=new string[1];
+			CEnum.ReturnCodes	rc = CEnum.ReturnCodes.Error;
+			string[]			asSql=new string[1];
 			
 			try
 			{
 				if(sCriteria == "")
 				{
-                    x[0] = "*, SELECT ACC_SUB_TOOL_PART_ID AS SUB_PART_ID,PART_NO,PART_DESC,'' REMARKS FROM " +
+                    asSql[0] = "*, SELECT ACC_SUB_TOOL_PART_ID AS SUB_PART_ID,PART_NO,PART_DESC,'' REMARKS FROM " +
                     " PART_MASTER PM INNER JOIN PART_ACC_SUB_TOOLS SP  ON PM.PART_ID=SP.ACC_SUB_TOOL_PART_ID " +
                     " WHERE SP.PART_ID=" + viITemId + " AND ACC_SUB_TOOL = " + (int)CEnum.ACC_SUB_TOOL.ACC + " ORDER BY PART_NO";
 				}
 				else
 				{
-                    x[0] = "*, SELECT ACC_SUB_TOOL_PART_ID AS SUB_PART_ID,PART_NO,PART_DESC,'' REMARKS FROM " +
+                    asSql[0] = "*, SELECT ACC_SUB_TOOL_PART_ID AS SUB_PART_ID,PART_NO,PART_DESC,'' REMARKS FROM " +
                     " PART_MASTER PM INNER JOIN PART_ACC_SUB_TOOLS SP  ON PM.PART_ID=SP.ACC_SUB_TOOL_PART_ID " +
                     " WHERE SP.PART_ID=" + viITemId + " AND ACC_SUB_TOOL = " + (int)CEnum.ACC_SUB_TOOL.ACC  + " AND " + sCriteria +
                     " ORDER BY PART_NO" ;
 				}
 
-				if(CAccessGateway.GetData(x, ref roDsSubstituteParts, ref sErr)== CEnum.ReturnCodes.Success)
+				if(CAccessGateway.GetData(asSql, ref roDsSubstituteParts, ref sErr)== CEnum.ReturnCodes.Success)
 				{
-					r=CEnum.ReturnCodes.Success;
+					rc=CEnum.ReturnCodes.Success;
                     roDsSubstituteParts.Tables[0].PrimaryKey = 
 						new DataColumn[]{roDsSubstituteParts.Tables[0].Columns["SUB_PART_ID"]};
 					roDsSubstituteParts.AcceptChanges();
@@ -78,9 +78,9 @@ namespace WBizLogics
 			}
 			finally
 			{
-				x=null;
+				asSql=null;
 			}
-			return r;
+			return rc;
 		}
 
 		/// <summary>
@@ -148,7 +148,7 @@ namespace WBizLogics
 			string				sSQL = string.Empty;
 			string[]			sReturn = null;
             DataSet dsSubsParts = null;
-            string[] x = new string[1];
+            string[] asSql = new string[1];
             string revNo = string.Empty;
             int iRevNo = -1;
 			CEnum.ReturnCodes	rc = CEnum.ReturnCodes.Error;
@@ -157,8 +157,8 @@ namespace WBizLogics
 			try
 			{
                 //get the existing record before overwriting
-                x[0] = "*,SELECT * FROM SUBSTITUTE_PARTS WHERE ITEM_ID =" + viITemId;
-                if (CAccessGateway.GetData(x, ref dsSubsParts, ref rsErr) == CEnum.ReturnCodes.Success)
+                asSql[0] = "*,SELECT * FROM SUBSTITUTE_PARTS WHERE ITEM_ID =" + viITemId;
+                if (CAccessGateway.GetData(asSql, ref dsSubsParts, ref rsErr) == CEnum.ReturnCodes.Success)
                 {
                     if (dsSubsParts != null && dsSubsParts.Tables.Count > 0 && dsSubsParts.Tables[0].Rows.Count > 0)
                     {
@@ -219,12 +219,12 @@ namespace WBizLogics
 
                                 if (selectedRows.Length == 0)
                                 {
-                                    x[0] = "INSERT INTO SUBSTITUTE_PARTS_DEL (ITEM_ID, SUB_PART_ID ,REVISION_NO, REMARKS) " +
+                                    asSql[0] = "INSERT INTO SUBSTITUTE_PARTS_DEL (ITEM_ID, SUB_PART_ID ,REVISION_NO, REMARKS) " +
                                         " VALUES (" + viITemId + "," +
                                         Convert.ToInt32(oDr["SUB_PART_ID"].ToString()) + 
                                         "," + iRevNo + 
                                         ",N'" + CAccessGateway.CompileSQL(oDr["REMARKS"].ToString()) + "')";
-                                    if (CAccessGateway.ExecuteSQL(x, ref sReturn, ref rsErr) == CEnum.ReturnCodes.Error)
+                                    if (CAccessGateway.ExecuteSQL(asSql, ref sReturn, ref rsErr) == CEnum.ReturnCodes.Error)
                                     {
                                         throw new Exception("Failed to insert deleted substitute parts." + rsErr);
                                     }
@@ -314,21 +314,21 @@ namespace WBizLogics
 		public CEnum.ReturnCodes GetConversionTypes(int iPart_Id,
 			ref DataSet roDsConversionTypes, ref string sErr)
 		{
-			CEnum.ReturnCodes	r = CEnum.ReturnCodes.Error;
-			string[]			x=new string[1];
+			CEnum.ReturnCodes	rc = CEnum.ReturnCodes.Error;
+			string[]			asSql=new string[1];
 			
 			try
 			{
-				x[0]= "*,SELECT TOP 5 CTM.CON_ID,CTM.CON_TYPE,0.000 AS INPUT_QTY,'' AS " +
+				asSql[0]= "*,SELECT TOP 5 CTM.CON_ID,CTM.CON_TYPE,0.000 AS INPUT_QTY,'' AS " +
 						"INPUT_UOM,CTM.CON_FORMULA, PUCF.CON_FACT,0.000 AS CONV_VOL,CTM.CON_UOM" + 
 						" FROM " +
 						" CONVERSION_TYPE_MASTER CTM INNER JOIN  PART_UOM_CONV_FACTOR PUCF" +
 						" ON PUCF.CON_ID=CTM.CON_ID" +
 						" WHERE PART_ID =" + iPart_Id;
 
-				if(CAccessGateway.GetData(x, ref roDsConversionTypes, ref sErr)== CEnum.ReturnCodes.Success)
+				if(CAccessGateway.GetData(asSql, ref roDsConversionTypes, ref sErr)== CEnum.ReturnCodes.Success)
 				{
-					r=CEnum.ReturnCodes.Success;
+					rc=CEnum.ReturnCodes.Success;
 					roDsConversionTypes.Tables[0].PrimaryKey = 
 						new DataColumn[]{roDsConversionTypes.Tables[0].Columns["CON_ID"]};
 					roDsConversionTypes.AcceptChanges();
@@ -340,9 +340,9 @@ namespace WBizLogics
 			}
 			finally
 			{
-				x=null;
+				asSql=null;
 			}
-			return r;
+			return rc;
 		}
 		
 		/// <summary>
@@ -351,18 +351,18 @@ namespace WBizLogics
 		public CEnum.ReturnCodes UpdateChildBOMID(int isVariant, int iBomTypeNo, 
 			int iBomUsageId, int iBomGroupID, int iChildBOMId, int iChildPartID, ref string rsErr)
 		{
-			CEnum.ReturnCodes r=CEnum.ReturnCodes.Error;
+			CEnum.ReturnCodes rc=CEnum.ReturnCodes.Error;
 			string[] sReturn=new string[1];
 			ssql=new string[1];
             int iChildPlant = -1;
             int iChildBOMStatus = -1;
             string sChildPlantVal = string.Empty;
-            string sChildBOMStatusVal = string.Empty;
+            string sChildPlantErr = string.Empty;
 
 			try
 			{
                 if (CAccessGateway.GetFieldValue("PLANT_ID", "BOM_HDR", " BOM_ID =" + 
-                    iChildBOMId, ref sChildPlantVal, ref sChildBOMStatusVal) == CEnum.ReturnCodes.Success)
+                    iChildBOMId, ref sChildPlantVal, ref sChildPlantErr) == CEnum.ReturnCodes.Success)
                 {
                     if (sChildPlantVal.Length > 0)
                     {
@@ -379,13 +379,13 @@ namespace WBizLogics
                 {
                     throw(new Exception(rsErr));
                 }
-			   r=CEnum.ReturnCodes.Success;
+			   rc=CEnum.ReturnCodes.Success;
 			}
 			catch(Exception ex)
 			{
 				rsErr=ex.Message; 
 			}
-			return r;
+			return rc;
 		}
 		/// <summary>
 		/// This method updates the child bomid
@@ -394,7 +394,7 @@ namespace WBizLogics
 			int iBomGroupID,int iChildBOMId, int iPlant_Id, int iChildPartID, 
             int iOrderId, ref string rsErr)
 		{
-			CEnum.ReturnCodes r=CEnum.ReturnCodes.Error;
+			CEnum.ReturnCodes rc=CEnum.ReturnCodes.Error;
 			string[] sReturn=new string[1];
 			ssql=new string[1];
 
@@ -409,13 +409,13 @@ namespace WBizLogics
                 {
                     throw (new Exception(rsErr));
                 }
-                r=CEnum.ReturnCodes.Success;
+                rc=CEnum.ReturnCodes.Success;
 			}
 			catch(Exception ex)
 			{
 				rsErr=ex.Message; 
 			}
-			return r;
+			return rc;
 		}
 
 		/// <summary>
@@ -480,28 +480,28 @@ namespace WBizLogics
 		/// </summary>
 		public CEnum.ReturnCodes GetBOMCategoryGenoKey(int iBOM_ID, ref int iBOMCategory, ref int iGenoKey, ref string rsErr)
 		{
-			CEnum.ReturnCodes r=CEnum.ReturnCodes.Error;
-			string[] x = new string[1];
+			CEnum.ReturnCodes rc=CEnum.ReturnCodes.Error;
+			string[] asSql = new string[1];
 			DataSet ds = new DataSet();
 
 			try
 			{
-                x[0] = "*, SELECT GENO.GENO_KEY,BD.BOM_CATEGORY_ID FROM " +
+                asSql[0] = "*, SELECT GENO.GENO_KEY,BD.BOM_CATEGORY_ID FROM " +
                     "GENEALOGY GENO INNER JOIN BOM_HDR BD" +
                     " ON GENO.OBJECT_CATEGORY=BD.BOM_CATEGORY_ID AND GENO.OBJECT=" + (int)CEnum.GenoKeyConst.BOM + 
                     " WHERE BOM_ID=" + iBOM_ID;
 
-				if(CAccessGateway.GetData(x, ref ds, ref sErr)==CEnum.ReturnCodes.Success)
+				if(CAccessGateway.GetData(asSql, ref ds, ref sErr)==CEnum.ReturnCodes.Success)
 				{
-					r = CEnum.ReturnCodes.Success;
+					rc = CEnum.ReturnCodes.Success;
 				}
 				else
 				{
-					r = CEnum.ReturnCodes.Error;
+					rc = CEnum.ReturnCodes.Error;
 				}
 
 
-				if(r ==CEnum.ReturnCodes.Success)
+				if(rc ==CEnum.ReturnCodes.Success)
 				{
 					iGenoKey=Convert.ToInt32(ds.Tables[0].Rows[0]["GENO_KEY"].ToString());
 					iBOMCategory = Convert.ToInt32(ds.Tables[0].Rows[0]["BOM_CATEGORY_ID"].ToString());
@@ -513,51 +513,51 @@ namespace WBizLogics
 			}
 			finally
 			{
-				x=null;
+				asSql=null;
 			}
 
-			return r;
+			return rc;
 		}
 
 		/// <summary>Thid method gets the genokey corresponding to the selected bom category
 		/// </summary>
 		public CEnum.ReturnCodes GetBOMCategoryGenoKey(ref int iGenoKey,CEnum.BOMCategory eBOMCate, ref string rsErr)
 		{
-			CEnum.ReturnCodes r=CEnum.ReturnCodes.Error;
-			string[] x = new string[1];
+			CEnum.ReturnCodes rc=CEnum.ReturnCodes.Error;
+			string[] asSql = new string[1];
 			DataSet ds = new DataSet();
 
 			try
 			{
 				if(eBOMCate==CEnum.BOMCategory.Standard)
-					x[0]="*, SELECT GENO_KEY FROM GENEALOGY WHERE OBJECT_CATEGORY=" + (int)CEnum.BOMCategory.Standard + " AND OBJECT=" + (int)CEnum.GenoKeyConst.BOM;
+					asSql[0]="*, SELECT GENO_KEY FROM GENEALOGY WHERE OBJECT_CATEGORY=" + (int)CEnum.BOMCategory.Standard + " AND OBJECT=" + (int)CEnum.GenoKeyConst.BOM;
 				else if(eBOMCate==CEnum.BOMCategory.Material)
-					x[0]="*, SELECT GENO_KEY FROM GENEALOGY WHERE OBJECT_CATEGORY=" + (int)CEnum.BOMCategory.Material + " AND OBJECT=" + (int)CEnum.GenoKeyConst.BOM;
+					asSql[0]="*, SELECT GENO_KEY FROM GENEALOGY WHERE OBJECT_CATEGORY=" + (int)CEnum.BOMCategory.Material + " AND OBJECT=" + (int)CEnum.GenoKeyConst.BOM;
 
                 if (oTools != null)
                 {
-                    if (oTools.GetData(oTools.Native, x, ref ds, ref sErr) == 1)
+                    if (oTools.GetData(oTools.Native, asSql, ref ds, ref sErr) == 1)
                     {
-                        r = CEnum.ReturnCodes.Success;
+                        rc = CEnum.ReturnCodes.Success;
                     }
                     else
                     {
-                        r = CEnum.ReturnCodes.Error;
+                        rc = CEnum.ReturnCodes.Error;
                     }
                 }
                 else
                 {
-                    if (CAccessGateway.GetData(x, ref ds, ref sErr) == CEnum.ReturnCodes.Success)
+                    if (CAccessGateway.GetData(asSql, ref ds, ref sErr) == CEnum.ReturnCodes.Success)
                     {
-                        r = CEnum.ReturnCodes.Success;
+                        rc = CEnum.ReturnCodes.Success;
                     }
                     else
                     {
-                        r = CEnum.ReturnCodes.Error;
+                        rc = CEnum.ReturnCodes.Error;
                     }
                 }
 
-				if(r ==CEnum.ReturnCodes.Success)
+				if(rc ==CEnum.ReturnCodes.Success)
 				{
 					iGenoKey=Convert.ToInt32(ds.Tables[0].Rows[0]["GENO_KEY"].ToString());
 				}
@@ -568,10 +568,10 @@ namespace WBizLogics
 			}
 			finally
 			{
-				x=null;
+				asSql=null;
 			}
 
-			return r;
+			return rc;
 		}
 
 		/// <summary>This method gets the name being used to generate BOM based upon the rule selected.

@@ -230,14 +230,14 @@ namespace WBizLogics
                         return oReturnCode;
                     }
 
-                    bool blIsInteg = false;
+                    bool bIsRec = false;
                     sErr = string.Empty;
 
-                    // The result of the integrity check is taken from blIsInteg only. Its return
+                    // The result of the integrity check is taken from bIsRec only. Its return
                     // code is not examined.
-                    CheckIntegrity(iParentPartID, Convert.ToInt32(oDsItemInfo.Tables[0].Rows[0]["CHILD_PART_ID"].ToString()), ref blIsInteg, ref sErr);
+                    CheckIntegrity(iParentPartID, Convert.ToInt32(oDsItemInfo.Tables[0].Rows[0]["CHILD_PART_ID"].ToString()), ref bIsRec, ref sErr);
 
-                    if (blIsInteg)
+                    if (bIsRec)
                     {
                         ValidateMsg = " Adding this BOM may cause recursive. ";
                         return oReturnCode;
@@ -273,7 +273,7 @@ namespace WBizLogics
 
                             // A standard item must have an item number that is unique among the
                             // non-deleted lines of the BOM.
-                            if (Convert.ToInt32(oDsItemInfo.Tables[0].Rows[0]["ITEM_INDICATOR"].ToString()) == 0)  // Standard
+                            if (Convert.ToInt32(oDsItemInfo.Tables[0].Rows[0]["ITEM_INDICATOR"].ToString()) == (int)CEnum.ItemIndicator.Standard)
                             {
 
                                 // Check Item Number
@@ -382,11 +382,11 @@ namespace WBizLogics
                             }
 
                             // When the control setting forbids duplicate parts, the same child
-                            // part may not appear twice among live lines of one BOM. Category 2
-                            // items are exempt.
+                            // part may not appear twice among live lines of one BOM. Text items
+                            // are exempt.
                             if (Convert.ToInt32(oDs.Tables[0].Rows[0]["ALLOW_PART_NO_DUPLICATE_BOM"].ToString()) == 0)
                             {
-                                if (Convert.ToInt32(oDsItemInfo.Tables[0].Rows[0]["ITEM_CAT_ID"].ToString()) != 2)
+                                if (Convert.ToInt32(oDsItemInfo.Tables[0].Rows[0]["ITEM_CAT_ID"].ToString()) != (int)CEnum.ItemCategory.ITEM_TEXT)
                                 {
                                     sFilterQuery = " IS_DELETED =0 AND CHILD_PART_ID=" + Convert.ToInt32(oDsItemInfo.Tables[0].Rows[0]["CHILD_PART_ID"].ToString()) + " and BOM_ID=" + Convert.ToInt32(oDsItemInfo.Tables[0].Rows[0]["BOM_ID"].ToString());
 
@@ -485,8 +485,8 @@ namespace WBizLogics
                                 int.TryParse(odsTemp.Tables[1].Rows[0]["IS_DESIGN_DRIVEN"].ToString(), out iTempIS_DESIGN_DRIVEN);
                                 // Sets LINK_TYPE to 1 when the part is not design-driven
                                 // (IS_DESIGN_DRIVEN is 0 or unparsable) and to 0 otherwise.
-                                int iLinkType = iTempIS_DESIGN_DRIVEN == 0 ? 1 : 0;
-                                sCommand[0] = "Insert into PART_DOCUMENTS (PART_ID,IDOC_ID,LINK_TYPE,DOC_REVNO) Values ("+ Convert.ToInt32(iPartID.ToString()) +", "+ Convert.ToInt32(iDoc_id.ToString()) +","+ iLinkType +","+ iDocRevNO + ")";
+                                int iLinkType = iTempIS_DESIGN_DRIVEN == 0 ? (int)Shared.Enumerators.DocumentLinkType.Refer : (int)Shared.Enumerators.DocumentLinkType.Design;
+                                sCommand[0] = "Insert into PART_DOCUMENTS (PART_ID,IDOC_ID,LINK_TYPE,DOC_REVNO) Values ("+ iPartID +", "+ iDoc_id +","+ iLinkType +","+ iDocRevNO + ")";
                                 // The insert's return code is not checked. The method returns 1
                                 // whether or not a row was written.
                                 CAccessGateway.ExecuteSQL(sCommand, ref ssql, ref sErr);
@@ -522,11 +522,11 @@ namespace WBizLogics
             int iBOMID = 0;
             int iChildBOMID = 0;
             int iNextID = 0;
-            bool blnIsInteg = false;
+            bool bIsRec = false;
             int iBOM_USAGE_ID = -1;
             int iBOM_ALT = -1;
             string sErrMsg = string.Empty;
-            string sFifth_Item = string.Empty;
+            string sSubItemNo = string.Empty;
             int iRootPartID = -1;
             try
             {
@@ -657,9 +657,9 @@ namespace WBizLogics
                                         // Checks against the part in the first row of the BOM data
                                         // that this child is not already above that part in the
                                         // structure. A positive result aborts the upload.
-                                        CheckIntegrity(Convert.ToInt32(oDsBOM.Tables[0].Rows[0]["CHILD_PART_ID"].ToString()), Convert.ToInt32(dr["PART_ID"]), ref blnIsInteg, ref sErr);
+                                        CheckIntegrity(Convert.ToInt32(oDsBOM.Tables[0].Rows[0]["CHILD_PART_ID"].ToString()), Convert.ToInt32(dr["PART_ID"]), ref bIsRec, ref sErr);
 
-                                        if (blnIsInteg)
+                                        if (bIsRec)
                                         {
                                             sErr = WMsg.MsgManager.GetMessage("M_2");
                                             return -1;
@@ -678,7 +678,7 @@ namespace WBizLogics
                                         {
                                             if (ds.Tables[0].Rows.Count > 0)
                                             {
-                                                sFifth_Item = ds.Tables[0].Rows[0]["EXTERNAL_SERIES_ID"].ToString();
+                                                sSubItemNo = ds.Tables[0].Rows[0]["EXTERNAL_SERIES_ID"].ToString();
                                             }
                                         }
 
@@ -697,7 +697,7 @@ namespace WBizLogics
 
                                         if (iChildBOMID == 0)
                                         {
-                                            sCommand[0] = "INSERT INTO BOM_DTL (ITEM_ID,BOM_ID,CHILD_PART_ID,ITEM_NO,SUB_ITEM_NO,CHILD_BOM_ID,STD_BOM_ITEM_ID,ITEM_CAT_ID,BASE_QTY,BASE_UOM_CODE,PLANT_ID) VALUES (" + iNextID + "," + iBOMID + "," + Convert.ToInt32(dr["PART_ID"].ToString()) + "," + sItemNo + ",N'" + CAccessGateway.CompileSQL(sFifth_Item) + "',null,0,0," + iQuantity + ",N'" + CAccessGateway.CompileSQL(Convert.ToString(ods.Tables[0].Rows[0]["UOM_CODE"])) + "'," + CAccessGateway.miPlantID + ")";
+                                            sCommand[0] = "INSERT INTO BOM_DTL (ITEM_ID,BOM_ID,CHILD_PART_ID,ITEM_NO,SUB_ITEM_NO,CHILD_BOM_ID,STD_BOM_ITEM_ID,ITEM_CAT_ID,BASE_QTY,BASE_UOM_CODE,PLANT_ID) VALUES (" + iNextID + "," + iBOMID + "," + Convert.ToInt32(dr["PART_ID"].ToString()) + "," + sItemNo + ",N'" + CAccessGateway.CompileSQL(sSubItemNo) + "',null,0,0," + iQuantity + ",N'" + CAccessGateway.CompileSQL(Convert.ToString(ods.Tables[0].Rows[0]["UOM_CODE"])) + "'," + CAccessGateway.miPlantID + ")";
                                             // Material names are collected only when the caller
                                             // supplied a MATERIAL table with ITEM_ID and
                                             // MATERIAL_NAME columns. Each name is keyed by the new
@@ -709,7 +709,7 @@ namespace WBizLogics
                                         }
                                         else
                                         {
-                                            sCommand[0] = "INSERT INTO BOM_DTL (ITEM_ID,BOM_ID,CHILD_PART_ID,ITEM_NO,SUB_ITEM_NO,CHILD_BOM_ID,STD_BOM_ITEM_ID,ITEM_CAT_ID,BASE_QTY,BASE_UOM_CODE,PLANT_ID) VALUES (" + iNextID + "," + iBOMID + "," + Convert.ToInt32(dr["PART_ID"].ToString()) + "," + sItemNo + ",N'" + CAccessGateway.CompileSQL(sFifth_Item) + "'," + iChildBOMID + ",0,0," + iQuantity + ",N'" + CAccessGateway.CompileSQL(Convert.ToString(ods.Tables[0].Rows[0]["UOM_CODE"])) + "'," + CAccessGateway.miPlantID + ")";
+                                            sCommand[0] = "INSERT INTO BOM_DTL (ITEM_ID,BOM_ID,CHILD_PART_ID,ITEM_NO,SUB_ITEM_NO,CHILD_BOM_ID,STD_BOM_ITEM_ID,ITEM_CAT_ID,BASE_QTY,BASE_UOM_CODE,PLANT_ID) VALUES (" + iNextID + "," + iBOMID + "," + Convert.ToInt32(dr["PART_ID"].ToString()) + "," + sItemNo + ",N'" + CAccessGateway.CompileSQL(sSubItemNo) + "'," + iChildBOMID + ",0,0," + iQuantity + ",N'" + CAccessGateway.CompileSQL(Convert.ToString(ods.Tables[0].Rows[0]["UOM_CODE"])) + "'," + CAccessGateway.miPlantID + ")";
                                             if (oDsMaterialNames != null && oDsMaterialNames.Tables.Count > 0 && oDsMaterialNames.Tables["MATERIAL"].Columns.Contains("ITEM_ID") && oDsMaterialNames.Tables["MATERIAL"].Columns.Contains("MATERIAL_NAME"))
                                             {
                                                 InsertCustomProperty_Material(iNextID, ref oDsMaterialNames, dr, ref sErrMsg);

@@ -46,7 +46,7 @@ public partial class CBom
                     // Only the first ORDER_ID row is used, so an object linked to several orders
                     // updates just the first one. The branch depends on whether this object is an
                     // assembly line item (OBJECT_TYPE 8) or a part line item.
-                    if (Convert.ToBoolean((oDsSet.Tables[0].Select("OBJECT_ID=" + iObjID + "AND OBJECT_TYPE=8").Length == 0) ? 0 : 1))
+                    if (oDsSet.Tables[0].Select("OBJECT_ID=" + iObjID + "AND OBJECT_TYPE=8").Length != 0)
                     {
                         switch(iStatus)
                         {
@@ -195,10 +195,9 @@ public partial class CBom
                                 }
 
                                 break;
-                            // Case 6 is a literal here, while the assembly branch uses
-                            // BOM_Status.Rejected. Any other status value leaves both slots empty
-                            // before ExecuteSQL is called.
-                            case 6:
+                            // Any other status value leaves both slots empty before ExecuteSQL is
+                            // called.
+                            case (int)CEnum.BOM_Status.Rejected:
                                 sSelectQuerys[0] = "*,SELECT STATUS FROM ORDER_MASTER WHERE ORDER_ID = " + oDataSet.Tables[0].Rows[0]["ORDER_ID"] + "";
                                 CAccessGateway.GetData(sSelectQuerys, ref oDsStatus, ref sErrMsg);
                                 sSelectQuerys[0] = string.Empty;
@@ -396,7 +395,6 @@ public partial class CBom
                 oRows = null;
                 oPartMaster = null;
                 oDsDetails = null;
-                oRows = null;
                 oBom = null;
                 oDsBomDtlList = null;
                 oDsCircRef = null;

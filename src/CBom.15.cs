@@ -142,7 +142,7 @@ namespace WBizLogics
 
                     if (bGenerateBOM)
                     {
-                        dr["ITEM_INDICATOR"] = 0;
+                        dr["ITEM_INDICATOR"] = (int)CEnum.ItemIndicator.Standard;
                         // On the generate path the row takes SUB_ITEM_NO straight from the import
                         // row, not from sSubItemNo.
                         SetSubItemNo(CEnum.ItemIndicator.Standard, 1, oDsSubItems, ref sSubItemNo);
@@ -155,12 +155,12 @@ namespace WBizLogics
                         if (oDrImportRow["ITEM_INDICATOR"].ToString() != "")
                         {
                             dr["ITEM_INDICATOR"] = Convert.ToInt32(oDrImportRow["ITEM_INDICATOR"].ToString());
-                            if (Convert.ToInt32(oDrImportRow["ITEM_INDICATOR"].ToString()) == 0)
+                            if (Convert.ToInt32(oDrImportRow["ITEM_INDICATOR"].ToString()) == (int)CEnum.ItemIndicator.Standard)
                             {
                                 SetSubItemNo(CEnum.ItemIndicator.Standard, 1, oDsSubItems, ref sSubItemNo);
                                 dr["SUB_ITEM_NO"] = sSubItemNo;
                             }
-                            else if (Convert.ToInt32(oDrImportRow["ITEM_INDICATOR"].ToString()) == 1)
+                            else if (Convert.ToInt32(oDrImportRow["ITEM_INDICATOR"].ToString()) == (int)CEnum.ItemIndicator.Alternate)
                             {
                                 error = "";
                                 string[] sqryCount = new string[1];
@@ -198,7 +198,7 @@ namespace WBizLogics
                                     dr["SUB_ITEM_NO"] = oDrImportRow["SUB_ITEM_NO"].ToString();
                                 }                              
                             }
-                            else if (Convert.ToInt32(oDrImportRow["ITEM_INDICATOR"].ToString()) == 2)
+                            else if (Convert.ToInt32(oDrImportRow["ITEM_INDICATOR"].ToString()) == (int)CEnum.ItemIndicator.Optional)
                             {
                                 SetSubItemNo(CEnum.ItemIndicator.Optional, 1, oDsSubItems, ref sSubItemNo);
                                 dr["SUB_ITEM_NO"] = sSubItemNo;
@@ -206,7 +206,7 @@ namespace WBizLogics
                         }
                         else
                         {
-                            dr["ITEM_INDICATOR"] = 0;
+                            dr["ITEM_INDICATOR"] = (int)CEnum.ItemIndicator.Standard;
                             SetSubItemNo(CEnum.ItemIndicator.Standard, 1, oDsSubItems, ref sSubItemNo);
                             dr["SUB_ITEM_NO"] = sSubItemNo;
                         }
@@ -527,7 +527,7 @@ namespace WBizLogics
                     {
                         if (iIncrBy > 0)
                         {
-                            iVal = Convert.ToInt32(sRetVal) + Convert.ToInt32(iIncrBy);
+                            iVal = Convert.ToInt32(sRetVal) + iIncrBy;
                         }
                         else
                         {

@@ -14,9 +14,9 @@ namespace WBizLogics
         /// </summary>
         public CEnum.ReturnCodes CreateRedLine_BOMDtl(ref int viITemID, ref DataSet oDsItemInfo, ref string CreateMsg)
         {
-            string[] psSQL = new string[1];
-            int x = 0;
-            int z = 0;
+            string[] sResult = new string[1];
+            int iRedlineID = 0;
+            int iItemID = 0;
             System.Data.DataRow tRows = null;
             CEnum.ReturnCodes tOperationResult = CEnum.ReturnCodes.Error;
             this.ssql = new string[1];
@@ -28,24 +28,24 @@ namespace WBizLogics
                     // The new BOM_REDLINE_ID comes from the SYS_COUNTERS counter before any SQL is
                     // built. It is both the key of the inserted row and the value handed back
                     // through viITemID.
-                    if (CAccessGateway.GetNextID("NEXT_BOM_REDLINE_ID", "SYS_COUNTERS", ref x, ref this.sErr) == CEnum.ReturnCodes.Error)
+                    if (CAccessGateway.GetNextID("NEXT_BOM_REDLINE_ID", "SYS_COUNTERS", ref iRedlineID, ref this.sErr) == CEnum.ReturnCodes.Error)
                     {
                         throw new System.Exception(this.sErr);
                     }
                     tRows = oDsItemInfo.Tables[0].Rows[0];
                     // Keeps the incoming ITEM_ID so it can be written back to the row after the
                     // insert.
-                    z = Convert.ToInt32(tRows["ITEM_ID"].ToString());
+                    iItemID = Convert.ToInt32(tRows["ITEM_ID"].ToString());
                     // Whether the column exists decides the column list. The OLD_CHILD_PART_ID
                     // value is appended right after SUB_ITEM_NO, so its position in VALUES matches
                     // its position in the list.
                     if (oDsItemInfo.Tables[0].Columns.Contains("OLD_CHILD_PART_ID"))
                     {
-                        this.ssql[0] = " INSERT INTO REDLINE_BOM_DTL  (BOM_REDLINE_ID,CR_ID,REQUEST_ID,ITEM_MODE,ITEM_ID,BOM_ID,CHILD_PART_ID, ITEM_NO,SUB_ITEM_NO,OLD_CHILD_PART_ID,CHILD_BOM_ID, STD_BOM_ITEM_ID,ITEM_CAT_ID,ITEM_INDICATOR, BASE_QTY,BASE_UOM_CODE,QTY_AS_REQD, VAR_SIZE1,VAR_SIZE2,VAR_SIZE3, VAR_SIZE4,VAR_SIZE5,VAR_SIZE6, VAR_SIZE7,VAR_SIZE8,VAR_SIZE9, NET_VOLUME, CONV_UOM1,CONV_FACT1,CONV_VOL1, CONV_UOM2,CONV_FACT2,CONV_VOL2, CONV_UOM3,CONV_FACT3,CONV_VOL3, CONV_UOM4,CONV_FACT4,CONV_VOL4, CONV_UOM5,CONV_FACT5,CONV_VOL5, TEXT_ITEM1,TEXT_ITEM2,CIRCUIT_REF, WEIGHT_UOM,SOURCE_ID,ITEM_QTY, SHAPE_ID,GROSS_WEIGHT,LAST_MODIFIED_BOM_INT_REV_NO,ORDER_ID, IS_NON_MOUNTED, IS_DELETED, PLANT_ID) VALUES (" + x + "," + Convert.ToInt32(tRows["CR_ID"].ToString()) + "," + Convert.ToInt32(tRows["REQUEST_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_MODE"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_ID"].ToString()) + "," + Convert.ToInt32(tRows["BOM_ID"].ToString()) + "," + Convert.ToInt32(tRows["CHILD_PART_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_NO"].ToString()) + ",N'" + CAccessGateway.CompileSQL(tRows["SUB_ITEM_NO"].ToString()) + "'," + Convert.ToInt32(tRows["OLD_CHILD_PART_ID"].ToString());
+                        this.ssql[0] = " INSERT INTO REDLINE_BOM_DTL  (BOM_REDLINE_ID,CR_ID,REQUEST_ID,ITEM_MODE,ITEM_ID,BOM_ID,CHILD_PART_ID, ITEM_NO,SUB_ITEM_NO,OLD_CHILD_PART_ID,CHILD_BOM_ID, STD_BOM_ITEM_ID,ITEM_CAT_ID,ITEM_INDICATOR, BASE_QTY,BASE_UOM_CODE,QTY_AS_REQD, VAR_SIZE1,VAR_SIZE2,VAR_SIZE3, VAR_SIZE4,VAR_SIZE5,VAR_SIZE6, VAR_SIZE7,VAR_SIZE8,VAR_SIZE9, NET_VOLUME, CONV_UOM1,CONV_FACT1,CONV_VOL1, CONV_UOM2,CONV_FACT2,CONV_VOL2, CONV_UOM3,CONV_FACT3,CONV_VOL3, CONV_UOM4,CONV_FACT4,CONV_VOL4, CONV_UOM5,CONV_FACT5,CONV_VOL5, TEXT_ITEM1,TEXT_ITEM2,CIRCUIT_REF, WEIGHT_UOM,SOURCE_ID,ITEM_QTY, SHAPE_ID,GROSS_WEIGHT,LAST_MODIFIED_BOM_INT_REV_NO,ORDER_ID, IS_NON_MOUNTED, IS_DELETED, PLANT_ID) VALUES (" + iRedlineID + "," + Convert.ToInt32(tRows["CR_ID"].ToString()) + "," + Convert.ToInt32(tRows["REQUEST_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_MODE"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_ID"].ToString()) + "," + Convert.ToInt32(tRows["BOM_ID"].ToString()) + "," + Convert.ToInt32(tRows["CHILD_PART_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_NO"].ToString()) + ",N'" + CAccessGateway.CompileSQL(tRows["SUB_ITEM_NO"].ToString()) + "'," + Convert.ToInt32(tRows["OLD_CHILD_PART_ID"].ToString());
                     }
                     else
                     {
-                        this.ssql[0] = " INSERT INTO REDLINE_BOM_DTL  (BOM_REDLINE_ID,CR_ID,REQUEST_ID,ITEM_MODE,ITEM_ID,BOM_ID,CHILD_PART_ID, ITEM_NO,SUB_ITEM_NO,CHILD_BOM_ID, STD_BOM_ITEM_ID,ITEM_CAT_ID,ITEM_INDICATOR, BASE_QTY,BASE_UOM_CODE,QTY_AS_REQD, VAR_SIZE1,VAR_SIZE2,VAR_SIZE3, VAR_SIZE4,VAR_SIZE5,VAR_SIZE6, VAR_SIZE7,VAR_SIZE8,VAR_SIZE9, NET_VOLUME, CONV_UOM1,CONV_FACT1,CONV_VOL1, CONV_UOM2,CONV_FACT2,CONV_VOL2, CONV_UOM3,CONV_FACT3,CONV_VOL3, CONV_UOM4,CONV_FACT4,CONV_VOL4, CONV_UOM5,CONV_FACT5,CONV_VOL5, TEXT_ITEM1,TEXT_ITEM2,CIRCUIT_REF, WEIGHT_UOM,SOURCE_ID,ITEM_QTY, SHAPE_ID,GROSS_WEIGHT,LAST_MODIFIED_BOM_INT_REV_NO,ORDER_ID, IS_NON_MOUNTED, IS_DELETED, PLANT_ID) VALUES (" + x + "," + Convert.ToInt32(tRows["CR_ID"].ToString()) + "," + Convert.ToInt32(tRows["REQUEST_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_MODE"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_ID"].ToString()) + "," + Convert.ToInt32(tRows["BOM_ID"].ToString()) + "," + Convert.ToInt32(tRows["CHILD_PART_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_NO"].ToString()) + ",N'" + CAccessGateway.CompileSQL(tRows["SUB_ITEM_NO"].ToString()) + "'";
+                        this.ssql[0] = " INSERT INTO REDLINE_BOM_DTL  (BOM_REDLINE_ID,CR_ID,REQUEST_ID,ITEM_MODE,ITEM_ID,BOM_ID,CHILD_PART_ID, ITEM_NO,SUB_ITEM_NO,CHILD_BOM_ID, STD_BOM_ITEM_ID,ITEM_CAT_ID,ITEM_INDICATOR, BASE_QTY,BASE_UOM_CODE,QTY_AS_REQD, VAR_SIZE1,VAR_SIZE2,VAR_SIZE3, VAR_SIZE4,VAR_SIZE5,VAR_SIZE6, VAR_SIZE7,VAR_SIZE8,VAR_SIZE9, NET_VOLUME, CONV_UOM1,CONV_FACT1,CONV_VOL1, CONV_UOM2,CONV_FACT2,CONV_VOL2, CONV_UOM3,CONV_FACT3,CONV_VOL3, CONV_UOM4,CONV_FACT4,CONV_VOL4, CONV_UOM5,CONV_FACT5,CONV_VOL5, TEXT_ITEM1,TEXT_ITEM2,CIRCUIT_REF, WEIGHT_UOM,SOURCE_ID,ITEM_QTY, SHAPE_ID,GROSS_WEIGHT,LAST_MODIFIED_BOM_INT_REV_NO,ORDER_ID, IS_NON_MOUNTED, IS_DELETED, PLANT_ID) VALUES (" + iRedlineID + "," + Convert.ToInt32(tRows["CR_ID"].ToString()) + "," + Convert.ToInt32(tRows["REQUEST_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_MODE"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_ID"].ToString()) + "," + Convert.ToInt32(tRows["BOM_ID"].ToString()) + "," + Convert.ToInt32(tRows["CHILD_PART_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_NO"].ToString()) + ",N'" + CAccessGateway.CompileSQL(tRows["SUB_ITEM_NO"].ToString()) + "'";
                     }
                     // A DBNull value's ToString() is an empty string, so this test treats both
                     // DBNull and empty text as SQL NULL. The same holds for every optional field
@@ -362,7 +362,7 @@ namespace WBizLogics
                     // closes the VALUES list.
                     this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["IS_NON_MOUNTED"]) + "," + ToSqlNumber(tRows["IS_DELETED"]) + "," + CAccessGateway.miPlantID + ")";
                     this.sErr = string.Empty;
-                    if (CAccessGateway.ExecuteSQL(this.ssql, ref psSQL, ref this.sErr) == CEnum.ReturnCodes.Error)
+                    if (CAccessGateway.ExecuteSQL(this.ssql, ref sResult, ref this.sErr) == CEnum.ReturnCodes.Error)
                     {
                         // A database overflow, such as a number too large for its column, is
                         // replaced with the user-facing message M_5429. Any other database error
@@ -374,7 +374,7 @@ namespace WBizLogics
                         throw new System.Exception(this.sErr);
                     }
                     // Writes the saved ITEM_ID back onto the row after the insert.
-                    oDsItemInfo.Tables[0].Rows[0]["ITEM_ID"] = z;
+                    oDsItemInfo.Tables[0].Rows[0]["ITEM_ID"] = iItemID;
                     // The column is removed only after a successful insert. A later call with the
                     // same DataSet therefore builds the statement without OLD_CHILD_PART_ID.
                     if (oDsItemInfo.Tables[0].Columns.Contains("OLD_CHILD_PART_ID"))
@@ -385,7 +385,7 @@ namespace WBizLogics
                     // reads as unchanged afterwards.
                     oDsItemInfo.AcceptChanges();
                     // viITemID returns the new redline id, not the item id.
-                    viITemID = x;
+                    viITemID = iRedlineID;
                     tOperationResult = CEnum.ReturnCodes.Success;
                 }
             }
@@ -408,7 +408,7 @@ namespace WBizLogics
         /// </summary>
         public CEnum.ReturnCodes UpdateBomDtl(int viITemID, ref DataSet oDsItemInfo, string sChanges, ref string CreateMsg)
         {
-            string[] psSQL = new string[1];
+            string[] sResult = new string[1];
             System.Data.DataRow tRows = null;
             CEnum.ReturnCodes tOperationResult = CEnum.ReturnCodes.Error;
             this.ssql = new string[1];
@@ -729,7 +729,7 @@ namespace WBizLogics
                         // ITEM_ID column.
                         this.ssql[0] = this.ssql[0] + ",IS_NON_MOUNTED = " + ToSqlNumber(tRows["IS_NON_MOUNTED"]) + " WHERE ITEM_ID=" + viITemID;
                         this.sErr = string.Empty;
-                        if (CAccessGateway.ExecuteSQL(this.ssql, ref psSQL, ref this.sErr) == CEnum.ReturnCodes.Error)
+                        if (CAccessGateway.ExecuteSQL(this.ssql, ref sResult, ref this.sErr) == CEnum.ReturnCodes.Error)
                         {
                             throw new System.Exception(this.sErr);
                         }

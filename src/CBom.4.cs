@@ -69,8 +69,8 @@ namespace WBizLogics
 							/*Create new column to save child bom id*/
 							if(!oDsLoc.Tables[0].Columns.Contains("CHILD_BOM_ID")) 
 							{
-								DataColumn dclDriverName = new DataColumn("CHILD_BOM_ID", typeof(string));
-								oDsLoc.Tables[0].Columns.Add(dclDriverName);
+								DataColumn dclChildBomId = new DataColumn("CHILD_BOM_ID", typeof(string));
+								oDsLoc.Tables[0].Columns.Add(dclChildBomId);
 							}
 						}
 						catch
@@ -99,11 +99,11 @@ namespace WBizLogics
 					try
 					{
                         DataRow[] oDrPart = new DataRow[1];
-						string messagecode = string.Empty;
+						string sPartNo = string.Empty;
 						#region 1. Checking Child Part Existing
 						// The raw part number is kept before the row is overwritten with resolved
 						// ids, so messages show what the user typed.
-						messagecode = oDRow["CHILD_PART_ID"].ToString();
+						sPartNo = oDRow["CHILD_PART_ID"].ToString();
 						// CompileSQL is applied to values placed inside quoted Select filters. The
 						// same pattern repeats in the checks below.
 						oDrPart = oDsMasterData.Tables["PART_BOM"].Select("PART_ID = '" + oTools.CompileSQL(oDRow["CHILD_PART_ID"].ToString()) + "'");
@@ -113,7 +113,7 @@ namespace WBizLogics
 						}
 						else if(oDrPart.Length == 0)
 						{
-							sMsg = "Invalid Part (" + messagecode + ")";
+							sMsg = "Invalid Part (" + sPartNo + ")";
 							DataRow oNewRow = oDtError.NewRow();
 							oNewRow["SL_NO"] = RowNum;
 							oNewRow["ERROR"] = sMsg;
@@ -128,7 +128,7 @@ namespace WBizLogics
 
 							if(oRdTemp.Length > 1)
 							{
-								sMsg = "Part No duplicates... (" + messagecode + ")";
+								sMsg = "Part No duplicates... (" + sPartNo + ")";
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -149,7 +149,7 @@ namespace WBizLogics
 						}
 						else
 						{
-							sMsg = "Invalid BOM Category of part no : " + messagecode + " (" + oDRow["ITEM_CAT_ID"].ToString() + ")";
+							sMsg = "Invalid BOM Category of part no : " + sPartNo + " (" + oDRow["ITEM_CAT_ID"].ToString() + ")";
 							DataRow oNewRow = oDtError.NewRow();
 							oNewRow["SL_NO"] = RowNum;
 							oNewRow["ERROR"] = sMsg;
@@ -172,7 +172,7 @@ namespace WBizLogics
 							oDrPart = oDsMasterData.Tables["PART_BOM"].Select("PART_ID = '" + oTools.CompileSQL(oDRow["CHILD_PART_ID"].ToString()) + "' and BOM_USAGE = '" + oTools.CompileSQL(oDRow["BOM_USAGE_ID"].ToString()) + "' and BOM_ALT = '" + oDRow["BOM_ALT"].ToString() + "'");
 							if (oDrPart.Length > 1)
 							{
-								sMsg = "BOM Usage and Alternate duplicates for part no : " + messagecode;
+								sMsg = "BOM Usage and Alternate duplicates for part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -186,7 +186,7 @@ namespace WBizLogics
 							}
 							else
 							{
-								sMsg = "Invalid BOM Usage Or BOM Alternate of part no : " + messagecode;
+								sMsg = "Invalid BOM Usage Or BOM Alternate of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -210,7 +210,7 @@ namespace WBizLogics
 							}
 							else
 							{
-								sMsg = "Invalid Spare Part Indicator of part no : " + messagecode + " (" + oDRow["SPARE_PART_IND_ID"].ToString() + ")";
+								sMsg = "Invalid Spare Part Indicator of part no : " + sPartNo + " (" + oDRow["SPARE_PART_IND_ID"].ToString() + ")";
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -234,7 +234,7 @@ namespace WBizLogics
 							}
 							else
 							{
-								sMsg = "Invalid UOM of part no : " + messagecode + " (" + oDRow["BASE_UOM_CODE"].ToString() + ")";
+								sMsg = "Invalid UOM of part no : " + sPartNo + " (" + oDRow["BASE_UOM_CODE"].ToString() + ")";
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -256,7 +256,7 @@ namespace WBizLogics
 							}
 							else
 							{
-								sMsg = "Invalid  Process No of part no : " + messagecode + " (" + oDRow["PROCESS_ID"].ToString() + ")";
+								sMsg = "Invalid  Process No of part no : " + sPartNo + " (" + oDRow["PROCESS_ID"].ToString() + ")";
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -278,7 +278,7 @@ namespace WBizLogics
 							}
 							else
 							{
-								sMsg = "Invalid  Circuit Dependency of part no : " + messagecode + " (" + oDRow["DEPEND_ID"].ToString() + ")";
+								sMsg = "Invalid  Circuit Dependency of part no : " + sPartNo + " (" + oDRow["DEPEND_ID"].ToString() + ")";
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -300,7 +300,7 @@ namespace WBizLogics
 							// only tested and never stored.
 							if (!double.TryParse(oDRow["BASE_QTY"].ToString(), out dTest))
 							{
-								sMsg = "Invalid  Quantity of part no : " + messagecode;
+								sMsg = "Invalid  Quantity of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -322,7 +322,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["VAR_SIZE1"].ToString(), out dTest2))
 							{
-								sMsg = "Invalid  Variant Size 1 of part no : " + messagecode;
+								sMsg = "Invalid  Variant Size 1 of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -336,7 +336,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["VAR_SIZE2"].ToString(), out dTest2))
 							{
-								sMsg = "Invalid  Variant Size 2  of part no : " + messagecode;
+								sMsg = "Invalid  Variant Size 2  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -350,7 +350,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["VAR_SIZE3"].ToString(), out dTest2))
 							{
-								sMsg = "Invalid  Variant Size 3  of part no : " + messagecode;
+								sMsg = "Invalid  Variant Size 3  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -364,7 +364,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["VAR_SIZE4"].ToString(), out dTest2))
 							{
-								sMsg = "Invalid  Variant Size 4  of part no : " + messagecode;
+								sMsg = "Invalid  Variant Size 4  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -378,7 +378,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["VAR_SIZE5"].ToString(), out dTest2))
 							{
-								sMsg = "Invalid  Variant Size 5 of part no : " + messagecode;
+								sMsg = "Invalid  Variant Size 5 of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -392,7 +392,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["VAR_SIZE6"].ToString(), out dTest2))
 							{
-								sMsg = "Invalid  Variant Size 6 of part no : " + messagecode;
+								sMsg = "Invalid  Variant Size 6 of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -406,7 +406,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["VAR_SIZE7"].ToString(), out dTest2))
 							{
-								sMsg = "Invalid  Variant Size 7  of part no : " + messagecode;
+								sMsg = "Invalid  Variant Size 7  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -420,7 +420,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["VAR_SIZE8"].ToString(), out dTest2))
 							{
-								sMsg = "Invalid  Variant Size 8  of part no : " + messagecode;
+								sMsg = "Invalid  Variant Size 8  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -434,7 +434,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["VAR_SIZE9"].ToString(), out dTest2))
 							{
-								sMsg = "Invalid  Variant 9 Size  of part no : " + messagecode;
+								sMsg = "Invalid  Variant 9 Size  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -449,7 +449,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_FACT1"].ToString(), out dTest3))
 							{
-								sMsg = "Invalid Conversion 1 Factor  of part no : " + messagecode;
+								sMsg = "Invalid Conversion 1 Factor  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -462,7 +462,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_FACT2"].ToString(), out dTest3))
 							{
-								sMsg = "Invalid Conversion Factor 2  of part no : " + messagecode;
+								sMsg = "Invalid Conversion Factor 2  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -475,7 +475,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_FACT3"].ToString(), out dTest3))
 							{
-								sMsg = "Invalid Conversion Factor 3  of part no : " + messagecode;
+								sMsg = "Invalid Conversion Factor 3  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -489,7 +489,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_FACT4"].ToString(), out dTest3))
 							{
-								sMsg = "Invalid Conversion Factor 4  of part no : " + messagecode;
+								sMsg = "Invalid Conversion Factor 4  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -503,7 +503,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_FACT5"].ToString(), out dTest3))
 							{
-								sMsg = "Invalid Conversion Factor 5  of part no : " + messagecode;
+								sMsg = "Invalid Conversion Factor 5  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -518,7 +518,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_VOL1"].ToString(), out dTest4))
 							{
-								sMsg = "Invalid Conversion 1 Volume  of part no : " + messagecode;
+								sMsg = "Invalid Conversion 1 Volume  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -531,7 +531,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_VOL2"].ToString(), out dTest4))
 							{
-								sMsg = "Invalid Conversion Volume 2  of part no : " + messagecode;
+								sMsg = "Invalid Conversion Volume 2  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -544,7 +544,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_VOL3"].ToString(), out dTest4))
 							{
-								sMsg = "Invalid Conversion 3 Volume  of part no : " + messagecode;
+								sMsg = "Invalid Conversion 3 Volume  of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -558,7 +558,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_VOL4"].ToString(), out dTest4))
 							{
-								sMsg = "Invalid Conversion Volume 4 of part no : " + messagecode;
+								sMsg = "Invalid Conversion Volume 4 of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;
@@ -572,7 +572,7 @@ namespace WBizLogics
 						{
 							if (!double.TryParse(oDRow["CONV_VOL5"].ToString(), out dTest4))
 							{
-								sMsg = "Invalid Conversion  Volume 5 of part no : " + messagecode;
+								sMsg = "Invalid Conversion  Volume 5 of part no : " + sPartNo;
 								DataRow oNewRow = oDtError.NewRow();
 								oNewRow["SL_NO"] = RowNum;
 								oNewRow["ERROR"] = sMsg;

@@ -9,7 +9,7 @@ namespace WBizLogics
         public int BulckImportDtl(int riBOMId, ref System.Data.DataSet oDsBOM, ref string CreateMsg)
         {
             string[] sMsg = new string[1];
-            int j = 0;
+            int iItemID = 0;
             try
             {
                 iRet = 0;
@@ -30,8 +30,8 @@ namespace WBizLogics
                                 {
                                     sErr = "";
                                     RowCount = RowCount + 1;
-                                    if (oTools.GetNextID("NEXT_ITEM_ID", "SYS_COUNTERS", ref j, ref sErr) != 1) throw new Exception(sErr);
-                                    ssql[RowCount] = "Insert into BOM_DTL (BOM_ID,ITEM_ID,CHILD_PART_ID,CHILD_BOM_ID,ITEM_CAT_ID,SPARE_PART_IND_ID,BASE_QTY,BASE_UOM_CODE,QTY_AS_REQD,VAR_SIZE1,VAR_SIZE2,VAR_SIZE3,VAR_SIZE4,VAR_SIZE5,VAR_SIZE6,VAR_SIZE7,VAR_SIZE8,VAR_SIZE9,NET_VOLUME,CONV_UOM1,CONV_FACT1,CONV_VOL1,CONV_UOM2,CONV_FACT2,CONV_VOL2,CONV_UOM3,CONV_FACT3,CONV_VOL3,CONV_UOM4,CONV_FACT4,CONV_VOL4,CONV_UOM5,CONV_FACT5,CONV_VOL5, TEXT_ITEM1,TEXT_ITEM2,CIRCUIT_REF,CLASS_NO,CLASS_TYPE_ID,CLASS_CAT_ID,PROCESS_ID,SUPPLY_TYPE_ID,STORE_ID,DEPEND_ID,LAST_MODIFIED_BOM_INT_REV_NO,PLANT_ID ) VALUES (" + riBOMId + "," + j + ", " + oRow["CHILD_PART_ID"].ToString();
+                                    if (oTools.GetNextID("NEXT_ITEM_ID", "SYS_COUNTERS", ref iItemID, ref sErr) != 1) throw new Exception(sErr);
+                                    ssql[RowCount] = "Insert into BOM_DTL (BOM_ID,ITEM_ID,CHILD_PART_ID,CHILD_BOM_ID,ITEM_CAT_ID,SPARE_PART_IND_ID,BASE_QTY,BASE_UOM_CODE,QTY_AS_REQD,VAR_SIZE1,VAR_SIZE2,VAR_SIZE3,VAR_SIZE4,VAR_SIZE5,VAR_SIZE6,VAR_SIZE7,VAR_SIZE8,VAR_SIZE9,NET_VOLUME,CONV_UOM1,CONV_FACT1,CONV_VOL1,CONV_UOM2,CONV_FACT2,CONV_VOL2,CONV_UOM3,CONV_FACT3,CONV_VOL3,CONV_UOM4,CONV_FACT4,CONV_VOL4,CONV_UOM5,CONV_FACT5,CONV_VOL5, TEXT_ITEM1,TEXT_ITEM2,CIRCUIT_REF,CLASS_NO,CLASS_TYPE_ID,CLASS_CAT_ID,PROCESS_ID,SUPPLY_TYPE_ID,STORE_ID,DEPEND_ID,LAST_MODIFIED_BOM_INT_REV_NO,PLANT_ID ) VALUES (" + riBOMId + "," + iItemID + ", " + oRow["CHILD_PART_ID"].ToString();
                                     if (oRow["CHILD_BOM_ID"] == System.DBNull.Value || oRow["CHILD_BOM_ID"].ToString() == "") ssql[RowCount] = ssql[RowCount] + ",NULL"; 
                                     else ssql[RowCount] = ssql[RowCount] + "," + oRow["CHILD_BOM_ID"].ToString();
                                     ssql[RowCount] = ssql[RowCount] + "," + oRow["ITEM_CAT_ID"];

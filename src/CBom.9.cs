@@ -87,7 +87,7 @@ namespace WBizLogics
                     }
                     else if (iCount > 0)
                     {
-                        string _out = string.Empty;
+                        string sItemIndicator = string.Empty;
                         int iRes = 0;
 
                         sFilter = "BOM_ID =" + iBOMid + "AND ITEM_NO =" + iItemNo + " AND  IS_DELETED =0 ";
@@ -96,13 +96,13 @@ namespace WBizLogics
                         // indicator is 1 and the new one is not. For example, live indicator 1 and
                         // new indicator 2 fails, while live 2 and new 3 passes. An empty or
                         // non-numeric value passes.
-                        if (CAccessGateway.GetFieldValue("ITEM_INDICATOR", CConstants.BOM_DTL, sFilter, ref _out, ref sErr) == CEnum.ReturnCodes.Error)
+                        if (CAccessGateway.GetFieldValue("ITEM_INDICATOR", CConstants.BOM_DTL, sFilter, ref sItemIndicator, ref sErr) == CEnum.ReturnCodes.Error)
                         {
                             throw new Exception(sErr);
                         }
-                        if (_out.Length > 0)
+                        if (sItemIndicator.Length > 0)
                         {
-                            if (int.TryParse(_out, out iRes))
+                            if (int.TryParse(sItemIndicator, out iRes))
                             {
                                 if (iRes == 1 && iItemIndicatr != 1)
                                 {
@@ -618,8 +618,8 @@ namespace WBizLogics
                                 }
                             }
                         }
-                        // ReConfigure accepts only status 2.
-                        if (iStatus != 2)
+                        // ReConfigure accepts only a released BOM.
+                        if (iStatus != Convert.ToInt32(Shared.Enumerators.BOM_Status.Released))
                         {
                             rsErr = WMsg.MsgManager.GetMessage(CMsgIds.M_5420);
                             return eError;
@@ -627,14 +627,14 @@ namespace WBizLogics
                         eError = CEnum.ReturnCodes.Success;
                         break;
                     case Shared.Enumerators.BOM_Actions.Release:
-                        // Status 2 is tested before the general status 1 check so that it gets its
+                        // Released is tested before the general Complete check so that it gets its
                         // own message.
-                        if (iStatus == 2)
+                        if (iStatus == Convert.ToInt32(Shared.Enumerators.BOM_Status.Released))
                         {
                             rsErr = WMsg.MsgManager.GetMessage(CMsgIds.M_5414);
                             return eError;
                         }
-                        if (iStatus != 1)
+                        if (iStatus != Convert.ToInt32(Shared.Enumerators.BOM_Status.Complete))
                         {
                             rsErr = WMsg.MsgManager.GetMessage(CMsgIds.M_5419);
                             return eError;
@@ -685,12 +685,12 @@ namespace WBizLogics
                         }
                         break;
                     case Shared.Enumerators.BOM_Actions.Completed_Released:
-                        if (iStatus == 2)
+                        if (iStatus == Convert.ToInt32(Shared.Enumerators.BOM_Status.Released))
                         {
                             rsErr = WMsg.MsgManager.GetMessage(CMsgIds.M_5414);
                             return eError;
                         }
-                        if (iStatus != 1)
+                        if (iStatus != Convert.ToInt32(Shared.Enumerators.BOM_Status.Complete))
                         {
                             rsErr = WMsg.MsgManager.GetMessage(CMsgIds.M_5419);
                             return eError;
