@@ -171,7 +171,7 @@ CREATE TABLE SERVER_MST (
 CREATE TABLE USER_PLANTS (
     IS_DEFAULT int DEFAULT 0, LOGIN_NAME varchar(50), PLANT_ID int
 );
--- Plant attributes ATT1..ATT15 of a part (PLANT_ID holds the server id, CPartMaster.2.cs).
+-- Plant attributes ATT1..ATT15 of a part (PLANT_ID holds the server id, CPartMaster.Create.cs).
 CREATE TABLE PART_PLANT (
     ATT1 varchar(100), ATT10 varchar(100), ATT11 varchar(100), ATT12 varchar(100), ATT13 varchar(100),
     ATT14 varchar(100), ATT15 varchar(100), ATT2 varchar(100), ATT3 varchar(100), ATT4 varchar(100),
@@ -469,7 +469,7 @@ CREATE TABLE WBS_IMPORT_HDR (
 
 -- ===== Columns of tables owned by db/10_core.sql =====
 
--- The notice checks read whether a workflow run is guided (CPartMaster.5.cs:161, cCommon.cs:312).
+-- The notice checks read whether a workflow run is guided (CPartMaster.ChangeNoticeValidation.cs, cCommon.cs).
 ALTER TABLE WF_RUN ADD COLUMN IF NOT EXISTS GUIDED_UNGUIDED int DEFAULT 0;
 -- Order revision queries join ORDER_MASTER to the revision series (CChangeManagement.cs, CBom*.cs).
 ALTER TABLE ORDER_MASTER ADD COLUMN IF NOT EXISTS LAST_EDITED_BY varchar(50);
@@ -490,7 +490,7 @@ INSERT INTO CONFIG_CR (CN_REL_TYPE, CN_ATTACH_IS_MANDATORY, IS_BOM_REDLINE_ENABL
 
 -- BOM integrity check: 1 when placing child part p_child under parent part p_parent in plant p_plant
 -- would make a cycle (the child is the parent, or the parent already sits somewhere below the child
--- in the plant's BOM structure), else 0. Called by CBom.CheckIntegrity (CBom.3.cs:768), which reads
+-- in the plant's BOM structure), else 0. Called by CBom.CheckIntegrity (CBom.RedlineAndUpdateDetail.cs), which reads
 -- the first column of the first row.
 CREATE FUNCTION BOM_INTEGRAL(p_parent int, p_child int, p_plant int) RETURNS TABLE (VIOLATES int) AS $$
     WITH RECURSIVE BELOW(PART_ID) AS (
@@ -506,7 +506,7 @@ $$ LANGUAGE sql;
 -- Workflow flags of a part (or BOM) in a plant: HAS_WF = workflow runs of the object (part 'PRT' or
 -- BOM 'BOM') still running (status 0/1); TASK_HAS_WF = WBS task links of the object whose task
 -- carries a workflow run; IS_BOMPARTDOC = 1 when the part has linked (LINK_TYPE 0) documents.
--- Called by CBOM.getBOM_WF (CBOM.13.cs:614, with a BOM id) and CBOM.CheckWorkflow (CBOM.13.cs:642-643,
+-- Called by CBom.getBOM_WF (CBom.DocumentBuild.cs, with a BOM id) and CBom.CheckWorkflow (CBom.DocumentBuild.cs,
 -- with parent and child part ids), which read HAS_WF, TASK_HAS_WF and IS_BOMPARTDOC of row 0.
 CREATE FUNCTION BOM_WF(p_object_id int, p_plant int) RETURNS TABLE (HAS_WF int, TASK_HAS_WF int, IS_BOMPARTDOC int) AS $$
     SELECT
@@ -522,7 +522,7 @@ $$ LANGUAGE sql;
 -- Points the BOM lines that use child part p_child_part, in the plant's BOMs of the same usage (and
 -- group, when p_group > 0) that belong to no order and have the variant flag p_is_variant and the
 -- alternate p_bom_alt (the pairs CBom.CanAddChildBOM accepts), at the child's BOM p_child_bom. Called by
--- CBom.UpdateChildBOMID (CBom.11.cs:373) from CBOM.13.cs:176 and CChangeManagement.cs:2093.
+-- CBom.UpdateChildBOMID (CBom.ItemLinks.cs) from CBom.DocumentBuild.cs and CChangeManagement.cs.
 CREATE FUNCTION UPDATE_CHILD_BOMID(p_is_variant int, p_bom_alt int, p_usage int, p_group int, p_child_bom int,
                                    p_plant int, p_child_part int) RETURNS TABLE (ROWS_UPDATED int) AS $$
     WITH U AS (
@@ -540,7 +540,7 @@ $$ LANGUAGE sql;
 -- Same as UPDATE_CHILD_BOMID for the material (order) BOMs of order p_order: lines using child part
 -- p_child_part in BOMs of the order with the same usage (and group when > 0) get CHILD_BOM_ID =
 -- p_child_bom. p_plant (the child BOM's plant) narrows only when > 0.
--- Called by CBom.UpdateMATBOMChildBOMID (CBom.11.cs:403) from CChangeManagement.cs:2086.
+-- Called by CBom.UpdateMATBOMChildBOMID (CBom.ItemLinks.cs) from CChangeManagement.cs.
 CREATE FUNCTION UPDATE_MATBOM_CHILD_BOMID(p_is_variant int, p_usage int, p_group int, p_child_bom int, p_plant int,
                                           p_child_part int, p_order int) RETURNS TABLE (ROWS_UPDATED int) AS $$
     WITH U AS (
@@ -556,7 +556,7 @@ $$ LANGUAGE sql;
 
 -- Releases (BOM_STATUS 2) material BOM p_bom when every live line of it is a standard-BOM item (a
 -- line copied from the standard BOM, STD_BOM_ITEM_ID set), i.e. the order added nothing of its own.
--- Called through ExecuteSQL after the material BOM is synchronised (CChangeManagement.cs:1495).
+-- Called through ExecuteSQL after the material BOM is synchronised (CChangeManagement.cs).
 CREATE FUNCTION RELEASEBOMHAVINGONLYSTDITEMS(p_bom int) RETURNS TABLE (ROWS_UPDATED int) AS $$
     WITH U AS (
         UPDATE BOM_HDR SET BOM_STATUS = 2, RELEASED_ON = LOCALTIMESTAMP(3)
@@ -570,7 +570,7 @@ $$ LANGUAGE sql;
 -- Records the progress of an object on the WBS tasks it is linked to: WBS_OBJECTS rows of object
 -- (p_object_type, p_object_id) get PERCENTAGE_PROGRESS = p_percent; p_task_id, p_task_rev and p_wbs_id
 -- narrow to one task / revision / WBS when not -1. p_login and p_flag are taken as passed.
--- Called on part release (CPartMaster.4.cs:304) and BOM release (CBom.6.cs:280) with 100,-1,-1,-1.
+-- Called on part release (CPartMaster.ChangeStatus.cs) and BOM release (CBom.StatusChange.cs) with 100,-1,-1,-1.
 CREATE FUNCTION UTIL_WBS_UPDATE_PERCENTAGE_COMPLETE(p_object_type int, p_object_id int, p_percent numeric,
         p_task_id int, p_task_rev int, p_wbs_id int, p_login text, p_flag int) RETURNS TABLE (ROWS_UPDATED int) AS $$
     WITH U AS (
@@ -585,8 +585,8 @@ $$ LANGUAGE sql;
 
 -- The BOMs that use part p_part as a line, as rows of the part's "Used_List": the parent part
 -- (ID, NO, DESCRIPTION), USEDAS 'BOM', the BOM, its usage, alternate and the child part. Called by
--- CPartMaster.GetPartDetails (CPartMaster.6.cs:412); the rows are merged into Used_List
--- (CPartMaster.6.cs:454), whose BOM_USAGE_ID is text, hence text here too.
+-- CPartMaster.GetPartDetails (CPartMaster.ReleaseAndStatus.cs); the rows are merged into Used_List
+-- (CPartMaster.ReleaseAndStatus.cs), whose BOM_USAGE_ID is text, hence text here too.
 CREATE FUNCTION GET_PARENT_BOMS(p_part int) RETURNS TABLE (ID int, NO varchar, DESCRIPTION varchar, USEDAS varchar,
         BOM_ID int, BOM_USAGE_ID varchar, BOM_ALT int, CHILD_PART_ID int) AS $$
     SELECT DISTINCT PM.PART_ID, PM.PART_NO, PM.PART_DESC, 'BOM'::varchar, BH.BOM_ID, BH.BOM_USAGE_ID::varchar,
@@ -600,7 +600,7 @@ $$ LANGUAGE sql;
 -- The document structure below document p_idoc at revision p_rev: every document reached through
 -- DOC_RELATION (parent document/revision -> child document/revision), with its level (1 = direct
 -- child), its parent and its DOC_INFO number and description. Called by CBOM.DocumentStructure
--- (CBOM.13.cs:434).
+-- (CBom.DocumentBuild.cs).
 CREATE FUNCTION DOC_RELATION_RECURSE_DOWN(p_idoc int, p_rev int) RETURNS TABLE (LEVEL_NO int, PARENT_IDOC_ID int,
         PARENT_REV_NO int, IDOC_ID int, INT_REV_NO int, DOC_NO varchar, DOC_DESCRIPTION varchar) AS $$
     WITH RECURSIVE S(LEVEL_NO, PARENT_IDOC_ID, PARENT_REV_NO, IDOC_ID, INT_REV_NO, PATH) AS (
