@@ -526,9 +526,8 @@ namespace WBizLogics
             return lsRet;
         }
         /// <summary>
-        /// NextID is the value held before the increment. The stored field is raised by one,
-        /// or set from NULL to 2, while an empty read returns 1. The update and the read run in one
-        /// transaction.
+        /// NextID is the value held before the increment. The stored field is raised by one, or
+        /// set from NULL to 2 (NextID 1). The update and the read run in one transaction.
         /// </summary>
         public static CEnum.ReturnCodes GetNextID(string Field, string Table, ref int NextID, ref string ErrorOnFailure)
         {
@@ -564,10 +563,7 @@ namespace WBizLogics
                 // above succeeded.
                 if (oDs != null && oDs.Tables.Count != 0 && oDs.Tables[0].Rows.Count != 0)
                 {
-                    if (oDs.Tables[0].Rows[0][0].ToString().Trim().Equals(string.Empty))
-                        NextID = 1;
-                    else
-                        NextID = Convert.ToInt32(oDs.Tables[0].Rows[0][0].ToString()) - 1;
+                    NextID = Convert.ToInt32(oDs.Tables[0].Rows[0][0].ToString()) - 1;
                     if (DBTransaction(CEnum.DBTransaction.Commit, ref ErrorOnFailure) != CEnum.ReturnCodes.Success)
                         throw new Exception(ErrorOnFailure);
                     bTrans = false;
