@@ -59,7 +59,7 @@ namespace WBizLogics
                     // An empty BASE_QTY or ITEM_QTY is written as SQL NULL instead of 0.
                     if (drItemDetails["BASE_QTY"].ToString() != "")
                     {
-                        ssql[0] = ssql[0] + "," + Convert.ToDouble(drItemDetails["BASE_QTY"].ToString());
+                        ssql[0] = ssql[0] + "," + ToSqlNumber(drItemDetails["BASE_QTY"]);
                     }
                     else
                     {
@@ -68,7 +68,7 @@ namespace WBizLogics
 
                     if (drItemDetails["ITEM_QTY"].ToString() != "")
                     {
-                        ssql[0] = ssql[0] + "," + Convert.ToDouble(drItemDetails["ITEM_QTY"].ToString());
+                        ssql[0] = ssql[0] + "," + ToSqlNumber(drItemDetails["ITEM_QTY"]);
                     }
                     else
                     {

@@ -90,7 +90,7 @@ namespace WBizLogics
           ssql[0] = ssql[0] + "," + Convert.ToInt32(row["STD_BOM_ITEM_ID"].ToString()) + "," + Convert.ToInt32(row["ITEM_CAT_ID"].ToString()) + "," + Convert.ToInt32(row["ITEM_INDICATOR"].ToString()) + "";
           if (row["BASE_QTY"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["BASE_QTY"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["BASE_QTY"]);
           }
           else
           {
@@ -101,7 +101,7 @@ namespace WBizLogics
           // tolerated. Every other column read here must exist, or the row indexer throws.
           if (oDsItemInfo.Tables[0].Columns.Contains("UNIT_WEIGHT") && row["UNIT_WEIGHT"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["UNIT_WEIGHT"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["UNIT_WEIGHT"]);
           }
           else
           {
@@ -117,7 +117,7 @@ namespace WBizLogics
           }
           if (row["VAR_SIZE1"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["VAR_SIZE1"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["VAR_SIZE1"]);
           }
           else
           {
@@ -125,7 +125,7 @@ namespace WBizLogics
           }
           if (row["VAR_SIZE2"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["VAR_SIZE2"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["VAR_SIZE2"]);
           }
           else
           {
@@ -133,7 +133,7 @@ namespace WBizLogics
           }
           if (row["VAR_SIZE3"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["VAR_SIZE3"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["VAR_SIZE3"]);
           }
           else
           {
@@ -141,7 +141,7 @@ namespace WBizLogics
           }
           if (row["VAR_SIZE4"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["VAR_SIZE4"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["VAR_SIZE4"]);
           }
           else
           {
@@ -149,7 +149,7 @@ namespace WBizLogics
           }
           if (row["VAR_SIZE5"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["VAR_SIZE5"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["VAR_SIZE5"]);
           }
           else
           {
@@ -157,7 +157,7 @@ namespace WBizLogics
           }
           if (row["VAR_SIZE6"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["VAR_SIZE6"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["VAR_SIZE6"]);
           }
           else
           {
@@ -165,7 +165,7 @@ namespace WBizLogics
           }
           if (row["VAR_SIZE7"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["VAR_SIZE7"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["VAR_SIZE7"]);
           }
           else
           {
@@ -173,7 +173,7 @@ namespace WBizLogics
           }
           if (row["VAR_SIZE8"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["VAR_SIZE8"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["VAR_SIZE8"]);
           }
           else
           {
@@ -181,7 +181,7 @@ namespace WBizLogics
           }
           if (row["VAR_SIZE9"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["VAR_SIZE9"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["VAR_SIZE9"]);
           }
           else
           {
@@ -189,7 +189,7 @@ namespace WBizLogics
           }
           if (row["NET_VOLUME"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["NET_VOLUME"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["NET_VOLUME"]);
           }
           else
           {
@@ -205,7 +205,7 @@ namespace WBizLogics
           }
           if (row["CONV_FACT1"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_FACT1"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_FACT1"]);
           }
           else
           {
@@ -213,7 +213,7 @@ namespace WBizLogics
           }
           if (row["CONV_VOL1"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_VOL1"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_VOL1"]);
           }
           else
           {
@@ -229,7 +229,7 @@ namespace WBizLogics
           }
           if (row["CONV_FACT2"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_FACT2"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_FACT2"]);
           }
           else
           {
@@ -237,7 +237,7 @@ namespace WBizLogics
           }
           if (row["CONV_VOL2"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_VOL2"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_VOL2"]);
           }
           else
           {
@@ -253,7 +253,7 @@ namespace WBizLogics
           }
           if (row["CONV_FACT3"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_FACT3"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_FACT3"]);
           }
           else
           {
@@ -261,7 +261,7 @@ namespace WBizLogics
           }
           if (row["CONV_VOL3"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_VOL3"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_VOL3"]);
           }
           else
           {
@@ -277,7 +277,7 @@ namespace WBizLogics
           }
           if (row["CONV_FACT4"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_FACT4"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_FACT4"]);
           }
           else
           {
@@ -285,7 +285,7 @@ namespace WBizLogics
           }
           if (row["CONV_VOL4"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_VOL4"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_VOL4"]);
           }
           else
           {
@@ -301,7 +301,7 @@ namespace WBizLogics
           }
           if (row["CONV_FACT5"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_FACT5"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_FACT5"]);
           }
           else
           {
@@ -309,7 +309,7 @@ namespace WBizLogics
           }
           if (row["CONV_VOL5"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["CONV_VOL5"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["CONV_VOL5"]);
           }
           else
           {
@@ -358,7 +358,7 @@ namespace WBizLogics
           }
           if (row["ITEM_QTY"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["ITEM_QTY"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["ITEM_QTY"]);
           }
           else
           {
@@ -374,7 +374,7 @@ namespace WBizLogics
           }
           if (row["GROSS_WEIGHT"].ToString() != "")
           {
-            ssql[0] = ssql[0] + "," + Convert.ToDouble(row["GROSS_WEIGHT"].ToString());
+            ssql[0] = ssql[0] + "," + ToSqlNumber(row["GROSS_WEIGHT"]);
           }
           else
           {

@@ -239,6 +239,7 @@ namespace WBizLogics
 			}
 			catch(Exception ex)
 			{
+				rc = CEnum.ReturnCodes.Error;
 				rsErr = ex.Message;
 			}
 			finally
@@ -509,6 +510,7 @@ namespace WBizLogics
 			}
 			catch(Exception ex)
 			{
+				rc = CEnum.ReturnCodes.Error;
 				rsErr = ex.Message;
 			}
 			finally

@@ -64,7 +64,7 @@ namespace WBizLogics
                     this.ssql[0] = this.ssql[0] + "," + Convert.ToInt32(tRows["STD_BOM_ITEM_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_CAT_ID"].ToString()) + "," + Convert.ToInt32(tRows["ITEM_INDICATOR"].ToString());
                     if (tRows["BASE_QTY"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["BASE_QTY"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["BASE_QTY"]);
                     }
                     else
                     {
@@ -76,7 +76,7 @@ namespace WBizLogics
                     this.ssql[0] = this.ssql[0] + ",N'" + CAccessGateway.CompileSQL(tRows["BASE_UOM_CODE"].ToString()) + "'," + Convert.ToInt32(tRows["QTY_AS_REQD"].ToString());
                     if (tRows["VAR_SIZE1"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["VAR_SIZE1"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["VAR_SIZE1"]);
                     }
                     else
                     {
@@ -84,7 +84,7 @@ namespace WBizLogics
                     }
                     if (tRows["VAR_SIZE2"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["VAR_SIZE2"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["VAR_SIZE2"]);
                     }
                     else
                     {
@@ -92,7 +92,7 @@ namespace WBizLogics
                     }
                     if (tRows["VAR_SIZE3"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["VAR_SIZE3"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["VAR_SIZE3"]);
                     }
                     else
                     {
@@ -100,7 +100,7 @@ namespace WBizLogics
                     }
                     if (tRows["VAR_SIZE4"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["VAR_SIZE4"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["VAR_SIZE4"]);
                     }
                     else
                     {
@@ -108,7 +108,7 @@ namespace WBizLogics
                     }
                     if (tRows["VAR_SIZE5"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["VAR_SIZE5"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["VAR_SIZE5"]);
                     }
                     else
                     {
@@ -116,7 +116,7 @@ namespace WBizLogics
                     }
                     if (tRows["VAR_SIZE6"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["VAR_SIZE6"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["VAR_SIZE6"]);
                     }
                     else
                     {
@@ -124,7 +124,7 @@ namespace WBizLogics
                     }
                     if (tRows["VAR_SIZE7"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["VAR_SIZE7"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["VAR_SIZE7"]);
                     }
                     else
                     {
@@ -132,7 +132,7 @@ namespace WBizLogics
                     }
                     if (tRows["VAR_SIZE8"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["VAR_SIZE8"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["VAR_SIZE8"]);
                     }
                     else
                     {
@@ -140,7 +140,7 @@ namespace WBizLogics
                     }
                     if (tRows["VAR_SIZE9"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["VAR_SIZE9"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["VAR_SIZE9"]);
                     }
                     else
                     {
@@ -148,7 +148,7 @@ namespace WBizLogics
                     }
                     if (tRows["NET_VOLUME"].ToString() != "")
                     {
-                        this.ssql[0] = this.ssql[0] + "," + Convert.ToDouble(tRows["NET_VOLUME"].ToString());
+                        this.ssql[0] = this.ssql[0] + "," + ToSqlNumber(tRows["NET_VOLUME"]);
                     }
                     else
                     {
@@ -440,7 +440,7 @@ namespace WBizLogics
                         }
                         if (tRows["BASE_QTY"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", BASE_QTY=" + Convert.ToDouble(tRows["BASE_QTY"].ToString());
+                            this.ssql[0] = this.ssql[0] + ", BASE_QTY=" + ToSqlNumber(tRows["BASE_QTY"]);
                         }
                         else
                         {
@@ -448,7 +448,7 @@ namespace WBizLogics
                         }
                         if (tRows["VAR_SIZE1"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE1 =" + Convert.ToDouble(tRows["VAR_SIZE1"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE1 =" + ToSqlNumber(tRows["VAR_SIZE1"]); 
                         }
                         else
                         {
@@ -456,7 +456,7 @@ namespace WBizLogics
                         }
                         if (tRows["VAR_SIZE2"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE2 =" + Convert.ToDouble(tRows["VAR_SIZE2"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE2 =" + ToSqlNumber(tRows["VAR_SIZE2"]); 
                         }
                         else
                         {
@@ -464,7 +464,7 @@ namespace WBizLogics
                         }
                         if (tRows["VAR_SIZE3"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE3 =" + Convert.ToDouble(tRows["VAR_SIZE3"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE3 =" + ToSqlNumber(tRows["VAR_SIZE3"]); 
                         }
                         else
                         {
@@ -472,7 +472,7 @@ namespace WBizLogics
                         }
                         if (tRows["VAR_SIZE4"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE4 =" + Convert.ToDouble(tRows["VAR_SIZE4"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE4 =" + ToSqlNumber(tRows["VAR_SIZE4"]); 
                         }
                         else
                         {
@@ -480,7 +480,7 @@ namespace WBizLogics
                         }
                         if (tRows["VAR_SIZE5"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE5 =" + Convert.ToDouble(tRows["VAR_SIZE5"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE5 =" + ToSqlNumber(tRows["VAR_SIZE5"]); 
                         }
                         else
                         {
@@ -488,7 +488,7 @@ namespace WBizLogics
                         }
                         if (tRows["VAR_SIZE6"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE6 =" + Convert.ToDouble(tRows["VAR_SIZE6"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE6 =" + ToSqlNumber(tRows["VAR_SIZE6"]); 
                         }
                         else
                         {
@@ -496,7 +496,7 @@ namespace WBizLogics
                         }
                         if (tRows["VAR_SIZE7"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE7 =" + Convert.ToDouble(tRows["VAR_SIZE7"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE7 =" + ToSqlNumber(tRows["VAR_SIZE7"]); 
                         }
                         else
                         {
@@ -504,7 +504,7 @@ namespace WBizLogics
                         }
                         if (tRows["VAR_SIZE8"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE8 =" + Convert.ToDouble(tRows["VAR_SIZE8"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE8 =" + ToSqlNumber(tRows["VAR_SIZE8"]); 
                         }
                         else
                         {
@@ -512,7 +512,7 @@ namespace WBizLogics
                         }
                         if (tRows["VAR_SIZE9"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE9 =" + Convert.ToDouble(tRows["VAR_SIZE9"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ", VAR_SIZE9 =" + ToSqlNumber(tRows["VAR_SIZE9"]); 
                         }
                         else
                         {
@@ -520,7 +520,7 @@ namespace WBizLogics
                         }
                         if (tRows["NET_VOLUME"].ToString() != "")
                         {
-                            this.ssql[0] = this.ssql[0] + ",NET_VOLUME=" + Convert.ToDouble(tRows["NET_VOLUME"].ToString()); 
+                            this.ssql[0] = this.ssql[0] + ",NET_VOLUME=" + ToSqlNumber(tRows["NET_VOLUME"]); 
                         }
                         else
                         {

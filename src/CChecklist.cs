@@ -2229,7 +2229,7 @@ namespace WBizLogics
               lsSql = "update CHKL_TRN_DTL set " +
                         " REMARKS = N'" + CAccessGateway.CompileSQL(lodr["REMARKS"].ToString()) + "'" +
                         ",CH_VALUE = " + Convert.ToInt32(lodr["CH_VALUE"].ToString()) +
-                        ",PERCENTAGE_COMPL = " + Convert.ToDouble(lodr["PERCENTAGE_COMPL"].ToString()) +
+                        ",PERCENTAGE_COMPL = " + Convert.ToDouble(lodr["PERCENTAGE_COMPL"].ToString()).ToString(CultureInfo.InvariantCulture) +
                         " where CHKL_TRN_ID = " + iChecklistTrnID + " and CHK_PNT_ID = " + Convert.ToInt32(lodr["CHK_PNT_ID"].ToString() + "");
 
               loArraylist.Add(lsSql);
@@ -2261,7 +2261,7 @@ namespace WBizLogics
                     iStatus = (int)Nucleus_GateWay.Utilities.Enumerations.CHECKLIST_STATUS.PARTIALLY_COMPLETED;
                   }
                 }
-                sSql[0] = "update CHKL_TRN_HDR set PERCENTAGE_COMPL=" + iChklistPercentage +
+                sSql[0] = "update CHKL_TRN_HDR set PERCENTAGE_COMPL=" + iChklistPercentage.ToString(CultureInfo.InvariantCulture) +
                           ",STATUS=" + iStatus +
                           ",LAST_EDITED_BY=N'" + strlogin + "',LAST_EDITED_ON=N'" + strCreatedDate + "' where CHKL_TRN_ID=" + iChecklistTrnID;
 
@@ -2335,10 +2335,10 @@ namespace WBizLogics
             if (dr["PERCENTAGE_COMPL"].ToString() != String.Empty) dPercentage = Convert.ToDouble(dr["PERCENTAGE_COMPL"].ToString());
             // Checkpoints still NotAnswered are set to Yes. Answered ones keep their value, and
             // every detail row of the instance gets the same percentage.
-            lsSql = "UPDATE CHKL_TRN_DTL SET CH_VALUE=CASE CH_VALUE WHEN " + (int)Nucleus_GateWay.Utilities.Enumerations.CHECKPOINT_STATUS.NotAnswered + " THEN " + (int)Nucleus_GateWay.Utilities.Enumerations.CHECKPOINT_STATUS.Yes + " ELSE CH_VALUE END, PERCENTAGE_COMPL = " + dPercentage + " WHERE CHKL_TRN_ID = " + iCheckListTrnId + "" ?? "";
+            lsSql = "UPDATE CHKL_TRN_DTL SET CH_VALUE=CASE CH_VALUE WHEN " + (int)Nucleus_GateWay.Utilities.Enumerations.CHECKPOINT_STATUS.NotAnswered + " THEN " + (int)Nucleus_GateWay.Utilities.Enumerations.CHECKPOINT_STATUS.Yes + " ELSE CH_VALUE END, PERCENTAGE_COMPL = " + dPercentage.ToString(CultureInfo.InvariantCulture) + " WHERE CHKL_TRN_ID = " + iCheckListTrnId + "" ?? "";
             loArraylist.Add(lsSql);
 
-            lsSql = "UPDATE CHKL_TRN_HDR SET PERCENTAGE_COMPL=" + dPercentage +
+            lsSql = "UPDATE CHKL_TRN_HDR SET PERCENTAGE_COMPL=" + dPercentage.ToString(CultureInfo.InvariantCulture) +
                       ",LAST_EDITED_BY=N'" + strlogin +
                       "',LAST_EDITED_ON=N'" + strCreatedDate + "' WHERE CHKL_TRN_ID=" + iCheckListTrnId;
             loArraylist.Add(lsSql);

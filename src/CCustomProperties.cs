@@ -49,7 +49,7 @@ namespace WBizLogics
 
 				if (GetCustomCharValues(intObjectTypeId, iObjId, iObjType, ref oDsCharacters, 1, 1, true, ref strErr) == 1)
 				{
-					if (CheckMandatoryEntered(oDsCharacters, ref strErr) == 0)
+					if (CheckMandatoryEntered(oDsCharacters, ref strErr) != 1)
 					{
 						sErrMsg = "Mandatory custom properties are not entered.";
 						oDsCharacters = null;

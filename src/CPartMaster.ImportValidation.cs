@@ -850,14 +850,14 @@ namespace WBizLogics
                                             }
                                         }
                                     }
-                                    // The update and the existence checks are keyed by OBJECT_ID
-                                    // and PLANT_ID alone, with no OBJECT_TYPE.
-                                    Sql += " WHERE OBJECT_ID =" + iPartID + " AND PLANT_ID = " + PlantID;
+                                    // The update and the existence check are keyed by the part's
+                                    // OBJECT_TYPE 2, OBJECT_ID and PLANT_ID.
+                                    Sql += " WHERE OBJECT_TYPE = 2 AND OBJECT_ID =" + iPartID + " AND PLANT_ID = " + PlantID;
                                     // If the part has no values at this plant, the values are
                                     // inserted. A PLANT_OBJECTS link (type 2, operation 1) is then
                                     // added if it is missing. Otherwise the existing record is
                                     // updated, and the plant link is not touched.
-                                    strQry[rCount] = "IF NOT EXISTS(SELECT * FROM OBJECT_ATTRIBUTE_VALUES WHERE OBJECT_ID = " + iPartID + " AND PLANT_ID = " + PlantID + ")";
+                                    strQry[rCount] = "IF NOT EXISTS(SELECT * FROM OBJECT_ATTRIBUTE_VALUES WHERE OBJECT_TYPE = 2 AND OBJECT_ID = " + iPartID + " AND PLANT_ID = " + PlantID + ")";
                                     strQry[rCount] += " BEGIN INSERT INTO OBJECT_ATTRIBUTE_VALUES (" + sqLFields + ") VALUES (" + sqlValues + ");  ";
                                     strQry[rCount] += " IF NOT EXISTS(SELECT * FROM PLANT_OBJECTS WHERE OBJECT_TYPE = 2 AND  OBJECT_ID=" + iPartID + " AND PLANT_ID= " + PlantID + ") BEGIN ";
                                     strQry[rCount] += " INSERT INTO PLANT_OBJECTS (OBJECT_TYPE,OPERATION_TYPE,OBJECT_ID,PLANT_ID) VALUES (2,1," + iPartID + "," + PlantID + ") END END";

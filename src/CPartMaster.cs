@@ -561,7 +561,7 @@ namespace WBizLogics
 
                     // As in the batch above, each query's result is read by table index: 0 part
                     // header, 1 count of all linked documents, 2 count of design-linked documents,
-                    // 3 release config, 4 count of unreleased design documents.
+                    // 3 release config, 4 count of unreleased design documents, 5 running workflow routing.
                     SQlQuery[0] = "*,Select PM.IS_DESIGN_DRIVEN,PM.IS_ASSEMBLY_DRIVEN,PM.IS_APPROVAL_REQD ,PM.PART_STATUS,PM.PART_NO ,PM.COMMENT_ON_CURRENT_STATUS from PART_MASTER PM  where PM.PART_ID= " + iPartId;
                     SQlQuery[1] = "*,Select count(*) from PART_DOCUMENTS PD  where PD.PART_ID= " + iPartId ;
                     SQlQuery[2] = "*,Select count(*) from PART_DOCUMENTS PD  where PD.PART_ID= " + iPartId + " and LINK_TYPE =  " + (int)Shared.Enumerators.DocumentLinkType.Design;
@@ -664,6 +664,13 @@ namespace WBizLogics
                                 // release rule that uses this flag first requires HasLinkedDocs.
                                 if (Convert.ToInt32(dsPart.Tables[4].Rows[0][0]) == 0)
                                     IsAllLinkedDocsReleased = true;
+                            }
+                            // A running routing of the part's workflow that someone holds blocks approval.
+                            if (dsPart.Tables[5].Rows.Count > 0)
+                            {
+                                oCWorkFlow.OTools = oTools;
+                                if (oCWorkFlow.isHeld(Convert.ToInt32(dsPart.Tables[5].Rows[0]["ROUTING_ID"]), ref bIsWfRunning, ref sWFRunningUser, ref sErr) != 1)
+                                    throw new Exception(sErr);
                             }
 
                     }

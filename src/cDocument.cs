@@ -385,8 +385,6 @@ namespace WBizLogics
                         riRetCode = CEnum.ReturnCodes.Success;
                     }
                 }
-                // The outer try reaches this point only when nothing threw.
-                riRetCode = CEnum.ReturnCodes.Success;
             }
             catch (Exception ex)
             {
@@ -703,7 +701,6 @@ namespace WBizLogics
                         riRetCode = CEnum.ReturnCodes.Success;
                     }
                 }
-                riRetCode = CEnum.ReturnCodes.Success;
             }
             catch (Exception ex)
             {

@@ -161,6 +161,12 @@ namespace WBizLogics.Tests
             oLine = NewRedline(7004, 20);
             Assert.Equal(CEnum.ReturnCodes.Error, moBom.RedlineValidateDtl(false, 7001, CEnum.Action.Add, CEnum.BOMCategory.Standard, PartDetails(), 0, CEnum.BOM_Status.WORK_IN_PROGRESS, ref oLine, ref oCircuits, ref bValid, 7601, ref msErr));
             Assert.Equal("Item number and sub item number combination exists.", msErr);
+
+            // A fractional quantity keeps its value under a culture that writes a decimal comma.
+            oLine = NewRedline(7004, 60);
+            oLine.Tables[0].Rows[0]["BASE_QTY"] = 2.5;
+            Succeeds(Session.InGerman(() => moBom.CreateRedLine_BOMDtl(ref iRedline, ref oLine, ref msErr)));
+            Assert.Equal("2.5000", Column("SELECT BASE_QTY FROM REDLINE_BOM_DTL WHERE BOM_REDLINE_ID = " + iRedline));
         }
 
         [Fact]
@@ -211,6 +217,10 @@ namespace WBizLogics.Tests
             DataSet oDs = null;
             Succeeds(moBom.GetSubstituteParts(7302, ref oDs, ref msErr));
             Assert.Equal("BT-SUBST Same thread", oDs.Tables[0].Rows[0]["PART_NO"] + " " + oDs.Tables[0].Rows[0]["REMARKS"]);
+            // A save that fails (a remark longer than its column) says so and keeps the substitutes.
+            DataSet oLong = Row(("SUB_PART_ID", 7005), ("REMARKS", new string('x', 1001)));
+            Assert.Equal(CEnum.ReturnCodes.Error, moBom.SaveSubstituteParts(7302, oLong, 7201, ref msErr));
+            Assert.Equal("7005", Column("SELECT SUB_PART_ID FROM SUBSTITUTE_PARTS WHERE ITEM_ID = 7302"));
             // Substitutes taken away are logged with the BOM's revision, also when none are left.
             oSubs.Tables[0].Rows.Clear();
             Succeeds(moBom.SaveSubstituteParts(7302, oSubs, 7201, ref msErr));

@@ -183,6 +183,11 @@ namespace WBizLogics.Tests
             Assert.Equal(new object[] { iFirstItem, 9203, 4m, "EA", "M'3", 2.5m, 1 }, oDt.Rows[0].ItemArray);
             Assert.Equal(new object[] { iFirstItem + 1, 9204, 2m, "EA", DBNull.Value, DBNull.Value, 1 }, oDt.Rows[1].ItemArray);
             Assert.Equal(iFirstItem + 2, Convert.ToInt32(Session.Scalar("SELECT NEXT_ITEM_ID FROM SYS_COUNTERS")));
+
+            // A sheet written with a decimal comma imports under that culture.
+            oDsSheet.Tables[0].Rows[0]["CONV_FACT1"] = "2,5";
+            Assert.Equal(1, Session.InGerman(() => oBom.BulckImportDtl(9210, ref oDsSheet, ref sMsg)));
+            Assert.Equal(2.5m, Session.Scalar("SELECT CONV_FACT1 FROM BOM_DTL WHERE ITEM_ID = " + (iFirstItem + 2)));
         }
 
         /// <summary>Parts TOP (assembly) with SUB (assembly, NUT x2 below it), BOLT x4 and a drawing of TOP.</summary>

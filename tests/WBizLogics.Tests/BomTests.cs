@@ -179,6 +179,7 @@ namespace WBizLogics.Tests
             Assert.Equal((3, 7401), (iRevNo, iOrder));
             Succeeds(moBom.GetBOMCategoryGenoKey(7203, ref iCategory, ref iGeno, ref msErr));
             Assert.Equal((1, 7011), (iCategory, iGeno));
+            Assert.Equal(CEnum.ReturnCodes.Error, moBom.GetBOMCategoryGenoKey(7299, ref iCategory, ref iGeno, ref msErr));
             Succeeds(moBom.GetBOMCategoryGenoKey(ref iGeno, CEnum.BOMCategory.Standard, ref msErr));
             Assert.Equal(7010, iGeno);
             Succeeds(moBom.GetPartGenokeyByBOM(7202, ref iGeno, ref sGenoString, ref msErr));
@@ -275,6 +276,13 @@ namespace WBizLogics.Tests
             Assert.Equal("0", Column("SELECT IS_DELETED FROM BOM_DTL WHERE ITEM_ID = " + iItem));
             Succeeds(moBom.PermanentDeletion_BomItem(iItem, ref msErr));
             Assert.Equal("", Column("SELECT ITEM_ID FROM BOM_DTL WHERE ITEM_ID = " + iItem));
+
+            // A fractional quantity keeps its value under a culture that writes a decimal comma.
+            DataSet oHalf = NewLine(7201, 7004, 50, 2.5);
+            int iHalf = 0;
+            Succeeds(Session.InGerman(() => moBom.CreateBOMDtl(ref iHalf, ref oHalf, ref msErr)));
+            Assert.Equal("2.5000", Column("SELECT BASE_QTY FROM BOM_DTL WHERE ITEM_ID = " + iHalf));
+            Succeeds(moBom.PermanentDeletion_BomItem(iHalf, ref msErr));
 
             // Lines that use a part get the part's BOM as their child BOM: in the plant's BOMs, or in an order's BOMs.
             Bom(7205, 7003, 0);

@@ -289,6 +289,11 @@ namespace WBizLogics.Tests
             Assert.Equal(PartiallyCompleted, iStatus);
             Assert.Equal("1:40", Header(iTrnId));
             Assert.Equal("Checked by O'Neil", Session.Scalar("SELECT REMARKS FROM CHKL_TRN_DTL WHERE CHK_PNT_ID = 901 AND CHKL_TRN_ID = " + iTrnId));
+            // Fractional percentages keep their value under a culture that writes a decimal comma.
+            oDrawing["PERCENTAGE_COMPL"] = 12.5;
+            Assert.Equal(CEnum.ReturnCodes.Success, Session.InGerman(() => moChecklist.UpdateCheckPointsTRN(iTrnId, oDs, 40.5, ref iStatus, ref msErr)));
+            Assert.Equal("1:40.5", Header(iTrnId));
+            Assert.Equal(12.5m, Convert.ToDecimal(Session.Scalar("SELECT PERCENTAGE_COMPL FROM CHKL_TRN_DTL WHERE CHK_PNT_ID = 901 AND CHKL_TRN_ID = " + iTrnId)));
 
             oDs = Rows("CHKL_TRN_ID,PERCENTAGE_COMPL", new object[] { iTrnId.ToString(), "100" });
             Assert.Equal(CEnum.ReturnCodes.Success, moChecklist.UpdateCheckListPercentage(oDs, ref msErr));

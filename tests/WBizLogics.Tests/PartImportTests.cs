@@ -278,6 +278,14 @@ namespace WBizLogics.Tests
             Assert.Equal(CEnum.ReturnCodes.Error, moPart.BulkImportAttributes(ref oDs, ref msMsg));
             Assert.Equal("Invalid numeric value (lots).", msMsg);
             Assert.Equal("Red", Session.Scalar("SELECT TEXT_2 FROM OBJECT_ATTRIBUTE_VALUES WHERE OBJECT_ID = 60031"));
+
+            // Values of another object type with the part's id in that plant are not the part's.
+            Session.Sql("INSERT INTO OBJECT_ATTRIBUTE_VALUES (OBJECT_TYPE, OBJECT_ID, OBJECT_REV_NO, PLANT_ID, TEXT_2) VALUES (4, 60031, 0, 6002, N'Other object')");
+            oSheet.Rows.Clear();
+            oSheet.Rows.Add("PI-A1", "PI-P2", "Amber", "1");
+            Assert.True(moPart.BulkImportAttributes(ref oDs, ref msMsg) == CEnum.ReturnCodes.Success, msMsg);
+            Assert.Equal("Other object", Session.Scalar("SELECT TEXT_2 FROM OBJECT_ATTRIBUTE_VALUES WHERE OBJECT_TYPE = 4 AND OBJECT_ID = 60031"));
+            Assert.Equal("Amber", Session.Scalar("SELECT TEXT_2 FROM OBJECT_ATTRIBUTE_VALUES WHERE OBJECT_TYPE = 2 AND OBJECT_ID = 60031 AND PLANT_ID = 6002"));
         }
     }
 }

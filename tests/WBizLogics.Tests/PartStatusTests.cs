@@ -96,6 +96,14 @@ namespace WBizLogics.Tests
             Assert.True(Change(oPart, 5102, Enumerators.Part_Actions.Revoke, ref sMsg, ref oDsMail, ref sSubject) == CEnum.ReturnCodes.Success, sMsg);
             Assert.Equal(0, Int("SELECT PART_STATUS FROM PART_MASTER WHERE PART_ID = 5102 AND REVOKED_BY = N'TESTER' AND END_OF_LIFE IS NULL"));
             Assert.Contains(oDsMail.Tables[0].Select(), r => r["LOGIN_NAME"].Equals("PS_AUTHOR"));
+
+            // A part whose running workflow routing is held by someone is not approved.
+            Part(5108, Enumerators.Part_Status.WIP, 1);
+            Session.Sql("INSERT INTO WF_RUN (RUN_ID, OBJECT_ID, OBJECT_TYPE, STATUS) VALUES (5108, 5108, N'PRT', 0)",
+                        "INSERT INTO WF_RUN_ROUTING_HISTORY (ROUTING_ID, RUN_ID, STATUS, HELD_BY) VALUES (5108, 5108, 0, N'PS_AUTHOR')");
+            Assert.Equal(CEnum.ReturnCodes.Error, Change(new CPartMaster(), 5108, Enumerators.Part_Actions.Approve, ref sMsg, ref oDsMail, ref sSubject));
+            Assert.Equal(" You cannot Approve,Part has an active workflow which is held by PS_AUTHOR", sMsg);
+            Assert.Equal(0, Int("SELECT PART_STATUS FROM PART_MASTER WHERE PART_ID = 5108"));
         }
 
         [Fact]

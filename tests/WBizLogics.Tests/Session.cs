@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using WBizLogics;
 using Xunit;
@@ -44,6 +45,15 @@ namespace WBizLogics.Tests
         public static object Scalar(string vsSql)
         {
             return Query(vsSql).Rows[0][0];
+        }
+
+        /// <summary>Runs a call as a caller whose culture writes a decimal comma does.</summary>
+        public static T InGerman<T>(Func<T> vfCall)
+        {
+            CultureInfo oCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { return vfCall(); }
+            finally { CultureInfo.CurrentCulture = oCulture; }
         }
     }
 }
