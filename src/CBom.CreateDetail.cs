@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Collections;
+using System.Data.SqlClient;
 
 using WMsg;
 
@@ -462,8 +463,8 @@ namespace WBizLogics
             }
           }
 
-          // By this point the BOM_DTL insert has already run. If this batch fails, the new line
-          // stays in place and an error is still returned.
+          // By this point the BOM_DTL insert has already run. If this batch fails, the catch below
+          // takes the new line out again and an error is returned.
           if(alInsertCC.Count > 0)
           {
             // The statement and row-count arrays are replaced, so their lengths match the number
@@ -497,7 +498,10 @@ namespace WBizLogics
         {
           CreateMsg = exc.Message;
         }
-        // retCode is still Error here, because Success is only set after every step has completed.
+        // A line inserted before a later step failed is taken out again, so a retry does not add
+        // it twice. retCode is still Error here, because Success is only set after every step.
+        if (iItemlID > 0)
+          CAccessGateway.ExecuteSQL(new[] { "DELETE FROM BOM_DTL WHERE ITEM_ID = @ITEM_ID" }, new[] { new[] { new SqlParameter("@ITEM_ID", iItemlID) } }, ref iRowsAff, ref sErr);
         return retCode;
       }
       return retCode;

@@ -106,6 +106,7 @@ namespace WBizLogics
                                 CEnum.ReturnCodes.Error)
                             {
                                 sErr = sError;
+                                return -1;
                             }
                             sSQL = new string[2];
 

@@ -566,6 +566,7 @@ namespace WBizLogics
 			}
 			catch(Exception ex)
 			{
+				rc = CEnum.ReturnCodes.Error;
 				rsErr = ex.Message;
 			}
 			finally

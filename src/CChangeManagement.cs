@@ -408,11 +408,12 @@ namespace WBizLogics
                                     int.TryParse(dr["MBOM_ID"].ToString(), out iMBomID);
                                     int.TryParse(dr["ORDER_ID"].ToString(), out iOrderID);
                                     // Each linked material BOM is revised first. A failure here
-                                    // only appends to sSumErr and does not stop the loop.
+                                    // stops the approval, as the standard BOM's does.
                                     if (ReviseBOM(iMBomID, ref message) == -1)
                                     {
                                         iReviseResult = -1;
                                         sSumErr = sSumErr + message;
+                                        throw new Exception(sSumErr);
                                     }
                                     // The material BOM header is set to the current internal
                                     // revision of its standard BOM. After a revision, the material

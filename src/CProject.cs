@@ -1173,7 +1173,7 @@ namespace WBizLogics
                             sSql = "INSERT INTO ORDER_AREA_RESOURCES(ORD_AREA_ID, ORDER_ID, USER_GROUP_ID,LOGIN_NAME)"
                                    + " VALUES (" + iAreaCode + ","
                                    + iProjectID + "," + Convert.ToInt32(dr["USER_GROUP_ID"].ToString())
-                                   + ",'" + CAccessGateway.CompileSQL(dr["LOGIN_NAME"].ToString()) + "')";
+                                   + ",N'" + CAccessGateway.CompileSQL(dr["LOGIN_NAME"].ToString()) + "')";
                             alSQL.Add(sSql);
                         }
                     }

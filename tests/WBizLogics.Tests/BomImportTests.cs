@@ -12,7 +12,9 @@ namespace WBizLogics.Tests
         public static void Parts(int iStatus, params object[] aIdNoAssembly)
         {
             Session.Sql("INSERT INTO UOM_MSTR (UOM_CODE, UOM) SELECT N'EA', N'Each' WHERE NOT EXISTS (SELECT 1 FROM UOM_MSTR WHERE UOM_CODE = N'EA')",
-                "INSERT INTO GENEALOGY (GENO_KEY, GENEALOGY_STRING, OBJECT) SELECT 9000, N'BOM-TESTS', 2 WHERE NOT EXISTS (SELECT 1 FROM GENEALOGY WHERE GENO_KEY = 9000)");
+                "INSERT INTO GENEALOGY (GENO_KEY, GENEALOGY_STRING, OBJECT) SELECT 9000, N'BOM-TESTS', 2 WHERE NOT EXISTS (SELECT 1 FROM GENEALOGY WHERE GENO_KEY = 9000)",
+                "INSERT INTO GENEALOGY (GENO_KEY, GENEALOGY_STRING, OBJECT, OBJECT_CATEGORY) SELECT 7010 + c, N'BOM-TESTS', 8, c FROM (VALUES (0), (1)) V(c)"
+                + " WHERE NOT EXISTS (SELECT 1 FROM GENEALOGY WHERE OBJECT = 8 AND OBJECT_CATEGORY = c)");
             for (int i = 0; i < aIdNoAssembly.Length; i += 3)
                 Session.Sql("INSERT INTO PART_MASTER (PART_ID, PART_NO, PART_DESC, IS_ASSEMBLY, PART_STATUS, UOM_CODE, WEIGHT_UOM, REV_SERIES_ID, INT_REV_NO, INT_REV_NO_INDEX, GENO_KEY)"
                     + " VALUES (" + aIdNoAssembly[i] + ", N'" + aIdNoAssembly[i + 1] + "', N'" + aIdNoAssembly[i + 1] + "', " + aIdNoAssembly[i + 2] + ", " + iStatus + ", N'EA', N'EA', 1, 0, 0, 9000)");

@@ -182,6 +182,8 @@ namespace WBizLogics.Tests
             Assert.Equal(CEnum.ReturnCodes.Error, moBom.GetBOMCategoryGenoKey(7299, ref iCategory, ref iGeno, ref msErr));
             Succeeds(moBom.GetBOMCategoryGenoKey(ref iGeno, CEnum.BOMCategory.Standard, ref msErr));
             Assert.Equal(7010, iGeno);
+            Session.Sql("DELETE FROM GENEALOGY WHERE GENO_KEY = 7011");
+            Assert.Equal(CEnum.ReturnCodes.Error, moBom.GetBOMCategoryGenoKey(ref iGeno, CEnum.BOMCategory.Material, ref msErr));
             Succeeds(moBom.GetPartGenokeyByBOM(7202, ref iGeno, ref sGenoString, ref msErr));
             Assert.Equal((7001, "BT parts"), (iGeno, sGenoString));
             Succeeds(moBom.GetPartGenokeyByBOM(7202, ref iPart, ref iGeno, ref sGenoString, ref msErr));

@@ -182,6 +182,17 @@ namespace WBizLogics.Tests
             Assert.Equal(2, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM BOM_HDR_REV WHERE BOM_ID IN (9510, 9520) AND INT_REV_NO = 0 AND BOM_STATUS = 2")));
             Assert.Equal(6, Convert.ToInt32(Session.Scalar("SELECT COUNT(*) FROM BOM_DTL_REV WHERE BOM_ID IN (9510, 9520) AND BOM_REV_NO = 0")));
             Assert.Equal(0m, Session.Scalar("SELECT PERCENTAGE_PROGRESS FROM WBS_OBJECTS WHERE OBJECT_ID = 9510"));
+
+            // A linked material BOM that cannot be revised stops the approval before it is updated or released.
+            ChangeRequest(9536, 9537, 9510);
+            Session.Sql("INSERT INTO REDLINE_CR_BOM_LINK (BOM_ID, OBJECT_TYPE, REQUEST_ID) VALUES (9520, 8, 9537)",
+                "INSERT INTO REV_SERIES_HDR_MST (REV_SERIES_ID, DESCR) VALUES (9538, N'Two')",
+                "INSERT INTO REV_SERIES_DTL_MSTR (REV_SERIES_ID, INTERNAL_REV_NO, EXTERNAL_REV_NO) VALUES (9538, 0, N'A'), (9538, 1, N'B')",
+                "UPDATE BOM_HDR SET REV_SERIES_ID = 9538 WHERE BOM_ID = 9520");
+            WithConfig("IS_BOM_REDLINE_ENABLED = 1", "INCREASE_PART_REV_NO_ON_BOM_REV = 0", () =>
+                Assert.Equal(-1, oCm.ApproveBOMPart(9536, 9510, 8, false, ref sErr)));
+            Assert.EndsWith("Next revision series values are not specified for the Two revision series.", sErr);
+            Assert.Equal(new object[] { 1, 2, 1 }, Session.Query("SELECT INT_REV_NO, BOM_STATUS, STD_BOM_INT_REV_NO FROM BOM_HDR WHERE BOM_ID = 9520").Rows[0].ItemArray);
         }
         [Fact]
         public void ReviseBOMKeepsTheOldRevisionAndRevisesTheReleasedParentPart()
