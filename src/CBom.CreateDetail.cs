@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Collections;
-using System.Data.SqlClient;
 
 using WMsg;
 
@@ -500,8 +499,7 @@ namespace WBizLogics
         }
         // A line inserted before a later step failed is taken out again, so a retry does not add
         // it twice. retCode is still Error here, because Success is only set after every step.
-        if (iItemlID > 0)
-          CAccessGateway.ExecuteSQL(new[] { "DELETE FROM BOM_DTL WHERE ITEM_ID = @ITEM_ID" }, new[] { new[] { new SqlParameter("@ITEM_ID", iItemlID) } }, ref iRowsAff, ref sErr);
+        PermanentDeletion_BomItem(iItemlID, ref sErr);
         return retCode;
       }
       return retCode;
